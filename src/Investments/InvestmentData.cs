@@ -1,0 +1,8 @@
+using System;
+
+namespace Investments {
+	[Serializable]
+	public class InvestmentData {
+		public int[] Data;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Level
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class RestorationManager : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Saves
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class SaveGame
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Types
+{
+	/// <summary>
+	/// Lists the burger joint menu items.
+	/// </summary>
+	public enum BurgerJointItemType
+	{
+		BurgerMeal,
+		ChickenNuggets,
+		Fries,
+		HotDog,
+		Shake
+	}
+}

@@ -1,0 +1,11 @@
+namespace Types
+{
+	/// <summary>
+	/// Holds a horizontal direction only.
+	/// </summary>
+	public enum DirectionType
+	{
+		Left,
+		Right
+	}
+}

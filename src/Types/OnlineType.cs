@@ -1,0 +1,12 @@
+namespace Types
+{
+	/// <summary>
+	/// Which online environment to use.
+	/// </summary>
+	public enum OnlineType
+	{
+		Live,
+		Testing,
+		Internal
+	}
+}

@@ -1,0 +1,13 @@
+namespace Types
+{
+	/// <summary>
+	/// Ordered from longest to shortest, the opposite of DifficultyType.
+	/// </summary>
+	public enum TimeLimitType
+	{
+		Long,
+		Medium,
+		Short,
+		NoLimit
+	}
+}
