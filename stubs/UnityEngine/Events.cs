@@ -1,0 +1,42 @@
+// Stand-in for UnityEngine.Events: UnityEvent and its listeners.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public abstract class UnityEventBase
+    {
+        public abstract void RemoveAllListeners();
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        private readonly List<UnityAction> _calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => _calls.Add(call);
+        public void RemoveListener(UnityAction call) => _calls.Remove(call);
+        public override void RemoveAllListeners() => _calls.Clear();
+
+        public void Invoke()
+        {
+            foreach (var call in _calls.ToArray()) call();
+        }
+    }
+
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        private readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => _calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
+        public override void RemoveAllListeners() => _calls.Clear();
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var call in _calls.ToArray()) call(arg0);
+        }
+    }
+}

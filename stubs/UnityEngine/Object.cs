@@ -1,0 +1,237 @@
+// Stand-in for UnityEngine's Object, GameObject and Component: the object tree, active state, tags
+// and components, run by StandIn's frame loop. No rendering.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        internal bool IsDestroyed;
+        internal bool KeepOnLoad;
+        private string _name;
+
+        public virtual string name { get => _name; set => _name = value; }
+
+        public static implicit operator bool(Object exists) => !IsNull(exists);
+
+        public static bool operator ==(Object x, Object y)
+        {
+            var xNull = IsNull(x);
+            var yNull = IsNull(y);
+            return xNull || yNull ? xNull == yNull : ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y) => !(x == y);
+
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
+
+        public override int GetHashCode() => base.GetHashCode();
+
+        public override string ToString() => name;
+
+        private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.IsDestroyed;
+
+        public static void Destroy(Object obj) => StandIn.QueueDestroy(obj);
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.Root.gameObject.KeepOnLoad = true;
+        }
+
+        internal virtual void DestroyNow() => IsDestroyed = true;
+    }
+
+    public class GameObject : Object
+    {
+        internal readonly List<Component> Components = new List<Component>();
+        private bool _activeSelf = true;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            StandIn.Objects.Add(this);
+            AddComponent<Transform>();
+            foreach (var type in components) AddComponent(type);
+        }
+
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public Transform transform => (Transform)Components[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => _activeSelf;
+        public bool activeInHierarchy => !IsDestroyed && _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        public bool CompareTag(string tag) => this.tag == tag;
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            var component = (Component)Activator.CreateInstance(type);
+            component.gameObject = this;
+            Components.Add(component);
+            if (component is MonoBehaviour behaviour) behaviour.RefreshState();
+            return component;
+        }
+
+        public void SetActive(bool value)
+        {
+            if (_activeSelf == value) return;
+            _activeSelf = value;
+            RefreshHierarchy();
+        }
+
+        internal void RefreshHierarchy()
+        {
+            foreach (var component in Components.ToArray())
+                (component as MonoBehaviour)?.RefreshState();
+            foreach (var child in transform.Children.ToArray())
+                child.gameObject.RefreshHierarchy();
+        }
+
+        public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault();
+        public Component GetComponent(Type type) => Components.FirstOrDefault(type.IsInstanceOfType);
+        public T[] GetComponents<T>() => Components.OfType<T>().ToArray();
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return new T[0];
+            return GetComponents<T>().Concat(transform.Children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
+
+        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+
+        public static GameObject[] FindGameObjectsWithTag(string tag) =>
+            StandIn.Objects.Where(o => !o.IsDestroyed && o.activeInHierarchy && o.tag == tag).ToArray();
+
+        public static GameObject Find(string name) =>
+            StandIn.Objects.FirstOrDefault(o => !o.IsDestroyed && o.activeInHierarchy && o.name == name);
+
+        public void SendMessage(string methodName, object value = null)
+        {
+            foreach (var behaviour in GetComponents<MonoBehaviour>()) behaviour.Invoke(methodName, value);
+        }
+
+        internal override void DestroyNow()
+        {
+            if (IsDestroyed) return;
+            foreach (var child in transform.Children.ToArray()) child.gameObject.DestroyNow();
+            foreach (var component in Components.ToArray()) component.DestroyNow();
+            transform.parent?.Children.Remove(transform);
+            base.DestroyNow();
+            StandIn.Objects.Remove(this);
+        }
+    }
+
+    public class Component : Object
+    {
+        private GameObject _gameObject;
+
+        public GameObject gameObject { get => _gameObject; internal set => _gameObject = value; }
+        public Transform transform => gameObject.transform;
+        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
+
+        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => gameObject.GetComponent(type);
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
+
+        internal override void DestroyNow()
+        {
+            if (IsDestroyed) return;
+            gameObject.Components.Remove(this);
+            base.DestroyNow();
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        private bool _enabled = true;
+
+        public bool enabled
+        {
+            get => _enabled;
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                (this as MonoBehaviour)?.RefreshState();
+            }
+        }
+
+        public bool isActiveAndEnabled => enabled && gameObject != null && gameObject.activeInHierarchy;
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> Children = new List<Transform>();
+        private Transform _parent;
+
+        public Transform parent
+        {
+            get => _parent;
+            set => SetParent(value, true);
+        }
+
+        internal Transform Root => _parent == null ? this : _parent.Root;
+        public Transform root => Root;
+        public int childCount => Children.Count;
+        public Vector3 position { get; set; }
+        public Vector3 localPosition { get => position; set => position = value; }
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 localEulerAngles { get; set; }
+        public Quaternion rotation { get; set; } = Quaternion.identity;
+        public Quaternion localRotation { get => rotation; set => rotation = value; }
+
+        public void SetParent(Transform parent) => SetParent(parent, true);
+
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            _parent?.Children.Remove(this);
+            _parent = parent;
+            parent?.Children.Add(this);
+            gameObject.RefreshHierarchy();
+        }
+
+        public Transform GetChild(int index) => Children[index];
+        public Transform Find(string n) => Children.FirstOrDefault(c => c.name == n);
+        public int GetSiblingIndex() => _parent?.Children.IndexOf(this) ?? 0;
+        public void SetAsFirstSibling() => MoveSibling(0);
+        public void SetAsLastSibling() => MoveSibling(_parent == null ? 0 : _parent.Children.Count - 1);
+
+        private void MoveSibling(int index)
+        {
+            if (_parent == null) return;
+            _parent.Children.Remove(this);
+            _parent.Children.Insert(index, this);
+        }
+
+        public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
+    }
+}
