@@ -49,6 +49,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> Components = new List<Component>();
         private bool _activeSelf = true;
+        private Transform _transform;
 
         public GameObject() : this("New Game Object") { }
 
@@ -62,7 +63,7 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public Transform transform => (Transform)Components[0];
+        public Transform transform => _transform ??= (Transform)Components[0];
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => !IsDestroyed && _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
