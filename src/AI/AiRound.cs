@@ -17,7 +17,7 @@ namespace AI {
 		public int HealthDifference;
 		public int HappinessDifference;
 
-		public List<NetworkData.PlayerWeekData.CardData> WeekActivities;
+		public List<Network.NetworkData.PlayerWeekData.CardData> WeekActivities;
 		public List<int> UnavailableJobIds;
 		public List<int> SaleIds;
 		public List<AiAction> RoundActions;
@@ -30,7 +30,7 @@ namespace AI {
 			WealthScore = player.Wealth;
 			HealthScore = player.Health.Score;
 			HappinessScore = player.Happiness.Score;
-			WeekActivities = new List<NetworkData.PlayerWeekData.CardData>(2);
+			WeekActivities = new List<Network.NetworkData.PlayerWeekData.CardData>(2);
 			UnavailableJobIds = new List<int>();
 			SaleIds = new List<int>();
 		}

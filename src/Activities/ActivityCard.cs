@@ -121,7 +121,7 @@ namespace Activities
             _bodyParams.SetParameterValue(paramName, paramValue);
         }
 
-        public void LoadCardData(Activity activity, NetworkData.PlayerWeekData.CardData cardData)
+        public void LoadCardData(Activity activity, Network.NetworkData.PlayerWeekData.CardData cardData)
         {
             _cardId = cardData.Id;
             _timeValue = 0;

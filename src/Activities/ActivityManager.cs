@@ -368,91 +368,91 @@ namespace Activities
 
             switch (activityType)
             {
-                case ServerPlayActions.ActivityTypes.FOOD_SPOILED:
+                case ActivityType.FoodSpoiled:
                     stack.Add(_foodSpoiled.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.RAN_OUT_OF_FOOD:
+                case ActivityType.ForgotToEat:
                     stack.Add(_forgotToEat.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.GOT_SICK:
+                case ActivityType.IsSick:
                     stack.Add(_isSick.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.NEED_NEW_CLOTHES:
+                case ActivityType.NeedNewClothes:
                     stack.Add(_needNewClothes.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.OUT_FOR_COMPANY:
+                case ActivityType.Random:
                     GetActivityForPlayer(player);
                     break;
 
-                case ServerPlayActions.ActivityTypes.RENT_IS_DUE:
+                case ActivityType.RentIsDue:
                     stack.Add(_rentIsDue.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.WON_LOTTERY:
+                case ActivityType.WonTheLottery:
                     stack.Add(_wonLottery.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.LOAN_DEPT:
+                case ActivityType.LoanDeptIncreased:
                     stack.Add(_loanDept.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.TOO_MANY_FRIES:
+                case ActivityType.TooManyFries:
                     stack.Add(_tooManyFries.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.STRESS_ACTIVITY_SUPERMARKET:
+                case ActivityType.StressLevelLow:
                     stack.Add(_stressActivities[0].GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.STRESS_ACTIVITY_WORK:
+                case ActivityType.StressLevelMedium:
                     stack.Add(_stressActivities[1].GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.STRESS_ACTIVITY_HOME:
+                case ActivityType.StressLevelHigh:
                     stack.Add(_stressActivities[2].GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.MUGGED:
+                case ActivityType.Mugged:
                     stack.Add(_muggedActivity.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.CRIME_WAVE_STARTED:
+                case ActivityType.CrimeWaveStarted:
                     stack.Add(_crimeWaveStartedActivity.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.CRIME_WAVE_ENDED:
+                case ActivityType.CrimeWaveEnded:
                     stack.Add(_crimeWaveEndedActivity.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.LOST_JOB:
+                case ActivityType.LostJob:
                     stack.Add(_lostJobActivity.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.EAT_HEALTHY_FOOD:
+                case ActivityType.AteHealthyFood:
                     stack.Add(_healthyFoodActivity.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.PET_DEAD:
+                case ActivityType.PetDied:
                     stack.Add(_petDead.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.PET_SAD:
+                case ActivityType.PetSad:
                     stack.Add(_petSad.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.PET_THEF_JUST_MONEY:
+                case ActivityType.PetStopMugger:
                     stack.Add(_petThiefMoney.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.PET_THEF_ZOMBIE:
+                case ActivityType.PetStopZombie:
                     stack.Add(_petThiefZombie.GetCardData(player));
                     break;
 
-                case ServerPlayActions.ActivityTypes.BURGLARIZED:
+                case ActivityType.Burglarized:
                     var allItems = player.Appliances.GetAll();
                     if (allItems.Count > 0)
                     {
@@ -778,7 +778,7 @@ namespace Activities
                 // drawn in front of the rest and is revealed first.
                 card.transform.SetAsFirstSibling();
 
-                card.FlipCard();
+                card.FlipCard(false);
                 card.LoadCardData(activity, data);
 
                 // Cards are dealt in reverse index order, 0.45 s apart. With 3 cards, card 2

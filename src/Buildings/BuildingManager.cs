@@ -293,7 +293,7 @@ namespace Buildings
             // Throws KeyNotFoundException if the building's type has no square in _buildings.
             _lastSelectedBuilding = _buildings[building.Type];
             
-            _levelManager.MapManager.BlurOverlay.Show();
+            _levelManager.MapManager.BlurOverlay.Show(true);
             DeHighlightBuildings();
             _levelManager.PlayerManager.OpenPlayerWidget();
 
@@ -470,7 +470,7 @@ namespace Buildings
         public void ShowEasterEgg(BuildingType buildingType)
         {
             if (buildingType == BuildingType.FancyHousing)
-                PlayerHousingMenu.ShowEasterEgg(BuildingType.FancyHousing);
+                PlayerHousingMenu.ShowEasterEgg(BuildingType.FancyHousing, true);
         }
 
         public void ResetAvatarClothes() => _levelManager.PlayerManager.UpdateAvatarClothes(BuildingType.None);

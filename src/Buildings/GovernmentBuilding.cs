@@ -9,8 +9,6 @@ using Inputs;
 using Jobs;
 using Level;
 using Network;
-using Session;
-using Settings.Modifiers.Player;
 using Sirenix.OdinInspector;
 using TMPro;
 using Tutorial;
@@ -218,7 +216,7 @@ namespace Buildings
             // Middle education has no badge, so the whole education row is hidden. For other
             // types, the sprite index is the enum value minus one; for example, a value of 2 uses
             // _educationSprites[1].
-            if (job.RequiredEducation == EducationType.Middle)
+            if (job.RequiredEducation == EducationType.None)
             {
                 _educationImage.transform.parent.gameObject.SetActive(false);
             }
@@ -254,7 +252,7 @@ namespace Buildings
 
             // Tier0 needs no clothing, so both labels are hidden. Any tier outside Tier1 to Tier4
             // hides them too, through the default case.
-            if (job.RequiredClothes == ClothesType.Tier0)
+            if (job.RequiredClothes == ClothesType.None)
             {
                 _requiresLabel.SetActive(false);
                 _requiredClothesLabel.gameObject.SetActive(false);

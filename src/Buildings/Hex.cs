@@ -10,7 +10,6 @@ using Inputs;
 using Items;
 using Level;
 using Network;
-using Tutorials.Actions;
 using Types;
 using UnityEngine;
 using UnityEngine.UI;

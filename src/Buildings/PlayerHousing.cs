@@ -13,8 +13,6 @@ using Spine;
 using Spine.Unity;
 using TMPro;
 using Types;
-using UI;
-using UI.MainMenu.BuildingsMenu;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

@@ -4,7 +4,6 @@ using Level;
 using Network;
 using TMPro;
 using Types;
-using UI.MainMenu.BuildingsMenu;
 using UnityEngine;
 using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;

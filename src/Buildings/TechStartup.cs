@@ -138,8 +138,8 @@ namespace Buildings
             }
 
             // Button 3 is the phone; any phone other than None counts as bought.
-            _itemButtons[3].Button.colors = _player.Inventory.CurrentPhone == Types.PhoneType.None ? _normalBlock : _boughtBlock;
-            _itemButtons[3].ItemIcon.color = _player.Inventory.CurrentPhone == Types.PhoneType.None
+            _itemButtons[3].Button.colors = _player.Inventory.CurrentPhone == Types.VexPhoneType.None ? _normalBlock : _boughtBlock;
+            _itemButtons[3].ItemIcon.color = _player.Inventory.CurrentPhone == Types.VexPhoneType.None
                 ? Color.white
                 : _boughtItemColor;
         }

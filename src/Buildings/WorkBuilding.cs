@@ -97,7 +97,7 @@ namespace Buildings
 
             // With any phone owned, the bank deposit counts toward affordability, so prices within
             // funds plus deposit turn green.
-            if (_player.Inventory.CurrentPhone != Types.PhoneType.None)
+            if (_player.Inventory.CurrentPhone != Types.VexPhoneType.None)
             {
                 funds += _player.BankDeposit;
             }

@@ -25,7 +25,7 @@ namespace Inputs
         private BuildingManager _buildingManager;
         private LevelManager _levelManager;
         private InputOverlord _inputManager;
-        private Player _playerControls;
+        private Rewired.Player _playerControls;
         /// <summary>
         /// Starts in Comic so the opening comic handles input before any board or menu logic runs.
         /// </summary>

@@ -1,6 +1,5 @@
 namespace Inputs
 {
-    using Actions;
     using Buildings;
     using Events;
     using Level;

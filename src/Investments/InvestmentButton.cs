@@ -32,7 +32,7 @@ namespace Investments {
 		[HideInInspector]
 		public Image Image;
 
-		public BuildingButton.ButtonEffects ButtonEffects;
+		public Buildings.BuildingButton.ButtonEffects ButtonEffects;
 
 		/// <summary>
 		/// Captures starting sprites so highlight state can be restored later.

@@ -1,5 +1,4 @@
 using Activities.Types;
-using Lib.VexUi.ItemSelected;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Data;
-using Lib.VexUi.ItemSelected;
 using Sirenix.OdinInspector;
 using Types;
 using UnityEngine;
-using Util;
 
 namespace Items {
     public class ItemManager : SerializedMonoBehaviour {

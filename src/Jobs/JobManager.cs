@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Data;
-using Professions;
 using Sirenix.OdinInspector;
 using Types;
 using Types.Comparers;

@@ -10,7 +10,6 @@ using Players;
 using Sirenix.OdinInspector;
 using TMPro;
 using Types;
-using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

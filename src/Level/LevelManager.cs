@@ -13,7 +13,6 @@ using Maps;
 using Menus;
 using Network;
 using Network.Photon;
-using Network.SteamHookup;
 using Pets;
 using Players;
 using Steamworks.NET;

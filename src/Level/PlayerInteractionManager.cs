@@ -12,9 +12,6 @@ using Players;
 using Saves;
 using Sirenix.OdinInspector;
 using Types;
-using UI;
-using UI.Boards;
-using Ui.MenuUi;
 using UnityEngine;
 using Utils;
 using Random = UnityEngine.Random;
@@ -522,7 +519,7 @@ namespace Level
                     Player player = _levelManager.Game.PlayerShepherd.GetPlayer(playerId);
                     if (player.CurrentPet.HasPet() && data.PetWillCancel)
                     {
-                        _levelManager.ActivityManager.PushActivity(player, Action.ZombieCrimeWaveActivityAndPet);
+                        _levelManager.ActivityManager.PushActivity(player, ActivityType.PetStopZombie);
                     }
                     else
                     {

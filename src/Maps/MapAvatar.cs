@@ -31,7 +31,7 @@ namespace Maps
         public void SetTransportHeading(Vector3 heading)
         {
             // Walking has no vehicle skeleton, so heading and animation changes are ignored.
-            if(_transportationType == TransportationType.Walk) return;
+            if(_transportationType == TransportationType.None) return;
             
             // The vehicle art is mirrored with x = -1 when heading right, and x = 0 counts as
             // right.
@@ -40,7 +40,7 @@ namespace Maps
 
         public void SetAnimation(bool isMoving)
         {
-            if(_transportationType == TransportationType.Walk) return;
+            if(_transportationType == TransportationType.None) return;
             
             if (isMoving)
             {
@@ -59,7 +59,7 @@ namespace Maps
             if(_transportationType == type) return;
             _transportationType = type;
             
-            if (type == TransportationType.Walk)
+            if (type == TransportationType.None)
             {
                 // This sets the world position while riding sets the local position, so walking
                 // puts the avatar at the world origin.

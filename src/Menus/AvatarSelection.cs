@@ -133,7 +133,7 @@ namespace Menus
                 UpdateHeader();
 
                 //Set these lines after the header update.
-                for (var i = AvatarCount; i >= 0; i--)
+                for (var i = AvatarCount - 1; i >= 0; i--)
                 {
                     if (_selectedAvatars.Contains((AvatarType) i) == false)
                     {

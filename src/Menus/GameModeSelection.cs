@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Players;
 using Types;
-using UI;
 using UnityEngine;
 
 namespace Menus

@@ -1,10 +1,8 @@
 using Events;
 using Game;
 using Inputs;
-using Leaderboard;
 using Level;
 using Players;
-using SettingsMenu;
 using Steamworks.NET;
 using Types;
 using UnityEngine;
@@ -17,7 +15,7 @@ namespace Menus
     /// Pause menu. Both quit paths share one yes/no dialog, and the chosen action is stored until
     /// the player confirms.
     /// </summary>
-    public class InGameMenu : MonoBehaviour, ISettingsCloseReceiver
+    public class InGameMenu : MonoBehaviour, SettingsMenu.ISettingsCloseReceiver
     {
         [SerializeField] private Button         _settingsButton;
         [SerializeField] private Button         _exitToMainMenuButton;

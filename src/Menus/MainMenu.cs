@@ -1,8 +1,5 @@
-using Internationalization;
 using Network;
 using Network.Photon;
-using Pandemic.Menu;
-using SettingsMenu;
 using Steamworks;
 using Steamworks.NET;
 using Types;
@@ -11,7 +8,7 @@ using UnityEngine.UI;
 
 namespace Menus
 {
-    public class MainMenu : GameMenu, ISettingsCloseReceiver
+    public class MainMenu : GameMenu, SettingsMenu.ISettingsCloseReceiver
     {
         [SerializeField] private Button             _quitButton;
         public Image LogoImage;

@@ -13,7 +13,6 @@ using Types;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using WebRequestClient;
 using Player = Rewired.Player;
 
 namespace Menus

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using Game;
 using I2.Loc;
-using Language;
 using Sirenix.OdinInspector;
 using TMPro;
 using UnityEngine;

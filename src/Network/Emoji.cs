@@ -1,4 +1,3 @@
-using Core.Input;
 using System.Collections;
 using DG.Tweening;
 using UnityEngine;

@@ -78,7 +78,7 @@ namespace Network
             // taken from received data.
             int cost = EventManager.Instance.CalculateMovementTimeCost(origin, target);
             var action = new QuaderiaData();
-            action.OpCode = (int) Types.OpCode.MoveBuildingSelection;
+            action.OpCode = (int) Types.OpCode.MoveToBuilding;
             action.Sender = senderId;
             action.Set((byte) QuaderiaData.Key.Origin, (int) origin);
             action.Set((byte) QuaderiaData.Key.Building, (int) target);
@@ -90,7 +90,7 @@ namespace Network
         public void CreateAndAddOpenBuildingDummy(Types.BuildingType target, string senderId)
         {
             var action = new QuaderiaData();
-            action.OpCode = (int) Types.OpCode.ShowBuilding;
+            action.OpCode = (int) Types.OpCode.OpenBuilding;
             action.Sender = senderId;
             action.Set((byte) QuaderiaData.Key.Building, (int) target);
             
@@ -100,7 +100,7 @@ namespace Network
         public void CreateAndAddSwapTabDummy(int tabIndex, Types.BuildingType building, string senderId)
         {
             var action = new QuaderiaData();
-            action.OpCode = (int) Types.OpCode.SwapTab;
+            action.OpCode = (int) Types.OpCode.ChangeTab;
             action.Sender = senderId;
             action.Set((byte) QuaderiaData.Key.TabIndex, tabIndex);
             action.Set((byte) QuaderiaData.Key.Building, (int) building);

@@ -6,8 +6,6 @@ using TextMeshProUGUI = TMPro.TextMeshProUGUI;
 #region
 
 using I2.Loc;
-using Sirenix.Serialization;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -63,7 +63,7 @@ namespace Players
 		/// <summary>
 		/// Initial capacity of 10 only.
 		/// </summary>
-		public List<NetworkData.PlayerWeekData.CardData> WeekendStack = new(10);
+		public List<Network.NetworkData.PlayerWeekData.CardData> WeekendStack = new(10);
 
 		public Dictionary<int, Missions.PlayerMission> Missions;
 		/// <summary>

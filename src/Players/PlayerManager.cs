@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Buildings;
 using DG.Tweening;
-using Doozy.Engine.UI;
 using Educations;
 using Events;
 using Game;
@@ -409,11 +408,11 @@ namespace Players
         {
             if (_levelManager.CrimeManager.CrimeWaveStartsNextWeek())
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.CrimeWaveStartMessage);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.CrimeWaveStarted);
             }
             else if (_levelManager.CrimeManager.CrimeWaveEndedThisWeek())
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.CrimeWaveEndMessage);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.CrimeWaveEnded);
             }
             else if (_levelManager.CrimeManager.HasCrimeWave)
             {
@@ -421,17 +420,17 @@ namespace Players
                 {
                     if (player.CurrentPet.HasPet() && Random.Range(0f, 1f) < 0.33f)
                     {
-                        _levelManager.ActivityManager.PushActivity(player, ParserType.PetAttacked);
+                        _levelManager.ActivityManager.PushActivity(player, ActivityType.PetStopMugger);
                     }
                     else
                     {
-                        _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerMugged);
+                        _levelManager.ActivityManager.PushActivity(player, ActivityType.Mugged);
                     }
                 }
 
                 if (_levelManager.CrimeManager.CheckPlayerForBurglary(player))
                 {
-                    _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerBurgled);
+                    _levelManager.ActivityManager.PushActivity(player, ActivityType.Burglarized);
                 }
             }
         }
@@ -443,7 +442,7 @@ namespace Players
             player.Rent.OnNewWeekStarted(player.CurrentApartment, _levelManager.WeekManager.WeekCount + 1);
             if (player == CurrentPlayer && player.Rent.IsDue())
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerRentDay);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.RentIsDue);
             }
         }
 
@@ -451,7 +450,7 @@ namespace Players
         {
             if (CurrentPlayer == player && player.Sickness.IsSick())
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerIsSick);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.IsSick);
             }
 
             player.Sickness.Reset();
@@ -467,7 +466,7 @@ namespace Players
 
             if (player.SkippedWorkCount > 2)
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.LostJob);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.LostJob);
                 player.SkippedWorkCount = 0;
             }
         }
@@ -482,17 +481,17 @@ namespace Players
                 // produce nothing even when stress is aggravated.
                 if (stress > 9)
                 {
-                    _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerStressedOut);
+                    _levelManager.ActivityManager.PushActivity(player, ActivityType.StressLevelHigh);
                     player.Sickness.IsStressed = true;
                 }
                 else if (stress > 5)
                 {
-                    _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerStressed);
+                    _levelManager.ActivityManager.PushActivity(player, ActivityType.StressLevelMedium);
                     player.Sickness.IsStressed = true;
                 }
                 else if (stress > 3)
                 {
-                    _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerAboutToStress);
+                    _levelManager.ActivityManager.PushActivity(player, ActivityType.StressLevelLow);
                     player.Sickness.IsStressed = true;
                 }
             }
@@ -518,7 +517,7 @@ namespace Players
         {
             if (player.FoodStorage.RotFood())
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.RottenFood);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.FoodSpoiled);
             }
 
             // When nothing was eaten during the turn, one stored food item is consumed
@@ -531,13 +530,13 @@ namespace Players
 
                 if (food.Id == OrganicFoodId)
                 {
-                    _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerCouldntEat);
+                    _levelManager.ActivityManager.PushActivity(player, ActivityType.AteHealthyFood);
                 }
             }
 
             if (!player.HasEaten)
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.PlayerIsHungry);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.ForgotToEat);
             }
             else
             {
@@ -560,7 +559,7 @@ namespace Players
 
                     if (frenchFriesCounter >= 2)
                     {
-                        _levelManager.ActivityManager.PushActivity(player, ParserType.EatingStreak);
+                        _levelManager.ActivityManager.PushActivity(player, ActivityType.TooManyFries);
                     }
                 }
             }
@@ -581,7 +580,7 @@ namespace Players
                     // or not there was a win.
                     if (Random.Range(0f, 1f) <= 0.06f)
                     {
-                        _levelManager.ActivityManager.PushActivity(player, ParserType.YouWon);
+                        _levelManager.ActivityManager.PushActivity(player, ActivityType.WonTheLottery);
                         break;
                     }
                 }
@@ -630,7 +629,7 @@ namespace Players
 
             if (player.Clothes.PlayerNeedsNewClothes())
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.NewClothes);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.NeedNewClothes);
             }
         }
 
@@ -644,7 +643,7 @@ namespace Players
             // weeks 4, 8, 12, and so on.
             if (player.LoanDept > 0 && (_levelManager.WeekManager.WeekCount + 1) % 4 == 0)
             {
-                _levelManager.ActivityManager.PushActivity(player, ParserType.LoanShortage);
+                _levelManager.ActivityManager.PushActivity(player, ActivityType.LoanDeptIncreased);
             }
         }
 

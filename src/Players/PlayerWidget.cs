@@ -1,7 +1,7 @@
 using System.Collections;
 using DG.Tweening;
 using Game;
-using Game.Difficulty;
+using static Game.Difficulty;
 using I2.Loc;
 using Level;
 using Pets;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Jobs;
-using Jobs.Appliances;
 using Level;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using Players;
 using Types;
-using UI;
-using UI.Panels;
 using UnityEngine;
 
 namespace Tests

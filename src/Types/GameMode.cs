@@ -6,6 +6,7 @@ namespace Types
 	public enum GameMode
 	{
 		Peaceful,
-		Competitive
+		Competitive,
+		Demo
 	}
 }

@@ -39,7 +39,8 @@ namespace Types
 		MuggedTheMostValue,
 		LongestTimeSpentNaked,
 		PlagueCloudsDodged,
-		SpentMostOnHexes
+		SpentMostOnHexes,
+		EatXOfItem
 	}
 		
 }

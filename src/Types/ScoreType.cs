@@ -1,15 +1,17 @@
 namespace Types
 {
 	/// <summary>
-	/// The categories players are scored on.
+	/// The categories players are scored on, in the order of the end screen's score slots.
 	/// </summary>
 	public enum ScoreType
 	{
 		Health,
-		Wealth,
 		Education,
 		Happiness,
-		PetHappiness,
-		PetHealth
+		Wealth,
+		Pet,
+		Mission1,
+		Mission2,
+		Mission3
 	}
 }

@@ -1,21 +1,55 @@
-// Stand-in for Rewired: players whose axes and buttons the host sets (stand-in-only Set calls);
-// no input device is read.
+// Stand-in for Rewired: players whose buttons and axes the host sets (stand-in-only Press and
+// SetAxis calls); no input device is read.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Rewired
 {
+    public enum ControllerType { Keyboard, Mouse, Joystick, Custom }
+
+    public class ActionElementMap
+    {
+        /// <summary>Action ids of the mouse buttons; they differ from the game's other action ids.</summary>
+        public enum MouseBindings { LeftClick = 20, RightClick = 21 }
+    }
+
     public class Player
     {
         private readonly Dictionary<int, float> _axes = new Dictionary<int, float>();
+        // The frame a pressed button is down in; it is up the frame after.
+        private readonly Dictionary<int, int> _downFrames = new Dictionary<int, int>();
+        private ControllerType _lastSource = ControllerType.Keyboard;
 
         public int id { get; internal set; }
 
         public float GetAxis(int actionId) => _axes.TryGetValue(actionId, out var v) ? v : 0f;
         public Vector2 GetAxis2D(int xAxisActionId, int yAxisActionId) => new Vector2(GetAxis(xAxisActionId), GetAxis(yAxisActionId));
+        public Vector2 GetAxis2DRaw(int xAxisActionId, int yAxisActionId) => GetAxis2D(xAxisActionId, yAxisActionId);
+
+        public bool GetButtonDown(int actionId) => _downFrames.TryGetValue(actionId, out var f) && f == StandIn.Frame;
+        public bool GetButtonUp(int actionId) => _downFrames.TryGetValue(actionId, out var f) && f + 1 == StandIn.Frame;
+        /// <summary>Any button down this frame, or any axis held to its positive side.</summary>
+        public bool GetAnyButton() => _downFrames.Values.Any(f => f == StandIn.Frame) || _axes.Values.Any(v => v > 0f);
+        /// <summary>Any axis held to its negative side.</summary>
+        public bool GetAnyNegativeButton() => _axes.Values.Any(v => v < 0f);
+
+        /// <summary>True when the controller that gave the player's last input (at first the keyboard) is of this type.</summary>
+        public bool IsCurrentInputSource(int actionId, ControllerType controllerType) => _lastSource == controllerType;
 
         /// <summary>Stand-in-only: the value an axis action reads until set again.</summary>
-        public void SetAxis(int actionId, float value) => _axes[actionId] = value;
+        public void SetAxis(int actionId, float value, ControllerType source = ControllerType.Keyboard)
+        {
+            _axes[actionId] = value;
+            _lastSource = source;
+        }
+
+        /// <summary>Stand-in-only: the button goes down during the next frame, and up in the frame after.</summary>
+        public void Press(int actionId, ControllerType source = ControllerType.Keyboard)
+        {
+            _downFrames[actionId] = StandIn.Frame + 1;
+            _lastSource = source;
+        }
     }
 
     public static class ReInput
@@ -23,9 +57,15 @@ namespace Rewired
         public sealed class PlayerHelper
         {
             private readonly Dictionary<int, Player> _players = new Dictionary<int, Player>();
+            private int _resets;
 
-            public Player GetPlayer(int playerId) =>
-                _players.TryGetValue(playerId, out var p) ? p : _players[playerId] = new Player { id = playerId };
+            /// <summary>A fresh start of the player (StandIn.Reset) gives fresh players.</summary>
+            public Player GetPlayer(int playerId)
+            {
+                if (_resets != StandIn.Resets) _players.Clear();
+                _resets = StandIn.Resets;
+                return _players.TryGetValue(playerId, out var p) ? p : _players[playerId] = new Player { id = playerId };
+            }
         }
 
         public static PlayerHelper players { get; } = new PlayerHelper();

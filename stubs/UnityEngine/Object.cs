@@ -36,6 +36,13 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => StandIn.QueueDestroy(obj);
 
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null);
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null);
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
+            (T)Cloner.Clone(original, parent, (position, rotation));
+
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -53,12 +60,20 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name, params Type[] components) : this(name, (Transform)null)
+        {
+            AddComponent<Transform>();
+            foreach (var type in components) AddComponent(type);
+        }
+
+        /// <summary>An object holding only the given transform, whose behaviours wake on the next refresh.</summary>
+        internal GameObject(string name, Transform transform)
         {
             this.name = name;
             StandIn.Objects.Add(this);
-            AddComponent<Transform>();
-            foreach (var type in components) AddComponent(type);
+            if (transform == null) return;
+            transform.gameObject = this;
+            Components.Add(transform);
         }
 
         public string tag { get; set; } = "Untagged";
@@ -74,6 +89,9 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform) && !(transform is RectTransform)) return Components[0] = _transform = transform.BecomeRect();
+            foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(require.Required) == null) AddComponent(require.Required);
             var component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
             Components.Add(component);
@@ -193,6 +211,7 @@ namespace UnityEngine
     {
         internal readonly List<Transform> Children = new List<Transform>();
         private Transform _parent;
+        private Vector3 _localPosition;
 
         public Transform parent
         {
@@ -203,8 +222,13 @@ namespace UnityEngine
         internal Transform Root => _parent == null ? this : _parent.Root;
         public Transform root => Root;
         public int childCount => Children.Count;
-        public Vector3 position { get; set; }
-        public Vector3 localPosition { get => position; set => position = value; }
+        public Vector3 position
+        {
+            get => _parent == null ? _localPosition : _parent.position + _localPosition;
+            set => _localPosition = _parent == null ? value : value - _parent.position;
+        }
+
+        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 localEulerAngles { get; set; }
         public Quaternion rotation { get; set; } = Quaternion.identity;
@@ -214,10 +238,32 @@ namespace UnityEngine
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
+            Link(parent, worldPositionStays);
+            gameObject.RefreshHierarchy();
+        }
+
+        /// <summary>Moves under the parent without waking or sleeping anything.</summary>
+        internal void Link(Transform parent, bool worldPositionStays)
+        {
+            var world = position;
             _parent?.Children.Remove(this);
             _parent = parent;
             parent?.Children.Add(this);
-            gameObject.RefreshHierarchy();
+            if (worldPositionStays) position = world;
+        }
+
+        /// <summary>Swaps this plain transform for a RectTransform in the same place, as UI components need.</summary>
+        internal RectTransform BecomeRect()
+        {
+            var rect = new RectTransform { gameObject = gameObject, _parent = _parent, _localPosition = _localPosition };
+            rect.localScale = localScale;
+            rect.localEulerAngles = localEulerAngles;
+            rect.rotation = rotation;
+            rect.Children.AddRange(Children);
+            foreach (var child in Children) child._parent = rect;
+            if (_parent != null) _parent.Children[_parent.Children.IndexOf(this)] = rect;
+            IsDestroyed = true;
+            return rect;
         }
 
         public Transform GetChild(int index) => Children[index];
@@ -234,5 +280,24 @@ namespace UnityEngine
         }
 
         public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
+    }
+
+    public sealed class RectTransform : Transform
+    {
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchoredPosition { get; set; }
+        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+        private float _anchoredZ;
+
+        public Vector3 anchoredPosition3D
+        {
+            get => new Vector3(anchoredPosition.x, anchoredPosition.y, _anchoredZ);
+            set
+            {
+                anchoredPosition = value;
+                _anchoredZ = value.z;
+            }
+        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in-only: the host's frame loop that Unity's player would run. Step advances one frame by a
-// time step: Start, Update, coroutines, LateUpdate, the tween hook, end of frame, destroys and scene loads.
+// time step: Start, Update, FixedUpdate, coroutines, LateUpdate, the tween hook, end of frame, destroys and scene loads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +16,8 @@ namespace UnityEngine
         private static readonly List<Object> DestroyQueue = new List<Object>();
         internal static int NextOrder;
         internal static int Frame;
+        /// <summary>Counts Reset calls, so stand-ins that hook the loop know when to hook again.</summary>
+        internal static int Resets;
 
         /// <summary>Runs after Update each frame; the tween stand-in advances here.</summary>
         internal static event Action<float> Ticked;
@@ -26,6 +28,9 @@ namespace UnityEngine
         public static string PersistentDataPath { get; set; } =
             Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ??
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BoardGame");
+
+        /// <summary>The folder Resources.Load and LoadAll read, as the game's Resources folder.</summary>
+        public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         internal static Func<bool> NextFrame()
         {
@@ -45,6 +50,7 @@ namespace UnityEngine
                 behaviour.Message("Start");
             }
             Send("Update");
+            Send("FixedUpdate");
             ResumeCoroutines(c => !c.AtEndOfFrame);
             Send("LateUpdate");
             Ticked?.Invoke(deltaTime);
@@ -71,8 +77,13 @@ namespace UnityEngine
             Coroutines.Clear();
             DestroyQueue.Clear();
             Ticked = null;
+            Resets++;
             QuitRequested = false;
             Time.Reset();
+            Screen.Reset();
+            Input.EndFrame();
+            Input.mousePosition = Vector3.zero;
+            Cursor.visible = true;
             SceneManager.Reset();
             if (persistentDataPath != null) PersistentDataPath = persistentDataPath;
             PlayerPrefs.Reload();
@@ -153,6 +164,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
+            foreach (var behaviour in StandIn.Behaviours.Where(b => b.Live).ToArray()) behaviour.Message("OnApplicationQuit");
             PlayerPrefs.Save();
             StandIn.QuitRequested = true;
         }

@@ -1,20 +1,95 @@
-// Stand-in for UnityEngine.UI: graphics draw nothing; a Button clicks through OnPointerClick and
-// OnSubmit as Unity's does, when it is active and interactable.
+// Stand-in for UnityEngine.UI: graphics draw nothing and hold their values; a Button clicks through
+// OnPointerClick and OnSubmit as Unity's does, when it is active and interactable; Toggle, Slider,
+// Dropdown and Scrollbar raise onValueChanged when their value changes. Raycasts find nothing.
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public interface ICanvasElement { }
+    public interface IClippable { }
+    public interface ILayoutElement { }
+    public interface IMaskable { }
+    public interface IMaterialModifier { }
+    public interface IMeshModifier { }
+
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour, ICanvasElement
     {
         public virtual Color color { get; set; } = Color.white;
+        public virtual Material material { get; set; }
+        public virtual bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class MaskableGraphic : Graphic { }
+    public abstract class MaskableGraphic : Graphic, IMaskable, IClippable, IMaterialModifier { }
 
+    public class Image : MaskableGraphic, ILayoutElement
+    {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public virtual void SetNativeSize() { }
+    }
+
+    public class Text : MaskableGraphic, ILayoutElement
+    {
+        public virtual string text { get; set; } = "";
+    }
+
+    public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier { }
+
+    public class Shadow : BaseMeshEffect
+    {
+        public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
+        public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
+    }
+
+    public class GraphicRaycaster : BaseRaycaster
+    {
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
+    }
+
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+        public Color highlightedColor { get; set; }
+        public Color pressedColor { get; set; }
+        public Color selectedColor { get; set; }
+        public Color disabledColor { get; set; }
+        public float colorMultiplier { get; set; }
+        public float fadeDuration { get; set; }
+
+        public static ColorBlock defaultColorBlock => new ColorBlock
+        {
+            normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white,
+            selectedColor = Color.white, disabledColor = Color.white, colorMultiplier = 1f, fadeDuration = 0.1f
+        };
+    }
+
+    public struct Navigation
+    {
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+    }
+
+    public struct SpriteState
+    {
+        public Sprite highlightedSprite { get; set; }
+        public Sprite pressedSprite { get; set; }
+        public Sprite disabledSprite { get; set; }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public Navigation navigation { get; set; }
+        public SpriteState spriteState { get; set; }
 
         public virtual bool IsInteractable() => interactable;
 
@@ -38,5 +113,132 @@ namespace UnityEngine.UI
         {
             if (IsActive() && IsInteractable()) onClick.Invoke();
         }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        private bool _isOn;
+
+        public bool isOn
+        {
+            get => _isOn;
+            set
+            {
+                if (_isOn == value) return;
+                _isOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public void SetIsOnWithoutNotify(bool value) => _isOn = value;
+
+        public virtual void OnPointerClick(PointerEventData eventData) => Flip();
+
+        public virtual void OnSubmit(BaseEventData eventData) => Flip();
+
+        private void Flip()
+        {
+            if (IsActive() && IsInteractable()) isOn = !isOn;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1f;
+        public bool wholeNumbers { get; set; }
+        private float _value;
+
+        public virtual float value
+        {
+            get => _value;
+            set
+            {
+                var v = Mathf.Clamp(value, minValue, maxValue);
+                if (wholeNumbers) v = Mathf.Round(v);
+                if (_value == v) return;
+                _value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public class ScrollEvent : UnityEvent<float> { }
+
+        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
+        private float _value;
+
+        public float value
+        {
+            get => _value;
+            set
+            {
+                var v = Mathf.Clamp01(value);
+                if (_value == v) return;
+                _value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content { get; set; }
+        public float horizontalNormalizedPosition { get; set; }
+        public float verticalNormalizedPosition { get; set; } = 1f;
+    }
+
+    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    {
+        public class DropdownEvent : UnityEvent<int> { }
+
+        [System.Serializable]
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) => this.text = text;
+            public string text { get; set; }
+            public Sprite image { get; set; }
+        }
+
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        private int _value;
+
+        public int value
+        {
+            get => _value;
+            set
+            {
+                if (options.Count == 0) return;
+                var v = Mathf.Clamp(value, 0, options.Count - 1);
+                if (_value == v) return;
+                _value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+
+        public void AddOptions(List<string> options) => this.options.AddRange(options.Select(o => new OptionData(o)));
+
+        public void ClearOptions()
+        {
+            options.Clear();
+            _value = 0;
+        }
+
+        public void RefreshShownValue() { }
+
+        public virtual void OnPointerClick(PointerEventData eventData) { }
+        public virtual void OnSubmit(BaseEventData eventData) { }
+        public virtual void OnCancel(BaseEventData eventData) { }
     }
 }

@@ -12,6 +12,9 @@ namespace Buildings.BuildingButton
     /// </summary>
     public class JobApplicationButton : MonoBehaviour, ISelectHandler
     {
+        /// <summary>Index into the colour effect's States; Locked (0) uses the off colour.</summary>
+        public enum JobState { Locked, Available, Current }
+
         [SerializeField] private GovernmentBuilding _governmentBuilding;
         [SerializeField] private Localize _jobLabel;
         [SerializeField] private Image _icon;
@@ -40,6 +43,8 @@ namespace Buildings.BuildingButton
             _icon.sprite = sprite;
             _icon.SetNativeSize();
         }
+
+        public void SetJob(Job job, JobState state) => SetJob(job, (int)state);
 
         public void SetJob(Job job, int applicationState)
         {

@@ -1,6 +1,5 @@
 using I2.Loc;
 using Menus;
-using Rewired.UI.ControlMapper;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using TMPro;

@@ -38,7 +38,7 @@ namespace Network.Menus
 
         public void SetMessage(string message)
         {
-            // Used as a localization term key; callers may pass text that is already translated.
+            // Used as a localization term key.
             Data.StatusLabel.Term = message;
         }
         

@@ -6,7 +6,6 @@ using Network.Photon;
 using Steamworks;
 using Steamworks.NET;
 using Types;
-using Tools.Runtime.DataStructures;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
@@ -59,7 +58,8 @@ namespace Network.Menus
 
         public void Show()
         {
-            // Waits 3 s before reading the Steam lobby list so the results can arrive.
+            // Waits 3 s before asking Steam for the lobby list; the results come back through
+            // AddFoundMatches.
             FindMatches(3f);
 
             Data.InternalShow();
@@ -78,8 +78,7 @@ namespace Network.Menus
         {
             Hide();
             
-            // The term is translated here, unlike the Photon flow, which passes the raw term key.
-            Data.NetworkMenuData.DisplayStatusMenuForSteam.SetMessage(LocalizationManager.GetTermTranslation("k_mp_getting_match_data"));
+            Data.NetworkMenuData.DisplayStatusMenuForSteam.SetMessage("k_mp_getting_match_data");
             Data.NetworkMenuData.DisplayStatusMenuForSteam.Show();
             
             StartCoroutine( JoinLate(gameEntryWidget) );
@@ -92,13 +91,10 @@ namespace Network.Menus
         {
             yield return new WaitForSeconds(1f);
 
-            // Join attempts and failures are both reported to analytics.
-            AnalysisManager.Instance.AnalyticsService.OnCalled(AnalyticsApi.NetworkJoinGameSync);
-            bool successfullyJoined = SteamManager.Instance.HookupForSteam.TryToJoinLobby(gameEntryWidget.LobbyId, gameEntryWidget.Branch, gameEntryWidget.Version);
+            bool successfullyJoined = SteamManager.Instance.HookupForSteam.TryToJoinLobby(new CSteamID(SteamManager.ConvertToSteamId(gameEntryWidget.LobbyId)));
             // When the join fails, goes back to the browser, which searches again.
             if (!successfullyJoined)
             {
-                AnalysisManager.Instance.AnalyticsService.OnCalled(AnalyticsApi.NetworkJoinGameUnsync);
                 Data.NetworkMenuData.DisplayStatusMenuForSteam.Hide();
                 Show();
             }
@@ -154,7 +150,7 @@ namespace Network.Menus
         {
             yield return new WaitForSeconds(delay);
 
-            AddFoundMatches(SteamManager.Instance.MatchmakingForSteam.LobbyInfos);
+            SteamManager.Instance.HookupForSteam.FindAvailableGames();
 
             Data._refreshRoutine = null;
         }
@@ -184,15 +180,15 @@ namespace Network.Menus
 
                     gameWidget.gameObject.SetActive(true);
 
-                    gameWidget.LobbyId = matchInfo.Id;
+                    gameWidget.LobbyId = matchInfo.LobbyId;
                     gameWidget.NumberLabel.text = (numberIndex + 1) + ". ";
                     gameWidget.HostNameLabel.text = matchInfo.HostName;
                     gameWidget.PlayerCountLabel.text = matchInfo.CurrPlayers + "/" + matchInfo.MaxPlayers;
                     gameWidget.Branch = matchInfo.OnlineType; 
                     gameWidget.Version = matchInfo.Version;
 
-                    // Can't join if lobby is not open or if lobby is full
-                    gameWidget.Button.interactable = matchInfo.IsOpen && matchInfo.CurrPlayers < matchInfo.MaxPlayers;
+                    // Can't join if lobby is full
+                    gameWidget.Button.interactable = matchInfo.CurrPlayers < matchInfo.MaxPlayers;
 
                     string gameLengthTerm = DifficultyUtils.GetDifficultyTerm(matchInfo.GameLength);
                     gameWidget.GameLengthLabel.Term = gameLengthTerm;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Rewired.UI.ControlMapper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using System.Collections;
-using Network.Types;
+using Types;
 using Steamworks.NET;
 using UnityEngine;
 using UnityEngine.UI;

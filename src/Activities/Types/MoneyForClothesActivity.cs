@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Activities.Types
+{
+    [CreateAssetMenu(menuName = "Indiana/Activities/MoneyForClothesActivity")]
+    public class MoneyForClothesActivity : Activity
+    {
+    }
+}

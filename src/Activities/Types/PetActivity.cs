@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Activities.Types
+{
+    [CreateAssetMenu(menuName = "Indiana/Activities/PetActivity")]
+    public class PetActivity : Activity
+    {
+    }
+}

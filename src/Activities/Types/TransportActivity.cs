@@ -1,0 +1,11 @@
+using Types;
+using UnityEngine;
+
+namespace Activities.Types
+{
+    [CreateAssetMenu(menuName = "Indiana/Activities/TransportActivity")]
+    public class TransportActivity : Activity
+    {
+        public TransportationType TransportType;
+    }
+}

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Network
+{
+    /// <summary>
+    /// The row of emoji buttons shown in an online match. One emoji at a time is selected, by the
+    /// mouse hovering it or by the keyboard stepping through the row, and clicking plays its press.
+    /// </summary>
+    public class EmojiCanvas : MonoBehaviour
+    {
+        public static EmojiCanvas Instance;
+
+        /// <summary>
+        /// The emojis in the order the keyboard steps through them.
+        /// </summary>
+        public List<Emoji> Emojis = new List<Emoji>();
+        private Emoji _current;
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        /// <summary>
+        /// Null clears the selection.
+        /// </summary>
+        public void SetCurrentSelected(Emoji emoji)
+        {
+            if (_current != null) _current.Off();
+            _current = emoji;
+            if (_current != null) _current.On();
+        }
+
+        /// <summary>
+        /// Steps forward through the row, wrapping from the last emoji to the first.
+        /// </summary>
+        public void SelectNextButton()
+        {
+            var index = Emojis.IndexOf(_current);
+            SetCurrentSelected(Emojis[(index + 1) % Emojis.Count]);
+        }
+
+        /// <summary>
+        /// Steps back through the row, wrapping from the first emoji (or none) to the last.
+        /// </summary>
+        public void SelectPrevButton()
+        {
+            var index = Emojis.IndexOf(_current);
+            SetCurrentSelected(Emojis[(index <= 0 ? Emojis.Count : index) - 1]);
+        }
+
+        public void ClickCurrentButton()
+        {
+            if (_current != null) _current.Click();
+        }
+
+        /// <summary>
+        /// Drops the selection, so no emoji stays raised when the turn passes on.
+        /// </summary>
+        public void Hide()
+        {
+            SetCurrentSelected(null);
+        }
+    }
+}

@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using Level;
+using Network.Menus;
+using Network.NetworkData;
+using Network.Photon;
+using Steamworks;
+using Types;
+using UnityEngine;
+
+namespace Network
+{
+	/// <summary>
+	/// Online session of this machine: who is playing, the packets sent to and received from the
+	/// other players over the chosen back end (Photon or Steam), and the lobby messages that the
+	/// lobby menu registers for. Lives on a prefab under the object tagged "Game"
+	/// (NetworkManagerCreator makes it).
+	/// </summary>
+	public class NetworkManager : MonoBehaviour
+	{
+		/// <summary>
+		/// Lobbies of other builds are refused; the back ends publish the same number.
+		/// </summary>
+		private const int BuildVersion = 11100;
+		private const string InviteCodeCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+		private const int InviteCodeLength = 4;
+
+		public static NetworkManager Instance { get; set; }
+		public static bool IsHost;
+		public static string CurrentUserId;
+		public static string HostId;
+		/// <summary>
+		/// Every player but this one. The lobby menu holds the same NetworkPlayer objects.
+		/// </summary>
+		public static readonly List<NetworkPlayer> OtherPlayers = new List<NetworkPlayer>();
+
+		[HideInInspector] public GameManager Game;
+		public LevelManager LevelManager { get; set; }
+		public readonly PorcelainPool DataPool = new PorcelainPool();
+
+		public Action OnLeaveMatch;
+		public Action OnMatchReady;
+		public Func<NetworkMenuType> getCurrentMenuType;
+
+		public Action leaveLobbyDelegate;
+		public Action<List<NetworkPlayer>> gameStartingDelegate;
+		public Action<string, bool> setPlayerReadinessDelegate;
+		public Action<string, AvatarType> updateAvatarForPlayer;
+		public Action<string, AvatarType> playerRequestedAvatarSelection;
+		public Action<List<AvatarInfo>> updateAvatarStateOnEnter;
+		public Action<int> updateCountdown;
+		public Action<string> handshakeFinished;
+		public Func<List<AvatarInfo>> GetAvatarData;
+		public Action GotForceStartFromHost;
+		public Action GotAcceptToForceStartByClient;
+		public Action GotForceStartFailed;
+
+		/// <summary>
+		/// Other players' in-game actions, in arrival order, waiting to be replayed.
+		/// </summary>
+		private readonly NetworkActionQueue _actionQueue = new NetworkActionQueue();
+
+		private void Awake()
+		{
+			Instance = this;
+			Game = GetComponentInParent<GameManager>();
+		}
+
+		#region Sending
+
+		/// <summary>
+		/// Sends the packet to every other player. The packet is written out at once, so the caller
+		/// may release it to the pool straight after.
+		/// </summary>
+		public static void SendData(OpCode opCode, QuaderiaData data = null)
+		{
+			Instance.Send(opCode, data, OtherPlayers);
+		}
+
+		/// <summary>
+		/// Sends the bare op code to the given players.
+		/// </summary>
+		public void SendData(OpCode opCode, List<NetworkPlayer> targets)
+		{
+			Send(opCode, null, targets);
+		}
+
+		private void Send(OpCode opCode, QuaderiaData data, List<NetworkPlayer> targets)
+		{
+			var packet = data ?? new QuaderiaData();
+			packet.OpCode = (int) opCode;
+			packet.Week = LevelManager != null ? LevelManager.WeekManager.WeekCount : 0;
+			var bytes = ByteSerializor.ObjectToByteArray(packet);
+
+			if (Game.NetworkService == NetworkServiceType.Steam)
+			{
+				foreach (var player in targets)
+					SteamNetworking.SendP2PPacket(new CSteamID(Steamworks.NET.SteamManager.ConvertToSteamId(player.Id)), bytes, (uint) bytes.Length, EP2PSend.k_EP2PSendReliable);
+			}
+			else
+			{
+				PhotonManager.SendEvent(bytes, targets.Select(player => player.Id).ToList());
+			}
+		}
+
+		#endregion
+
+		#region Receiving
+
+		/// <summary>
+		/// Every packet from another player comes in here, its Sender already set by the back end.
+		/// Lobby messages go to the lobby menu's delegates; in-game actions are queued.
+		/// </summary>
+		public void OnPacketReceived(QuaderiaData packet)
+		{
+			switch ((OpCode) packet.OpCode)
+			{
+				case OpCode.Handshake:
+					// A player who joined greets everyone; the host answers with the avatars taken.
+					foreach (var player in OtherPlayers)
+						if (player.Id == packet.Sender) player.HasHandshaked = true;
+					if (IsHost)
+					{
+						var reply = DataPool.Get();
+						reply.Set(RtDataIndex.AvatarInfo, GetAvatarData());
+						Send(OpCode.HandshakeReply, reply, OtherPlayers.FindAll(player => player.Id == packet.Sender));
+						DataPool.Release(reply);
+					}
+					handshakeFinished?.Invoke(packet.Sender);
+					break;
+				case OpCode.HandshakeReply:
+					updateAvatarStateOnEnter?.Invoke((List<AvatarInfo>) packet.Get(RtDataIndex.AvatarInfo));
+					break;
+				case OpCode.ChoseAvatar:
+					if (IsHost) playerRequestedAvatarSelection?.Invoke(packet.Sender, (AvatarType) packet.GetInt(RtDataIndex.AvatarIndex));
+					break;
+				case OpCode.UpdatePlayersAvatar:
+				{
+					// A refusal matters only to the player who asked; it carries that player's
+					// previous avatar, -1 for none.
+					var id = packet.GetString(RtDataIndex.PeerId);
+					var avatar = packet.GetInt(RtDataIndex.AvatarIndex);
+					if (packet.GetBool(RtDataIndex.Allow) || id == CurrentUserId)
+						updateAvatarForPlayer?.Invoke(id, avatar < 0 ? AvatarType.None : (AvatarType) avatar);
+					break;
+				}
+				case OpCode.LobbyCountdown:
+					updateCountdown?.Invoke(packet.GetInt(RtDataIndex.Countdown));
+					break;
+				case OpCode.AskToForceStart:
+					GotForceStartFromHost?.Invoke();
+					break;
+				case OpCode.AcceptForceStart:
+					if (IsHost) GotAcceptToForceStartByClient?.Invoke();
+					break;
+				case OpCode.ForceStartFailed:
+					GotForceStartFailed?.Invoke();
+					break;
+				case OpCode.GameReady:
+				{
+					var players = (List<NetworkPlayer>) packet.Get(RtDataIndex.GameReady);
+					gameStartingDelegate?.Invoke(players);
+					Game.CreateOnlinePlayers(players);
+					OnMatchReady?.Invoke();
+					break;
+				}
+				default:
+					_actionQueue.Add(packet);
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Called when a replayed remote action has finished. The queued actions are not replayed
+		/// yet, so there is nothing to release here.
+		/// </summary>
+		public void FinishedAction()
+		{
+		}
+
+		#endregion
+
+		#region Lobby
+
+		/// <summary>
+		/// A short code of capitals and digits, without the look-alikes O/0 and I/1; the host's room
+		/// or lobby is found by it.
+		/// </summary>
+		public string CreateInviteCode()
+		{
+			var code = new char[InviteCodeLength];
+			for (var i = 0; i < code.Length; i++)
+				code[i] = InviteCodeCharacters[UnityEngine.Random.Range(0, InviteCodeCharacters.Length)];
+			return new string(code);
+		}
+
+		public bool CheckLobbyVersionAndBranch(OnlineType branch, int version)
+		{
+			if (branch != Game.GameBranch)
+			{
+				MessageQueue.Instance.AddMessage("k_mp_steam_wrong_branch");
+				return false;
+			}
+			if (version < BuildVersion)
+			{
+				MessageQueue.Instance.AddMessage("k_mp_steam_older_version");
+				return false;
+			}
+			if (version > BuildVersion)
+			{
+				MessageQueue.Instance.AddMessage("k_mp_steam_newer_version");
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The host takes its own pick at once and tells everyone; a client asks the host, who
+		/// answers through AvatarChange.
+		/// </summary>
+		public void PlayerChoseAvatar(int avatarIndex, bool isHost)
+		{
+			if (isHost)
+			{
+				AvatarChange(CurrentUserId, avatarIndex, true);
+				return;
+			}
+
+			var data = DataPool.Get();
+			data.Set(RtDataIndex.AvatarIndex, avatarIndex);
+			SendData(OpCode.ChoseAvatar, data);
+			DataPool.Release(data);
+		}
+
+		public void AvatarChange(string playerId, int avatar, bool accepted)
+		{
+			var data = DataPool.Get();
+			data.Set(RtDataIndex.PeerId, playerId);
+			data.Set(RtDataIndex.AvatarIndex, avatar);
+			data.Set(RtDataIndex.Allow, accepted ? 1 : 0);
+			SendData(OpCode.UpdatePlayersAvatar, data);
+			DataPool.Release(data);
+		}
+
+		/// <summary>
+		/// The host fixes the turn order (each player's Order is its place in the list), sends the
+		/// list to everyone and the match is ready.
+		/// </summary>
+		public void SendPlayerData(List<NetworkPlayer> players)
+		{
+			for (var i = 0; i < players.Count; i++) players[i].Order = i;
+
+			var data = DataPool.Get();
+			data.Set(RtDataIndex.GameReady, players);
+			SendData(OpCode.GameReady, data);
+			DataPool.Release(data);
+
+			OnMatchReady?.Invoke();
+		}
+
+		#endregion
+
+		#region Leaving
+
+		/// <summary>
+		/// Clears what this manager keeps of the match; the back ends clear the players.
+		/// </summary>
+		public void ResetData()
+		{
+			_actionQueue.Reset();
+		}
+
+		public void LeaveMatch()
+		{
+			OnLeaveMatch?.Invoke();
+		}
+
+		/// <summary>
+		/// Without a connection a match cannot go on: in a level the player goes back to the menu,
+		/// in the lobby the lobby is left.
+		/// </summary>
+		public void OnDisconnected()
+		{
+			if (LevelManager != null)
+				LevelManager.QuitToMenu();
+			else if (getCurrentMenuType != null && getCurrentMenuType() == NetworkMenuType.Lobby)
+				leaveLobbyDelegate?.Invoke();
+		}
+
+		/// <summary>
+		/// A player dropped out of a running match; the back end has already taken them out of
+		/// OtherPlayers.
+		/// </summary>
+		public void OnPlayerDisconnectedSession(string id, string name)
+		{
+			MessageQueue.Instance.AddMessage("k_mp_player_left");
+			LevelManager.PlayerManager.RemovePlayer(id);
+		}
+
+		#endregion
+	}
+}
