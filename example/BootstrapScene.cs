@@ -22,12 +22,13 @@ namespace Example
 		public static Bootstrap.Bootstrap Build()
 		{
 			new GameObject("EventSystem", typeof(EventSystem));
+			var bootstrap = new GameObject("Bootstrap").AddComponent<Bootstrap.Bootstrap>();
 
-			var loading = Canvas("LoadingCanvas").AddComponent<LoadingCanvas>();
+			var loading = Canvas(bootstrap, "LoadingCanvas").AddComponent<LoadingCanvas>();
 			loading.LoadingValue = Child(loading.gameObject, "LoadingValue").AddComponent<TextMeshProUGUI>();
 			loading.LoadingFries = Child(loading.gameObject, "LoadingFries").AddComponent<SkeletonGraphic>();
 
-			var languages = Canvas("LanguageSelectionCanvas").AddComponent<LanguageSelectionCanvas>();
+			var languages = Canvas(bootstrap, "LanguageSelectionCanvas").AddComponent<LanguageSelectionCanvas>();
 			var buttons = new Button[LanguageButtons.Length];
 			for (var i = 0; i < buttons.Length; i++)
 				buttons[i] = Child(languages.gameObject, LanguageButtons[i]).AddComponent<Button>();
@@ -41,7 +42,6 @@ namespace Example
 			languages.IcelandicButton = buttons[7];
 			languages.LoadingCanvas = loading;
 
-			var bootstrap = new GameObject("Bootstrap").AddComponent<Bootstrap.Bootstrap>();
 			bootstrap.LanguageSelectionCanvas = languages;
 			bootstrap.LoadingCanvas = loading;
 			return bootstrap;
@@ -72,10 +72,11 @@ namespace Example
 			       (blink == null ? "" : $" (fries: {blink})");
 		}
 
-		private static GameObject Canvas(string name)
+		private static GameObject Canvas(Component bootstrap, string name)
 		{
 			var canvas = new GameObject(name);
 			canvas.SetActive(false);
+			canvas.transform.SetParent(bootstrap.transform, false);
 			return canvas;
 		}
 

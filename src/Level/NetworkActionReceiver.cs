@@ -25,34 +25,34 @@ namespace Level {
             var data = _network.DataPool.Get ();
             // Enum values go out as ints, so the receiving side must map the same numbers back to
             // the same BuildingType members.
-            data.Set (PoolConstants.BUILDING_TYPE, (int) origin);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) target);
-            data.Set (PoolConstants.TIME_COST, timeCost);
+            data.Set (DataIndex.OriginBuilding, (int) origin);
+            data.Set (DataIndex.TargetBuilding, (int) target);
+            data.Set (DataIndex.TimeCost, timeCost);
             NetworkManager.SendData (OpCode.MoveToBuilding, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerOpenBuilding (BuildingType building) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) building);
+            data.Set (DataIndex.TargetBuilding, (int) building);
             NetworkManager.SendData (OpCode.OpenBuilding, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerClosedBuilding (BuildingType building) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) building);
+            data.Set (DataIndex.TargetBuilding, (int) building);
             NetworkManager.SendData (OpCode.CloseBuilding, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerAppliedForJob (Job job, int blunder) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.JOB_ID, job.Id);
+            data.Set (DataIndex.JobId, job.Id);
             // The ERROR key carries the blunder or success value passed in by the caller,
             // unchanged. The same key carries "success" in the other senders.
-            data.Set (PoolConstants.ERROR, blunder);
-            data.Set (PoolConstants.TIME_COST, TimeCost.JobApplication);
+            data.Set (DataIndex.Success, blunder);
+            data.Set (DataIndex.TimeCost, TimeCost.JobApplication);
             NetworkManager.SendData (OpCode.ApplyForJob, data);
             _network.DataPool.Release (data);
         }
@@ -64,13 +64,13 @@ namespace Level {
         /// </summary>
         public void PlayerBuyingItem (Item item, BuildingType building, int blunder) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ITEM_ID, item.Id);
+            data.Set (DataIndex.ItemId, item.Id);
             // Here CONDITION holds the item's own Price. The overload below sends a price passed
             // in by the caller instead.
-            data.Set (PoolConstants.CONDITION, item.Price);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) building);
-            data.Set (PoolConstants.TIME_COST, TimeCost.Buy);
-            data.Set (PoolConstants.ERROR, blunder);
+            data.Set (DataIndex.CashCost, item.Price);
+            data.Set (DataIndex.TargetBuilding, (int) building);
+            data.Set (DataIndex.TimeCost, TimeCost.Buy);
+            data.Set (DataIndex.Success, blunder);
             NetworkManager.SendData (OpCode.BuyItem, data);
             _network.DataPool.Release (data);
         }
@@ -81,13 +81,13 @@ namespace Level {
         /// </summary>
         public void PlayerBuyingItem (Item item, int price, int happinessEffect, int healthEffect, int timeCost, BuildingType building, int blunder) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ITEM_ID, item.Id);
-            data.Set (PoolConstants.ITEM_HAPPINESS, happinessEffect);
-            data.Set (PoolConstants.ITEM_HEALTH, healthEffect);
-            data.Set (PoolConstants.CONDITION, price);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) building);
-            data.Set (PoolConstants.TIME_COST, timeCost);
-            data.Set (PoolConstants.ERROR, blunder);
+            data.Set (DataIndex.ItemId, item.Id);
+            data.Set (DataIndex.HappinessEffect, happinessEffect);
+            data.Set (DataIndex.HealthEffect, healthEffect);
+            data.Set (DataIndex.CashCost, price);
+            data.Set (DataIndex.TargetBuilding, (int) building);
+            data.Set (DataIndex.TimeCost, timeCost);
+            data.Set (DataIndex.Success, blunder);
             NetworkManager.SendData (OpCode.BuyItem, data);
             _network.DataPool.Release (data);
         }
@@ -98,29 +98,29 @@ namespace Level {
         /// </summary>
         public void PlayerBuyingGymItem (Item item, int happinessEffect, int healthEffect, BuildingType building, int blunder) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ITEM_ID, item.Id);
-            data.Set (PoolConstants.ITEM_HAPPINESS, happinessEffect);
-            data.Set (PoolConstants.ITEM_HEALTH, healthEffect);
-            data.Set (PoolConstants.CONDITION, item.Price);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) building);
-            data.Set (PoolConstants.TIME_COST, TimeCost.Workout);
-            data.Set (PoolConstants.ERROR, blunder);
+            data.Set (DataIndex.ItemId, item.Id);
+            data.Set (DataIndex.HappinessEffect, happinessEffect);
+            data.Set (DataIndex.HealthEffect, healthEffect);
+            data.Set (DataIndex.CashCost, item.Price);
+            data.Set (DataIndex.TargetBuilding, (int) building);
+            data.Set (DataIndex.TimeCost, TimeCost.Workout);
+            data.Set (DataIndex.Success, blunder);
             NetworkManager.SendData (OpCode.BuyItem, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerSwappingTab (int tabIndex, BuildingType building) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.TAB_INDEX, tabIndex);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) building);
+            data.Set (DataIndex.Index, tabIndex);
+            data.Set (DataIndex.TargetBuilding, (int) building);
             NetworkManager.SendData (OpCode.ChangeTab, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerOpenedEnrollmentWindow (Education education, int cost) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.EDUCATION_TYPE, (int) education.Type);
-            data.Set (PoolConstants.CONDITION, cost);
+            data.Set (DataIndex.Education, (int) education.Type);
+            data.Set (DataIndex.CashCost, cost);
             NetworkManager.SendData (OpCode.EnrollmentWindow, data);
             _network.DataPool.Release (data);
         }
@@ -132,23 +132,23 @@ namespace Level {
         public void PlayerApplyingForEducation (Education education, int cost, int success, bool cancelled) {
             var data = _network.DataPool.Get ();
             if (education != null) {
-                data.Set (PoolConstants.EDUCATION_TYPE, (int) education.Type);
-                data.Set (PoolConstants.TIME_COST, TimeCost.Education);
-                data.Set (PoolConstants.CONDITION, cost);
-                data.Set (PoolConstants.ERROR, success);
+                data.Set (DataIndex.Education, (int) education.Type);
+                data.Set (DataIndex.TimeCost, TimeCost.Education);
+                data.Set (DataIndex.CashCost, cost);
+                data.Set (DataIndex.Success, success);
             }
             // The bool goes on the wire as an int: 1 means cancelled, 0 means not cancelled.
-            data.Set (PoolConstants.INT_PARAM, cancelled ? 1 : 0);
+            data.Set (DataIndex.Cancelled, cancelled ? 1 : 0);
             NetworkManager.SendData (OpCode.EducationApplication, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerStudying (Education education, int level, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.EDUCATION_TYPE, (int) education.Type);
-            data.Set (PoolConstants.LEVEL, level);
-            data.Set (PoolConstants.ERROR, success);
-            data.Set (PoolConstants.TIME_COST, TimeCost.Education);
+            data.Set (DataIndex.Education, (int) education.Type);
+            data.Set (DataIndex.EducationLevel, level);
+            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.TimeCost, TimeCost.Education);
             NetworkManager.SendData (OpCode.Study, data);
             _network.DataPool.Release (data);
         }
@@ -158,29 +158,29 @@ namespace Level {
         /// </summary>
         public void PlayerWorking (BuildingType building, int cash, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.CONDITION, cash);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) building);
-            data.Set (PoolConstants.ERROR, success);
+            data.Set (DataIndex.CashCost, cash);
+            data.Set (DataIndex.TargetBuilding, (int) building);
+            data.Set (DataIndex.Success, success);
             NetworkManager.SendData (OpCode.PerformWork, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerRelaxing (BuildingType buildingType, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ERROR, success);
+            data.Set (DataIndex.Success, success);
             // Relaxing always reports a fixed time cost of 25, whatever the building.
-            data.Set (PoolConstants.TIME_COST, 25);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) buildingType);
+            data.Set (DataIndex.TimeCost, 25);
+            data.Set (DataIndex.TargetBuilding, (int) buildingType);
             NetworkManager.SendData (OpCode.Relax, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerRentedApartment (BuildingType buildingType, int cash, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.CONDITION, cash);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) buildingType);
-            data.Set (PoolConstants.ERROR, success);
-            data.Set (PoolConstants.TIME_COST, TimeCost.Buy);
+            data.Set (DataIndex.CashCost, cash);
+            data.Set (DataIndex.TargetBuilding, (int) buildingType);
+            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.RentApartment, data);
             _network.DataPool.Release (data);
         }
@@ -190,9 +190,9 @@ namespace Level {
         /// </summary>
         public void PlayerPaidRent (int cash, int week, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.CONDITION, cash);
-            data.Set (PoolConstants.ERROR, success);
-            data.Set (PoolConstants.TIME_COST, 0);
+            data.Set (DataIndex.CashCost, cash);
+            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.TimeCost, 0);
             NetworkManager.SendData (OpCode.PayRent, data);
             _network.DataPool.Release (data);
         }
@@ -202,18 +202,18 @@ namespace Level {
         /// </summary>
         public void PlayerBankDeposit (int cash, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.CONDITION, cash);
-            data.Set (PoolConstants.ERROR, success);
-            data.Set (PoolConstants.TIME_COST, 0);
+            data.Set (DataIndex.CashCost, cash);
+            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.TimeCost, 0);
             NetworkManager.SendData (OpCode.BankDeposit, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerBankWithdraw (int cash, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.CONDITION, cash);
-            data.Set (PoolConstants.ERROR, success);
-            data.Set (PoolConstants.TIME_COST, 0);
+            data.Set (DataIndex.CashCost, cash);
+            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.TimeCost, 0);
             NetworkManager.SendData (OpCode.BankWithdraw, data);
             _network.DataPool.Release (data);
         }
@@ -223,26 +223,26 @@ namespace Level {
         /// </summary>
         public void PlayerApplyingForLoan (int cash, int amountWithInterest, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.CONDITION, cash);
-            data.Set (PoolConstants.PRICE, amountWithInterest);
-            data.Set (PoolConstants.ERROR, success);
+            data.Set (DataIndex.CashCost, cash);
+            data.Set (DataIndex.Interest, amountWithInterest);
+            data.Set (DataIndex.Success, success);
             NetworkManager.SendData (OpCode.ApplyForLoan, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerPayingLoan (int cash, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.CONDITION, cash);
-            data.Set (PoolConstants.ERROR, success);
+            data.Set (DataIndex.CashCost, cash);
+            data.Set (DataIndex.Success, success);
             NetworkManager.SendData (OpCode.PayLoan, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerAddingInvestment (InvestmentItem investment, int price, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ITEM_ID, investment.Id);
-            data.Set (PoolConstants.CONDITION, price);
-            data.Set (PoolConstants.ERROR, success);
+            data.Set (DataIndex.ItemId, investment.Id);
+            data.Set (DataIndex.CashCost, price);
+            data.Set (DataIndex.Success, success);
             NetworkManager.SendData (OpCode.BuyInvestment, data);
             _network.DataPool.Release (data);
         }
@@ -255,11 +255,11 @@ namespace Level {
         /// </summary>
         public void PlayerSendData (PlayerWeekData playerWeekData) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.PLAYER_WEEK_DATA, playerWeekData);
+            data.Set (DataIndex.WeekData, playerWeekData);
             // Only the host decides crime timing. Non-host clients never add the crime key, even
             // when their own CrimeManager reports a crime starting.
             if (NetworkManager.IsHost && _levelManager.CrimeManager.StartsNextWeek) {
-                data.Set (PoolConstants.CRIME_DURATION, _levelManager.CrimeManager.Duration);
+                data.Set (DataIndex.CrimeDuration, _levelManager.CrimeManager.Duration);
             }
             NetworkManager.SendData (OpCode.PlayerSyncInfo, data);
         }
@@ -282,21 +282,21 @@ namespace Level {
 
         public void PlayerHighlightingBuilding (BuildingType buildingType) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) buildingType);
+            data.Set (DataIndex.TargetBuilding, (int) buildingType);
             NetworkManager.SendData (OpCode.HighlightBuilding, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerSelectingInvestment (int investmentId) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ITEM_ID, investmentId);
+            data.Set (DataIndex.ItemId, investmentId);
             NetworkManager.SendData (OpCode.InvestmentSelected, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerSelectingJob (int id) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.JOB_ID, id);
+            data.Set (DataIndex.JobId, id);
             NetworkManager.SendData (OpCode.JobSelected, data);
             _network.DataPool.Release (data);
         }
@@ -306,8 +306,8 @@ namespace Level {
 
         public void PlayerUsingEmoji (int emojiType, int emojiTextNumber) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.EMOJI_TYPE, emojiType);
-            data.Set (PoolConstants.EMOJI_ID, emojiTextNumber);
+            data.Set (DataIndex.Type, emojiType);
+            data.Set (DataIndex.Number, emojiTextNumber);
             NetworkManager.SendData (OpCode.EmojiClicked, data);
             _network.DataPool.Release (data);
         }
@@ -319,24 +319,24 @@ namespace Level {
         public void PlayerBuyingHexItem (HexItem item, int itemPrice, int happinessPrice, int healthPrice, int timeCost,
             BuildingType currentBuilding, BuildingType affectedBuilding, int blunder) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) currentBuilding);
-            data.Set (PoolConstants.ITEM_ID, item.Id);
-            data.Set (PoolConstants.CONDITION, itemPrice);
-            data.Set (PoolConstants.ITEM_HAPPINESS, happinessPrice);
-            data.Set (PoolConstants.ITEM_HEALTH, healthPrice);
-            data.Set (PoolConstants.TIME_COST, timeCost);
-            data.Set (PoolConstants.HEX_AFFECTED_BUILDINGTYPE, (int) affectedBuilding);
-            data.Set (PoolConstants.ERROR, blunder);
+            data.Set (DataIndex.TargetBuilding, (int) currentBuilding);
+            data.Set (DataIndex.ItemId, item.Id);
+            data.Set (DataIndex.CashCost, itemPrice);
+            data.Set (DataIndex.HappinessEffect, happinessPrice);
+            data.Set (DataIndex.HealthEffect, healthPrice);
+            data.Set (DataIndex.TimeCost, timeCost);
+            data.Set (DataIndex.AffectedBuilding, (int) affectedBuilding);
+            data.Set (DataIndex.Success, blunder);
             NetworkManager.SendData (OpCode.BuyItem, data);
             _network.DataPool.Release (data);
         }
 
         public void PlayerPetting (BuildingType buildingType, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ERROR, success);
+            data.Set (DataIndex.Success, success);
             // Petting always reports a fixed time cost of 20.
-            data.Set (PoolConstants.TIME_COST, 20);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) buildingType);
+            data.Set (DataIndex.TimeCost, 20);
+            data.Set (DataIndex.TargetBuilding, (int) buildingType);
             NetworkManager.SendData (OpCode.Petting, data);
             _network.DataPool.Release (data);
         }
@@ -346,11 +346,11 @@ namespace Level {
         /// </summary>
         public void PlayerBuyingPet (PetItem item, int price, BuildingType buildingType, int success) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.ITEM_ID, item.Id);
-            data.Set (PoolConstants.CONDITION, price);
-            data.Set (PoolConstants.TIME_COST, 5);
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int) buildingType);
-            data.Set (PoolConstants.ERROR, success);
+            data.Set (DataIndex.ItemId, item.Id);
+            data.Set (DataIndex.CashCost, price);
+            data.Set (DataIndex.TimeCost, 5);
+            data.Set (DataIndex.TargetBuilding, (int) buildingType);
+            data.Set (DataIndex.Success, success);
             NetworkManager.SendData (OpCode.BuyItem, data);
             _network.DataPool.Release (data);
         }
@@ -361,14 +361,14 @@ namespace Level {
         /// </summary>
         public void OnCloseBuildingButtonSelected (BuildingType buildingType) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int)buildingType);
+            data.Set (DataIndex.TargetBuilding, (int)buildingType);
             NetworkManager.SendData (OpCode.SelectCloseBuilding, data);
             _network.DataPool.Release (data);
         }
 
         public void OnCloseBuildingButtonDeselected (BuildingType buildingType) {
             var data = _network.DataPool.Get ();
-            data.Set (PoolConstants.BUILDING_TARGET_TYPE, (int)buildingType);
+            data.Set (DataIndex.TargetBuilding, (int)buildingType);
             NetworkManager.SendData (OpCode.DeselectCloseBuilding, data);
             _network.DataPool.Release (data);
         }

@@ -16,18 +16,6 @@ namespace Network
 		public int OpCode;
 		public int Week;
 
-		/// <summary>
-		/// Keys of the dummy actions the sync handler queues; the same numbers as DataIndex, so a dummy
-		/// reads like a received action (the sync handler reads the building from key 4).
-		/// </summary>
-		public enum Key : byte
-		{
-			Origin = DataIndex.OriginBuilding,
-			Building = DataIndex.TargetBuilding,
-			TimeCost = DataIndex.TimeCost,
-			TabIndex = DataIndex.Index
-		}
-
 		public void Clear()
 		{
 			_keys.Clear();

@@ -1,17 +1,15 @@
 namespace Types
 {
 	/// <summary>
-	/// The categories players are scored on, in the order of the end screen's score slots.
+	/// The categories players are scored on.
 	/// </summary>
 	public enum ScoreType
 	{
 		Health,
+		Wealth,
 		Education,
 		Happiness,
-		Wealth,
-		Pet,
-		Mission1,
-		Mission2,
-		Mission3
+		PetHappiness,
+		PetHealth
 	}
 }
