@@ -83,6 +83,7 @@ namespace Level
 
       _potentialMissions.Clear();
       _potentialMissions = null;
+      AddMissionsToPlayers();
     }
 
     /// <summary>
@@ -105,6 +106,7 @@ namespace Level
 
       _potentialMissions.Clear();
       _potentialMissions = null;
+      AddMissionsToPlayers();
     }
 
     /// <summary>

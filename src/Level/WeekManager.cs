@@ -29,11 +29,12 @@ namespace Level
 		}
 
 		/// <summary>
-		/// The player gets a full clock back and their weekend cards are dealt.
+		/// The player gets a full clock back, draws a random weekend card and their hand is dealt.
 		/// </summary>
 		public void RoundStart(Player player)
 		{
 			player.TimePiece.ResetTime();
+			_levelManager.ActivityManager.PushActivity(player, ActivityType.Random);
 			_levelManager.InputOverlord.SetGameMode(InputGameMode.Weekend);
 			_levelManager.ActivityManager.LoadCards();
 		}

@@ -792,6 +792,7 @@ namespace Menus
         {
             bool isOn = _enableTutorialToggle.isOn;
             SaveManager.SetInt("13", isOn ? 1 : 0);
+            Settings.CurrentSettings.Instance.EnableTutorial = isOn;
         }
 
         void OnOnlineEmojisChanged()

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Level;
 using Settings;
 using Types;
@@ -21,17 +22,27 @@ namespace Tutorial
 
 		public LevelManager Manager { get; set; }
 
+		/// <summary>
+		/// The buildings whose tutorial has opened by itself in this match; each opens so once.
+		/// </summary>
+		private readonly HashSet<BuildingType> _shownTutorials = new HashSet<BuildingType>();
+
 		private void Awake()
 		{
 			_instance = this;
 		}
 
 		/// <summary>
-		/// Opens the tutorial of a building the player just entered; input goes to the tutorial
-		/// until it is closed.
+		/// Opens the tutorial of a building the player just entered, the first time only; input
+		/// goes to the tutorial until it is closed.
 		/// </summary>
 		public static void ShowTutorial(BuildingType type)
 		{
+			if (!_instance._shownTutorials.Add(type))
+			{
+				return;
+			}
+
 			_instance.Manager.InputOverlord.SetGameMode(InputGameMode.Tutorial);
 			_instance.ToggleTutorial(type, true);
 		}
