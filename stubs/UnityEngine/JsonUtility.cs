@@ -3,6 +3,7 @@
 // [NonSerialized] fields are skipped, and so are fields of types Unity does not serialize
 // (dictionaries, interfaces, non-[Serializable] classes, engine objects). Enums are numbers; a null
 // string, list or nested object is written as "", [] or a default object, down to Unity's depth of 10.
+// FromJsonOverwrite fills an existing object (e.g. a ScriptableObject), leaving fields the JSON lacks.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +18,7 @@ namespace UnityEngine
     {
         private const int MaxDepth = 10;
         [ThreadStatic] private static int _depth;
+        [ThreadStatic] private static object _overwrite;
 
         private const BindingFlags FieldFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -37,6 +39,14 @@ namespace UnityEngine
         public static object FromJson(string json, Type type) =>
             string.IsNullOrEmpty(json) ? null : JsonSerializer.Deserialize(json, type, Options);
 
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (string.IsNullOrEmpty(json)) return;
+            _overwrite = objectToOverwrite;
+            try { JsonSerializer.Deserialize(json, objectToOverwrite.GetType(), Options); }
+            finally { _overwrite = null; }
+        }
+
         private static void UnityFields(JsonTypeInfo info)
         {
             if (info.Kind != JsonTypeInfoKind.Object) return;
@@ -54,12 +64,17 @@ namespace UnityEngine
                 property.Set = (o, v) => field.SetValue(o, v);
                 info.Properties.Add(property);
             }
-            if (info.CreateObject == null && !info.Type.IsAbstract)
-            {
-                var created = info.Type;
-                info.CreateObject = () => created.GetConstructor(FieldFlags & ~BindingFlags.DeclaredOnly, Type.EmptyTypes) != null
-                    ? Activator.CreateInstance(created, true) : RuntimeHelpers.GetUninitializedObject(created);
-            }
+            var created = info.Type;
+            var create = info.CreateObject ?? (created.IsAbstract ? null : (Func<object>)(() =>
+                created.GetConstructor(FieldFlags & ~BindingFlags.DeclaredOnly, Type.EmptyTypes) != null
+                    ? Activator.CreateInstance(created, true) : RuntimeHelpers.GetUninitializedObject(created)));
+            if (create != null)
+                info.CreateObject = () =>
+                {
+                    var target = _overwrite;
+                    _overwrite = null;
+                    return target ?? create();
+                };
             var receiver = typeof(ISerializationCallbackReceiver).IsAssignableFrom(info.Type);
             info.OnSerializing = o =>
             {
