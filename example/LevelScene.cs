@@ -96,6 +96,7 @@ namespace Example
 			var canvas = Root("Canvas", false);
 			canvas.AddComponent<RectTransform>();
 			BuildClock(canvas, map);
+			buildings.HoverText = Text(Child(Child(canvas, "Hover Panel"), "Frame"), "Hover Text").gameObject.AddComponent<Localize>();
 			BuildWidgets(canvas, players);
 			activities.EnglishBackSprite = new Sprite();
 			activities.JapaneseBackSprite = new Sprite();
@@ -119,6 +120,10 @@ namespace Example
 		private static void BuildTown(BuildingManager buildings, MapManager map)
 		{
 			var town = Root("Town", true);
+			var atlas = ScriptableObject.CreateInstance<SpineAtlasAsset>();
+			atlas.materials = new[] { new Material(null) { name = "Town" } };
+			var townData = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+			townData.atlasAssets = new AtlasAssetBase[] { atlas };
 			var squares = new BuildingSquare[Town.Length];
 			map.Nodes = new List<MapNode>();
 			map.Buildings = new List<BuildingNode>();
@@ -137,7 +142,7 @@ namespace Example
 
 				var square = Child(town, Town[i].Type.ToString());
 				square.transform.position = position * 0.7f;
-				square.AddComponent<SkeletonAnimation>();
+				square.AddComponent<SkeletonAnimation>().skeletonDataAsset = townData;
 				squares[i] = square.AddComponent<BuildingSquare>();
 				Fields.Set(squares[i], "_buildingType", Town[i].Type);
 				Fields.Set(squares[i], "_name_key", Town[i].Term);
@@ -168,7 +173,6 @@ namespace Example
 			buildings.Culture = Square(BuildingType.Culture);
 			buildings.Hex = Square(BuildingType.Hex);
 			Fields.Set(buildings, "_currentSelectedBuilding", buildings.LowCostHousing);
-			buildings.HoverText = Text(town, "Hover Text").gameObject.AddComponent<Localize>();
 
 			var overlay = Child(town, "Black White Overlay");
 			overlay.SetActive(false);
@@ -268,6 +272,7 @@ namespace Example
 		private static PetWidget BuildPetWidget(GameObject widget)
 		{
 			var pet = Child(widget, "Pet Widget");
+			pet.SetActive(false);
 			var petWidget = pet.AddComponent<PetWidget>();
 			petWidget.RectTransform = pet.GetComponent<RectTransform>();
 			petWidget.PetUrn = Child(pet, "Urn").AddComponent<SkeletonGraphic>();

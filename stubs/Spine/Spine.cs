@@ -186,6 +186,13 @@ namespace Spine.Unity
         public abstract Material PrimaryMaterial { get; }
     }
 
+    /// <summary>An atlas whose first material is the one its skeletons draw with.</summary>
+    public class SpineAtlasAsset : AtlasAssetBase
+    {
+        public Material[] materials = new Material[0];
+        public override Material PrimaryMaterial => materials[0];
+    }
+
     public class SkeletonDataAsset : ScriptableObject
     {
         public AtlasAssetBase[] atlasAssets = new AtlasAssetBase[0];
