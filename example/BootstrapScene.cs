@@ -1,5 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Bootstrap;
+using DarkTonic.MasterAudio;
+using Game;
 using I2.Loc;
+using Menus;
+using Players;
+using Settings;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
@@ -10,7 +18,7 @@ namespace Example
 {
 	/// <summary>
 	/// Builds the Bootstrap scene's objects and wires their fields as the scene does: both canvases
-	/// start inactive until Bootstrap.Start picks one.
+	/// start inactive until Bootstrap.Start picks one. The first scene also makes the "Game" object.
 	/// </summary>
 	public static class BootstrapScene
 	{
@@ -19,8 +27,19 @@ namespace Example
 			"English", "German", "SimplifiedChinese", "French", "BrazilianPortuguese", "Russian", "Japanese", "Icelandic"
 		};
 
+		/// <summary>Where each settings control sits: a panel, then the fields it holds.</summary>
+		private const string SettingsLayout =
+			"_audioPanel _masterVolumeSlider _masterVolumeToggle _musicVolumeSlider _musicVolumeToggle _ambienceVolumeSlider " +
+			"_ambienceVolumeToggle _sfxVolumeSlider _sfxVolumeToggle;_videoPanel _screenDropdown _resolutionDropdown _fpsDropdown " +
+			"_buildingAnimationToggle _characterAnimationToggle _largeCursorToggle _screenContainer _resolutionContainer;" +
+			"_gameplayPanel _enableTutorialToggle _languageDropdown _skinDropdown _enableOnlineEmojisToggle " +
+			"_clickOutsideWindowsToCloseThem _clickOutsideLabel;_aboutPanel _aboutSlider;_controlsPanel _controlsKeysMouseButton " +
+			"_controlsControllerButton _controlsKeysMouseImage _controlsControllerImage _controlsKeysMousePanel _controlsControllerPanel;" +
+			"_controlsPanelSwitch _switchControllerWarning _controlsSwitchSetupButton;_resolutionConfirmationPanel _rcpCounter _rcpYesButton _rcpNoButton";
+
 		public static Bootstrap.Bootstrap Build()
 		{
+			BuildGame();
 			new GameObject("EventSystem", typeof(EventSystem));
 			var bootstrap = new GameObject("Bootstrap").AddComponent<Bootstrap.Bootstrap>();
 
@@ -47,30 +66,64 @@ namespace Example
 			return bootstrap;
 		}
 
-		/// <summary>Clicks the active button of that name, as a pointer click does.</summary>
-		public static bool Click(Bootstrap.Bootstrap bootstrap, string name)
+		/// <summary>
+		/// The object tagged "Game", made once and kept across loads: the GameManager and
+		/// PlayerShepherd, the settings window (tagged "Settings", closed), the audio playlists and the
+		/// message queue.
+		/// </summary>
+		public static GameManager BuildGame()
 		{
-			foreach (var button in bootstrap.LanguageSelectionCanvas.GetComponentsInChildren<Button>())
+			var existing = GameObject.FindGameObjectWithTag("Game");
+			if (existing) return existing.GetComponent<GameManager>();
+			var game = new GameObject("Game");
+			game.SetActive(false);
+			game.tag = "Game";
+			var manager = game.AddComponent<GameManager>();
+			game.AddComponent<PlayerShepherd>();
+
+			var settings = Child(game, "Settings");
+			settings.tag = "Settings";
+			manager.SettingsWindowShower = settings.AddComponent<SettingsWindowShower>();
+			var menu = Child(settings, "SettingsMenu");
+			menu.SetActive(false);
+			manager.SettingsWindowShower.SettingsPanel = menu;
+			var settingsMenu = menu.AddComponent<SettingsMenu>();
+			settingsMenu.MenuContent = menu;
+			var parents = SettingsLayout.Split(';').SelectMany(g => g.Split(' ').Skip(1).Select(f => (f, g.Split(' ')[0])))
+				.ToDictionary(p => p.Item1, p => p.Item2);
+			var made = new Dictionary<string, GameObject>();
+			GameObject Make(FieldInfo field)
 			{
-				if ( !string.Equals(button.name, name, System.StringComparison.OrdinalIgnoreCase))
-					continue;
-				button.OnPointerClick(new PointerEventData(EventSystem.current));
-				return true;
+				if (made.TryGetValue(field.Name, out var done)) return done;
+				var parent = parents.TryGetValue(field.Name, out var p) ? Make(field.DeclaringType.GetField(p, Flags)) : menu;
+				var name = char.ToUpper(field.Name[1]) + field.Name.Substring(2);
+				var child = made[field.Name] = Child(parent, name.EndsWith("Button") ? name.Substring(0, name.Length - 6) : name);
+				field.SetValue(settingsMenu, field.FieldType == typeof(GameObject) ? child : child.AddComponent(field.FieldType));
+				return child;
 			}
-			return false;
+			foreach (var field in typeof(SettingsMenu).GetFields(Flags))
+				if (field.IsDefined(typeof(SerializeField)) && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
+					Make(field);
+			made["_resolutionConfirmationPanel"].SetActive(false);
+			Options(made["_skinDropdown"], "Default", "Halloween", "Christmas", "Icelandic");
+			Options(made["_languageDropdown"], LanguageButtons);
+			Options(made["_fpsDropdown"], "30", "60", "120", "240");
+
+			Child(game, "MasterAudio").AddComponent<MasterAudio>();
+			foreach (var playlist in new[] { "Playlist Music", "Playlist Ambience Inside", "Playlist Ambience Outside" })
+				Child(game, playlist).AddComponent<PlaylistController>();
+			var messages = Child(game, "Messages").AddComponent<MessageQueue>();
+			messages.MessagePanel = Child(messages.gameObject, "MessagePanel");
+			messages.MessageLabel = Child(messages.MessagePanel, "Message").AddComponent<Localize>();
+			messages.MessageLabel.gameObject.AddComponent<TextMeshProUGUI>();
+			game.SetActive(true);
+			return manager;
 		}
 
-		/// <summary>What the screen shows: the active canvas and its text.</summary>
-		public static string Describe(Bootstrap.Bootstrap bootstrap)
-		{
-			if (!bootstrap) return null;
-			if (bootstrap.LanguageSelectionCanvas.gameObject.activeInHierarchy)
-				return "Choose a language: " + string.Join(" | ", LanguageButtons);
-			if (!bootstrap.LoadingCanvas.gameObject.activeInHierarchy) return null;
-			var blink = bootstrap.LoadingCanvas.LoadingFries.AnimationState.GetCurrent(0)?.Animation.Name;
-			return $"[{LocalizationManager.CurrentLanguage}] Loading{bootstrap.LoadingCanvas.LoadingValue.text}" +
-			       (blink == null ? "" : $" (fries: {blink})");
-		}
+		private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		private static void Options(GameObject dropdown, params string[] options) =>
+			dropdown.GetComponent<Dropdown>().AddOptions(options.ToList());
 
 		private static GameObject Canvas(Component bootstrap, string name)
 		{
@@ -80,7 +133,7 @@ namespace Example
 			return canvas;
 		}
 
-		private static GameObject Child(GameObject parent, string name)
+		internal static GameObject Child(GameObject parent, string name)
 		{
 			var child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);

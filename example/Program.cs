@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,19 +9,28 @@ using UnityEngine.SceneManagement;
 namespace Example
 {
 	/// <summary>
-	/// The start: does the host's part for the Bootstrap scene. It builds the scene's objects, runs
-	/// frames in real time, prints the game's log and each scene the game loads, and reads typed
-	/// lines: a language button's name clicks that button; "quit" ends.
+	/// The start: does the host's part for every scene the game loads. It builds the Bootstrap
+	/// scene's objects (and each loaded scene's through Scenes.Hook), runs frames in real time,
+	/// prints the game's log, each scene the game loads and the screen when it changes, and reads
+	/// typed lines: a button's name clicks it, an input action's name presses it, up/down/left/right
+	/// step the navigation axis, "quit" ends. A line waits until its screen is ready for it.
 	/// </summary>
 	public static class Program
 	{
 		private const float FrameTime = 1f / 60f;
+		private const float WaitSeconds = 10f;
 
 		public static void Main()
 		{
-			SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[scene loaded] {scene.name}");
+			var loaded = 0;
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				loaded++;
+				Console.WriteLine($"[scene loaded] {scene.name}");
+			};
+			Scenes.Hook();
 			SceneManager.SetStartScene("Bootstrap");
-			var bootstrap = BootstrapScene.Build();
+			BootstrapScene.Build();
 
 			var lines = new BlockingCollection<string>();
 			new Thread(() =>
@@ -29,22 +40,41 @@ namespace Example
 				lines.CompleteAdding();
 			}) { IsBackground = true }.Start();
 
-			string shown = null;
-			var closedAt = -1f;
+			var pending = new Queue<string>();
+			var waited = 0f;
+			var loadedAtLast = 0;
+			var idle = 0f;
 			while (!StandIn.QuitRequested)
 			{
-				if (lines.TryTake(out var line))
+				while (lines.TryTake(out var typed))
+					if (typed.Length > 0) pending.Enqueue(typed);
+				if (pending.Count > 0 && OnScreen.Ready(pending.Peek()))
 				{
+					var line = pending.Dequeue();
 					if (line == "quit") break;
-					if (line.Length > 0 && !BootstrapScene.Click(bootstrap, line)) Console.WriteLine($"No button \"{line}\" on screen.");
+					OnScreen.Act(line);
+					waited = 0;
+					loadedAtLast = loaded;
 				}
-				StandIn.Step(FrameTime);
-				var screen = BootstrapScene.Describe(bootstrap);
-				if (screen != null && screen != shown) Console.WriteLine(shown = screen);
+				else if (pending.Count > 0 && (waited += FrameTime) > WaitSeconds)
+				{
+					Console.WriteLine($"No button or action \"{pending.Dequeue()}\" on screen.");
+					waited = 0;
+				}
+				try
+				{
+					var screen = OnScreen.Step(FrameTime);
+					if (!string.IsNullOrEmpty(screen)) Console.WriteLine(screen);
+				}
+				catch (TargetInvocationException e)
+				{
+					Console.WriteLine("Error: " + e.InnerException);
+				}
 
-				// With input closed, the start runs until the game has left the Bootstrap scene.
-				if (lines.IsCompleted && closedAt < 0) closedAt = Time.unscaledTime;
-				if (closedAt >= 0 && (SceneManager.GetActiveScene().name != "Bootstrap" || Time.unscaledTime - closedAt > 30f)) break;
+				// With input closed and every line done, the start runs until a scene loads after the
+				// last line (or a while without one).
+				idle = lines.IsCompleted && pending.Count == 0 ? idle + FrameTime : 0;
+				if (idle > 0 && (loaded > loadedAtLast || idle > WaitSeconds)) break;
 				Thread.Sleep((int)(FrameTime * 1000));
 			}
 			PlayerPrefs.Save();

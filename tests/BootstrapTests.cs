@@ -24,7 +24,7 @@ namespace Tests
 			Assert.True(bootstrap.LanguageSelectionCanvas.gameObject.activeSelf);
 			Assert.False(bootstrap.LoadingCanvas.gameObject.activeSelf);
 
-			Assert.True(BootstrapScene.Click(bootstrap, "German"));
+			Assert.True(OnScreen.Click("German"));
 			Assert.Equal(200, SaveManager.GetInt("14", 0));
 			Assert.True(SaveManager.HasKey("LanguageSetForTheFirstTime"));
 			Assert.False(bootstrap.LanguageSelectionCanvas.gameObject.activeSelf);

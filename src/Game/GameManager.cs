@@ -71,6 +71,9 @@ namespace Game
 		public void ChangeGameSkin(GameSkin gameSkin)
 		{
 			GameSkin = gameSkin;
+			var sceneSkinManager = FindObjectOfType<SceneSkinManager>();
+			if (sceneSkinManager != null)
+				sceneSkinManager.SetSkin(gameSkin, GameMode);
 		}
 
 		public void OnCloseSettingsButtonClicked()

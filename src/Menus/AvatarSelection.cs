@@ -69,7 +69,7 @@ namespace Menus
 
             for (int i = 0; i < AvatarCount; i++)
             {
-                _labels[i] = _menuButtons[i].GetComponentInChildren<Localize>();
+                _labels[i] = _menuButtons[i].GetComponentInChildren<Localize>(true);
             }
 
             _contentInPos = new Vector2(0, _contentRect.anchoredPosition.y);

@@ -25,9 +25,9 @@ namespace Menus
 
         protected void Start()
         {
-            // Only the header out position is set here. MainMenu keeps the base _contentInPos,
-            // which is zero.
+            // MainMenu keeps the base _contentInPos, which is zero.
             _logoOutPos = new Vector2(0, _headerRect.sizeDelta.y + 25);
+            _logoInPos = new Vector2(0, _headerRect.anchoredPosition.y);
             Menu.Game.IsAiGame = false;
             SetFirstSelectedItem();
         }

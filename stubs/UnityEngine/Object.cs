@@ -36,6 +36,12 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => StandIn.QueueDestroy(obj);
 
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+
+        /// <summary>The components of that type on active objects, in the order the objects were made.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            StandIn.Objects.Where(o => !o.IsDestroyed && o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).ToArray();
+
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null);

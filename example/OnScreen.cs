@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using Inputs;
+using Menus;
+using Rewired;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Example
+{
+	/// <summary>
+	/// What a player sees and does on any scene: the visible texts and clickable buttons of the
+	/// active objects, grouped by the panel (the nearest object above them holding a game component),
+	/// pointer clicks by button name, input actions pressed for one frame through Rewired player 0,
+	/// and one step of the navigation axis.
+	/// </summary>
+	public static class OnScreen
+	{
+		private const int SettleFrames = 60;
+		private static readonly Dictionary<string, (int axis, float value)> Steps = new Dictionary<string, (int, float)>
+		{
+			["up"] = ((int)Actions.UIVertical, 1f), ["down"] = ((int)Actions.UIVertical, -1f),
+			["left"] = ((int)Actions.UIHorizontal, -1f), ["right"] = ((int)Actions.UIHorizontal, 1f)
+		};
+
+		private static string _shown = "";
+		private static int _shownFrame;
+		private static int _heldAxis = -1;
+
+		private static Player Pad => ReInput.players.GetPlayer(0);
+
+		/// <summary>One line per panel: its name, its texts and its buttons in brackets.</summary>
+		public static string Describe()
+		{
+			var panels = new List<(GameObject panel, List<string> items)>();
+			var labels = new HashSet<TMP_Text>(UnityEngine.Object.FindObjectsOfType<Selectable>().SelectMany(c => c.GetComponentsInChildren<TMP_Text>()));
+			var items = UnityEngine.Object.FindObjectsOfType<Component>()
+				.Where(c => c is TMP_Text t && !labels.Contains(t) && t.enabled || c is Text || IsClickable(c));
+			foreach (var item in items)
+			{
+				var entry = IsClickable(item) ? $"[{item.name}{Label(item)}]" : Flat(TextOf(item));
+				if (entry.Length == 0) continue;
+				var panel = PanelOf(item.gameObject);
+				var index = panels.FindIndex(p => p.panel == panel);
+				if (index < 0) panels.Add((panel, new List<string> { entry }));
+				else panels[index].items.Add(entry);
+			}
+			return string.Join("\n", panels.Select(p => p.panel.name + ": " + string.Join(" ", p.items)));
+		}
+
+		/// <summary>Whether the line can act now: its button is clickable, or for an action, direction
+		/// or quit, the screen shows a clickable button or has not changed for a second of frames. Never in
+		/// the frame the screen changed.</summary>
+		public static bool Ready(string line)
+		{
+			if (Time.frameCount == _shownFrame) return false;
+			if (IsKnownCommand(line)) return Clickables().Any() || Time.frameCount - _shownFrame >= SettleFrames;
+			return Find(line) != null;
+		}
+
+		/// <summary>Clicks the named button, presses the named action or steps the axis.</summary>
+		public static bool Act(string line)
+		{
+			var key = line.ToLowerInvariant();
+			if (Steps.TryGetValue(key, out var step))
+			{
+				Pad.SetAxis(_heldAxis = step.axis, step.value);
+				return true;
+			}
+			if (Enum.TryParse(line, true, out KeyboardControlsIndexes control) && Enum.IsDefined(control))
+			{
+				Pad.Press((int)control);
+				return true;
+			}
+			if (Enum.TryParse(line, true, out InputActionType action) && Enum.IsDefined(action))
+			{
+				Pad.Press((int)action);
+				return true;
+			}
+			return Click(line);
+		}
+
+		/// <summary>Pointer click on the active interactable button of that name, after the pointer enters it.</summary>
+		public static bool Click(string name)
+		{
+			var button = Find(name);
+			if (button == null) return false;
+			var data = new PointerEventData(EventSystem.current);
+			foreach (var handler in button.GetComponents<IPointerEnterHandler>()) handler.OnPointerEnter(data);
+			((IPointerClickHandler)button).OnPointerClick(data);
+			return true;
+		}
+
+		/// <summary>Runs one frame, lets go of a stepped axis, and returns the screen when it changed (else null).</summary>
+		public static string Step(float deltaTime = 1f / 60f)
+		{
+			StandIn.Step(deltaTime);
+			if (_heldAxis >= 0) Pad.SetAxis(_heldAxis, 0f);
+			_heldAxis = -1;
+			var screen = Describe();
+			if (screen == _shown) return null;
+			_shownFrame = Time.frameCount;
+			return _shown = screen;
+		}
+
+		/// <summary>Runs frames until the line is ready, then acts; false when it never got ready.</summary>
+		public static bool Do(string line, float timeout = 10f)
+		{
+			for (var t = 0f; !Ready(line); t += 1f / 60f)
+			{
+				if (t > timeout) return false;
+				Step();
+			}
+			return Act(line);
+		}
+
+		private static bool IsKnownCommand(string line) =>
+			line == "quit" || Steps.ContainsKey(line.ToLowerInvariant()) ||
+			Enum.TryParse(line, true, out KeyboardControlsIndexes c) && Enum.IsDefined(c) ||
+			Enum.TryParse(line, true, out InputActionType a) && Enum.IsDefined(a);
+
+		private static Selectable Find(string name) =>
+			Clickables().FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));
+
+		private static IEnumerable<Selectable> Clickables() => UnityEngine.Object.FindObjectsOfType<Selectable>().Where(IsClickable);
+
+		/// <summary>While the menus' animation guard is up, a pointer click lands on it, not on a button.</summary>
+		private static bool IsClickable(Component c) =>
+			c is Selectable s && s is IPointerClickHandler && s.enabled && s.interactable &&
+			!UnityEngine.Object.FindObjectsOfType<AnimationGuard>().Any(g => g.TheGuard.activeInHierarchy);
+
+		private static string TextOf(Component c) => c is TMP_Text t ? t.text : ((Text)c).text;
+
+		private static string Flat(string text) => string.Join(" ", (text ?? "").Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+
+		private static string Label(Component button)
+		{
+			var label = Flat(string.Join(" ", button.GetComponentsInChildren<TMP_Text>().Select(t => t.text)
+				.Where(t => !string.Equals(t.Replace(" ", ""), button.name.Replace(" ", ""), StringComparison.OrdinalIgnoreCase))));
+			return label.Length == 0 ? "" : $" \"{label}\"";
+		}
+
+		/// <summary>The nearest object above that holds a game component and is not itself a button.</summary>
+		private static GameObject PanelOf(GameObject item)
+		{
+			var game = typeof(GameManager).Assembly;
+			for (var t = item.transform.parent; t != null; t = t.parent)
+				if (t.GetComponent<Selectable>() == null && t.GetComponents<MonoBehaviour>().Any(b => b.GetType().Assembly == game))
+					return t.gameObject;
+			return item.transform.root.gameObject;
+		}
+	}
+}
