@@ -108,14 +108,17 @@ namespace Example
 		}
 
 		/// <summary>Runs frames until the line is ready, then acts; false when it never got ready.</summary>
-		public static bool Do(string line, float timeout = 10f)
+		public static bool Do(string line) => WaitFor(line) && Act(line);
+
+		/// <summary>Runs frames, at least one, until the line is ready, at most timeout seconds.</summary>
+		public static bool WaitFor(string line, float timeout = 10f)
 		{
-			for (var t = 0f; !Ready(line); t += 1f / 60f)
+			for (var t = 0f; t <= timeout; t += 1f / 60f)
 			{
-				if (t > timeout) return false;
 				Step();
+				if (Ready(line)) return true;
 			}
-			return Act(line);
+			return false;
 		}
 
 		private static bool IsKnownCommand(string line) =>
