@@ -38,11 +38,12 @@ namespace Example
 		{
 			var panels = new List<(GameObject panel, List<string> items)>();
 			var labels = new HashSet<TMP_Text>(UnityEngine.Object.FindObjectsOfType<Selectable>().SelectMany(c => c.GetComponentsInChildren<TMP_Text>()));
+			var clickables = new HashSet<Selectable>(Clickables());
 			var items = UnityEngine.Object.FindObjectsOfType<Component>()
-				.Where(c => c is TMP_Text t && !labels.Contains(t) && t.enabled || c is Text || IsClickable(c));
+				.Where(c => c is TMP_Text t && !labels.Contains(t) && t.enabled || c is Text || c is Selectable s && clickables.Contains(s));
 			foreach (var item in items)
 			{
-				var entry = IsClickable(item) ? $"[{item.name}{Label(item)}]" : Flat(TextOf(item));
+				var entry = item is Selectable ? $"[{item.name}{Label(item)}]" : Flat(TextOf(item));
 				if (entry.Length == 0) continue;
 				var panel = PanelOf(item.gameObject);
 				var index = panels.FindIndex(p => p.panel == panel);
@@ -129,12 +130,11 @@ namespace Example
 		private static Selectable Find(string name) =>
 			Clickables().FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));
 
-		private static IEnumerable<Selectable> Clickables() => UnityEngine.Object.FindObjectsOfType<Selectable>().Where(IsClickable);
-
 		/// <summary>While the menus' animation guard is up, a pointer click lands on it, not on a button.</summary>
-		private static bool IsClickable(Component c) =>
-			c is Selectable s && s is IPointerClickHandler && s.enabled && s.interactable &&
-			!UnityEngine.Object.FindObjectsOfType<AnimationGuard>().Any(g => g.TheGuard.activeInHierarchy);
+		private static IEnumerable<Selectable> Clickables() =>
+			UnityEngine.Object.FindObjectsOfType<AnimationGuard>().Any(g => g.TheGuard.activeInHierarchy)
+				? Enumerable.Empty<Selectable>()
+				: UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s is IPointerClickHandler && s.enabled && s.interactable);
 
 		private static string TextOf(Component c) => c is TMP_Text t ? t.text : ((Text)c).text;
 
