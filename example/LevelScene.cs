@@ -17,6 +17,7 @@ using Pets;
 using Players;
 using Rewired.Integration.UnityUI;
 using Spine.Unity;
+using Settings;
 using Spines;
 using TMPro;
 using Tutorial;
@@ -92,7 +93,7 @@ namespace Example
 			level.AddComponent<ParticleManager>();
 			LevelData.Wire(level);
 
-			BuildTown(buildings, map);
+			BuildTown(buildings, map, level.AddComponent<SceneSkinManager>());
 			var canvas = Root("Canvas", false);
 			canvas.AddComponent<RectTransform>();
 			BuildClock(canvas, map);
@@ -117,7 +118,7 @@ namespace Example
 			return manager;
 		}
 
-		private static void BuildTown(BuildingManager buildings, MapManager map)
+		private static void BuildTown(BuildingManager buildings, MapManager map, SceneSkinManager skins)
 		{
 			var town = Root("Town", true);
 			var atlas = ScriptableObject.CreateInstance<SpineAtlasAsset>();
@@ -142,7 +143,14 @@ namespace Example
 
 				var square = Child(town, Town[i].Type.ToString());
 				square.transform.position = position * 0.7f;
-				square.AddComponent<SkeletonAnimation>().skeletonDataAsset = townData;
+				var skeleton = square.AddComponent<SkeletonAnimation>();
+				skeleton.skeletonDataAsset = townData;
+				var skinner = square.AddComponent<SpineSkelSkinner>();
+				skinner.SkeletonAnimation = skeleton;
+				foreach (GameSkin skin in System.Enum.GetValues(typeof(GameSkin)))
+					skinner.SpineSkin[skin] = skin.ToString();
+				if (Town[i].Type == BuildingType.Hex) skinner.ShowIfGameMode.Add(GameMode.Competitive);
+				skins.SpineSkelSkinners.Add(skinner);
 				squares[i] = square.AddComponent<BuildingSquare>();
 				Fields.Set(squares[i], "_buildingType", Town[i].Type);
 				Fields.Set(squares[i], "_name_key", Town[i].Term);
@@ -292,6 +300,8 @@ namespace Example
 			var card = cardObject.AddComponent<ActivityCard>();
 			foreach (var image in new[] { "_imageBackground", "_image", "_background", "_backside", "_bonusLeft", "_bonusRight" })
 				Fields.Set(card, image, Child(cardObject, image.TrimStart('_')).AddComponent<Image>());
+			// The card back's art, a placeholder that says what it shows.
+			Text(cardObject.transform.Find("backside").gameObject, "Back").text = "face down";
 			var header = Text(cardObject, "Header").gameObject;
 			Fields.Set(card, "_header", header.AddComponent<Localize>());
 			Fields.Set(card, "_headerParams", header.AddComponent<LocalizationParamsManager>());

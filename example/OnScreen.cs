@@ -29,6 +29,7 @@ namespace Example
 
 		private static string _shown = "";
 		private static int _shownFrame;
+		private static int _movedFrame;
 		private static int _heldAxis = -1;
 
 		private static Player Pad => ReInput.players.GetPlayer(0);
@@ -54,12 +55,13 @@ namespace Example
 		}
 
 		/// <summary>Whether the line can act now: its button is clickable, or for an action, direction
-		/// or quit, the screen shows a clickable button or has not changed for a second of frames. Never in
-		/// the frame the screen changed.</summary>
+		/// or quit, nothing moves and the screen shows a clickable button or has not changed or moved for
+		/// a second of frames. Never in the frame the screen changed.</summary>
 		public static bool Ready(string line)
 		{
 			if (Time.frameCount == _shownFrame) return false;
-			if (IsKnownCommand(line)) return Clickables().Any() || Time.frameCount - _shownFrame >= SettleFrames;
+			if (IsKnownCommand(line))
+				return _movedFrame != Time.frameCount && (Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
 			return Find(line) != null;
 		}
 
@@ -102,6 +104,7 @@ namespace Example
 			StandIn.Step(deltaTime);
 			if (_heldAxis >= 0) Pad.SetAxis(_heldAxis, 0f);
 			_heldAxis = -1;
+			if (DG.Tweening.DOTween.TotalPlayingTweens() > 0) _movedFrame = Time.frameCount;
 			var screen = Describe();
 			if (screen == _shown) return null;
 			_shownFrame = Time.frameCount;

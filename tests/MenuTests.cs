@@ -19,10 +19,11 @@ namespace Tests
 		{
 			StandIn.Reset(_dataPath);
 			string loaded = null;
-			SceneManager.sceneLoaded += (scene, mode) => { if ((loaded = scene.name) == "Menu") MenuScene.Build(); };
-			SceneManager.SetStartScene("Menu");
-			var game = BootstrapScene.BuildGame();
-			MenuScene.Build();
+			Scenes.Hook();
+			SceneManager.sceneLoaded += (scene, mode) => loaded = scene.name;
+			SceneManager.LoadScene("Menu");
+			OnScreen.Step();
+			var game = GameObject.FindGameObjectWithTag("Game").GetComponent<GameManager>();
 
 			Play(ref loaded, "LocalGame", "2 Players", "Avatar3", "Avatar1", "30 Seconds", "20 Weeks", "Competitive");
 			Assert.Equal(new[] { AvatarType.Avatar3, AvatarType.Avatar1 }, game.PlayerShepherd.GetPlayers().OrderBy(p => p.Id).Select(p => p.AvatarType));

@@ -126,6 +126,7 @@ namespace Level
 		private void Start()
 		{
 			Settings.CurrentSettings.ResetAmbiance();
+			Game.ChangeGameSkin(Game.GameSkin);
 			if (Game.IsAiGame && !IsTestingAi)
 			{
 				Player aiPlayer = null;

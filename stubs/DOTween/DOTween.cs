@@ -6,6 +6,7 @@
 // target object is destroyed dies silently. Snapping is not applied.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -152,6 +153,9 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
             new ValueTweener<float>(null, getter, setter, endValue, duration, Lerp);
+
+        /// <summary>The tweens playing now; one that loops forever is not counted, as it never ends.</summary>
+        public static int TotalPlayingTweens() => Tweens.Count(t => t.Active && t.Playing && t.Loops >= 0);
 
         internal static float Lerp(float a, float b, float t) => a + (b - a) * t;
         internal static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
