@@ -297,6 +297,7 @@ namespace Example
 		private static ActivityCard BuildCard(GameObject parent, string name)
 		{
 			var cardObject = Child(parent, name);
+			cardObject.SetActive(false);
 			var card = cardObject.AddComponent<ActivityCard>();
 			foreach (var image in new[] { "_imageBackground", "_image", "_background", "_backside", "_bonusLeft", "_bonusRight" })
 				Fields.Set(card, image, Child(cardObject, image.TrimStart('_')).AddComponent<Image>());
