@@ -33,7 +33,7 @@ namespace Example
 	/// object with its managers, the town's buildings on the street ring, the avatars, and the
 	/// canvas with the player widgets, the weekend cards and the opening comic on top.
 	/// </summary>
-	public static class LevelScene
+	public static partial class LevelScene
 	{
 		/// <summary>
 		/// The town's buildings in ring order, with the I2 term of each name.
