@@ -639,7 +639,7 @@ namespace Activities
                 for (var i = 0; i < allCards.Count; i++)
                 {
                     if (allCards[i].Id == 103)
-                        allCards.RemoveAt(i);
+                        allCards.RemoveAt(i--);
                 }
 
             var numberOfCards = allCards.Count;
@@ -965,12 +965,13 @@ namespace Activities
         private bool _freeze = true;
 
         /// <summary>
-        /// The card at _currentCardIndex is the one that has just slid out. Its effects are applied
-        /// once per reveal, before the index moves on.
+        /// The card at _currentCardIndex is the one that has just slid out. The index moves on
+        /// before its effects apply, so a card whose time empties the clock hands the rest of the
+        /// hand to OutOfTimeFinishCards without being revealed again.
         /// </summary>
         private void OnCardAnimatedFinished()
         {
-            var activityCard = _activityCards[_currentCardIndex];
+            var activityCard = _activityCards[_currentCardIndex++];
             activityCard.FlipCard(true);
             _freeze = false;
 
@@ -1043,8 +1044,6 @@ namespace Activities
 
             MasterAudio.StopAllOfSound("flip-card-end1");
             MasterAudio.PlaySound("flip-card-end1");
-
-            _currentCardIndex++;
         }
     }
 }

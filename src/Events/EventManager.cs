@@ -179,6 +179,7 @@ namespace Events
         public void PlayerApplyingForJob(Job job, int timeCost)
         {
             PlayerManager.AddTheJob(job);
+            PlayerManager.AddToMission(MissionType.MostAmountOfDifferentJobs);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -219,6 +220,7 @@ namespace Events
         public void PlayerStudying(Education education, int timeCost)
         {
             PlayerManager.Study(education);
+            PlayerManager.AddToMission(MissionType.MostEducated);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -239,6 +241,7 @@ namespace Events
         {
             PlayerManager.AddFundsFromWork(cash);
             PlayerManager.AddXp();
+            PlayerManager.AddToMission(MissionType.WorkedMost);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -359,6 +362,7 @@ namespace Events
         public void PlayerInvesting(InvestmentItem item, int cash)
         {
             PlayerManager.PayForItem(cash);
+            PlayerManager.AddToMission(MissionType.SpentMostOnInvestments, cash);
             _levelManager.InvestmentManager.PlayerBoughtInvestment(CurrentPlayer, item, cash);
         }
 
@@ -404,6 +408,8 @@ namespace Events
         public void PlayerBuyingAppliance(ApartmentItem item, int price, int timeCost)
         {
             PlayerManager.AddAppliance(item);
+            PlayerManager.AddToMission(MissionType.MostAmountSpentOnItems, price);
+            PlayerManager.AddToMission(MissionType.MostItemsInApartment);
             Buy(price, timeCost);
         }
 
@@ -422,6 +428,7 @@ namespace Events
         public void PlayerBuyingClothes(ClothesItem item, int timeCost, int price)
         {
             PlayerManager.SetClothes(item);
+            PlayerManager.AddToMission(MissionType.MostMoneySpentOnClothes, price);
             Buy(price, timeCost);
         }
 
@@ -440,6 +447,7 @@ namespace Events
         public void PlayerBuyingPet(PetItem item, int price, int timeCost)
         {
             PlayerManager.SetPet(item);
+            PlayerManager.AddToMission(MissionType.MostMoneySpentOnPet, price);
             Buy(price, timeCost);
         }
 
@@ -458,6 +466,7 @@ namespace Events
         public void PlayerBuyingPetFood(Item item, int price, int timeCost)
         {
             PlayerManager.BoughtPetFood(item);
+            PlayerManager.AddToMission(MissionType.MostMoneySpentOnPet, price);
             Buy(price, timeCost);
         }
 
@@ -476,6 +485,7 @@ namespace Events
         public void PlayerBuyingCultural(CultureItem item, int timeCost, int price, int happiness, int health)
         {
             CurrentPlayer.CurrentCulture = item;
+            PlayerManager.AddToMission(MissionType.CulturedTheMost);
             PlayerManager.AddToHappiness(happiness);
             PlayerManager.AddToHealth(health);
             Buy(price, timeCost);
@@ -519,6 +529,7 @@ namespace Events
         {
             PlayerManager.AddToHappiness(happiness);
             PlayerManager.DoWorkout(health);
+            PlayerManager.AddToMission(MissionType.WorkedOutMost);
             Buy(price, timeCost);
         }
 
@@ -543,6 +554,7 @@ namespace Events
 
         public void PlayerBuyingHex(int itemId, int timeCost, int price, int happiness, int health)
         {
+            PlayerManager.AddToMission(MissionType.SpentMostOnHexes, -price);
             PlayerManager.AddToHappiness(happiness);
             PlayerManager.AddToHealth(health);
             Buy(price, timeCost);
@@ -658,6 +670,7 @@ namespace Events
         public void PlayerRelaxing(int timeCost)
         {
             PlayerManager.Relax();
+            PlayerManager.AddToMission(MissionType.RelaxedMost);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -679,6 +692,7 @@ namespace Events
         public void PlayerPetting(int timeCost)
         {
             CurrentPlayer.CurrentPet.PetMe(CurrentPlayer.Appliances.GetPetItemCount());
+            PlayerManager.AddToMission(MissionType.PettedMost);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 

@@ -407,9 +407,7 @@ namespace Level
                 }
             }
 
-            // This reads _nextWeekData, which the week swap has already replaced with empty data,
-            // while TogglePlagueEffect reads _currentWeekData.
-            foreach (BuildingType plaguedBuilding in _nextWeekData.PlagueAffectedBuildings)
+            foreach (BuildingType plaguedBuilding in _currentWeekData.PlagueAffectedBuildings)
             {
                 BuildingSquare buildingSquare = _levelManager.BuildingManager.GetBuilding(plaguedBuilding);
                 buildingSquare.IsPlagued = true;

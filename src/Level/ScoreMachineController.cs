@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DG.Tweening;
 using Spine.Unity;
 using TMPro;
 using Types;
@@ -8,13 +9,17 @@ using UnityEngine.UI;
 namespace Level
 {
 	/// <summary>
-	/// The score machine prop of the end screen: score and avatar doors, a conveyor of mission
-	/// items, the avatar being scored and the score counter.
+	/// The score machine prop of the end screen: score and avatar doors that slide up to open and
+	/// down to close, a conveyor of mission items, the avatar being scored and the score counter.
 	/// </summary>
 	public class ScoreMachineController : MonoBehaviour
 	{
-		[SerializeField] private GameObject _scoreDoors;
-		[SerializeField] private GameObject _avatarDoors;
+		private const float DoorOpenPosition = 240f;
+		private const float DoorClosedPosition = 0f;
+		private const float DoorTime = 0.5f;
+
+		[SerializeField] private RectTransform _scoreDoors;
+		[SerializeField] private RectTransform _avatarDoors;
 		[SerializeField] private SkeletonGraphic _conveyor;
 		[SerializeField] private TextMeshProUGUI _numberLabel;
 		[SerializeField] private List<Image> _missionIcons;
@@ -31,13 +36,18 @@ namespace Level
 			}
 		}
 
-		public void OpenScoreDoors() => _scoreDoors.SetActive(false);
+		public void OpenScoreDoors() => MoveDoors(_scoreDoors, DoorOpenPosition);
 
-		public void CloseScoreDoors() => _scoreDoors.SetActive(true);
+		public void CloseScoreDoors() => MoveDoors(_scoreDoors, DoorClosedPosition);
 
-		public void OpenAvatarDoors() => _avatarDoors.SetActive(false);
+		public void OpenAvatarDoors() => MoveDoors(_avatarDoors, DoorOpenPosition);
 
-		public void CloseAvatarDoors() => _avatarDoors.SetActive(true);
+		public void CloseAvatarDoors() => MoveDoors(_avatarDoors, DoorClosedPosition);
+
+		private static void MoveDoors(RectTransform doors, float position)
+		{
+			doors.DOAnchorPosY(position, DoorTime).SetEase(Ease.InOutSine);
+		}
 
 		public void MoveItems() => _conveyor.AnimationState.SetAnimation(0, "move", false);
 

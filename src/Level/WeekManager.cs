@@ -6,7 +6,8 @@ namespace Level
 {
 	/// <summary>
 	/// Counts the weeks and starts each player's round. A round is one player's turn, a week one
-	/// pass through all players (PlayerManager.SwitchPlayers calls RoundStart or WeekEnded).
+	/// pass through all players (PlayerManager.SwitchPlayers calls RoundEnded, then RoundStart or
+	/// WeekEnded).
 	/// </summary>
 	public class WeekManager : MonoBehaviour
 	{
@@ -23,31 +24,92 @@ namespace Level
 			_levelManager = GetComponent<LevelManager>();
 		}
 
+		private void Start()
+		{
+			_levelManager.MapManager.ClockManager.PlayerRanOutOfTimeCallback = _levelManager.EventManager.PlayerIsOutOfTime;
+		}
+
 		public bool HasWinner()
 		{
 			return _winner != null;
 		}
 
 		/// <summary>
-		/// The player gets a full clock back, draws a random weekend card and their hand is dealt.
+		/// The player gets a full clock back, this round's job openings and sales, and a random
+		/// weekend card; their hand is dealt. An empty hand goes straight to the board.
 		/// </summary>
 		public void RoundStart(Player player)
 		{
 			player.TimePiece.ResetTime();
-			_levelManager.ActivityManager.PushActivity(player, ActivityType.Random);
+			_levelManager.JobManager.SetJobOpenings(player);
+			_levelManager.PlayerManager.CheckApplianceSales(player);
+			if (!HasWinner())
+			{
+				_levelManager.ActivityManager.PushActivity(player, ActivityType.Random);
+			}
+
+			if (player.WeekendStack.Count == 0)
+			{
+				FinishedWeekendCards();
+				return;
+			}
+
 			_levelManager.InputOverlord.SetGameMode(InputGameMode.Weekend);
 			_levelManager.ActivityManager.LoadCards();
 		}
 
 		/// <summary>
-		/// Moves on to the next week. A player who has reached every target wins: the victory card
-		/// is the next hand, and closing it shows the end screen.
+		/// The player's weekly checks, run as their round ends while they are still the current
+		/// player. The cards they push are dealt in the player's next hand.
+		/// </summary>
+		public void RoundEnded(Player player)
+		{
+			var players = _levelManager.PlayerManager;
+			player.Stress.RoundEnded();
+			players.CheckForRent(player);
+			players.CheckForWork(player);
+			players.CheckForStress(player);
+			players.CheckForHunger(player);
+			players.CheckForSickness(player);
+			players.CheckForBankDeposit(player);
+			players.CheckForLottery(player);
+			players.CheckForClothes(player);
+			players.CheckForLoan(player);
+			players.CheckForCrime(player);
+			_levelManager.InvestmentManager.GetReturnOnInvestments(player);
+
+			var pet = player.CurrentPet;
+			pet.OnRoundEnd();
+			if (pet.JustDied)
+			{
+				pet.JustDied = false;
+				_levelManager.ActivityManager.PushActivity(player, ActivityType.PetDied);
+			}
+			else if (pet.HasPet() && pet.ShowSadCard())
+			{
+				_levelManager.ActivityManager.PushActivity(player, ActivityType.PetSad);
+			}
+		}
+
+		/// <summary>
+		/// Moves on to the next week: crime waves and last week's hex tokens take effect, and a
+		/// player who has reached every target wins: the victory card is the next hand, and
+		/// closing it shows the end screen.
 		/// </summary>
 		public void WeekEnded()
 		{
 			WeekCount++;
 
-			_winner = _levelManager.CheckForWinner(_levelManager.Game.PlayerShepherd.GetPlayers());
+			var players = _levelManager.Game.PlayerShepherd.GetPlayers();
+			foreach (var player in players)
+			{
+				player.HexBoughtCount = 0;
+			}
+
+			_levelManager.CrimeManager.OnWeekStarted();
+			_levelManager.InteractionManager.OnNewWeekStarting();
+
+			_winner = _levelManager.CheckForWinner(players);
 			if (_winner != null)
 			{
 				_levelManager.ActivityManager.PushVictorActivity(_winner);
@@ -57,8 +119,8 @@ namespace Level
 		}
 
 		/// <summary>
-		/// The hand is closed: the player moves on to the board, or, when the cards took all
-		/// their time, the round ends.
+		/// The hand is closed: the player moves on to the board and the realtime clock starts, or,
+		/// when the cards took all their time, the round ends.
 		/// </summary>
 		public void FinishedWeekendCards()
 		{
@@ -70,6 +132,10 @@ namespace Level
 			}
 
 			_levelManager.InputOverlord.SetGameMode(InputGameMode.Board);
+			if (player.IsMe)
+			{
+				_levelManager.MapManager.ClockManager.StartRealtimeClock();
+			}
 		}
 	}
 }

@@ -56,11 +56,12 @@ namespace Network
         }
 
         /// <summary>
-        /// Drops the selection, so no emoji stays raised when the turn passes on.
+        /// Drops the selection and hides the canvas, so no emoji stays up when the turn passes on.
         /// </summary>
         public void Hide()
         {
             SetCurrentSelected(null);
+            gameObject.SetActive(false);
         }
     }
 }

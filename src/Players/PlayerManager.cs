@@ -335,6 +335,7 @@ namespace Players
                 // there.
                 SetPlayerLocation(CurrentPlayer.CurrentApartment.BuildingType);
                 AddToMission(MissionType.MostBankCashInWeek, CurrentPlayer.BankDeposit);
+                _levelManager.WeekManager.RoundEnded(CurrentPlayer);
             }
 
             List<Player> players = _levelManager.Game.PlayerShepherd.GetPlayers();
@@ -972,6 +973,7 @@ namespace Players
             }
 
             AddToMission(MissionType.AteTheHealthiest, health, -1);
+            AddToMission(MissionType.EatXOfItem, 1, id);
             AddToHealth(player, health);
             AddToHappiness(player, happy);
         }

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using Activities;
+using Events;
+using Example;
+using Level;
+using Players;
+using Types;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	public class TurnTests
+	{
+		private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "turns-" + Guid.NewGuid());
+
+		private static void Run(float seconds)
+		{
+			for (var t = 0f; t < seconds; t += 1f / 60f) StandIn.Step(1f / 60f);
+		}
+
+		/// <summary>Runs until the current player's hand has been dealt, then reveals every card and puts the hand away.</summary>
+		private static void PlayHand(LevelManager level)
+		{
+			for (var frame = 0; frame < 600 && !level.ActivityManager.CardsAreVisible; frame++) StandIn.Step(1f / 60f);
+			while (level.ActivityManager.CardsAreVisible) Assert.True(OnScreen.Do("MenuSelect"));
+		}
+
+		/// <summary>Ends the current round the way running out of time does and runs until the next player has the turn.</summary>
+		private static Player EndRound(LevelManager level)
+		{
+			var player = level.PlayerManager.CurrentPlayer;
+			EventManager.Instance.PlayerIsOutOfTime();
+			for (var frame = 0; frame < 120 && level.PlayerManager.CurrentPlayer == player; frame++) StandIn.Step(1f / 60f);
+			Assert.NotSame(player, level.PlayerManager.CurrentPlayer);
+			return level.PlayerManager.CurrentPlayer;
+		}
+
+		[Fact]
+		public void ClosingTheHandStartsTheRealtimeClock_WhenItRunsOutTheRoundEndsWithItsChecksAndTheSecondPlayersRoundStarts()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "30 Seconds", "10 Weeks", "Competitive");
+			var players = level.Game.PlayerShepherd.GetPlayers();
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.WaitFor("MenuSelect");
+			var card = players[0].WeekendStack.Single();
+			var happiness = players[0].Happiness.Score;
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.WaitFor("MenuSelect");
+			Assert.Equal(happiness + card.Happy, players[0].Happiness.Score);
+			Assert.Equal(240 + card.Time, players[0].TimePiece.TimeLeft);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.Step();
+			Assert.False(level.ActivityManager.CardsAreVisible);
+			Assert.Empty(players[0].WeekendStack);
+
+			Run(28f);
+			Assert.Same(players[0], level.PlayerManager.CurrentPlayer);
+			Run(3f);
+			Assert.Same(players[1], level.PlayerManager.CurrentPlayer);
+			Assert.Equal(0, players[0].TimePiece.TimeLeft);
+			// The first player ate nothing this round: their next hand holds the forgot-to-eat card.
+			Assert.Contains(players[0].WeekendStack, c => c.Id == 35);
+			Assert.True(level.ActivityManager.CardsAreVisible);
+			Assert.Single(players[1].WeekendStack);
+			Assert.Equal(240, players[1].TimePiece.TimeLeft);
+			Assert.Equal(0, level.WeekManager.WeekCount);
+		}
+
+		[Fact]
+		public void ACardWhoseTimeEmptiesTheClockIsAppliedOnce_TheRestOfTheHandRevealsItselfAndTheTurnPassesOn()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
+			var players = level.Game.PlayerShepherd.GetPlayers();
+			level.ActivityManager.PushActivity(players[0], ActivityType.IsSick);
+			players[0].Health.AddScore(100);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.WaitFor("MenuSelect");
+			var sick = players[0].WeekendStack[0];
+			var other = players[0].WeekendStack[1];
+			var (cash, happiness, health) = (players[0].Wallet.Funds, players[0].Happiness.Score, players[0].Health.Score);
+			players[0].TimePiece.SetTime(-sick.Time);
+
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Run(5f);
+			Assert.Same(players[1], level.PlayerManager.CurrentPlayer);
+			Assert.Equal(cash + other.Cash, players[0].Wallet.Funds);
+			Assert.Equal(happiness + other.Happy, players[0].Happiness.Score);
+			Assert.Equal(health + sick.Health + other.Health, players[0].Health.Score);
+		}
+
+		[Fact]
+		public void AWeekEndsAfterTheLastPlayer_ChecksInterestHexesAndMissionsCount()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
+			var players = level.Game.PlayerShepherd.GetPlayers();
+			var relaxing = level.MissionManager.MissionStorage.Items.First(m => m.Type == MissionType.RelaxedMost);
+			level.MissionManager.CurrentMissions[0] = relaxing;
+			level.MissionManager.AddMissionsToPlayers();
+			Assert.True(OnScreen.Do("MenuSelect"));
+			PlayHand(level);
+			players[0].BankDeposit = 1000;
+			players[0].HexBoughtCount = 2;
+			Assert.True(EventManager.Instance.PlayerRelaxing().Successful);
+			Assert.Equal(1, players[0].Missions[relaxing.Id].Value);
+
+			EndRound(level);
+			Assert.Equal(1050, players[0].BankDeposit);
+			Assert.Equal(0, level.WeekManager.WeekCount);
+			PlayHand(level);
+			Assert.Same(players[0], EndRound(level));
+			Assert.Equal(1, level.WeekManager.WeekCount);
+			Assert.Equal(0, players[0].HexBoughtCount);
+			Assert.Equal(new[] { players[0].Id }, level.MissionManager.GetWinners(players)[0]);
+		}
+	}
+}
