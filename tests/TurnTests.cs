@@ -76,20 +76,25 @@ namespace Tests
 			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
 			var players = level.Game.PlayerShepherd.GetPlayers();
 			level.ActivityManager.PushActivity(players[0], ActivityType.IsSick);
+			level.ActivityManager.PushActivity(players[0], ActivityType.ForgotToEat);
 			players[0].Health.AddScore(100);
+			players[0].Happiness.AddScore(100);
 			Assert.True(OnScreen.Do("MenuSelect"));
 			OnScreen.WaitFor("MenuSelect");
-			var sick = players[0].WeekendStack[0];
-			var other = players[0].WeekendStack[1];
+			var hand = players[0].WeekendStack.ToList();
 			var (cash, happiness, health) = (players[0].Wallet.Funds, players[0].Happiness.Score, players[0].Health.Score);
-			players[0].TimePiece.SetTime(-sick.Time);
+			players[0].TimePiece.SetTime(-hand[0].Time);
 
+			// The forgot-to-eat card applies once it has slid out itself, not when the sick card slides again.
 			Assert.True(OnScreen.Do("MenuSelect"));
+			var secondCard = UnityEngine.Object.FindObjectsOfType<ActivityCard>().Single(c => c.name == "Card 2").GetComponent<RectTransform>();
+			for (var frame = 0; frame < 120 && players[0].Happiness.Score == happiness; frame++) StandIn.Step(1f / 60f);
+			Assert.Equal(-333f, secondCard.anchoredPosition.x);
 			Run(5f);
 			Assert.Same(players[1], level.PlayerManager.CurrentPlayer);
-			Assert.Equal(cash + other.Cash, players[0].Wallet.Funds);
-			Assert.Equal(happiness + other.Happy, players[0].Happiness.Score);
-			Assert.Equal(health + sick.Health + other.Health, players[0].Health.Score);
+			Assert.Equal(cash + hand.Sum(c => c.Cash), players[0].Wallet.Funds);
+			Assert.Equal(happiness + hand.Sum(c => c.Happy), players[0].Happiness.Score);
+			Assert.Equal(health + hand.Sum(c => c.Health), players[0].Health.Score);
 		}
 
 		[Fact]
