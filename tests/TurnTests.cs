@@ -121,5 +121,50 @@ namespace Tests
 			Assert.Equal(0, players[0].HexBoughtCount);
 			Assert.Equal(new[] { players[0].Id }, level.MissionManager.GetWinners(players)[0]);
 		}
+
+		[Fact]
+		public void ATwoPlayerGamePlaysWeeksUntilSomeoneWins_TheEndScreenScoresItAndReturnsToTheMenu()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
+			var players = level.Game.PlayerShepherd.GetPlayers();
+			var targets = level.Difficulty.GetVictoryCondition(DifficultyType.Short);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			for (var week = 0; week < 3; week++)
+			{
+				PlayHand(level);
+				EndRound(level);
+				PlayHand(level);
+				if (week == 2)
+				{
+					// The second player reaches every target of the game length.
+					players[1].Health.AddScore(targets.Health);
+					players[1].Happiness.AddScore(targets.Happiness);
+					players[1].Wallet.AddFunds(targets.Wealth);
+					players[1].Educations.GetDegrees().First().Progress = targets.Education;
+				}
+				EndRound(level);
+			}
+			Assert.Equal(3, level.WeekManager.WeekCount);
+			Assert.True(level.WeekManager.HasWinner());
+
+			// The victory card turns over on its own; putting it away shows the end screen.
+			for (var frame = 0; frame < 300 && !OnScreen.Describe().Contains("k_card_"); frame++) OnScreen.Step();
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.Step();
+			Assert.True(level.EndScreenController.IsVisible);
+			for (var frame = 0; frame < 2000 && !OnScreen.Ready("Main Menu"); frame++) OnScreen.Step(0.05f);
+			var screen = OnScreen.Describe();
+			Assert.Contains("Podium 1: " + level.EndScreenController.Podiums[0].ScoreLabel.text, screen);
+			Assert.DoesNotContain("Podium 3", screen);
+			var winner = level.EndScreenController.Podiums[0];
+			Assert.Same(level.EndScreenController.VictoryAvatarSprites[(int)players[1].AvatarType], winner.VictoryAvatar.sprite);
+			Assert.True(winner.StarIcons.Take(4).All(star => star.activeSelf));
+			Assert.Same(level.EndScreenController.LoserAvatarSprites[(int)players[0].AvatarType], level.EndScreenController.Podiums[1].VictoryAvatar.sprite);
+
+			Assert.True(OnScreen.Click("Main Menu"));
+			for (var frame = 0; frame < 120 && SceneManager.GetActiveScene().name != "Menu"; frame++) OnScreen.Step();
+			Assert.True(OnScreen.Do("LocalGame"));
+			Assert.True(OnScreen.Do("1 Player"));
+		}
 	}
 }
