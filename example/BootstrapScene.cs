@@ -108,6 +108,10 @@ namespace Example
 			Options(made["_skinDropdown"], "Default", "Halloween", "Christmas", "Icelandic");
 			Options(made["_languageDropdown"], LanguageButtons);
 			Options(made["_fpsDropdown"], "30", "60", "120", "240");
+			var about = made["_aboutPanel"].AddComponent<AboutMenu>();
+			about.BackersLabel = Child(about.gameObject, "Backers").AddComponent<Text>();
+			about.BackerList = Resources.Load<TextAsset>("Backers");
+			about.AddBackers();
 
 			Child(game, "MasterAudio").AddComponent<MasterAudio>();
 			foreach (var playlist in new[] { "Playlist Music", "Playlist Ambience Inside", "Playlist Ambience Outside" })

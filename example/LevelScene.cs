@@ -99,6 +99,7 @@ namespace Example
 			BuildClock(canvas, map);
 			buildings.HoverText = Text(Child(Child(canvas, "Hover Panel"), "Frame"), "Hover Text").gameObject.AddComponent<Localize>();
 			BuildWidgets(canvas, players);
+			BuildLooks(level, canvas);
 			activities.EnglishBackSprite = new Sprite();
 			activities.JapaneseBackSprite = new Sprite();
 			var cards = Child(canvas, "WeekendCards");

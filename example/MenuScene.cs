@@ -100,6 +100,7 @@ namespace Example
 			foreach (var image in loading.GetComponentsInChildren<Image>(true)) image.gameObject.SetActive(false);
 
 			root.AddComponent<SceneSkinManager>().AvatarSkinControllers.Add(avatars.AvatarController);
+			MenuSceneLooks.Build(root);
 			creator.SetActive(true);
 			root.SetActive(true);
 			return controller;

@@ -16,7 +16,8 @@ namespace Example
 	/// What a player sees and does on any scene: the visible texts and clickable buttons of the
 	/// active objects, grouped by the panel (the nearest object above them holding a game component),
 	/// pointer clicks by button name, input actions pressed for one frame through Rewired player 0,
-	/// and one step of the navigation axis.
+	/// one step of the navigation axis, and "name = value" to drag a slider, pick a dropdown's option
+	/// (by its text or index) or type into an input field.
 	/// </summary>
 	public static class OnScreen
 	{
@@ -39,12 +40,12 @@ namespace Example
 		{
 			var panels = new List<(GameObject panel, List<string> items)>();
 			var labels = new HashSet<TMP_Text>(UnityEngine.Object.FindObjectsOfType<Selectable>().SelectMany(c => c.GetComponentsInChildren<TMP_Text>()));
-			var clickables = new HashSet<Selectable>(Clickables());
+			var clickables = new HashSet<Selectable>(Clickables().Concat(Settables()));
 			var items = UnityEngine.Object.FindObjectsOfType<Component>()
 				.Where(c => c is TMP_Text t && !labels.Contains(t) && t.enabled || c is Text || c is Selectable s && clickables.Contains(s));
 			foreach (var item in items)
 			{
-				var entry = item is Selectable ? $"[{item.name}{Label(item)}]" : Flat(TextOf(item));
+				var entry = item is Selectable ? $"[{item.name}{ValueOf(item)}{Label(item)}]" : Flat(TextOf(item));
 				if (entry.Length == 0) continue;
 				var panel = PanelOf(item.gameObject);
 				var index = panels.FindIndex(p => p.panel == panel);
@@ -62,6 +63,7 @@ namespace Example
 			if (Time.frameCount == _shownFrame) return false;
 			if (IsKnownCommand(line))
 				return _movedFrame != Time.frameCount && (Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
+			if (line.Contains('=')) return FindSettable(line.Split('=')[0].Trim()) != null;
 			return Find(line) != null;
 		}
 
@@ -84,7 +86,34 @@ namespace Example
 				Pad.Press((int)action);
 				return true;
 			}
+			if (line.Contains('='))
+			{
+				var parts = line.Split('=', 2, StringSplitOptions.TrimEntries);
+				return Set(parts[0], parts[1]);
+			}
 			return Click(line);
+		}
+
+		/// <summary>Drags the named slider to the value, picks the dropdown's option with that text (else
+		/// that index) or types the text into the input field.</summary>
+		public static bool Set(string name, string value)
+		{
+			switch (FindSettable(name))
+			{
+				case Slider slider when float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var number):
+					slider.value = number;
+					return true;
+				case Dropdown dropdown:
+					var index = dropdown.options.FindIndex(o => string.Equals(o.text, value, StringComparison.OrdinalIgnoreCase));
+					if (index < 0 && !int.TryParse(value, out index)) return false;
+					dropdown.value = index;
+					return true;
+				case TMP_InputField field:
+					field.text = value;
+					return true;
+				default:
+					return false;
+			}
 		}
 
 		/// <summary>Pointer click on the active interactable button of that name, after the pointer enters it.</summary>
@@ -132,6 +161,22 @@ namespace Example
 
 		private static Selectable Find(string name) =>
 			Clickables().FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));
+
+		private static Selectable FindSettable(string name) =>
+			Settables().FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));
+
+		/// <summary>Sliders, dropdowns and input fields the player can change now.</summary>
+		private static IEnumerable<Selectable> Settables() =>
+			UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => (s is Slider || s is Dropdown || s is TMP_InputField) && s.enabled && s.interactable);
+
+		private static string ValueOf(Component control) => control switch
+		{
+			Slider s => " = " + s.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture),
+			Dropdown d => d.options.Count > d.value ? " = " + d.options[d.value].text : "",
+			TMP_InputField f => " = " + Flat(f.text),
+			Toggle t => t.isOn ? " on" : " off",
+			_ => ""
+		};
 
 		/// <summary>While the menus' animation guard is up, a pointer click lands on it, not on a button.</summary>
 		private static IEnumerable<Selectable> Clickables() =>

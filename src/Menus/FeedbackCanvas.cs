@@ -26,6 +26,10 @@ namespace Menus
         public Button SendButton;
         public Button CloseButton;
         public RectTransform LoadingImage;
+        /// <summary>
+        /// The mail API's address, such as "http://localhost:8080"; empty for SendGrid's own.
+        /// </summary>
+        public string Host;
 
         private float _spamTimeout;
 
@@ -89,7 +93,7 @@ namespace Menus
 
         private IEnumerator SendEmail()
         {
-            var client = new SendGrid.SendGridClient(Key);
+            var client = new SendGrid.SendGridClient(Key, string.IsNullOrEmpty(Host) ? null : Host);
 
             var from = new EmailAddress("no-reply@no-reply.com", "NTTR User");
             var subject = "No Time to Relax In-Game Feedback";
@@ -117,8 +121,15 @@ namespace Menus
                 }
             }
 
-            // The cooldown starts when the task finishes. Whether the response reported success is
-            // not checked.
+            // A send that threw or was refused is reported as failed, with no cooldown.
+            if (!response.IsCompletedSuccessfully || !response.Result.IsSuccessStatusCode)
+            {
+                Game.MessageQueue.Instance.AddMessage("k_message_failed_to_send_feedback", false);
+                Loading(false);
+                yield break;
+            }
+
+            // The cooldown starts when the send succeeds.
             _spamTimeout = Time.realtimeSinceStartup + SpamTimeout;
             InputField.text = "";
             

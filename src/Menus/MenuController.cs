@@ -117,6 +117,7 @@ namespace Menus
       AnimationGuard.Show(false);
       
       Settings.CurrentSettings.ResetAmbiance();
+      Game.ChangeGameSkin(Game.GameSkin);
     }
 
     private void Update()

@@ -366,7 +366,7 @@ namespace Menus
             _buildingAnimationToggle.isOn = true;
             _fpsDropdown.value = 1;
 
-            Screen.SetResolution(Screen.width, Screen.height, Screen.fullScreenMode, _fpsDropdown.value);
+            Screen.SetResolution(Screen.width, Screen.height, Screen.fullScreenMode);
         }
 
         /// <summary>
@@ -960,12 +960,14 @@ namespace Menus
         {
             bool isOn = _characterAnimationToggle.isOn;
             SaveManager.SetInt("11", isOn ? 1 : 0);
+            Settings.CurrentSettings.Instance.EnableCharacterAnimations = isOn;
         }
 
         void OnBuildingAnimationToggleChanged()
         {
             bool isOn = _buildingAnimationToggle.isOn;
             SaveManager.SetInt("12", isOn ? 1 : 0);
+            Settings.CurrentSettings.Instance.EnableBuildingAnimations = isOn;
         }
 
         /// <summary>

@@ -168,16 +168,17 @@ namespace Settings
             if (SaveManager.HasKey("8"))
             {
                 tempTarget = SaveManager.GetInt("8", 0);
-                // Only 30, 60 and 240 are accepted; any other stored rate, such as 45, falls back
-                // to 60.
+                // The settings window's rates 30, 60, 120 and 240 are accepted; any other stored
+                // rate, such as 45, falls back to 30 as the window shows it.
                 switch (tempTarget)
                 {
                     case 30:
                     case 60:
+                    case 120:
                     case 240:
                         break;
                     default:
-                        tempTarget = 60;
+                        tempTarget = 30;
                         break;
                 }
             }

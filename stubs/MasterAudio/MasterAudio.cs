@@ -1,7 +1,9 @@
 // Stand-in for Master Audio (DarkTonic.MasterAudio): plays nothing. It keeps the values callers read
 // back: the master volumes, and each playlist's volume, mute and pause on its PlaylistController
-// (a component on a game object named as the playlist). Fades take effect at once.
+// (a component on a game object named as the playlist), and each bus's volume and mute (a bus is
+// made on first use). Fades take effect at once.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -9,11 +11,19 @@ namespace DarkTonic.MasterAudio
 {
     public class PlaySoundResult { }
 
+    public class GroupBus
+    {
+        public string busName;
+        public float volume = 1f;
+        public bool isMuted;
+    }
+
     public class MasterAudio : MonoBehaviour
     {
         private static float _masterVolume = 1f;
         private static float _playlistMasterVolume = 1f;
         private static int _resets;
+        private static readonly Dictionary<string, GroupBus> Buses = new Dictionary<string, GroupBus>();
 
         public static float MasterVolumeLevel
         {
@@ -35,10 +45,20 @@ namespace DarkTonic.MasterAudio
         public static void FadeOutAllOfSound(string sType, float fadeTime) { }
 
         public static void FadeBusToVolume(string busName, float newVolume, float fadeTime, Action completionCallback = null,
-            bool willStopAfterFade = false, bool willResetVolumeAfterFade = false) => completionCallback?.Invoke();
+            bool willStopAfterFade = false, bool willResetVolumeAfterFade = false)
+        {
+            GrabBusByName(busName).volume = newVolume;
+            completionCallback?.Invoke();
+        }
 
-        public static void MuteBus(string busName) { }
-        public static void UnmuteBus(string busName, bool shouldCheckMutedStatus = true) { }
+        public static void MuteBus(string busName) => GrabBusByName(busName).isMuted = true;
+        public static void UnmuteBus(string busName, bool shouldCheckMutedStatus = true) => GrabBusByName(busName).isMuted = false;
+
+        public static GroupBus GrabBusByName(string busName)
+        {
+            Fresh();
+            return Buses.TryGetValue(busName, out var bus) ? bus : Buses[busName] = new GroupBus { busName = busName };
+        }
 
         public static void MuteEverything()
         {
@@ -79,6 +99,7 @@ namespace DarkTonic.MasterAudio
             if (_resets == StandIn.Resets) return;
             _resets = StandIn.Resets;
             _masterVolume = _playlistMasterVolume = 1f;
+            Buses.Clear();
         }
     }
 

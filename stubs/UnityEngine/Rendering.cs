@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's display side: Camera and its Rect, Screen, Cursor, Gizmos, renderers,
 // particles and 2D physics. Nothing is drawn, particles are counted only, a 2D raycast hits nothing.
+// As the player does, Screen keeps the window's size and mode in PlayerPrefs and starts with them.
 using System.Linq;
 
 namespace UnityEngine
@@ -57,9 +58,9 @@ namespace UnityEngine
 
     public sealed class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static int width { get; private set; }
+        public static int height { get; private set; }
+        public static FullScreenMode fullScreenMode { get; set; }
 
         public static Resolution[] resolutions { get; } =
         {
@@ -68,7 +69,23 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 }
         };
 
-        internal static void Reset() => SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
+        private const string WidthKey = "Screenmanager Resolution Width";
+        private const string HeightKey = "Screenmanager Resolution Height";
+        private const string ModeKey = "Screenmanager Fullscreen mode";
+
+        /// <summary>The size and the refresh rate last asked for (60 Hz unless one is given).</summary>
+        public static Resolution currentResolution { get; private set; }
+
+        static Screen() => Reset();
+
+        /// <summary>Reads the size and mode the player kept, after PlayerPrefs are loaded.</summary>
+        internal static void Reset()
+        {
+            width = PlayerPrefs.GetInt(WidthKey, 1920);
+            height = PlayerPrefs.GetInt(HeightKey, 1080);
+            fullScreenMode = (FullScreenMode)PlayerPrefs.GetInt(ModeKey, (int)FullScreenMode.FullScreenWindow);
+            currentResolution = new Resolution { width = width, height = height, refreshRate = 60 };
+        }
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode) =>
             SetResolution(width, height, fullscreenMode, 0);
@@ -78,6 +95,10 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
             fullScreenMode = fullscreenMode;
+            currentResolution = new Resolution { width = width, height = height, refreshRate = preferredRefreshRate > 0 ? preferredRefreshRate : 60 };
+            PlayerPrefs.SetInt(WidthKey, width);
+            PlayerPrefs.SetInt(HeightKey, height);
+            PlayerPrefs.SetInt(ModeKey, (int)fullscreenMode);
         }
     }
 

@@ -80,13 +80,13 @@ namespace UnityEngine
             Resets++;
             QuitRequested = false;
             Time.Reset();
-            Screen.Reset();
             Input.EndFrame();
             Input.mousePosition = Vector3.zero;
             Cursor.visible = true;
             SceneManager.Reset();
             if (persistentDataPath != null) PersistentDataPath = persistentDataPath;
             PlayerPrefs.Reload();
+            Screen.Reset();
         }
 
         internal static void AddTicker(Action<float> ticker) => Ticked += ticker;
