@@ -16,7 +16,7 @@ namespace Example
 	/// What a player sees and does on any scene: the visible texts and clickable buttons of the
 	/// active objects, grouped by the panel (the nearest object above them holding a game component),
 	/// pointer clicks by button name, input actions pressed for one frame through Rewired player 0,
-	/// and one step of the navigation axis.
+	/// keyboard keys pressed for one frame, and one step of the navigation axis.
 	/// </summary>
 	public static class OnScreen
 	{
@@ -84,6 +84,11 @@ namespace Example
 				Pad.Press((int)action);
 				return true;
 			}
+			if (IsKey(line, out var pressed))
+			{
+				UnityEngine.Input.Press(pressed);
+				return true;
+			}
 			return Click(line);
 		}
 
@@ -125,8 +130,15 @@ namespace Example
 			return false;
 		}
 
+		/// <summary>"key U": the keyboard key U, pressed for one frame.</summary>
+		private static bool IsKey(string line, out KeyCode key)
+		{
+			key = KeyCode.None;
+			return line.StartsWith("key ", StringComparison.OrdinalIgnoreCase) && Enum.TryParse(line.Substring(4), true, out key) && Enum.IsDefined(key);
+		}
+
 		private static bool IsKnownCommand(string line) =>
-			line == "quit" || Steps.ContainsKey(line.ToLowerInvariant()) ||
+			line == "quit" || Steps.ContainsKey(line.ToLowerInvariant()) || IsKey(line, out _) ||
 			Enum.TryParse(line, true, out KeyboardControlsIndexes c) && Enum.IsDefined(c) ||
 			Enum.TryParse(line, true, out InputActionType a) && Enum.IsDefined(a);
 

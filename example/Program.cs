@@ -13,14 +13,15 @@ namespace Example
 	/// scene's objects (and each loaded scene's through Scenes.Hook), runs frames in real time,
 	/// prints the game's log, each scene the game loads and the screen when it changes, and reads
 	/// typed lines: a button's name clicks it, an input action's name presses it, up/down/left/right
-	/// step the navigation axis, "quit" ends. A line waits until its screen is ready for it.
+	/// step the navigation axis, "key U" presses a keyboard key, "quit" ends. A line waits until its
+	/// screen is ready for it. With --restore, the saved match is resumed once the menu has loaded.
 	/// </summary>
 	public static class Program
 	{
 		private const float FrameTime = 1f / 60f;
 		private const float WaitSeconds = 10f;
 
-		public static void Main()
+		public static void Main(string[] args)
 		{
 			var loaded = 0;
 			SceneManager.sceneLoaded += (scene, mode) =>
@@ -29,6 +30,7 @@ namespace Example
 				Console.WriteLine($"[scene loaded] {scene.name}");
 			};
 			Scenes.Hook();
+			if (Array.IndexOf(args, "--restore") >= 0) Scenes.RestoreOnMenu();
 			SceneManager.SetStartScene("Bootstrap");
 			BootstrapScene.Build();
 

@@ -1,3 +1,6 @@
+using Game;
+using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace Example
@@ -14,6 +17,23 @@ namespace Example
 				if (scene.name == "Menu") MenuScene.Build();
 				else if (scene.name == "Main - 2D") LevelScene.Build();
 			};
+		}
+
+		/// <summary>
+		/// The start's --restore: once the menu has loaded, the saved match's level loads as a
+		/// restored game.
+		/// </summary>
+		public static void RestoreOnMenu()
+		{
+			UnityAction<Scene, LoadSceneMode> restore = null;
+			restore = (scene, mode) =>
+			{
+				if (scene.name != "Menu") return;
+				SceneManager.sceneLoaded -= restore;
+				GameObject.FindGameObjectWithTag("Game").GetComponent<GameManager>().CreateLocalPlayers(true);
+				SceneManager.LoadScene("Main - 2D");
+			};
+			SceneManager.sceneLoaded += restore;
 		}
 	}
 }

@@ -43,6 +43,7 @@ namespace Tests
 			SetField(jobs, "_jobStorage", storage);
 			SetField(jobs, "_sprites", new List<Sprite>(new Sprite[12]));
 			level.AddComponent<BuildingManager>().Apartments = new List<Apartment> {apartment};
+			level.AddComponent<WeekManager>();
 			var levelManager = level.AddComponent<LevelManager>();
 			level.SetActive(true);
 			return levelManager;

@@ -24,10 +24,10 @@ namespace Level
     [System.Serializable]
     public class ZombieData
     {
-        public readonly string AffectedPlayerId;
-        public readonly HexType ZombieType;
-        public readonly int Value;
-        public readonly bool PetWillCancel;
+        public string AffectedPlayerId;
+        public HexType ZombieType;
+        public int Value;
+        public bool PetWillCancel;
 
         /// <summary>
         /// Value holds an item id for item thefts and -1 otherwise.

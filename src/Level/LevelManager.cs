@@ -26,6 +26,7 @@ using Saves;
 
 namespace Level
 {
+	[DefaultExecutionOrder(-1)]
 	public class LevelManager : MonoBehaviour
 	{
 		/*-----------------------------------*/
@@ -97,8 +98,14 @@ namespace Level
       if (Game.IsRestoredGame)
       {
         StateData = Game.SaveGameManager.LoadGame(this);
-        // A save counts as an AI game exactly when it stored a non-empty AI path.
-        Game.IsAiGame = !String.IsNullOrEmpty(StateData.Ai);
+        Game.IsRestoredGame = StateData != null;
+      }
+      if (Game.IsRestoredGame)
+      {
+        GameManager.Difficulty = (DifficultyType)StateData.GameLength;
+        Game.GameMode = StateData.Competitive ? GameMode.Competitive : GameMode.Peaceful;
+        Game.TimeLimit = (TimeLimitType)StateData.TimeLimit;
+        WeekManager.WeekCount = StateData.CurrentWeek;
       }
 
       Difficulty = new Difficulty();
@@ -127,6 +134,14 @@ namespace Level
 		{
 			Settings.CurrentSettings.ResetAmbiance();
 			Game.ChangeGameSkin(Game.GameSkin);
+      if (Game.IsRestoredGame)
+      {
+        // Players are rebuilt from the save and replace the shepherd's player list; a save counts
+        // as an AI game when it holds a CPU player.
+        StateData.Players = Game.SaveGameManager.GetPlayers(this);
+        Game.PlayerShepherd.SetPlayers(StateData.Players);
+        Game.IsAiGame = StateData.Players.Exists(player => !player.IsHuman);
+      }
 			if (Game.IsAiGame && !IsTestingAi)
 			{
 				Player aiPlayer = null;
@@ -154,16 +169,6 @@ namespace Level
 
       TimeCost.Scalar = false;
 
-
-
-      if (Game.IsRestoredGame)
-      {
-        // Players are rebuilt from the save after the AI has started, then replace the shepherd's
-        // player list.
-        StateData.Players = Game.SaveGameManager.GetPlayers(this);
-        Game.PlayerShepherd.SetPlayers(StateData.Players);
-      }
-
 		}
 
     void Update()
@@ -177,6 +182,7 @@ namespace Level
         gameStateData.Competitive = Game.GameMode == GameMode.Competitive;
         gameStateData.CurrentPlayer = PlayerManager._currentPlayerNum;
         gameStateData.GameLength = (int)GameManager.Difficulty;
+        gameStateData.TimeLimit = (int)Game.TimeLimit;
 
         gameStateData.PetSeed = PetManager.PetSeed;
 
@@ -185,9 +191,8 @@ namespace Level
           gameStateData.Ai = AiDirector.AiPath;
         }
 
-        // Exactly three mission ids are written, so fewer than three current missions throws here.
-        gameStateData.Missions = new int[3];
-        for (int i = 0; i < 3; i++)
+        gameStateData.Missions = new int[MissionManager.CurrentMissions.Count];
+        for (int i = 0; i < gameStateData.Missions.Length; i++)
         {
           gameStateData.Missions[i] = MissionManager.CurrentMissions[i].Id;
         }

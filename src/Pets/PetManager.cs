@@ -30,7 +30,7 @@ namespace Pets
         {
             _levelManager = GetComponent<LevelManager>();
 
-            PetSeed = Random.Range(0, int.MaxValue);
+            PetSeed = _levelManager.Game.IsRestoredGame ? _levelManager.StateData.PetSeed : Random.Range(0, int.MaxValue);
             // Cat and dog Ids share one key space. A repeated Id throws on Add.
             PetInfos = new Dictionary<int, PetInfo>(Cats.Count + Dogs.Count);
             

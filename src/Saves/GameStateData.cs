@@ -12,6 +12,7 @@ namespace Saves
         public int CurrentWeek;
         public int CurrentPlayer;
         public int GameLength;
+        public int TimeLimit;
         public int[] Missions;
         public bool Competitive;
         public string Ai;
@@ -35,6 +36,7 @@ namespace Saves
             CurrentWeek = gameData.CurrentWeek;
             CurrentPlayer = gameData.CurrentPlayer;
             GameLength = gameData.GameLength;
+            TimeLimit = gameData.TimeLimit;
             Missions = gameData.Missions;
             Competitive = gameData.Competitive;
             Ai = gameData.Ai;

@@ -14,6 +14,7 @@ namespace Saves
         public int CurrentPlayer;
         public int CurrentWeek;
         public int GameLength;
+        public int TimeLimit;
         public bool Competitive;
         public string Ai;
         public int[] Missions;
@@ -36,6 +37,7 @@ namespace Saves
             CurrentPlayer = stateData.CurrentPlayer;
             CurrentWeek = stateData.CurrentWeek;
             GameLength = stateData.GameLength;
+            TimeLimit = stateData.TimeLimit;
             Competitive = stateData.Competitive;
             Ai = stateData.Ai;
             Missions = stateData.Missions;

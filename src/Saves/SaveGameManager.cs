@@ -91,9 +91,10 @@ namespace Saves
         /// </summary>
         public GameStateData LoadGame(LevelManager levelManager)
         {
-            SaveGameData content = LoadSaveFile(Path.Combine(_path, SaveFileName));
+            string path = Path.Combine(_path, SaveFileName);
+            SaveGameData content = File.Exists(path) ? LoadSaveFile(path) : null;
 
-            if (content.Players == null)
+            if (content?.Players == null)
             {
                 return null;
             }
@@ -387,6 +388,7 @@ namespace Saves
                         player.CurrentPet.FoodQueue.Enqueue(food);
                     }
                 }
+                player.CurrentPet.FoodCount = player.CurrentPet.FoodQueue.Count;
             }
 
             // Missions are keyed by their own id. Dictionary.Add throws if the same mission id
@@ -398,6 +400,7 @@ namespace Saves
                 {
                     Missions.PlayerMission mission =
                         new Missions.PlayerMission(levelManager.MissionManager.GetMission(data.MissionId[i]));
+                    mission.Value = data.MissionValue[i];
                     player.Missions.Add(mission.Id, mission);
                 }
             }

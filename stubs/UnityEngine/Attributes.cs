@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's inspector and component attributes, ISerializationCallbackReceiver, and
 // the namespaces UnityEngine.Serialization, UnityEngine.Audio and UnityEngine.U2D (named by usings only).
+// DefaultExecutionOrder has no effect here: components get their messages in the order they were added.
 using System;
 
 namespace UnityEngine
@@ -11,6 +12,12 @@ namespace UnityEngine
     public sealed class DisallowMultipleComponent : Attribute { }
 
     public sealed class ExecuteInEditMode : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DefaultExecutionOrder : Attribute
+    {
+        public DefaultExecutionOrder(int order) { }
+    }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
