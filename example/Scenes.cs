@@ -1,3 +1,4 @@
+using System.IO;
 using Game;
 using UnityEngine;
 using UnityEngine.Events;
@@ -21,7 +22,7 @@ namespace Example
 
 		/// <summary>
 		/// The start's --restore: once the menu has loaded, the saved match's level loads as a
-		/// restored game.
+		/// restored game; without a save the menu stays.
 		/// </summary>
 		public static void RestoreOnMenu()
 		{
@@ -30,6 +31,7 @@ namespace Example
 			{
 				if (scene.name != "Menu") return;
 				SceneManager.sceneLoaded -= restore;
+				if (!File.Exists(Path.Combine(Application.persistentDataPath, "Game_000.sav"))) return;
 				GameObject.FindGameObjectWithTag("Game").GetComponent<GameManager>().CreateLocalPlayers(true);
 				SceneManager.LoadScene("Main - 2D");
 			};
