@@ -123,6 +123,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMatchAgainstTheCpuWithoutARecordingComesBackWithTheCpu()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "1 Player", "Avatar2", "No Limit", "10 Weeks", "Yes");
+			Assert.Null(level.AiDirector.AiPath);
+			PlayHand(level);
+			Assert.True(OnScreen.Do("key U"));
+			OnScreen.Step();
+
+			level = Restore();
+
+			Assert.True(level.Game.IsAiGame);
+			Assert.True(level.AiDirector.enabled);
+		}
+
+		[Fact]
 		public void ARestoreWithoutASaveFileStartsANewGame()
 		{
 			StandIn.Reset(_dataPath);
