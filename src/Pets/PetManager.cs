@@ -23,8 +23,8 @@ namespace Pets
         private LevelManager _levelManager;
 
         /// <summary>
-        /// The seed is chosen once per session, so every call to the no-argument overload draws
-        /// from the same seed.
+        /// The seed is chosen once per session (a restored game takes the saved one), so every call
+        /// to the no-argument overload draws from the same seed.
         /// </summary>
         private void Awake()
         {

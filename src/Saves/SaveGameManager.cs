@@ -86,8 +86,9 @@ namespace Saves
         }
 
         /// <summary>
-        /// Always reads the manual save file, never the autosave. It returns null when the file
-        /// holds no player array. On success it caches the raw player records for GetPlayers.
+        /// Always reads the manual save file, never the autosave. It returns null when there is no
+        /// such file or it holds no player array. On success it caches the raw player records for
+        /// GetPlayers.
         /// </summary>
         public GameStateData LoadGame(LevelManager levelManager)
         {
