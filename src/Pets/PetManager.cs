@@ -23,14 +23,14 @@ namespace Pets
         private LevelManager _levelManager;
 
         /// <summary>
-        /// The seed is chosen once per session, so every call to the no-argument overload draws
-        /// from the same seed.
+        /// The seed is chosen once per session (a restored game takes the saved one), so every call
+        /// to the no-argument overload draws from the same seed.
         /// </summary>
         private void Awake()
         {
             _levelManager = GetComponent<LevelManager>();
 
-            PetSeed = Random.Range(0, int.MaxValue);
+            PetSeed = _levelManager.Game.IsRestoredGame ? _levelManager.StateData.PetSeed : Random.Range(0, int.MaxValue);
             // Cat and dog Ids share one key space. A repeated Id throws on Add.
             PetInfos = new Dictionary<int, PetInfo>(Cats.Count + Dogs.Count);
             
