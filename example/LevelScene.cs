@@ -107,6 +107,7 @@ namespace Example
 				cardList.Add(BuildCard(cards, "Card " + (i + 1)));
 			Fields.Set(activities, "_activityCards", cardList);
 			Child(canvas, "EmojiCanvas").AddComponent<EmojiCanvas>();
+			BuildBuildings(level, canvas);
 
 			var comic = Child(canvas, "Comic");
 			Child(comic, "Comic Image").AddComponent<Image>();
@@ -237,7 +238,6 @@ namespace Example
 					Fields.Set(widgets[i], circle, Child(widget, circle.TrimStart('_')).AddComponent<Image>());
 				Fields.Set(widgets[i], "_cashUiText", Child(widget, "Cash").AddComponent<TextMeshProUGUI>());
 				var bubble = Child(widget, "Talk Bubble");
-				bubble.SetActive(false);
 				Text(bubble, "Talk").gameObject.AddComponent<Localize>();
 				Fields.Set(widgets[i], "_talkBubble", bubble);
 				Fields.Set(widgets[i], "_localizationParams", bubble.AddComponent<LocalizationParamsManager>());

@@ -263,6 +263,7 @@ namespace Buildings
 
             _levelManager.MapManager.BlurOverlay.Hide();
             _levelManager.PlayerManager.ClosePlayerWidget();
+            _levelManager.InputOverlord.SetGameMode(InputGameMode.Board);
 
             BuildingType exitedBuildingType = CurrentOpenBuildingMenu.Type;
             Player player = _levelManager.PlayerManager.CurrentPlayer;
@@ -294,6 +295,7 @@ namespace Buildings
             _lastSelectedBuilding = _buildings[building.Type];
             
             _levelManager.MapManager.BlurOverlay.Show(true);
+            _levelManager.InputOverlord.SetGameMode(InputGameMode.Building);
             DeHighlightBuildings();
             _levelManager.PlayerManager.OpenPlayerWidget();
 

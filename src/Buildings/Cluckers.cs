@@ -16,8 +16,8 @@ using UnityEngine.UI;
 namespace Buildings
 {
     /// <summary>
-    /// Fast-food restaurant. The work button's default listeners are removed in Start, and a hidden
-    /// animation plays on every fifth burger purchase in a row.
+    /// Fast-food restaurant, where the cooks work, and a hidden animation plays on every fifth
+    /// burger purchase in a row.
     /// </summary>
     public class Cluckers : WorkBuilding
     {
@@ -32,7 +32,8 @@ namespace Buildings
         private void Start()
         {
             _exitButton.onClick.AddListener(Exit);
-            // Clearing the listeners leaves the base work action unreachable from this screen.
+            // Clears listeners from before; the base Start then binds the work button for the
+            // cooks.
             _workButton.onClick.RemoveAllListeners();
             foreach (ItemButton button in _itemButtons)
             {

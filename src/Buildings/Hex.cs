@@ -318,10 +318,6 @@ namespace Buildings
                 {
                     ShowTalkBubble("k_message_hex_not_enough_health");
                 }
-                else if (eventType == GameEventType.TooManyHexes)
-                {
-                    ShowTalkBubble("k_message_no_time_for_culture");
-                }
                 else if (eventType == GameEventType.NotAvailable)
                 {
                     // Hex 72 has its own not-available message.

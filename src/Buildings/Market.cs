@@ -153,6 +153,7 @@ namespace Buildings
                 switch (item.Id)
                 {
                     case 66: // newspaper
+                        Newspaper.Instance.Show();
                         break;
                     
                     case 56:

@@ -1,4 +1,6 @@
 using System.Collections;
+using Inputs;
+using Types;
 using UnityEngine;
 
 namespace Buildings
@@ -19,13 +21,23 @@ namespace Buildings
         }
 
         /// <summary>
+        /// Opens the newspaper over the market; input goes to it until it is closed.
+        /// </summary>
+        public void Show()
+        {
+            NewsPaperContainer.SetActive(true);
+            InputOverlord.Instance.SetGameMode(InputGameMode.Newspaper);
+        }
+
+        /// <summary>
         /// Hides the container once duration seconds have passed; a duration of 0 hides it at once.
+        /// Input goes back to the building.
         /// </summary>
         public void Hide(float duration)
         {
             if (duration <= 0f)
             {
-                NewsPaperContainer.SetActive(false);
+                Close();
                 return;
             }
             StartCoroutine(HideAfter(duration));
@@ -34,7 +46,13 @@ namespace Buildings
         private IEnumerator HideAfter(float duration)
         {
             yield return new WaitForSeconds(duration);
+            Close();
+        }
+
+        private void Close()
+        {
             NewsPaperContainer.SetActive(false);
+            InputOverlord.Instance.SetGameMode(InputGameMode.Building);
         }
     }
 }

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 namespace Buildings
 {
     /// <summary>
-    /// Work building that sells transport and phone items; it clears the inherited work-button
-    /// binding and shows an item description bubble while an item is selected.
+    /// Work building that sells transport and phone items and shows an item description bubble
+    /// while an item is selected.
     /// </summary>
     public class TechStartup : WorkBuilding, IItemMessageReceiver
     {
@@ -62,7 +62,8 @@ namespace Buildings
         {
             _exitButton.onClick.AddListener(Exit);
 
-            // Remove the auto work button binding
+            // Clears listeners from before; the base Start then binds the work button for the
+            // staff.
             _workButton.onClick.RemoveAllListeners();
 
             // Add item buttons

@@ -68,9 +68,14 @@ namespace Events
 
         #region Time
 
+        /// <summary>
+        /// Each step along the ring costs MoveTimeCost on foot and one less per transport tier
+        /// (bus, scooter, electric car) the current player owns.
+        /// </summary>
         public int CalculateMovementTimeCost(BuildingType origin, BuildingType target)
         {
-            var cost = _levelManager.MapManager.GetDistanceToBuilding(origin, target) * MoveTimeCost;
+            var stepCost = MoveTimeCost - (int) CurrentPlayer.Inventory.CurrentTransport;
+            var cost = _levelManager.MapManager.GetDistanceToBuilding(origin, target) * stepCost;
             return TimeCost.Scalar ? cost * 2 : cost;
         }
 
@@ -158,6 +163,7 @@ namespace Events
                 var origin = CurrentPlayer.CurrentLocation;
                 var timeCost = CalculateMovementTimeCost(origin, target);
                 ActionReceiver.PlayerMoving(origin, target, timeCost);
+                _levelManager.InputOverlord.SetGameMode(InputGameMode.Freeze);
                 PlayerManager.AnimateToBuilding(target, timeCost);
             }
 
@@ -248,12 +254,12 @@ namespace Events
 
         public GameEvent PlayerBankDeposit(int value)
         {
-            var gameEvent = value > 0 && CurrentPlayer.Wallet.Funds >= value
+            var gameEvent = Check(PlayerManager.HasTimeForEvent, () => value > 0 && CurrentPlayer.Wallet.Funds >= value
                 ? new GameEvent(true)
-                : new GameEvent(false, GameEventType.NotEnoughFunds);
+                : new GameEvent(false, GameEventType.NotEnoughFunds));
             if (gameEvent.Successful)
             {
-                PlayerBankDeposit(value, 0);
+                PlayerBankDeposit(value, TimeCost.Buy);
             }
 
             ActionReceiver.PlayerBankDeposit(value, Blunder(gameEvent));
@@ -269,10 +275,10 @@ namespace Events
 
         public GameEvent PlayerBankWithdraw(int value)
         {
-            var gameEvent = PlayerManager.CanRemoveFromBankDeposit(value);
+            var gameEvent = Check(PlayerManager.HasTimeForEvent, () => PlayerManager.CanRemoveFromBankDeposit(value));
             if (gameEvent.Successful)
             {
-                PlayerBankWithdraw(value, 0);
+                PlayerBankWithdraw(value, TimeCost.Buy);
             }
 
             ActionReceiver.PlayerBankWithdraw(value, Blunder(gameEvent));
@@ -288,10 +294,10 @@ namespace Events
 
         public GameEvent PlayerApplyingForLoan(int amount, int amountWithInterest)
         {
-            var gameEvent = PlayerManager.CanGetLoan(amount);
+            var gameEvent = Check(PlayerManager.HasTimeForEvent, () => PlayerManager.CanGetLoan(amount));
             if (gameEvent.Successful)
             {
-                PlayerApplyingForLoan(amount, amountWithInterest, 0);
+                PlayerApplyingForLoan(amount, amountWithInterest, TimeCost.Buy);
             }
 
             ActionReceiver.PlayerApplyingForLoan(amount, amountWithInterest, Blunder(gameEvent));
@@ -307,10 +313,10 @@ namespace Events
 
         public GameEvent PlayerPayingLoan(int value)
         {
-            var gameEvent = Check(PlayerManager.HasLoan, () => PlayerManager.CanPayLoan(value));
+            var gameEvent = Check(PlayerManager.HasTimeForEvent, PlayerManager.HasLoan, () => PlayerManager.CanPayLoan(value));
             if (gameEvent.Successful)
             {
-                PlayerPayingLoan(value, 0);
+                PlayerPayingLoan(value, TimeCost.Buy);
             }
 
             ActionReceiver.PlayerPayingLoan(value, Blunder(gameEvent));
@@ -326,10 +332,10 @@ namespace Events
 
         public GameEvent PlayerPayingRent(int value)
         {
-            var gameEvent = PlayerManager.CanPayRent(value);
+            var gameEvent = Check(PlayerManager.HasTimeForEvent, () => PlayerManager.CanPayRent(value));
             if (gameEvent.Successful)
             {
-                PlayerPayingRent(value, 0);
+                PlayerPayingRent(value, TimeCost.Buy);
             }
 
             ActionReceiver.PlayerPaidRent(value, _levelManager.WeekManager.WeekCount, Blunder(gameEvent));
@@ -346,7 +352,7 @@ namespace Events
         public GameEvent PlayerInvesting(InvestmentItem item)
         {
             var price = _levelManager.InvestmentManager.GetInvestmentPrice(item.Id, _levelManager.WeekManager.WeekCount);
-            var gameEvent = Check(() => PlayerManager.HasInvestment(item), () => PlayerManager.CanPayForItem(price));
+            var gameEvent = Check(PlayerManager.HasTimeForEvent, () => PlayerManager.HasInvestment(item), () => PlayerManager.CanPayForItem(price));
             if (gameEvent.Successful)
             {
                 PlayerInvesting(item, price);
@@ -360,6 +366,7 @@ namespace Events
         {
             PlayerManager.PayForItem(cash);
             _levelManager.InvestmentManager.PlayerBoughtInvestment(CurrentPlayer, item, cash);
+            PlayerManager.SpendTimeOnEvent(TimeCost.Buy);
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using Buildings;
 using Types;
 using UnityEngine;
 
@@ -7,17 +8,34 @@ namespace Events
 {
 	/// <summary>
 	/// Picks the localization term a building or the player says. Terms are named
-	/// k_message_&lt;building&gt;_&lt;key&gt;..., e.g. k_message_bank_deposit2.
+	/// k_message_&lt;building&gt;_&lt;key&gt;&lt;n&gt;, e.g. k_message_bank_deposit2, n from 1 to the
+	/// variant count BuildingTermsDB holds for k_message_bank_deposit.
 	/// </summary>
 	public class MessageManager : MonoBehaviour
 	{
 		public static MessageManager Instance { get; private set; }
 
 		/// <summary>
-		/// Every message term, so a random one can be picked among those of a building and key.
+		/// The refusals whose term is named otherwise than the event (the names PlayerManager gives).
 		/// </summary>
+		private static readonly Dictionary<GameEventType, string> EventTerms = new Dictionary<GameEventType, string>
+		{
+			[GameEventType.RequirementEducationNotMet] = "k_message_not_enough_education",
+			[GameEventType.NotEnoughExperience] = "k_message_not_enough_experience",
+			[GameEventType.JobNotAvailable] = "k_message_job_not_available",
+			[GameEventType.AlreadyHaveJob] = "k_message_already_have_job"
+		};
+
+		/// <summary>
+		/// The buildings whose terms are named otherwise than the building type.
+		/// </summary>
+		private static readonly Dictionary<BuildingType, string> BuildingTerms = new Dictionary<BuildingType, string>
+		{
+			[BuildingType.Market] = "foodmart"
+		};
+
 		[SerializeField]
-		private List<string> _terms = new List<string>();
+		private BuildingTermsDB _buildingTerms;
 
 		private void Awake()
 		{
@@ -29,19 +47,19 @@ namespace Events
 		/// </summary>
 		public string GetMessage(GameEventType type)
 		{
-			return "k_message_" + ToTermName(type.ToString());
+			return EventTerms.TryGetValue(type, out var term) ? term : "k_message_" + ToTermName(type.ToString());
 		}
 
 		/// <summary>
-		/// A random term of the building starting with the key; the bare prefix when the list has
-		/// none.
+		/// A random variant of the building's term for the key; the bare term when it has no
+		/// variants.
 		/// </summary>
 		public string GetRandomMessageForBuilding(BuildingType type, string key)
 		{
-			var prefix = "k_message_" + ToTermName(type.ToString()) + "_" + key;
-			var candidates = _terms.FindAll(term => term.StartsWith(prefix));
+			var building = BuildingTerms.TryGetValue(type, out var name) ? name : ToTermName(type.ToString());
+			var term = "k_message_" + building + "_" + key;
 
-			return candidates.Count == 0 ? prefix : candidates[Random.Range(0, candidates.Count)];
+			return _buildingTerms.Terms.TryGetValue(term, out var count) && count > 0 ? term + Random.Range(1, count + 1) : term;
 		}
 
 		/// <summary>

@@ -185,26 +185,20 @@ namespace Level {
             _network.DataPool.Release (data);
         }
 
-        /// <summary>
-        /// Rent is sent with a time cost of 0.
-        /// </summary>
         public void PlayerPaidRent (int cash, int week, int success) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.Success, success);
-            data.Set (DataIndex.TimeCost, 0);
+            data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.PayRent, data);
             _network.DataPool.Release (data);
         }
 
-        /// <summary>
-        /// Bank deposits are sent with a time cost of 0, the same as withdrawals.
-        /// </summary>
         public void PlayerBankDeposit (int cash, int success) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.Success, success);
-            data.Set (DataIndex.TimeCost, 0);
+            data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.BankDeposit, data);
             _network.DataPool.Release (data);
         }
@@ -213,7 +207,7 @@ namespace Level {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.Success, success);
-            data.Set (DataIndex.TimeCost, 0);
+            data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.BankWithdraw, data);
             _network.DataPool.Release (data);
         }
@@ -226,6 +220,7 @@ namespace Level {
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.Interest, amountWithInterest);
             data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.ApplyForLoan, data);
             _network.DataPool.Release (data);
         }
@@ -234,6 +229,7 @@ namespace Level {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.PayLoan, data);
             _network.DataPool.Release (data);
         }
