@@ -153,6 +153,7 @@ namespace Example
 			Fields.Set(clothing, "_catButtons", pets.Take(6).Select(i => ItemButton<ItemButton>(pages[2], i)).ToList());
 			Fields.Set(clothing, "_dogButtons", pets.Skip(6).Select(i => ItemButton<ItemButton>(pages[2], i)).ToList());
 			Fields.Set(clothing, "_petFoodItemButtons", new[] { 94, 95 }.Select(id => ItemButton<ItemButton>(pages[3], items.First(i => i.Id == id))).ToList());
+			Fields.Set(clothing, "_firstButtons", pages.Select(p => p.transform.GetChild(0).gameObject).ToList());
 			Fields.Set(clothing, "_maleClothes", Blank(clothes.Count));
 			Fields.Set(clothing, "_femaleClothes", Blank(clothes.Count));
 			Fields.Set(clothing, "_ultraFoodSprites", Blank(4));

@@ -351,7 +351,7 @@ namespace Events
 
         public GameEvent PlayerInvesting(InvestmentItem item)
         {
-            var price = _levelManager.InvestmentManager.GetInvestmentPrice(item.Id, _levelManager.WeekManager.WeekCount);
+            var price = _levelManager.InvestmentManager.GetInvestmentPrice(item.Id, _levelManager.InvestmentManager.CurrentWeek);
             var gameEvent = Check(PlayerManager.HasTimeForEvent, () => PlayerManager.HasInvestment(item), () => PlayerManager.CanPayForItem(price));
             if (gameEvent.Successful)
             {
@@ -535,7 +535,9 @@ namespace Events
         /// </summary>
         public GameEvent PlayerBuyingHexItem(HexItem item, BuildingType affectedBuilding)
         {
-            var gameEvent = Check(PlayerManager.HasTimeForEvent, () => PlayerManager.CanPayForHexItem(item));
+            var gameEvent = Check(PlayerManager.HasTimeForEvent, () => _levelManager.InteractionManager.IsHexAvailable(item.Id)
+                ? new GameEvent(true)
+                : new GameEvent(false, GameEventType.NotAvailable), () => PlayerManager.CanPayForHexItem(item));
             var scale = _levelManager.WeekManager.WeekCount / 10 + 1;
             var happiness = scale * item.HappinessPrice;
             var health = scale * item.HealthPrice;

@@ -28,7 +28,10 @@ namespace Investments {
 
 		private LevelManager _levelManager;
 
-		public int CurrentWeek => _levelManager.WeekManager.WeekCount;
+		/// <summary>
+		/// 1-based, as the price series are indexed (WeekCount is 0-based).
+		/// </summary>
+		public int CurrentWeek => _levelManager.WeekManager.WeekCount + 1;
 
 		public Dictionary<int, int> InvestmentSource;
 
