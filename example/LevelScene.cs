@@ -99,6 +99,7 @@ namespace Example
 			BuildClock(canvas, map);
 			buildings.HoverText = Text(Child(Child(canvas, "Hover Panel"), "Frame"), "Hover Text").gameObject.AddComponent<Localize>();
 			BuildWidgets(canvas, players);
+			BuildLooks(level, canvas);
 			activities.EnglishBackSprite = new Sprite();
 			activities.JapaneseBackSprite = new Sprite();
 			var cards = Child(canvas, "WeekendCards");
@@ -108,6 +109,7 @@ namespace Example
 			Fields.Set(activities, "_activityCards", cardList);
 			Child(canvas, "EmojiCanvas").AddComponent<EmojiCanvas>();
 			BuildBuildings(level, canvas);
+			BuildEndScreen(canvas, manager);
 
 			var comic = Child(canvas, "Comic");
 			Child(comic, "Comic Image").AddComponent<Image>();

@@ -185,6 +185,7 @@ namespace Events
         public void PlayerApplyingForJob(Job job, int timeCost)
         {
             PlayerManager.AddTheJob(job);
+            PlayerManager.AddToMission(MissionType.MostAmountOfDifferentJobs);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -225,6 +226,7 @@ namespace Events
         public void PlayerStudying(Education education, int timeCost)
         {
             PlayerManager.Study(education);
+            PlayerManager.AddToMission(MissionType.MostEducated);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -245,6 +247,7 @@ namespace Events
         {
             PlayerManager.AddFundsFromWork(cash);
             PlayerManager.AddXp();
+            PlayerManager.AddToMission(MissionType.WorkedMost);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -365,6 +368,7 @@ namespace Events
         public void PlayerInvesting(InvestmentItem item, int cash)
         {
             PlayerManager.PayForItem(cash);
+            PlayerManager.AddToMission(MissionType.SpentMostOnInvestments, cash);
             _levelManager.InvestmentManager.PlayerBoughtInvestment(CurrentPlayer, item, cash);
             PlayerManager.SpendTimeOnEvent(TimeCost.Buy);
         }
@@ -411,6 +415,8 @@ namespace Events
         public void PlayerBuyingAppliance(ApartmentItem item, int price, int timeCost)
         {
             PlayerManager.AddAppliance(item);
+            PlayerManager.AddToMission(MissionType.MostAmountSpentOnItems, price);
+            PlayerManager.AddToMission(MissionType.MostItemsInApartment);
             Buy(price, timeCost);
         }
 
@@ -429,6 +435,7 @@ namespace Events
         public void PlayerBuyingClothes(ClothesItem item, int timeCost, int price)
         {
             PlayerManager.SetClothes(item);
+            PlayerManager.AddToMission(MissionType.MostMoneySpentOnClothes, price);
             Buy(price, timeCost);
         }
 
@@ -447,6 +454,7 @@ namespace Events
         public void PlayerBuyingPet(PetItem item, int price, int timeCost)
         {
             PlayerManager.SetPet(item);
+            PlayerManager.AddToMission(MissionType.MostMoneySpentOnPet, price);
             Buy(price, timeCost);
         }
 
@@ -465,6 +473,7 @@ namespace Events
         public void PlayerBuyingPetFood(Item item, int price, int timeCost)
         {
             PlayerManager.BoughtPetFood(item);
+            PlayerManager.AddToMission(MissionType.MostMoneySpentOnPet, price);
             Buy(price, timeCost);
         }
 
@@ -483,6 +492,7 @@ namespace Events
         public void PlayerBuyingCultural(CultureItem item, int timeCost, int price, int happiness, int health)
         {
             CurrentPlayer.CurrentCulture = item;
+            PlayerManager.AddToMission(MissionType.CulturedTheMost);
             PlayerManager.AddToHappiness(happiness);
             PlayerManager.AddToHealth(health);
             Buy(price, timeCost);
@@ -526,6 +536,7 @@ namespace Events
         {
             PlayerManager.AddToHappiness(happiness);
             PlayerManager.DoWorkout(health);
+            PlayerManager.AddToMission(MissionType.WorkedOutMost);
             Buy(price, timeCost);
         }
 
@@ -552,6 +563,7 @@ namespace Events
 
         public void PlayerBuyingHex(int itemId, int timeCost, int price, int happiness, int health)
         {
+            PlayerManager.AddToMission(MissionType.SpentMostOnHexes, -price);
             PlayerManager.AddToHappiness(happiness);
             PlayerManager.AddToHealth(health);
             Buy(price, timeCost);
@@ -667,6 +679,7 @@ namespace Events
         public void PlayerRelaxing(int timeCost)
         {
             PlayerManager.Relax();
+            PlayerManager.AddToMission(MissionType.RelaxedMost);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
@@ -688,6 +701,7 @@ namespace Events
         public void PlayerPetting(int timeCost)
         {
             CurrentPlayer.CurrentPet.PetMe(CurrentPlayer.Appliances.GetPetItemCount());
+            PlayerManager.AddToMission(MissionType.PettedMost);
             PlayerManager.SpendTimeOnEvent(timeCost);
         }
 
