@@ -107,6 +107,7 @@ namespace Example
 				cardList.Add(BuildCard(cards, "Card " + (i + 1)));
 			Fields.Set(activities, "_activityCards", cardList);
 			Child(canvas, "EmojiCanvas").AddComponent<EmojiCanvas>();
+			BuildInput(manager, level, canvas, inputModule);
 
 			var comic = Child(canvas, "Comic");
 			Child(comic, "Comic Image").AddComponent<Image>();

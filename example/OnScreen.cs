@@ -16,21 +16,29 @@ namespace Example
 	/// What a player sees and does on any scene: the visible texts and clickable buttons of the
 	/// active objects, grouped by the panel (the nearest object above them holding a game component),
 	/// pointer clicks by button name, input actions pressed for one frame through Rewired player 0,
-	/// and one step of the navigation axis.
+	/// one step of the navigation axis, and the mouse: pointing at an object by name and its buttons.
 	/// </summary>
 	public static class OnScreen
 	{
 		private const int SettleFrames = 60;
-		private static readonly Dictionary<string, (int axis, float value)> Steps = new Dictionary<string, (int, float)>
+		// The arrow keys drive the UI axes and the board's four-way axis (its vertical is the UI one).
+		private static readonly Dictionary<string, (int[] axes, float value)> Steps = new Dictionary<string, (int[], float)>
 		{
-			["up"] = ((int)Actions.UIVertical, 1f), ["down"] = ((int)Actions.UIVertical, -1f),
-			["left"] = ((int)Actions.UIHorizontal, -1f), ["right"] = ((int)Actions.UIHorizontal, 1f)
+			["up"] = (new[] { (int)Actions.UIVertical }, 1f), ["down"] = (new[] { (int)Actions.UIVertical }, -1f),
+			["left"] = (new[] { (int)Actions.UIHorizontal, (int)InputActionType.UINavigationFourAxis }, -1f),
+			["right"] = (new[] { (int)Actions.UIHorizontal, (int)InputActionType.UINavigationFourAxis }, 1f)
+		};
+		private static readonly Dictionary<string, ActionElementMap.MouseBindings> MouseButtons = new Dictionary<string, ActionElementMap.MouseBindings>
+		{
+			["click"] = ActionElementMap.MouseBindings.LeftClick, ["rightclick"] = ActionElementMap.MouseBindings.RightClick
 		};
 
 		private static string _shown = "";
+		private static List<string> _buttons = new List<string>();
+		private static bool _buttonsChanged;
 		private static int _shownFrame;
 		private static int _movedFrame;
-		private static int _heldAxis = -1;
+		private static int[] _heldAxes = new int[0];
 
 		private static Player Pad => ReInput.players.GetPlayer(0);
 
@@ -54,24 +62,37 @@ namespace Example
 			return string.Join("\n", panels.Select(p => p.panel.name + ": " + string.Join(" ", p.items)));
 		}
 
-		/// <summary>Whether the line can act now: its button is clickable, or for an action, direction
-		/// or quit, nothing moves and the screen shows a clickable button or has not changed or moved for
-		/// a second of frames. Never in the frame the screen changed.</summary>
+		/// <summary>Whether the line can act now: its button is clickable, its object can be pointed at,
+		/// or for an action, direction, mouse button or quit, nothing moves and the screen's last change
+		/// brought new clickable buttons, or it has not changed or moved for a second of frames. Never
+		/// in the frame the screen changed.</summary>
 		public static bool Ready(string line)
 		{
 			if (Time.frameCount == _shownFrame) return false;
+			if (line.StartsWith("point ", StringComparison.OrdinalIgnoreCase)) return Pointable(line.Substring(6).Trim()) != null;
 			if (IsKnownCommand(line))
-				return _movedFrame != Time.frameCount && (Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
+				return _movedFrame != Time.frameCount && (_buttonsChanged && Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
 			return Find(line) != null;
 		}
 
-		/// <summary>Clicks the named button, presses the named action or steps the axis.</summary>
+		/// <summary>Clicks the named button, presses the named action or mouse button, steps the axis
+		/// or points at the named object ("point name").</summary>
 		public static bool Act(string line)
 		{
 			var key = line.ToLowerInvariant();
 			if (Steps.TryGetValue(key, out var step))
 			{
-				Pad.SetAxis(_heldAxis = step.axis, step.value);
+				foreach (var axis in _heldAxes = step.axes) Pad.SetAxis(axis, step.value);
+				return true;
+			}
+			if (MouseButtons.TryGetValue(key, out var button))
+			{
+				Pad.Press((int)button, ControllerType.Mouse);
+				return true;
+			}
+			if (key.StartsWith("point "))
+			{
+				Input.Point(Pointable(line.Substring(6).Trim()));
 				return true;
 			}
 			if (Enum.TryParse(line, true, out KeyboardControlsIndexes control) && Enum.IsDefined(control))
@@ -102,11 +123,14 @@ namespace Example
 		public static string Step(float deltaTime = 1f / 60f)
 		{
 			StandIn.Step(deltaTime);
-			if (_heldAxis >= 0) Pad.SetAxis(_heldAxis, 0f);
-			_heldAxis = -1;
+			foreach (var axis in _heldAxes) Pad.SetAxis(axis, 0f);
+			_heldAxes = new int[0];
 			if (DG.Tweening.DOTween.TotalPlayingTweens() > 0) _movedFrame = Time.frameCount;
 			var screen = Describe();
 			if (screen == _shown) return null;
+			var buttons = Clickables().Select(c => c.name).ToList();
+			_buttonsChanged = buttons.Except(_buttons).Any();
+			_buttons = buttons;
 			_shownFrame = Time.frameCount;
 			return _shown = screen;
 		}
@@ -126,9 +150,13 @@ namespace Example
 		}
 
 		private static bool IsKnownCommand(string line) =>
-			line == "quit" || Steps.ContainsKey(line.ToLowerInvariant()) ||
+			line == "quit" || Steps.ContainsKey(line.ToLowerInvariant()) || MouseButtons.ContainsKey(line.ToLowerInvariant()) ||
 			Enum.TryParse(line, true, out KeyboardControlsIndexes c) && Enum.IsDefined(c) ||
 			Enum.TryParse(line, true, out InputActionType a) && Enum.IsDefined(a);
+
+		/// <summary>The active object of that name, as the pointer can reach it.</summary>
+		private static GameObject Pointable(string name) =>
+			UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => string.Equals(t.name, name, StringComparison.OrdinalIgnoreCase))?.gameObject;
 
 		private static Selectable Find(string name) =>
 			Clickables().FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));

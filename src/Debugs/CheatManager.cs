@@ -24,7 +24,7 @@ namespace Debugs
         [SerializeField]
         private Job _job;
         [SerializeField, Range(1, 100)]
-        private int _gameSpeed;
+        private int _gameSpeed = 1;
         [SerializeField]
         private Activity[] _overwriteActivities;
 
@@ -167,6 +167,7 @@ namespace Debugs
                 
                 // Runs after the new WeekCount is written, so the jump starts from the chosen
                 // week.
+                _waitingForTimeTravelDestination = false;
                 _levelManager.PlayerManager.JumpToNextWeekForDebugging();
             }
         }

@@ -36,8 +36,6 @@ namespace Tests
             _animationSickLength = _avatarController.GetAnimationLength("Sick");
             _animationPukingLength = _avatarController.GetAnimationLength("Sick_Puke");
             _animationConfusedLength = _avatarController.GetAnimationLength("Confused");
-            // The lengths are looked up under "Stress_1" to "Stress_3", while the stress cases
-            // below play animations named "Stress1" to "Stress3".
             _animationStressed1Length = _avatarController.GetAnimationLength("Stress_1");
             _animationStressed2Length = _avatarController.GetAnimationLength("Stress_2");
             _animationStressed3Length = _avatarController.GetAnimationLength("Stress_3");
@@ -82,15 +80,15 @@ namespace Tests
                     _avatarController.SkeletonGraphic.AnimationState.AddAnimation(0, "Idle", true, _animationConfusedLength);
                     break;
                 case EmotionType.Stress1:
-                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress1", false);
+                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress_1", false);
                     _avatarController.SkeletonGraphic.AnimationState.AddAnimation(0, "Idle", true, _animationStressed1Length);
                     break;
                 case EmotionType.Stress2:
-                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress2", false);
+                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress_2", false);
                     _avatarController.SkeletonGraphic.AnimationState.AddAnimation(0, "Idle", true, _animationStressed2Length);
                     break;
                 case EmotionType.Stress3:
-                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress3", false);
+                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress_3", false);
                     _avatarController.SkeletonGraphic.AnimationState.AddAnimation(0, "Idle", true, _animationStressed3Length);
                     break;
                 default:
@@ -130,13 +128,13 @@ namespace Tests
                     _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Confused", false);
 					break;
 				case EmotionType.Stress1:
-                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress1", false);
+                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress_1", false);
 					break;
 				case EmotionType.Stress2:
-                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress2", false);
+                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress_2", false);
 					break;
 				case EmotionType.Stress3:
-                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress3", false);
+                    _avatarController.SkeletonGraphic.AnimationState.SetAnimation(0, "Stress_3", false);
 					break;
 			}
 			// This runs for every emotion value, including ones that matched no case.

@@ -1,5 +1,6 @@
 // Stand-in for Rewired: players whose buttons and axes the host sets (stand-in-only Press and
-// SetAxis calls); no input device is read.
+// SetAxis calls); no input device is read. Its UI input module passes player 0's navigation and
+// submit to the selected UI element, and a left click to the pointed one (UnityEngine.Input.Point).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -74,8 +75,43 @@ namespace Rewired
 
 namespace Rewired.Integration.UnityUI
 {
-    public class RewiredStandaloneInputModule : UnityEngine.EventSystems.PointerInputModule
+    using UnityEngine;
+    using UnityEngine.EventSystems;
+    using UnityEngine.UI;
+
+    public class RewiredStandaloneInputModule : PointerInputModule
     {
         public bool allowMouseInput { get; set; } = true;
+        /// <summary>Action ids of the UI axes and the submit button, as the input map names them (-1: none).</summary>
+        public int horizontalAxis { get; set; } = -1;
+        public int verticalAxis { get; set; } = -1;
+        public int submitButton { get; set; } = -1;
+
+        private bool _moving;
+
+        private void Update()
+        {
+            var player = ReInput.players.GetPlayer(0);
+            var eventSystem = EventSystem.current;
+            if (eventSystem == null) return;
+            var selected = eventSystem.currentSelectedGameObject;
+            float x = player.GetAxis(horizontalAxis), y = player.GetAxis(verticalAxis);
+            var move = x != 0f || y != 0f;
+            if (move && !_moving && selected != null && selected.GetComponent<Selectable>() is Selectable from)
+            {
+                var next = System.Math.Abs(x) > System.Math.Abs(y)
+                    ? x > 0 ? from.FindSelectableOnRight() : from.FindSelectableOnLeft()
+                    : y > 0 ? from.FindSelectableOnUp() : from.FindSelectableOnDown();
+                if (next != null) eventSystem.SetSelectedGameObject(next.gameObject);
+            }
+            _moving = move;
+            if (selected != null && player.GetButtonDown(submitButton))
+                foreach (var handler in selected.GetComponents<ISubmitHandler>()) handler.OnSubmit(new BaseEventData(eventSystem));
+            if (allowMouseInput && Input.Pointed != null && player.GetButtonDown((int)ActionElementMap.MouseBindings.LeftClick))
+            {
+                var clicked = Input.Pointed.GetComponentInParent<IPointerClickHandler>();
+                clicked?.OnPointerClick(new PointerEventData(eventSystem) { pointerEnter = Input.Pointed });
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input: keys the host presses for the next frame (StandIn-only Press).
+// Stand-in for UnityEngine.Input: keys the host presses for the next frame (StandIn-only Press),
+// and the object the host points at (StandIn-only Point), which the raycasts answer with.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,6 +15,21 @@ namespace UnityEngine
 
         /// <summary>Stand-in-only: the key goes down during the next frame, and up after it.</summary>
         public static void Press(KeyCode key) => Down.Add(key);
+
+        /// <summary>Stand-in-only: the pointer moves onto this object (null: onto nothing); the mouse
+        /// position becomes its place on the screen.</summary>
+        public static void Point(GameObject target)
+        {
+            _pointed = target;
+            if (target == null) return;
+            var camera = Camera.main;
+            mousePosition = camera == null || target.transform is RectTransform ? target.transform.position : camera.WorldToScreenPoint(target.transform.position);
+        }
+
+        /// <summary>The pointed object while it lives.</summary>
+        internal static GameObject Pointed => _pointed ? _pointed : null;
+
+        private static GameObject _pointed;
 
         internal static void EndFrame() => Down.Clear();
     }

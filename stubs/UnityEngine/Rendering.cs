@@ -27,6 +27,13 @@ namespace UnityEngine
             var eye = transform.position;
             return new Vector3(eye.x + (position.x - Screen.width / 2f) * scale, eye.y + (position.y - Screen.height / 2f) * scale, position.z + eye.z);
         }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var scale = 2f * orthographicSize / Screen.height;
+            var eye = transform.position;
+            return new Vector3((position.x - eye.x) / scale + Screen.width / 2f, (position.y - eye.y) / scale + Screen.height / 2f, position.z - eye.z);
+        }
     }
 
     public struct Rect
@@ -146,6 +153,11 @@ namespace UnityEngine
 
     public class Physics2D
     {
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => default;
+        /// <summary>The collider of the pointed object (or of the nearest object above it), if active.</summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        {
+            var collider = Input.Pointed ? Input.Pointed.GetComponentInParent<Collider2D>() : null;
+            return new RaycastHit2D { collider = collider != null && collider.isActiveAndEnabled ? collider : null };
+        }
     }
 }

@@ -1,6 +1,9 @@
 // Stand-in for UnityEngine.UI: graphics draw nothing and hold their values; a Button clicks through
 // OnPointerClick and OnSubmit as Unity's does, when it is active and interactable; Toggle, Slider,
-// Dropdown and Scrollbar raise onValueChanged when their value changes. Raycasts find nothing.
+// Dropdown and Scrollbar raise onValueChanged when their value changes. A GraphicRaycaster finds
+// the pointed object (Input.Point) and the objects above it that hold an active raycast-target
+// graphic, when they lie under the raycaster. Navigation without explicit neighbours picks the
+// nearest selectable in that direction, as Unity's automatic navigation does.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -48,7 +51,18 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var hits = new List<RaycastResult>();
+            for (var t = Input.Pointed ? Input.Pointed.transform : null; t != null; t = t.parent)
+            {
+                var graphic = t.GetComponent<Graphic>();
+                if (graphic != null && graphic.isActiveAndEnabled && graphic.raycastTarget) hits.Add(new RaycastResult { gameObject = t.gameObject });
+                if (t != transform) continue;
+                resultAppendList.AddRange(hits);
+                return;
+            }
+        }
     }
 
     public struct ColorBlock
@@ -92,6 +106,32 @@ namespace UnityEngine.UI
         public SpriteState spriteState { get; set; }
 
         public virtual bool IsInteractable() => interactable;
+
+        public Selectable FindSelectableOnUp() => navigation.selectOnUp ?? FindSelectable(new Vector3(0, 1, 0));
+        public Selectable FindSelectableOnDown() => navigation.selectOnDown ?? FindSelectable(new Vector3(0, -1, 0));
+        public Selectable FindSelectableOnLeft() => navigation.selectOnLeft ?? FindSelectable(new Vector3(-1, 0, 0));
+        public Selectable FindSelectableOnRight() => navigation.selectOnRight ?? FindSelectable(new Vector3(1, 0, 0));
+
+        /// <summary>The active interactable selectable that lies most nearly ahead in that direction.</summary>
+        public Selectable FindSelectable(Vector3 direction)
+        {
+            Selectable best = null;
+            var bestScore = 0f;
+            foreach (var other in FindObjectsOfType<Selectable>())
+            {
+                if (other == this || !other.IsActive() || !other.IsInteractable()) continue;
+                var d = other.transform.position - transform.position;
+                var dot = d.x * direction.x + d.y * direction.y;
+                if (dot <= 0) continue;
+                var score = dot / (d.x * d.x + d.y * d.y);
+                if (score > bestScore)
+                {
+                    best = other;
+                    bestScore = score;
+                }
+            }
+            return best;
+        }
 
         public virtual void Select()
         {

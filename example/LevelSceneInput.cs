@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using Buildings;
+using Buildings.Items;
+using Debugs;
+using I2.Loc;
+using Inputs;
+using Level;
+using Menus;
+using Players;
+using Rewired.Integration.UnityUI;
+using Spine.Unity;
+using TMPro;
+using Types;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+	/// <summary>
+	/// The level's input parts: the UI input module's actions, colliders on the building squares,
+	/// raycast targets for the mouse, the in-game menu with its button, the cheat manager (cheats off,
+	/// as shipped) and a minimal Gym screen (an exit and a clerk) for walking in and leaving.
+	/// </summary>
+	public static partial class LevelScene
+	{
+		private static void BuildInput(LevelManager manager, GameObject level, GameObject canvas, RewiredStandaloneInputModule inputModule)
+		{
+			inputModule.horizontalAxis = (int)Actions.UIHorizontal;
+			inputModule.verticalAxis = (int)Actions.UIVertical;
+			inputModule.submitButton = (int)KeyboardControlsIndexes.MenuSelect;
+			foreach (var square in Object.FindObjectsOfType<BuildingSquare>())
+			{
+				square.tag = "Building";
+				square.gameObject.AddComponent<Collider2D>();
+			}
+			foreach (var widget in canvas.GetComponentsInChildren<PlayerWidget>(true))
+			{
+				widget.tag = "AvatarWidget";
+				widget.gameObject.AddComponent<Image>();
+			}
+			var raycaster = canvas.AddComponent<GraphicRaycaster>();
+			var mouse = level.GetComponent<MouseController>();
+			Fields.Set(mouse, "_avatarWidgetRaycaster", raycaster);
+			Fields.Set(mouse, "_buildingMenuRaycaster", raycaster);
+			level.AddComponent<CheatManager>();
+
+			var menuButton = Child(canvas, "Menu");
+			menuButton.AddComponent<Image>();
+			menuButton.AddComponent<Button>().onClick.AddListener(manager.ShowInGameMenu);
+			level.GetComponent<InputOverlord>().InGameMenuButton = menuButton.AddComponent<InGameMenuButton>();
+			manager.InGameMenu = BuildInGameMenu(manager, canvas);
+			level.GetComponent<BuildingManager>().GymMenu = BuildGym(canvas);
+		}
+
+		private static InGameMenu BuildInGameMenu(LevelManager manager, GameObject canvas)
+		{
+			var menuObject = Child(canvas, "In Game Menu");
+			var menu = menuObject.AddComponent<InGameMenu>();
+			var background = Child(menuObject, "Background");
+			background.AddComponent<Image>();
+			background.SetActive(false);
+			var content = Child(menuObject, "Content");
+			content.SetActive(false);
+			var confirmation = Child(menuObject, "Quit Confirmation");
+			confirmation.SetActive(false);
+			Button Stacked(GameObject parent, string name, int row, UnityEngine.Events.UnityAction action)
+			{
+				var button = Child(parent, name);
+				button.transform.localPosition = new Vector3(0, -60 * row, 0);
+				button.AddComponent<Image>();
+				var b = button.AddComponent<Button>();
+				b.onClick.AddListener(action);
+				return b;
+			}
+			Fields.Set(menu, "_continueButton", Stacked(content, "Continue", 0, manager.HideInGameMenu));
+			Fields.Set(menu, "_settingsButton", Stacked(content, "Settings", 1, menu.ShowSettings));
+			Fields.Set(menu, "_exitToMainMenuButton", Stacked(content, "ExitToMainMenu", 2, menu.ExitToMainMenu));
+			Fields.Set(menu, "_exitGameButton", Stacked(content, "ExitGame", 3, menu.ExitGame));
+			Fields.Set(menu, "_yesButton", Stacked(confirmation, "Yes", 0, menu.ConfirmationYes));
+			Fields.Set(menu, "_noButton", Stacked(confirmation, "No", 1, menu.ConfirmationNo));
+			Fields.Set(menu, "_background", background);
+			Fields.Set(menu, "_content", content);
+			Fields.Set(menu, "_quitConfirmation", confirmation);
+			Fields.Set(menu, "_levelManager", manager);
+			return menu;
+		}
+
+		private static Gym BuildGym(GameObject canvas)
+		{
+			var screen = Child(canvas, "Gym");
+			screen.SetActive(false);
+			var gym = screen.AddComponent<Gym>();
+			var exit = Child(screen, "Exit");
+			exit.AddComponent<Image>();
+			Fields.Set(gym, "_type", BuildingType.Gym);
+			Fields.Set(gym, "_exitButton", exit.AddComponent<Button>());
+			Fields.Set(gym, "_firstSelectedObject", exit);
+			var bubble = Child(screen, "Clerk Talk Bubble");
+			bubble.tag = "TalkBubble";
+			bubble.AddComponent<Image>();
+			Text(bubble, "Talk").gameObject.AddComponent<Localize>();
+			Fields.Set(gym, "_talkBubble", bubble);
+			Fields.Set(gym, "_characterPortrait", Child(screen, "Clerk").AddComponent<SkeletonGraphic>());
+			Fields.Set(gym, "_itemButtons", new List<ItemButton>());
+			return gym;
+		}
+	}
+}

@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using Example;
+using Inputs;
+using Level;
+using Types;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	public class InputTests
+	{
+		private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "input-" + Guid.NewGuid());
+
+		/// <summary>A two-player game on the board: the comic dismissed, the first hand played and put away.</summary>
+		private LevelManager Board()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
+			for (var i = 0; i < 3; i++) Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.WaitFor("MenuSelect");
+			return level;
+		}
+
+		private static void Run(float seconds) => StandIn.Run(seconds);
+
+		[Fact]
+		public void TheKeysMoveTheHighlightWalkIntoTheChosenBuildingAndLeaveIt_InventoryOpensAndStartClosesTheInformationWindow()
+		{
+			var level = Board();
+			var buildings = level.BuildingManager;
+			foreach (var line in new[] { "left", "left", "left" }) Assert.True(OnScreen.Do(line));
+			OnScreen.Step();
+			Assert.Equal(BuildingType.Gym, buildings.CurrentSelectedBuilding.Type);
+
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Run(10f);
+			Assert.Same(buildings.GymMenu, buildings.CurrentOpenBuildingMenu);
+			Assert.Equal(BuildingType.Gym, level.PlayerManager.CurrentPlayer.CurrentLocation);
+			level.InputOverlord.SetGameMode(InputGameMode.Building);
+			Assert.True(OnScreen.Do("Start"));
+			OnScreen.Step();
+			Assert.Null(buildings.CurrentOpenBuildingMenu);
+			Assert.False(buildings.GymMenu.gameObject.activeSelf);
+
+			level.InputOverlord.SetGameMode(InputGameMode.Board);
+			Assert.True(OnScreen.Do("Inventory"));
+			OnScreen.Step();
+			Assert.True(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+			Assert.True(OnScreen.Do("Start"));
+			Run(1f);
+			Assert.False(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheMouseHighlightsThePointedBuildingWalksThereOnAClickAndLeavesOnARightClick_AWidgetClickOpensTheInformationWindow()
+		{
+			var level = Board();
+			var buildings = level.BuildingManager;
+			Assert.False(Cursor.visible);
+			Assert.True(OnScreen.Do("point Market"));
+			OnScreen.Step();
+			OnScreen.Step();
+			Assert.True(Cursor.visible);
+			Assert.Equal(BuildingType.Market, buildings.CurrentSelectedBuilding.Type);
+
+			Assert.True(OnScreen.Do("point Gym"));
+			Assert.True(OnScreen.Do("click"));
+			Run(10f);
+			Assert.Same(buildings.GymMenu, buildings.CurrentOpenBuildingMenu);
+			level.InputOverlord.SetGameMode(InputGameMode.Building);
+			Assert.True(OnScreen.Do("rightclick"));
+			OnScreen.Step();
+			Assert.Null(buildings.CurrentOpenBuildingMenu);
+
+			level.InputOverlord.SetGameMode(InputGameMode.Board);
+			Assert.True(OnScreen.Do("point Player Widget 1"));
+			Assert.True(OnScreen.Do("click"));
+			OnScreen.Step();
+			Assert.True(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+			Assert.True(OnScreen.Do("click"));
+			Run(1f);
+			Assert.False(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheInGameMenuOpensByKeyOrButton_KeysMoveAndPressItsButtons_SettingsReturnToIt_ExitAsksFirst()
+		{
+			var level = Board();
+			var menu = level.InGameMenu;
+			Assert.True(OnScreen.Do("MenuHide"));
+			OnScreen.Step();
+			Assert.Equal(InputMenuMode.Menu, level.InputOverlord.GetMenuMode());
+			Assert.True(OnScreen.Do("down"));
+			Assert.True(OnScreen.Do("down"));
+			OnScreen.Step();
+			Assert.Equal("ExitToMainMenu", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.Step();
+			Assert.True(menu.QuitConfirmation.activeSelf);
+			Assert.Equal("No", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.Step();
+			Assert.False(menu.QuitConfirmation.activeSelf);
+			Assert.True(OnScreen.Do("Start"));
+			Run(1f);
+			Assert.Equal(InputMenuMode.Hidden, level.InputOverlord.GetMenuMode());
+
+			Assert.True(OnScreen.Do("Menu"));
+			Assert.True(OnScreen.Do("Settings"));
+			OnScreen.Step();
+			Assert.True(level.Game.SettingsVisibility);
+			Assert.True(OnScreen.Do("Start"));
+			OnScreen.Step();
+			Assert.False(level.Game.SettingsVisibility);
+			Assert.Equal(InputMenuMode.Menu, level.InputOverlord.GetMenuMode());
+			Assert.True(OnScreen.Do("ExitGame"));
+			Assert.True(OnScreen.Do("No"));
+			Assert.True(OnScreen.Do("Continue"));
+			Run(1f);
+			Assert.Equal(InputMenuMode.Hidden, level.InputOverlord.GetMenuMode());
+			Assert.False(StandIn.QuitRequested);
+
+			Assert.True(OnScreen.Do("Menu"));
+			Assert.True(OnScreen.Do("ExitToMainMenu"));
+			Assert.True(OnScreen.Do("Yes"));
+			Assert.True(OnScreen.WaitFor("LocalGame"));
+			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		}
+	}
+}
