@@ -85,6 +85,52 @@ namespace Example
 			return menu;
 		}
 
+		/// <summary>
+		/// The in-game checks and tools the level can hold, on a "Checks" object: the job check (Left
+		/// Shift + R), the Steam and Switch testers, a card tester showing the first random weekend cards, a
+		/// card finder by term, and two avatars for the animation and dressing testers.
+		/// </summary>
+		public static GameObject BuildChecks(LevelManager level, int cards)
+		{
+			var checks = Root("Checks", false);
+			checks.AddComponent<RectTransform>();
+			checks.AddComponent<Tests.JobTests>();
+			checks.AddComponent<Steamworks.NET.SteamTester>();
+			checks.AddComponent<SwitchInputTester>();
+			checks.AddComponent<Nintendo.SwitchManager>();
+			var storage = level.ActivityManager.ActivityStorage;
+
+			var scroll = Child(checks, "Card Scroll");
+			scroll.AddComponent<ScrollRect>();
+			var tester = scroll.AddComponent<Tests.CardTester>();
+			tester.ScrollViewContent = Child(scroll, "Content").GetComponent<RectTransform>();
+			tester.CardPrefab = BuildCard(checks, "Card Prefab");
+			tester.Activities = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Take(storage.Activities, cards));
+
+			var finderCard = BuildCard(checks, "Card Finder");
+			finderCard.gameObject.SetActive(true);
+			var finder = finderCard.gameObject.AddComponent<JapaneseDebug>();
+			finder.Storage = storage;
+			finder.Header = finderCard.transform.Find("Header").GetComponent<TextMeshProUGUI>();
+			finder.Body = finderCard.transform.Find("Body").GetComponent<TextMeshProUGUI>();
+
+			var avatars = new Spines.AvatarSkinController[2];
+			for (var i = 0; i < avatars.Length; i++)
+			{
+				var avatar = Child(checks, "Test Avatar " + (i + 1));
+				avatars[i] = avatar.AddComponent<Spines.AvatarSkinController>();
+				Fields.Set(avatars[i], "MaleSkeletonGraphic", Child(avatar, "Male").AddComponent<SkeletonGraphic>());
+				Fields.Set(avatars[i], "FemaleSkeletonGraphic", Child(avatar, "Female").AddComponent<SkeletonGraphic>());
+				Fields.Set(avatars[i], "AvatarOverlord", avatar.AddComponent<Spines.AvatarOverlord>());
+			}
+			Fields.Set(checks.AddComponent<Tests.AvatarAnimationTester>(), "_avatarController", avatars[0]);
+			var duplex = checks.AddComponent<Tests.AvatarDuplexTester>();
+			duplex.ControllerA = avatars[0];
+			duplex.ControllerB = avatars[1];
+			checks.SetActive(true);
+			return checks;
+		}
+
 		private static Gym BuildGym(GameObject canvas)
 		{
 			var screen = Child(canvas, "Gym");

@@ -26,6 +26,21 @@ namespace Tests
 
 		private static void Run(float seconds) => StandIn.Run(seconds);
 
+		/// <summary>Presses each key in its own frame, as typed.</summary>
+		private static void Type(params KeyCode[] keys)
+		{
+			foreach (var key in keys)
+			{
+				Input.Press(key);
+				OnScreen.Step();
+			}
+		}
+
+		private static void Type(string letters)
+		{
+			foreach (var letter in letters) Type(Enum.Parse<KeyCode>(letter.ToString()));
+		}
+
 		[Fact]
 		public void TheKeysMoveTheHighlightWalkIntoTheChosenBuildingAndLeaveIt_InventoryOpensAndStartClosesTheInformationWindow()
 		{
@@ -128,6 +143,76 @@ namespace Tests
 			Assert.True(OnScreen.Do("Yes"));
 			Assert.True(OnScreen.WaitFor("LocalGame"));
 			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		}
+	
+		[Fact]
+		public void CheatsActOnlyWhenEnabled_TheSpeedKeysStepTheTimeScale_ATimeTravelTakesOneNumberOnly()
+		{
+			var level = Board();
+			Assert.Equal(1f, Time.timeScale);
+			var cheats = level.GetComponent<Debugs.CheatManager>();
+			var player = level.PlayerManager.CurrentPlayer;
+			var funds = player.Wallet.Funds;
+			Type("PFCASH");
+			Assert.Equal(funds, player.Wallet.Funds);
+
+			Fields.Set(cheats, "_enableCheats", true);
+			Type("PFCASH");
+			Assert.Equal(funds + 10000, player.Wallet.Funds);
+			Type(KeyCode.KeypadPlus);
+			Assert.Equal(6f, Time.timeScale);
+			Type(KeyCode.KeypadMinus, KeyCode.KeypadMinus);
+			Assert.Equal(1f, Time.timeScale);
+
+			var week = level.WeekManager.WeekCount;
+			Type("PFWEEK");
+			Type(KeyCode.Alpha3);
+			Assert.Equal(week + 2, level.WeekManager.WeekCount);
+			Run(15f);
+			week = level.WeekManager.WeekCount;
+			Type(KeyCode.Alpha3);
+			Run(15f);
+			Assert.Equal(week, level.WeekManager.WeekCount);
+		}
+
+		[Fact]
+		public void TheChecksRunOnTheLevel_JobIdsOnShiftR_CardsPerActivity_ACardFoundByTerm_TheTestedAvatarPlaysItsStressAnimation()
+		{
+			var level = Board();
+			var checks = LevelScene.BuildChecks(level, 3);
+			var log = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				OnScreen.Step();
+				Input.Press(KeyCode.LeftShift);
+				Type(KeyCode.R);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Contains("No two appliances share the same id.", log.ToString());
+
+			var content = checks.transform.Find("Card Scroll").Find("Content");
+			Assert.Equal(3, content.childCount);
+			var first = System.Linq.Enumerable.First(level.ActivityManager.ActivityStorage.Activities);
+			Assert.Equal(first.name, content.GetChild(0).name);
+
+			var finder = checks.GetComponentInChildren<Debugs.JapaneseDebug>();
+			finder.Term = "no such term";
+			finder.FindWeekendCard();
+			Assert.Equal("Unable to find Activity with term: no such term", finder.Message);
+			finder.Term = first.Body;
+			finder.FindWeekendCard();
+			Assert.Equal("", finder.Message);
+
+			var duplex = checks.GetComponent<Tests.AvatarDuplexTester>();
+			duplex.TestAvatarTypeA = AvatarType.Avatar2;
+			duplex.Engage();
+			checks.GetComponent<AvatarAnimationTester>().TriggerAvatarAnimation(EmotionType.Stress1);
+			Assert.Equal("Stress_1", duplex.ControllerA.SkeletonGraphic.AnimationState.GetCurrent(0).Animation.Name);
 		}
 	}
 }
