@@ -39,6 +39,7 @@ namespace Example
 		private static int _shownFrame;
 		private static int _movedFrame;
 		private static int[] _heldAxes = new int[0];
+		private static int _releasedFrame;
 
 		private static Player Pad => ReInput.players.GetPlayer(0);
 
@@ -65,10 +66,10 @@ namespace Example
 		/// <summary>Whether the line can act now: its button is clickable, its object can be pointed at,
 		/// or for an action, direction, mouse button or quit, nothing moves and the screen's last change
 		/// brought new clickable buttons, or it has not changed or moved for a second of frames. Never
-		/// in the frame the screen changed.</summary>
+		/// in the frame the screen changed or a stepped axis was let go (a frame must read it released).</summary>
 		public static bool Ready(string line)
 		{
-			if (Time.frameCount == _shownFrame) return false;
+			if (Time.frameCount == _shownFrame || Time.frameCount == _releasedFrame) return false;
 			if (line.StartsWith("point ", StringComparison.OrdinalIgnoreCase)) return Pointable(line.Substring(6).Trim()) != null;
 			if (IsKnownCommand(line))
 				return _movedFrame != Time.frameCount && (_buttonsChanged && Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
@@ -124,6 +125,7 @@ namespace Example
 		{
 			StandIn.Step(deltaTime);
 			foreach (var axis in _heldAxes) Pad.SetAxis(axis, 0f);
+			if (_heldAxes.Length > 0) _releasedFrame = Time.frameCount;
 			_heldAxes = new int[0];
 			if (DG.Tweening.DOTween.TotalPlayingTweens() > 0) _movedFrame = Time.frameCount;
 			var screen = Describe();

@@ -13,7 +13,8 @@ namespace Example
 	/// scene's objects (and each loaded scene's through Scenes.Hook), runs frames in real time,
 	/// prints the game's log, each scene the game loads and the screen when it changes, and reads
 	/// typed lines: a button's name clicks it, an input action's name presses it, up/down/left/right
-	/// step the navigation axis, "quit" ends. A line waits until its screen is ready for it.
+	/// step the navigation axis, "point name" points the mouse at an object, "click"/"rightclick"
+	/// press its buttons, "quit" ends. A line waits until its screen is ready for it.
 	/// </summary>
 	public static class Program
 	{

@@ -108,7 +108,7 @@ namespace Tests
 			Assert.True(OnScreen.Do("MenuHide"));
 			OnScreen.Step();
 			Assert.Equal(InputMenuMode.Menu, level.InputOverlord.GetMenuMode());
-			Assert.True(OnScreen.Do("down"));
+			Assert.Equal("Settings", EventSystem.current.currentSelectedGameObject.name);
 			Assert.True(OnScreen.Do("down"));
 			OnScreen.Step();
 			Assert.Equal("ExitToMainMenu", EventSystem.current.currentSelectedGameObject.name);
