@@ -21,11 +21,13 @@ namespace Buildings
         }
 
         /// <summary>
-        /// Opens the newspaper over the market; input goes to it until it is closed.
+        /// Opens the newspaper over the market; input goes to it until it is closed, and the market's
+        /// selected button lets go, so the key that closes the paper does not press it.
         /// </summary>
         public void Show()
         {
             NewsPaperContainer.SetActive(true);
+            InputOverlord.Instance.SetSelectedGameObject(null);
             InputOverlord.Instance.SetGameMode(InputGameMode.Newspaper);
         }
 

@@ -1,0 +1,265 @@
+using System;
+using System.IO;
+using Example;
+using Inputs;
+using Level;
+using Types;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	public class InputTests
+	{
+		private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "input-" + Guid.NewGuid());
+
+		/// <summary>A two-player game on the board: the comic dismissed, the first hand played and put away.</summary>
+		private LevelManager Board()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
+			for (var i = 0; i < 3; i++) Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.WaitFor("MenuSelect");
+			return level;
+		}
+
+		private static void Run(float seconds) => StandIn.Run(seconds);
+
+		/// <summary>Presses each key in its own frame, as typed.</summary>
+		private static void Type(params KeyCode[] keys)
+		{
+			foreach (var key in keys)
+			{
+				Input.Press(key);
+				OnScreen.Step();
+			}
+		}
+
+		private static void Type(string letters)
+		{
+			foreach (var letter in letters) Type(Enum.Parse<KeyCode>(letter.ToString()));
+		}
+
+		[Fact]
+		public void TheKeysMoveTheHighlightWalkIntoTheChosenBuildingAndLeaveIt_InventoryOpensAndStartClosesTheInformationWindow()
+		{
+			var level = Board();
+			var buildings = level.BuildingManager;
+			foreach (var line in new[] { "left", "left", "left" }) Assert.True(OnScreen.Do(line));
+			OnScreen.Step();
+			Assert.Equal(BuildingType.Gym, buildings.CurrentSelectedBuilding.Type);
+
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Run(10f);
+			Assert.Same(buildings.GymMenu, buildings.CurrentOpenBuildingMenu);
+			Assert.Equal(BuildingType.Gym, level.PlayerManager.CurrentPlayer.CurrentLocation);
+			level.InputOverlord.SetGameMode(InputGameMode.Building);
+			Assert.True(OnScreen.Do("Start"));
+			OnScreen.Step();
+			Assert.Null(buildings.CurrentOpenBuildingMenu);
+			Assert.False(buildings.GymMenu.gameObject.activeSelf);
+
+			level.InputOverlord.SetGameMode(InputGameMode.Board);
+			Assert.True(OnScreen.Do("Inventory"));
+			OnScreen.Step();
+			Assert.True(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+			Assert.True(OnScreen.Do("Start"));
+			Run(1f);
+			Assert.False(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheMouseHighlightsThePointedBuildingWalksThereOnAClickAndLeavesOnARightClick_AWidgetClickOpensTheInformationWindow()
+		{
+			var level = Board();
+			var buildings = level.BuildingManager;
+			Assert.False(Cursor.visible);
+			Assert.True(OnScreen.Do("point Market"));
+			OnScreen.Step();
+			OnScreen.Step();
+			Assert.True(Cursor.visible);
+			Assert.Equal(BuildingType.Market, buildings.CurrentSelectedBuilding.Type);
+
+			Assert.True(OnScreen.Do("point Gym"));
+			Assert.True(OnScreen.Do("click"));
+			Run(10f);
+			Assert.Same(buildings.GymMenu, buildings.CurrentOpenBuildingMenu);
+			level.InputOverlord.SetGameMode(InputGameMode.Building);
+			Assert.True(OnScreen.Do("rightclick"));
+			OnScreen.Step();
+			Assert.Null(buildings.CurrentOpenBuildingMenu);
+
+			level.InputOverlord.SetGameMode(InputGameMode.Board);
+			Assert.True(OnScreen.Do("point Player Widget 1"));
+			Assert.True(OnScreen.Do("click"));
+			OnScreen.Step();
+			Assert.True(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+			Assert.True(OnScreen.Do("click"));
+			Run(1f);
+			Assert.False(level.PlayerManager.InformationWindow.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheInGameMenuOpensByKeyOrButton_KeysMoveAndPressItsButtons_SettingsReturnToIt_ExitAsksFirst()
+		{
+			var level = Board();
+			var menu = level.InGameMenu;
+			Assert.True(OnScreen.Do("MenuHide"));
+			OnScreen.Step();
+			Assert.Equal(InputMenuMode.Menu, level.InputOverlord.GetMenuMode());
+			Assert.Equal("Settings", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(OnScreen.Do("down"));
+			OnScreen.Step();
+			Assert.Equal("ExitToMainMenu", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.Step();
+			Assert.True(menu.QuitConfirmation.activeSelf);
+			Assert.Equal("No", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			OnScreen.Step();
+			Assert.False(menu.QuitConfirmation.activeSelf);
+			Assert.True(OnScreen.Do("Start"));
+			Run(1f);
+			Assert.Equal(InputMenuMode.Hidden, level.InputOverlord.GetMenuMode());
+
+			Assert.True(OnScreen.Do("Menu"));
+			Assert.True(OnScreen.Do("Settings"));
+			OnScreen.Step();
+			Assert.True(level.Game.SettingsVisibility);
+			Assert.True(OnScreen.Do("Start"));
+			OnScreen.Step();
+			Assert.False(level.Game.SettingsVisibility);
+			Assert.Equal(InputMenuMode.Menu, level.InputOverlord.GetMenuMode());
+			Assert.True(OnScreen.Do("ExitGame"));
+			Assert.True(OnScreen.Do("No"));
+			Assert.True(OnScreen.Do("Continue"));
+			Run(1f);
+			Assert.Equal(InputMenuMode.Hidden, level.InputOverlord.GetMenuMode());
+			Assert.False(StandIn.QuitRequested);
+
+			Assert.True(OnScreen.Do("Menu"));
+			Assert.True(OnScreen.Do("ExitToMainMenu"));
+			Assert.True(OnScreen.Do("Yes"));
+			Assert.True(OnScreen.WaitFor("LocalGame"));
+			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		}
+	
+		[Fact]
+		public void CheatsActOnlyWhenEnabled_TheSpeedKeysStepTheTimeScale_ATimeTravelTakesOneNumberOnly()
+		{
+			var level = Board();
+			Assert.Equal(1f, Time.timeScale);
+			var cheats = level.GetComponent<Debugs.CheatManager>();
+			var player = level.PlayerManager.CurrentPlayer;
+			var funds = player.Wallet.Funds;
+			Type("PFCASH");
+			Assert.Equal(funds, player.Wallet.Funds);
+
+			Fields.Set(cheats, "_enableCheats", true);
+			Type("PFCASH");
+			Assert.Equal(funds + 10000, player.Wallet.Funds);
+			Type(KeyCode.KeypadPlus);
+			Assert.Equal(6f, Time.timeScale);
+			Type(KeyCode.KeypadMinus, KeyCode.KeypadMinus);
+			Assert.Equal(1f, Time.timeScale);
+
+			var week = level.WeekManager.WeekCount;
+			Type("PFWEEK");
+			Type(KeyCode.Alpha3);
+			Assert.Equal(week + 2, level.WeekManager.WeekCount);
+			Run(15f);
+			week = level.WeekManager.WeekCount;
+			Type(KeyCode.Alpha3);
+			Run(15f);
+			Assert.Equal(week, level.WeekManager.WeekCount);
+		}
+
+		[Fact]
+		public void TheChecksRunOnTheLevel_JobIdsOnShiftR_CardsPerActivity_ACardFoundByTerm_TheTestedAvatarPlaysItsStressAnimation()
+		{
+			var level = Board();
+			var checks = LevelScene.BuildChecks(level, 3);
+			var log = new StringWriter();
+			var console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				OnScreen.Step();
+				Input.Press(KeyCode.LeftShift);
+				Type(KeyCode.R);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Contains("No two appliances share the same id.", log.ToString());
+
+			var content = checks.transform.Find("Card Scroll").Find("Content");
+			Assert.Equal(3, content.childCount);
+			var first = System.Linq.Enumerable.First(level.ActivityManager.ActivityStorage.Activities);
+			Assert.Equal(first.name, content.GetChild(0).name);
+
+			var finder = checks.GetComponentInChildren<Debugs.JapaneseDebug>();
+			finder.Term = "no such term";
+			finder.FindWeekendCard();
+			Assert.Equal("Unable to find Activity with term: no such term", finder.Message);
+			finder.Term = first.Body;
+			finder.FindWeekendCard();
+			Assert.Equal("", finder.Message);
+
+			var duplex = checks.GetComponent<Tests.AvatarDuplexTester>();
+			duplex.TestAvatarTypeA = AvatarType.Avatar2;
+			duplex.Engage();
+			checks.GetComponent<AvatarAnimationTester>().TriggerAvatarAnimation(EmotionType.Stress1);
+			Assert.Equal("Stress_1", duplex.ControllerA.SkeletonGraphic.AnimationState.GetCurrent(0).Animation.Name);
+		}
+	
+		/// <summary>A tabbed screen stands in for a building's own (those are built with the buildings).</summary>
+		[Fact]
+		public void InABuildingTheTabKeysCycleItsTabsBothWays()
+		{
+			var level = Board();
+			var screen = new GameObject("Tabbed Screen");
+			screen.SetActive(false);
+			GameObject Part(GameObject parent, string name, params Type[] components)
+			{
+				var part = new GameObject(name, components);
+				part.transform.SetParent(parent.transform, false);
+				return part;
+			}
+			var tabs = screen.AddComponent<Buildings.WorkBuildingTabs>();
+			Fields.Set(tabs, "_type", BuildingType.Clothing);
+			Fields.Set(tabs, "_exitButton", Part(screen, "Exit", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
+			Fields.Set(tabs, "_talkBubble", Part(screen, "Talk Bubble"));
+			Part(tabs.transform.Find("Talk Bubble").gameObject, "Talk", typeof(I2.Loc.Localize));
+			Fields.Set(tabs, "_characterPortrait", Part(screen, "Clerk", typeof(Spine.Unity.SkeletonGraphic)).GetComponent<Spine.Unity.SkeletonGraphic>());
+			var contents = new System.Collections.Generic.List<GameObject>();
+			var buttons = new System.Collections.Generic.List<Menus.TabButton>();
+			for (var i = 0; i < 3; i++)
+			{
+				contents.Add(Part(screen, "Content " + i));
+				var tab = Part(screen, "Tab " + i, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
+				Part(tab, "Icon", typeof(UnityEngine.UI.Image));
+				buttons.Add(tab.AddComponent<Menus.TabButton>());
+			}
+			Fields.Set(tabs, "_contents", contents);
+			Fields.Set(tabs, "_tabs", buttons);
+			Fields.Set(tabs, "_firstButtons", contents);
+			Settings.CurrentSettings.Instance.EnableTutorial = false;
+			tabs.OpenBuilding(level.PlayerManager.CurrentPlayer);
+			OnScreen.Step();
+			level.InputOverlord.SetGameMode(InputGameMode.Building);
+			Assert.True(contents[0].activeSelf);
+
+			Assert.True(OnScreen.Do("TabForward"));
+			OnScreen.Step();
+			Assert.True(contents[1].activeSelf);
+			Assert.True(OnScreen.Do("UISwitchBack"));
+			Assert.True(OnScreen.Do("UISwitchBack"));
+			OnScreen.Step();
+			Assert.True(contents[2].activeSelf);
+			Assert.False(contents[0].activeSelf);
+		}
+	}
+}
