@@ -120,6 +120,7 @@ namespace Example
 			messages.MessagePanel = Child(messages.gameObject, "MessagePanel");
 			messages.MessageLabel = Child(messages.MessagePanel, "Message").AddComponent<Localize>();
 			messages.MessageLabel.gameObject.AddComponent<TextMeshProUGUI>();
+			MenuScene.BuildOnlineServices(game);
 			game.SetActive(true);
 			return manager;
 		}

@@ -21,7 +21,7 @@ namespace Example
 	/// controller with every menu screen (only the main menu's header and content shown), the
 	/// network menu data the controller reads, the loading screen and the scene's skin manager.
 	/// </summary>
-	public static class MenuScene
+	public static partial class MenuScene
 	{
 		public static MenuController Build()
 		{
@@ -101,6 +101,7 @@ namespace Example
 
 			root.AddComponent<SceneSkinManager>().AvatarSkinControllers.Add(avatars.AvatarController);
 			MenuSceneLooks.Build(root);
+			BuildOnline(controller);
 			creator.SetActive(true);
 			root.SetActive(true);
 			return controller;

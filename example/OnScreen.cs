@@ -61,6 +61,7 @@ namespace Example
 		public static bool Ready(string line)
 		{
 			if (Time.frameCount == _shownFrame) return false;
+			if (OnlinePeer.Handles(line)) return OnlinePeer.Ready();
 			if (IsKnownCommand(line))
 				return _movedFrame != Time.frameCount && (Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
 			if (line.Contains('=')) return FindSettable(line.Split('=')[0].Trim()) != null;
@@ -70,6 +71,7 @@ namespace Example
 		/// <summary>Clicks the named button, presses the named action or steps the axis.</summary>
 		public static bool Act(string line)
 		{
+			if (OnlinePeer.Handles(line)) return OnlinePeer.Act();
 			var key = line.ToLowerInvariant();
 			if (Steps.TryGetValue(key, out var step))
 			{

@@ -30,6 +30,7 @@ namespace Example
 			};
 			Scenes.Hook();
 			SceneManager.SetStartScene("Bootstrap");
+			Steamworks.SteamStandIn.ClientRunning = true;
 			BootstrapScene.Build();
 
 			var lines = new BlockingCollection<string>();

@@ -70,8 +70,9 @@ namespace Menus
         {
             if (!isConnected)
             {
-                // Without a connection, any pending lobby to join is dropped.
+                // Without a connection, any pending lobby to join is dropped and the menu returns.
                 Menu.Game.ExternalLobbyParams = 0;
+                Show();
                 return;
             }
             

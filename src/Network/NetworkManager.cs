@@ -61,11 +61,21 @@ namespace Network
 		/// Other players' in-game actions, in arrival order, waiting to be replayed.
 		/// </summary>
 		private readonly NetworkActionQueue _actionQueue = new NetworkActionQueue();
+		private readonly List<QuaderiaData> _earlyHandshakes = new List<QuaderiaData>();
 
 		private void Awake()
 		{
 			Instance = this;
 			Game = GetComponentInParent<GameManager>();
+		}
+
+		private void Update()
+		{
+			foreach (var packet in _earlyHandshakes.FindAll(early => OtherPlayers.Exists(player => player.Id == early.Sender)))
+			{
+				_earlyHandshakes.Remove(packet);
+				OnPacketReceived(packet);
+			}
 		}
 
 		#region Sending
@@ -119,6 +129,12 @@ namespace Network
 			{
 				case OpCode.Handshake:
 					// A player who joined greets everyone; the host answers with the avatars taken.
+					// A greeting that comes before the player's join waits for it (Update).
+					if (!OtherPlayers.Exists(player => player.Id == packet.Sender))
+					{
+						_earlyHandshakes.Add(packet);
+						break;
+					}
 					foreach (var player in OtherPlayers)
 						if (player.Id == packet.Sender) player.HasHandshaked = true;
 					if (IsHost)
@@ -132,6 +148,16 @@ namespace Network
 					break;
 				case OpCode.HandshakeReply:
 					updateAvatarStateOnEnter?.Invoke((List<AvatarInfo>) packet.Get(RtDataIndex.AvatarInfo));
+					SendData(OpCode.HandshakeAccepted, OtherPlayers.FindAll(player => player.Id == packet.Sender));
+					break;
+				case OpCode.HandshakeAccepted:
+					handshakeFinished?.Invoke(packet.Sender);
+					break;
+				case OpCode.ImReady:
+					setPlayerReadinessDelegate?.Invoke(packet.Sender, true);
+					break;
+				case OpCode.HostForceStarted:
+					GotForceStartFromHost?.Invoke();
 					break;
 				case OpCode.ChoseAvatar:
 					if (IsHost) playerRequestedAvatarSelection?.Invoke(packet.Sender, (AvatarType) packet.GetInt(RtDataIndex.AvatarIndex));
@@ -163,6 +189,7 @@ namespace Network
 					var players = (List<NetworkPlayer>) packet.Get(RtDataIndex.GameReady);
 					gameStartingDelegate?.Invoke(players);
 					Game.CreateOnlinePlayers(players);
+					SendData(OpCode.ImReady);
 					OnMatchReady?.Invoke();
 					break;
 				}

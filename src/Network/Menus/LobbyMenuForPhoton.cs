@@ -238,7 +238,7 @@ namespace Network.Menus {
 				_data.CountdownShadow.text = LobbyMenu.CountdownLength.ToString();
 
 				// Only the host runs the countdown; clients follow the values it sends.
-				if (isHost) {
+				if (isHost && _data.CountDownRoutine == null) {
 					_data.CountdownTimer = LobbyMenu.CountdownLength;
 					_data.CountDownRoutine = StartCoroutine(CountdownRoutine());
 				}
@@ -525,6 +525,9 @@ namespace Network.Menus {
 		}
 
 		private void GameStarting(List<NetworkPlayer> networkPlayers) {
+			if (!NetworkManager.IsHost) {
+				CloseLobby();
+			}
 			foreach (var player in networkPlayers) {
 				// Locally only the host and this user get a ready mark.
 				if (player.IsHost || player.Id == NetworkManager.CurrentUserId) {
@@ -674,6 +677,11 @@ namespace Network.Menus {
 				networkManager.playerRequestedAvatarSelection = null;
 				networkManager.updateAvatarStateOnEnter = null;
 				networkManager.updateCountdown = null;
+				networkManager.handshakeFinished = null;
+				networkManager.GetAvatarData = null;
+				networkManager.GotForceStartFromHost = null;
+				networkManager.GotAcceptToForceStartByClient = null;
+				networkManager.GotForceStartFailed = null;
 			}
 		}
 	}

@@ -73,8 +73,7 @@ namespace Network.Menus {
             this._data.AvatarsLoadingImage.DORotate(new Vector3(0f, 0f, 180f), 1f, RotateMode.Fast)
                 .SetLoops(-1, LoopType.Incremental).SetEase(Ease.Linear).Play();
             var networkManager = NetworkManager.Instance;
-            // These callbacks route network events into this menu; OnDestroy clears only the first
-            // seven, so the last four keep pointing here after destruction.
+            // These callbacks route network events into this menu; OnDestroy clears them.
             networkManager.leaveLobbyDelegate = this.OnLeaveLobbyButtonClicked;
             networkManager.gameStartingDelegate = this.GameStarting;
             networkManager.setPlayerReadinessDelegate = this.SetPlayerReadiness;
@@ -213,7 +212,7 @@ namespace Network.Menus {
                 this._data.Countdown.gameObject.SetActive(true);
                 this._data.Countdown.text = 10.ToString();
                 this._data.CountdownShadow.text = 10.ToString();
-                if (isHost) {
+                if (isHost && this._data.CountDownRoutine == null) {
                     this._data.CountdownTimer = 10;
                     this._data.CountDownRoutine = this.StartCoroutine(this.CountdownRoutine());
                 }
@@ -613,6 +612,11 @@ namespace Network.Menus {
             networkManager.playerRequestedAvatarSelection = null;
             networkManager.updateAvatarStateOnEnter = null;
             networkManager.updateCountdown = null;
+            networkManager.handshakeFinished = null;
+            networkManager.GetAvatarData = null;
+            networkManager.GotForceStartFromHost = null;
+            networkManager.GotAcceptToForceStartByClient = null;
+            networkManager.GotForceStartFailed = null;
         }
     }
 }

@@ -107,6 +107,7 @@ namespace Network.Menus
             PhotonManager.LobbyJoined = null;
             PhotonManager.PlayerJoinedLobby = null;
             PhotonManager.PlayerLeftLobby = null;
+            PhotonManager.UnableToJoinLobby = null;
         }
 
         /// <summary>

@@ -111,6 +111,13 @@ namespace Network.Photon
         public override void OnDisconnected(DisconnectCause cause)
         {
             ConnectedToMaster = false;
+            // A failed connect leaves the connecting status for the main menu.
+            if (OnMasterConnectedCallback != null)
+            {
+                MessageQueue.Instance.AddMessage("k_menu_main_error");
+                GameObject.FindGameObjectWithTag("NetworkMenuController").GetComponent<NetworkMenuSystemForPhoton>().BackToMainMenu();
+                return;
+            }
             NetworkManager.Instance.OnDisconnected();
         }
 
