@@ -124,7 +124,7 @@ namespace Events
 
         public void PlayerSendSyncData(Player player)
         {
-            ActionReceiver.PlayerSendData(new PlayerWeekData(player));
+            ActionReceiver.PlayerSendData(new PlayerWeekData(player) { HexData = _levelManager.InteractionManager.GetWeekData() });
         }
 
         #endregion

@@ -110,6 +110,9 @@ namespace Level
 			if (GameManager.IsOnline)
 			{
 				NetworkManager.Instance.LevelManager = this;
+				// The host counts itself ready; each client tells the host it has loaded.
+				if (NetworkManager.IsHost) Game.PlayerShepherd.GetPlayer(NetworkManager.CurrentUserId).IsReady = true;
+				else NetworkManager.SendData(OpCode.IsReady);
 
 				// hook into the player left session callback
 				if (Game.NetworkService == NetworkServiceType.Photon)

@@ -60,9 +60,10 @@ namespace Menus
 
         public void ButtonOnlineGame()
         {
-            // The main menu slides away before the Steam check, whatever the result.
-            Hide();
+            // The main menu slides away only once Steam is there; without it the menu stays with
+            // the message.
             bool success = SteamManager.CheckSteamConnection();
+            if (success) Hide();
             ContinueConnection(success);
         }
 
@@ -70,9 +71,8 @@ namespace Menus
         {
             if (!isConnected)
             {
-                // Without a connection, any pending lobby to join is dropped and the menu returns.
+                // Without a connection, any pending lobby to join is dropped.
                 Menu.Game.ExternalLobbyParams = 0;
-                Show();
                 return;
             }
             

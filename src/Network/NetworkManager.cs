@@ -62,11 +62,14 @@ namespace Network
 		/// </summary>
 		private readonly NetworkActionQueue _actionQueue = new NetworkActionQueue();
 		private readonly List<QuaderiaData> _earlyHandshakes = new List<QuaderiaData>();
+		private NetworkSyncHandler _syncHandler;
+		private bool _replaying;
 
 		private void Awake()
 		{
 			Instance = this;
 			Game = GetComponentInParent<GameManager>();
+			_syncHandler = new NetworkSyncHandler(this, _actionQueue);
 		}
 
 		private void Update()
@@ -76,6 +79,7 @@ namespace Network
 				_earlyHandshakes.Remove(packet);
 				OnPacketReceived(packet);
 			}
+			ReplayQueued();
 		}
 
 		#region Sending
@@ -193,6 +197,9 @@ namespace Network
 					OnMatchReady?.Invoke();
 					break;
 				}
+				case OpCode.RealtimeClockInfo:
+					if (LevelManager != null) LevelManager.MapManager.ClockManager.SetRealtimeClockOnline(packet.GetFloat(DataIndex.RealtimeClockPosition));
+					break;
 				default:
 					_actionQueue.Add(packet);
 					break;
@@ -200,11 +207,126 @@ namespace Network
 		}
 
 		/// <summary>
-		/// Called when a replayed remote action has finished. The queued actions are not replayed
-		/// yet, so there is nothing to release here.
+		/// Called when a replayed remote action has finished: the next queued one may run.
 		/// </summary>
 		public void FinishedAction()
 		{
+			_replaying = false;
+		}
+
+		/// <summary>
+		/// Replays the queued actions one at a time once a level runs. An action of an earlier week
+		/// is dropped; one that finds the board out of step (cards up, another building open) goes
+		/// to the sync handler, which queues the steps that catch up before it.
+		/// </summary>
+		private void ReplayQueued()
+		{
+			while (LevelManager != null && !_replaying && _actionQueue.HasActions())
+			{
+				var packet = _actionQueue.GetNext();
+				_replaying = true;
+				if (!_syncHandler.CheckPacketWeek(packet) && packet.Week < LevelManager.WeekManager.WeekCount)
+					FinishedAction();
+				else if (OutOfStep(packet, out var error))
+					_syncHandler.ActionOutOfSync(packet, error);
+				else
+					Replay(packet);
+			}
+		}
+
+		private bool OutOfStep(QuaderiaData packet, out ExtraErrorInfo error)
+		{
+			var open = LevelManager.BuildingManager.CurrentOpenBuildingMenu;
+			error = open != null ? ExtraErrorInfo.WrongBuilding : ExtraErrorInfo.None;
+			var code = (OpCode) packet.OpCode;
+			if (code == OpCode.PlayerSyncInfo || code == OpCode.IsReady || code == OpCode.HostIsReady || code == OpCode.EmojiClicked || code == OpCode.ShowNextCard)
+				return false;
+			if (LevelManager.ActivityManager.CardsAreVisible) return true;
+			if (code == OpCode.MoveToBuilding || code == OpCode.OpenBuilding) return open != null;
+			var building = code == OpCode.BankDeposit || code == OpCode.BankWithdraw || code == OpCode.ApplyForLoan || code == OpCode.PayLoan || code == OpCode.PayRent
+				? BuildingType.Bank
+				: (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) (open != null ? open.Type : BuildingType.None));
+			return open == null || open.Type != building;
+		}
+
+		/// <summary>
+		/// Plays the sender's action on the sender's player through the buildings' Online methods;
+		/// each ends with FinishedAction.
+		/// </summary>
+		private void Replay(QuaderiaData packet)
+		{
+			var player = Game.PlayerShepherd.GetPlayer(packet.Sender);
+			var buildings = LevelManager.BuildingManager;
+			var timeCost = packet.GetInt(DataIndex.TimeCost, 0);
+			var cash = packet.GetInt(DataIndex.CashCost, 0);
+			var eventType = (GameEventType) packet.GetInt(DataIndex.Success, 0);
+			var successful = eventType == GameEventType.None;
+			switch ((OpCode) packet.OpCode)
+			{
+				case OpCode.MoveToBuilding:
+					LevelManager.PlayerManager.AnimateToBuildingOnline(player, (BuildingType) packet.GetInt(DataIndex.OriginBuilding), (BuildingType) packet.GetInt(DataIndex.TargetBuilding), timeCost);
+					break;
+				case OpCode.OpenBuilding:
+					buildings.ShowBuildingMenu((BuildingType) packet.GetInt(DataIndex.TargetBuilding));
+					break;
+				case OpCode.CloseBuilding:
+				case OpCode.ShowCloseBuildingMenu:
+					buildings.ExitCurrentBuilding();
+					FinishedAction();
+					break;
+				case OpCode.ChangeTab:
+					buildings.CurrentOpenBuildingMenu.SwitchBuildingOnline((BuildingType) packet.GetInt(DataIndex.TargetBuilding));
+					FinishedAction();
+					break;
+				case OpCode.BankDeposit:
+					buildings.BankMenu.DepositOnline(cash, timeCost, successful, eventType);
+					break;
+				case OpCode.BankWithdraw:
+					buildings.BankMenu.WithdrawOnline(cash, timeCost, successful, eventType);
+					break;
+				case OpCode.PayLoan:
+					buildings.BankMenu.PayLoanOnline(cash, timeCost, successful, eventType);
+					break;
+				case OpCode.ApplyForLoan:
+					buildings.BankMenu.GetLoanOnline(cash, packet.GetInt(DataIndex.Interest), timeCost, successful, eventType);
+					break;
+				case OpCode.PayRent:
+					buildings.BankMenu.PayRentOnline(cash, timeCost, successful, eventType);
+					break;
+				case OpCode.PerformWork:
+					((Buildings.WorkBuilding) buildings.CurrentOpenBuildingMenu).WorkOnline(cash, timeCost, successful, eventType);
+					break;
+				case OpCode.Relax:
+					buildings.PlayerHousingMenu.RelaxOnline(successful, timeCost, eventType);
+					break;
+				case OpCode.Petting:
+					buildings.PlayerHousingMenu.PetOnline(successful, timeCost, eventType);
+					break;
+				case OpCode.PlayerSyncInfo:
+				{
+					// The sender's turn is over: its state and its part of the week carry over.
+					var weekData = (PlayerWeekData) packet.Get(DataIndex.WeekData);
+					player.Wallet.SetFunds(weekData.Cash);
+					player.BankDeposit = weekData.BankDeposit;
+					if (weekData.HexData != null) LevelManager.InteractionManager.SetWeekData(packet.Sender, weekData.HexData);
+					if (packet.GetInt(DataIndex.CrimeDuration) > 0) LevelManager.CrimeManager.SetCrimeOnline(packet.GetInt(DataIndex.CrimeDuration));
+					LevelManager.PlayerManager.SetNextPlayer();
+					FinishedAction();
+					break;
+				}
+				case OpCode.IsReady:
+					LevelManager.PlayerManager.MarkPlayerReady(packet.Sender);
+					if (IsHost && LevelManager.PlayerManager.CheckIfReadyForMultiplayerGame()) SendData(OpCode.HostIsReady);
+					FinishedAction();
+					break;
+				case OpCode.HostIsReady:
+					foreach (var each in Game.PlayerShepherd.GetPlayers()) LevelManager.PlayerManager.MarkPlayerReady(each.Id);
+					FinishedAction();
+					break;
+				default:
+					FinishedAction();
+					break;
+			}
 		}
 
 		#endregion
@@ -297,6 +419,7 @@ namespace Network
 		public void ResetData()
 		{
 			_actionQueue.Reset();
+			_replaying = false;
 		}
 
 		public void LeaveMatch()

@@ -22,8 +22,7 @@ namespace Network
 
 		public bool CheckPacketWeek(QuaderiaData packet)
 		{
-			// Compares against week zero only; the packet's own Week is not read here.
-			var weekOverlord = 0;
+			var weekOverlord = packet.Week;
 			if (_networkManager.LevelManager != null && _networkManager.LevelManager.WeekManager.WeekCount == weekOverlord) return true;
 			return false;
 		}
@@ -143,6 +142,7 @@ namespace Network
 							_networkManager.LevelManager.PlayerManager.SetNextPlayer("", false, false);
 							return;
 					}
+					_networkManager.FinishedAction();
 				}
 			}
 			else
@@ -210,6 +210,7 @@ namespace Network
 							_networkManager.LevelManager.PlayerManager.SetNextPlayer("", false, false);
 							return;
 						default:
+							_networkManager.FinishedAction();
 							return;
 					}
 
@@ -263,12 +264,14 @@ namespace Network
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.MoveToBuilding:
-							// Breaks out without calling FinishedAction.
-							break;
+							_actionQueue.Add(packet);
+							_networkManager.FinishedAction();
+							return;
 						case OpCode.RoundEnded:
 							_networkManager.LevelManager.PlayerManager.SetNextPlayer("", false, false);
 							return;
 					}
+					_networkManager.FinishedAction();
 				}
 				else
 				{
