@@ -16,8 +16,8 @@ namespace Example
 	/// What a player sees and does on any scene: the visible texts and clickable buttons of the
 	/// active objects, grouped by the panel (the nearest object above them holding a game component),
 	/// pointer clicks by button name, input actions pressed for one frame through Rewired player 0,
-	/// one step of the navigation axis, and "name = value" to drag a slider, pick a dropdown's option
-	/// (by its text or index) or type into an input field.
+	/// keyboard keys pressed for one frame, one step of the navigation axis, and "name = value" to drag a
+	/// slider, pick a dropdown's option (by its text or index) or type into an input field.
 	/// </summary>
 	public static class OnScreen
 	{
@@ -88,6 +88,11 @@ namespace Example
 				Pad.Press((int)action);
 				return true;
 			}
+			if (IsKey(line, out var pressed))
+			{
+				UnityEngine.Input.Press(pressed);
+				return true;
+			}
 			if (line.Contains('='))
 			{
 				var parts = line.Split('=', 2, StringSplitOptions.TrimEntries);
@@ -156,8 +161,15 @@ namespace Example
 			return false;
 		}
 
+		/// <summary>"key U": the keyboard key U, pressed for one frame.</summary>
+		private static bool IsKey(string line, out KeyCode key)
+		{
+			key = KeyCode.None;
+			return line.StartsWith("key ", StringComparison.OrdinalIgnoreCase) && Enum.TryParse(line.Substring(4), true, out key) && Enum.IsDefined(key);
+		}
+
 		private static bool IsKnownCommand(string line) =>
-			line == "quit" || Steps.ContainsKey(line.ToLowerInvariant()) ||
+			line == "quit" || Steps.ContainsKey(line.ToLowerInvariant()) || IsKey(line, out _) ||
 			Enum.TryParse(line, true, out KeyboardControlsIndexes c) && Enum.IsDefined(c) ||
 			Enum.TryParse(line, true, out InputActionType a) && Enum.IsDefined(a);
 
