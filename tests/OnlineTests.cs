@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class OnlineTests
+	public class OnlineTests : IDisposable
 	{
 		private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid());
 
@@ -35,6 +35,9 @@ namespace Tests
 			SceneManager.LoadScene("Menu");
 			OnScreen.Step();
 		}
+
+		/// <summary>The next test's start is offline, as a fresh start of the game is.</summary>
+		public void Dispose() => GameManager.IsOnline = false;
 
 		private static string Screen() => OnScreen.WaitFor("up") ? OnScreen.Describe() : "";
 
