@@ -83,7 +83,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void JoinedByInviteCode_TheHostsMoveReplaysOnItsPlayer_ItsEndOfTurnSyncCarriesOverAndPassesTheTurn()
+		public void JoinedByInviteCode_TheHostsMoveAndBankDepositReplayOnItsPlayer_ItsEndOfTurnSyncCarriesOverAndPassesTheTurn()
 		{
 			Start(true);
 			var peer = new GameObject("Host").AddComponent<OnlinePeer>();
@@ -121,6 +121,12 @@ namespace Tests
 			for (var frame = 0; frame < 600 && host.CurrentLocation != BuildingType.Bank; frame++) OnScreen.Step();
 			Assert.Equal(BuildingType.Bank, host.CurrentLocation);
 			Assert.True(host.TimePiece.TimeLeft < 240);
+			peer.Send(OpCode.OpenBuilding, Packet((DataIndex.TargetBuilding, (int)BuildingType.Bank)));
+			var funds = host.Wallet.Funds;
+			peer.Send(OpCode.BankDeposit, Packet((DataIndex.CashCost, 100), (DataIndex.Success, 0), (DataIndex.TimeCost, 0)));
+			for (var frame = 0; frame < 600 && host.BankDeposit == 0; frame++) OnScreen.Step();
+			Assert.Equal((100, funds - 100), (host.BankDeposit, host.Wallet.Funds));
+			Assert.Same(level.BuildingManager.BankMenu, level.BuildingManager.CurrentOpenBuildingMenu);
 
 			var week = new Network.NetworkData.PlayerWeekData(host) { Cash = 777, BankDeposit = 50 };
 			peer.Send(OpCode.PlayerSyncInfo, Packet((DataIndex.WeekData, week)));
