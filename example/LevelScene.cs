@@ -107,7 +107,7 @@ namespace Example
 			for (var i = 0; i < ActivityCardCount; i++)
 				cardList.Add(BuildCard(cards, "Card " + (i + 1)));
 			Fields.Set(activities, "_activityCards", cardList);
-			Child(canvas, "EmojiCanvas").AddComponent<EmojiCanvas>();
+			BuildEmojis(canvas);
 			BuildBuildings(level, canvas);
 			BuildEndScreen(canvas, manager);
 			BuildInput(manager, level, canvas, inputModule);

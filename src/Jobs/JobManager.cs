@@ -97,8 +97,15 @@ namespace Jobs {
 			}
         }
 
+        /// <summary>
+        /// Another machine's openings for the current player: job id to whether it has openings.
+        /// </summary>
         public void SetJobOpenings(Dictionary<int, bool> openings) {
-			
+			var player = GetComponent<Level.LevelManager>().PlayerManager.CurrentPlayer;
+			player.UnavailableJobIds.Clear();
+			foreach (var opening in openings)
+				if (!opening.Value)
+					player.UnavailableJobIds.Add(opening.Key);
         }
 	}
 }

@@ -43,6 +43,8 @@ namespace Level
 			player.TimePiece.ResetTime();
 			_levelManager.JobManager.SetJobOpenings(player);
 			_levelManager.PlayerManager.CheckApplianceSales(player);
+			// Online, the players waiting for their turn get the emoji row.
+			Network.EmojiCanvas.Instance.gameObject.SetActive(Game.GameManager.IsOnline && !player.IsMe && Settings.CurrentSettings.Instance.EnabledOnlineEmojis);
 			if (!HasWinner())
 			{
 				_levelManager.ActivityManager.PushActivity(player, ActivityType.Random);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Network
 {
     /// <summary>
@@ -50,5 +52,12 @@ namespace Network
         /// Static rather than const, so its value can be changed at runtime.
         /// </summary>
         public static byte RealtimeClockPosition = 38;
+        /// <summary>
+        /// The key of each stock's price series, by the stock's item id.
+        /// </summary>
+        public static readonly Dictionary<int, byte> Stocks = new Dictionary<int, byte>
+        {
+            { 50, Bonds }, { 51, Bytecoin }, { 52, Gold }, { 53, PorkButts }, { 54, Silver }, { 55, Stock }
+        };
     }
 }

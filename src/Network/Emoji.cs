@@ -11,6 +11,11 @@ namespace Network
     {
         [HideInInspector] public Button Button;
         [HideInInspector] public RectTransform RectTransform;
+        public Types.EmojiType Type;
+        /// <summary>
+        /// Which of the mood's texts the emoji says.
+        /// </summary>
+        public int TextNumber;
         private bool _hovering;
 
         private void Awake()

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using Events;
+using Players;
+using Types;
 using UnityEngine;
 
 namespace Network
@@ -50,9 +53,23 @@ namespace Network
             SetCurrentSelected(Emojis[(index <= 0 ? Emojis.Count : index) - 1]);
         }
 
+        /// <summary>
+        /// Plays the press and sends the emoji to the other players.
+        /// </summary>
         public void ClickCurrentButton()
         {
-            if (_current != null) _current.Click();
+            if (_current == null) return;
+            _current.Click();
+            EventManager.Instance.ActionReceiver.PlayerUsingEmoji((int) _current.Type, _current.TextNumber);
+        }
+
+        /// <summary>
+        /// Another player's emoji: their avatar shows its mood and their talk bubble its text.
+        /// </summary>
+        public void ShowEmoji(PlayerManager players, Player player, EmojiType type, int textNumber)
+        {
+            players.TriggerPlayerEmotion(player, type == EmojiType.Positive ? EmotionType.Happy : type == EmojiType.Negative ? EmotionType.Sad : EmotionType.Confused);
+            players.TriggerPlayerTalkBubble(player, "k_emoji_" + type.ToString().ToLower() + "_" + textNumber);
         }
 
         /// <summary>

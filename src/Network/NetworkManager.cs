@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Game;
+using Items;
 using Level;
 using Network.Menus;
 using Network.NetworkData;
@@ -61,6 +63,10 @@ namespace Network
 		/// Other players' in-game actions, in arrival order, waiting to be replayed.
 		/// </summary>
 		private readonly NetworkActionQueue _actionQueue = new NetworkActionQueue();
+		/// <summary>
+		/// The steps the sync handler queues to catch up; they run before the packets still waiting.
+		/// </summary>
+		private readonly NetworkActionQueue _catchUp = new NetworkActionQueue();
 		private readonly List<QuaderiaData> _earlyHandshakes = new List<QuaderiaData>();
 		private NetworkSyncHandler _syncHandler;
 		private bool _replaying;
@@ -69,7 +75,7 @@ namespace Network
 		{
 			Instance = this;
 			Game = GetComponentInParent<GameManager>();
-			_syncHandler = new NetworkSyncHandler(this, _actionQueue);
+			_syncHandler = new NetworkSyncHandler(this, _catchUp);
 		}
 
 		private void Update()
@@ -200,6 +206,15 @@ namespace Network
 				case OpCode.RealtimeClockInfo:
 					if (LevelManager != null) LevelManager.MapManager.ClockManager.SetRealtimeClockOnline(packet.GetFloat(DataIndex.RealtimeClockPosition));
 					break;
+				case OpCode.ShowInfo:
+					if (LevelManager != null) LevelManager.PlayerManager.ShowInformationWindow();
+					break;
+				case OpCode.HideInfo:
+					if (LevelManager != null) LevelManager.PlayerManager.HideInformationWindow();
+					break;
+				case OpCode.EmojiClicked:
+					if (LevelManager != null) EmojiCanvas.Instance.ShowEmoji(LevelManager.PlayerManager, Game.PlayerShepherd.GetPlayer(packet.Sender), (EmojiType) packet.GetInt(DataIndex.Type), packet.GetInt(DataIndex.Number));
+					break;
 				default:
 					_actionQueue.Add(packet);
 					break;
@@ -221,9 +236,10 @@ namespace Network
 		/// </summary>
 		private void ReplayQueued()
 		{
-			while (LevelManager != null && !_replaying && _actionQueue.HasActions())
+			var queue = _catchUp.HasActions() ? _catchUp : _actionQueue;
+			if (LevelManager != null && !_replaying && queue.HasActions())
 			{
-				var packet = _actionQueue.GetNext();
+				var packet = queue.GetNext();
 				_replaying = true;
 				if (!_syncHandler.CheckPacketWeek(packet) && packet.Week < LevelManager.WeekManager.WeekCount)
 					FinishedAction();
@@ -243,9 +259,14 @@ namespace Network
 				return false;
 			if (LevelManager.ActivityManager.CardsAreVisible) return true;
 			if (code == OpCode.MoveToBuilding || code == OpCode.OpenBuilding) return open != null;
-			var building = code == OpCode.BankDeposit || code == OpCode.BankWithdraw || code == OpCode.ApplyForLoan || code == OpCode.PayLoan || code == OpCode.PayRent
-				? BuildingType.Bank
-				: (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) (open != null ? open.Type : BuildingType.None));
+			var building = code switch
+			{
+				OpCode.BankDeposit or OpCode.BankWithdraw or OpCode.ApplyForLoan or OpCode.PayLoan or OpCode.PayRent => BuildingType.Bank,
+				OpCode.BuyInvestment => BuildingType.Investments,
+				OpCode.ApplyForJob => BuildingType.GovernmentOffice,
+				OpCode.EducationApplication or OpCode.EnrollmentWindow or OpCode.Study => BuildingType.University,
+				_ => (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) (open != null ? open.Type : BuildingType.None))
+			};
 			return open == null || open.Type != building;
 		}
 
@@ -275,7 +296,7 @@ namespace Network
 					FinishedAction();
 					break;
 				case OpCode.ChangeTab:
-					buildings.CurrentOpenBuildingMenu.SwitchBuildingOnline((BuildingType) packet.GetInt(DataIndex.TargetBuilding));
+					buildings.CurrentOpenBuildingMenu.SwitchBuildingOnline((BuildingType) packet.GetInt(DataIndex.Index));
 					FinishedAction();
 					break;
 				case OpCode.BankDeposit:
@@ -302,12 +323,49 @@ namespace Network
 				case OpCode.Petting:
 					buildings.PlayerHousingMenu.PetOnline(successful, timeCost, eventType);
 					break;
+				case OpCode.ApplyForJob:
+					buildings.GovernmentMenu.AppliedForJobOnline(LevelManager.JobManager.GetJob(packet.GetInt(DataIndex.JobId)), timeCost, successful, eventType);
+					break;
+				case OpCode.BuyItem:
+					BuyItem(packet, player, timeCost, cash, successful, eventType);
+					break;
+				case OpCode.EnrollmentWindow:
+					buildings.Oni.ShowEnrollmentMenuOnline((EducationType) packet.GetInt(DataIndex.Education), cash);
+					break;
+				case OpCode.EducationApplication:
+					if (packet.GetBool(DataIndex.Cancelled)) buildings.Oni.HideEnrollmentMenu();
+					else buildings.Oni.EnrollOnline(LevelManager.EducationManager.GetEducationForType((EducationType) packet.GetInt(DataIndex.Education)), cash, timeCost, successful, eventType);
+					FinishedAction();
+					break;
+				case OpCode.Study:
+					buildings.Oni.EducateOnline((EducationType) packet.GetInt(DataIndex.Education), timeCost, successful, eventType);
+					break;
+				case OpCode.BuyInvestment:
+					buildings.InvestmentsMenu.BuyingInvestmentOnline(LevelManager.InvestmentManager.GetInvestmentById(packet.GetInt(DataIndex.ItemId)), cash, successful, eventType);
+					break;
+				case OpCode.RentApartment:
+					buildings.RentableApartmentMenu.RentOnline((BuildingType) packet.GetInt(DataIndex.TargetBuilding), cash, timeCost, successful, eventType);
+					break;
+				case OpCode.ShowNextCard:
+					// The next card may slide only once this one has.
+					LevelManager.ActivityManager.ShowNextCard();
+					StartCoroutine(FinishActionAfter(0.4f));
+					break;
 				case OpCode.PlayerSyncInfo:
 				{
 					// The sender's turn is over: its state and its part of the week carry over.
 					var weekData = (PlayerWeekData) packet.Get(DataIndex.WeekData);
 					player.Wallet.SetFunds(weekData.Cash);
 					player.BankDeposit = weekData.BankDeposit;
+					player.Health.SetScore(weekData.Health);
+					player.Happiness.SetScore(weekData.Happiness);
+					foreach (var mission in weekData.MissionData) player.Missions[mission.Id] = mission;
+					LevelManager.JobManager.SetJobOpenings(LevelManager.JobManager.GetJobs().ToDictionary(job => job.Id, job => !weekData.UnavailableJobIds.Contains(job.Id)));
+					// The host's sync also carries the match's missions and stock prices.
+					if (packet.GetInt(DataIndex.Mission1, -1) >= 0 && LevelManager.MissionManager.CurrentMissions.Count == 0)
+						LevelManager.MissionManager.OnlineAssignMissions(new[] { DataIndex.Mission1, DataIndex.Mission2, DataIndex.Mission3 }.Select(key => packet.GetInt(key, -1)).Where(id => id >= 0).ToList());
+					if (packet.Get(DataIndex.Stock) != null)
+						LevelManager.InvestmentManager.LoadInvestmentData(DataIndex.Stocks.ToDictionary(stock => stock.Key, stock => packet.GetInt(stock.Value)));
 					if (weekData.HexData != null) LevelManager.InteractionManager.SetWeekData(packet.Sender, weekData.HexData);
 					if (packet.GetInt(DataIndex.CrimeDuration) > 0) LevelManager.CrimeManager.SetCrimeOnline(packet.GetInt(DataIndex.CrimeDuration));
 					LevelManager.PlayerManager.SetNextPlayer();
@@ -327,6 +385,56 @@ namespace Network
 					FinishedAction();
 					break;
 			}
+		}
+
+		/// <summary>
+		/// Every kind of purchase travels as BuyItem; the item's kind picks the shop that replays it.
+		/// </summary>
+		private void BuyItem(QuaderiaData packet, Players.Player player, int timeCost, int cash, bool successful, GameEventType eventType)
+		{
+			var buildings = LevelManager.BuildingManager;
+			var item = LevelManager.ItemManager.ItemStorage.GetItem(packet.GetInt(DataIndex.ItemId));
+			var happiness = packet.GetInt(DataIndex.HappinessEffect);
+			var health = packet.GetInt(DataIndex.HealthEffect);
+			switch (item)
+			{
+				case HexItem hex:
+					buildings.HexMenu.BuyHexOnline(hex, player.Id, timeCost, cash, happiness, health, successful, eventType, packet.GetInt(DataIndex.AffectedBuilding));
+					break;
+				case GymItem gym:
+					buildings.GymMenu.GymActionOnline(gym, timeCost, cash, happiness, health, successful, eventType);
+					break;
+				case CultureItem culture:
+					buildings.CultureMenu.BuyingCultureOnline(culture, timeCost, cash, happiness, health, successful, eventType);
+					break;
+				case FoodItem food:
+					buildings.FastFoodMenu.BuyingItemOnline(food, timeCost, cash, happiness, health, successful, eventType);
+					break;
+				case ClothesItem clothes:
+					buildings.ClothingMenu.BuyingClothesOnline(clothes, timeCost, cash, successful, eventType);
+					break;
+				case PetItem pet:
+					buildings.ClothingMenu.BuyingPetOnline(pet, timeCost, cash, successful, eventType);
+					break;
+				case ApartmentItem furniture when item.Source == BuildingType.Clothing:
+					buildings.ClothingMenu.BuyingApplianceOnline(furniture, cash, happiness, health, timeCost, successful, eventType);
+					break;
+				case ApartmentItem appliance:
+					if (successful) Events.EventManager.Instance.PlayerBuyingAppliance(appliance, cash, timeCost);
+					FinishedAction();
+					break;
+				default:
+					if (item.Source == BuildingType.Market) buildings.MarketMenu.MarketActionOnline(item, timeCost, cash, successful, eventType);
+					else if (item.Source == BuildingType.TechStartup) buildings.TechStartupMenu.BuyingItemOnline(item.Id, timeCost, cash, successful, eventType);
+					else buildings.ClothingMenu.BuyingPetFoodOnline(item, timeCost, cash, successful, eventType);
+					break;
+			}
+		}
+
+		private IEnumerator FinishActionAfter(float seconds)
+		{
+			yield return new WaitForSeconds(seconds);
+			FinishedAction();
 		}
 
 		#endregion
@@ -419,6 +527,7 @@ namespace Network
 		public void ResetData()
 		{
 			_actionQueue.Reset();
+			_catchUp.Reset();
 			_replaying = false;
 		}
 
