@@ -82,8 +82,11 @@ namespace Tests
 			Assert.False(room.IsOpen);
 		}
 
-		[Fact]
-		public void JoinedByInviteCode_TheHostsMoveAndBankDepositReplayOnItsPlayer_ItsEndOfTurnSyncCarriesOverAndPassesTheTurn()
+		/// <summary>
+		/// Joins by its invite code the two-player Competitive match the peer "steam7" hosts; it starts, the level
+		/// loads and the comic is dismissed: the host's turn is on.
+		/// </summary>
+		private (OnlinePeer peer, LevelManager level, Players.Player host) JoinHostsMatch()
 		{
 			Start(true);
 			var peer = new GameObject("Host").AddComponent<OnlinePeer>();
@@ -91,7 +94,7 @@ namespace Tests
 			peer.Player = PhotonStandIn.PeerHostsRoom("QRST", new RoomOptions
 			{
 				MaxPlayers = 2,
-				CustomRoomProperties = new Hashtable { { "mode", GameMode.Peaceful }, { "length", DifficultyType.Short }, { "branch", OnlineType.Live }, { "host", "Host" }, { "version", 11100 }, { "turn_limit", TimeLimitType.NoLimit } }
+				CustomRoomProperties = new Hashtable { { "mode", GameMode.Competitive }, { "length", DifficultyType.Short }, { "branch", OnlineType.Live }, { "host", "Host" }, { "version", 11100 }, { "turn_limit", TimeLimitType.NoLimit } }
 			}, "steam7", "Host");
 			Assert.True(OnScreen.Do("OnlineGame"));
 			Assert.True(OnScreen.Do("InviteCode = qrst"));
@@ -113,8 +116,25 @@ namespace Tests
 			Assert.Single(peer.ReceivedOf(OpCode.IsReady));
 			var host = level.PlayerManager.CurrentPlayer;
 			Assert.Equal("steam7", host.Id);
+			var match = Packet((DataIndex.Mission1, 1), (DataIndex.Mission2, 2), (DataIndex.Mission3, 3));
+			foreach (var stock in DataIndex.Stocks) match.Set(stock.Value, 1);
+			peer.Send(OpCode.HostIsReady, match);
 			Assert.True(OnScreen.Do("MenuSelect"));
 			OnScreen.WaitFor("MenuSelect");
+			return (peer, level, host);
+		}
+
+		/// <summary>Steps frames until the condition holds (at most 20 seconds of them).</summary>
+		private static bool Until(Func<bool> condition)
+		{
+			for (var frame = 0; frame < 1200 && !condition(); frame++) OnScreen.Step();
+			return condition();
+		}
+
+		[Fact]
+		public void JoinedByInviteCode_TheHostsMatchDataArrives_ItsMoveAndBankDepositReplayOnItsPlayer_ItsEndOfTurnSyncCarriesOverInFullAndPassesTheTurn()
+		{
+			var (peer, level, host) = JoinHostsMatch();
 
 			var start = host.CurrentLocation;
 			peer.Send(OpCode.MoveToBuilding, Packet((DataIndex.OriginBuilding, (int)start), (DataIndex.TargetBuilding, (int)BuildingType.Bank), (DataIndex.TimeCost, 10)));
@@ -128,12 +148,62 @@ namespace Tests
 			Assert.Equal((100, funds - 100), (host.BankDeposit, host.Wallet.Funds));
 			Assert.Same(level.BuildingManager.BankMenu, level.BuildingManager.CurrentOpenBuildingMenu);
 
-			var week = new Network.NetworkData.PlayerWeekData(host) { Cash = 777, BankDeposit = 50 };
+			Assert.Equal(new[] { 1, 2, 3 }, level.MissionManager.CurrentMissions.Select(m => m.Id));
+			Assert.Equal(96, level.InvestmentManager.GetInvestmentPrice(50, 1));
+			var mission = ByteSerializor.ByteArrayToObject<Missions.PlayerMission>(ByteSerializor.ObjectToByteArray(host.Missions[3]));
+			mission.Value = 9;
+			var week = new Network.NetworkData.PlayerWeekData(host) { Cash = 777, BankDeposit = 50, Health = 33, Happiness = 44, UnavailableJobIds = new List<int> { 1 }, MissionData = new List<Missions.PlayerMission> { mission } };
 			peer.Send(OpCode.PlayerSyncInfo, Packet((DataIndex.WeekData, week)));
 			for (var frame = 0; frame < 120 && level.PlayerManager.CurrentPlayer == host; frame++) OnScreen.Step();
-			Assert.Equal(777, host.Wallet.Funds);
+			Assert.Equal((777, 33, 44, 9), (host.Wallet.Funds, host.Health.Score, host.Happiness.Score, host.Missions[3].Value));
+			Assert.Equal(new[] { 1 }, host.UnavailableJobIds);
 			Assert.InRange(host.BankDeposit, 50, 55);
 			Assert.True(level.PlayerManager.CurrentPlayer.IsMe);
+		}
+
+		[Fact]
+		public void TheHostsHandInfoWindowJobPurchasesStudiesInvestmentAndRentReplay_CatchUpStepsRunBeforeTheWaitingMove()
+		{
+			var (peer, level, host) = JoinHostsMatch();
+			for (var card = 0; card <= host.WeekendStack.Count; card++) peer.Send(OpCode.ShowNextCard);
+			Assert.True(Until(() => !level.ActivityManager.CardsAreVisible));
+			peer.Send(OpCode.ShowInfo);
+			Assert.True(Until(() => level.PlayerManager.InformationWindow.gameObject.activeSelf));
+			OnScreen.Step(1);
+			peer.Send(OpCode.HideInfo);
+			Assert.True(Until(() => !level.PlayerManager.InformationWindow.gameObject.activeSelf));
+
+			host.Wallet.SetFunds(5000);
+			void Buy(int id, BuildingType shop, int price, int timeCost = 5) =>
+				peer.Send(OpCode.BuyItem, Packet((DataIndex.ItemId, id), (DataIndex.CashCost, price), (DataIndex.TargetBuilding, (int)shop), (DataIndex.TimeCost, timeCost), (DataIndex.Success, 0)));
+			Buy(1, BuildingType.FastFood, 12);
+			Buy(46, BuildingType.Gym, 40);
+			Buy(40, BuildingType.Culture, 60);
+			Buy(62, BuildingType.Clothing, 400);
+			Buy(78, BuildingType.Clothing, 150);
+			Buy(22, BuildingType.Clothing, 40);
+			Buy(94, BuildingType.Clothing, 20);
+			Buy(5, BuildingType.Appliances, 600);
+			Buy(56, BuildingType.Market, 30);
+			Buy(59, BuildingType.Market, 10);
+			Buy(96, BuildingType.TechStartup, 100);
+			Buy(74, BuildingType.Hex, 75);
+			peer.Send(OpCode.ApplyForJob, Packet((DataIndex.JobId, 1), (DataIndex.Success, 0), (DataIndex.TimeCost, 5)));
+			peer.Send(OpCode.EnrollmentWindow, Packet((DataIndex.Education, (int)EducationType.JuniorCollege), (DataIndex.CashCost, 50)));
+			peer.Send(OpCode.EducationApplication, Packet((DataIndex.Education, (int)EducationType.JuniorCollege), (DataIndex.TimeCost, 5), (DataIndex.CashCost, 50), (DataIndex.Success, 0), (DataIndex.Cancelled, 0)));
+			peer.Send(OpCode.Study, Packet((DataIndex.Education, (int)EducationType.JuniorCollege), (DataIndex.Success, 0), (DataIndex.TimeCost, 5)));
+			peer.Send(OpCode.BuyInvestment, Packet((DataIndex.ItemId, 50), (DataIndex.CashCost, 96), (DataIndex.Success, 0)));
+			peer.Send(OpCode.RentApartment, Packet((DataIndex.CashCost, 600), (DataIndex.TargetBuilding, (int)BuildingType.FancyHousing), (DataIndex.Success, 0), (DataIndex.TimeCost, 5)));
+			peer.Send(OpCode.MoveToBuilding, Packet((DataIndex.OriginBuilding, (int)BuildingType.RentableApartment), (DataIndex.TargetBuilding, (int)BuildingType.Bank), (DataIndex.TimeCost, 5)));
+
+			Assert.True(Until(() => host.CurrentLocation == BuildingType.Bank && host.CurrentApartment.BuildingType == BuildingType.FancyHousing));
+			for (var frame = 0; frame < 300; frame++) OnScreen.Step();
+			Assert.Equal(BuildingType.Bank, host.CurrentLocation);
+			Assert.Equal(5000 - 12 - 40 - 60 - 400 - 150 - 40 - 20 - 600 - 30 - 10 - 100 - 75 - 50 - 96 - 600, host.Wallet.Funds);
+			Assert.Equal((ClothesType.Tier4, 1, TransportationType.Bus, 1, 1), (host.Clothes.Current, host.LotteryTickets, host.Inventory.CurrentTransport, host.HexBoughtCount, host.CurrentJob.Id));
+			Assert.Equal((40, true, 1), (host.CurrentCulture.Id, host.PlayerInvestments.HasInvestment(50), host.Educations.GetProgress(EducationType.JuniorCollege)));
+			Assert.Contains(host.Appliances.GetAll(), item => item.Id == 5);
+			Assert.Contains(host.Appliances.GetAll(), item => item.Id == 22);
 		}
 
 		private static QuaderiaData Packet(params (byte key, object value)[] values)

@@ -246,7 +246,7 @@ namespace Level {
         /// <summary>
         /// Sends the weekly sync. The week data is always included. The crime duration is added
         /// only when this client is host and a crime starts next week, so receivers have to treat
-        /// that key as optional. The host's also carries the match's missions and stock price series. Unlike the other senders, this method never returns the data
+        /// that key as optional. Unlike the other senders, this method never returns the data
         /// object to the pool.
         /// </summary>
         public void PlayerSendData (PlayerWeekData playerWeekData) {
@@ -256,11 +256,6 @@ namespace Level {
             // when their own CrimeManager reports a crime starting.
             if (NetworkManager.IsHost && _levelManager.CrimeManager.StartsNextWeek) {
                 data.Set (DataIndex.CrimeDuration, _levelManager.CrimeManager.Duration);
-            }
-            if (NetworkManager.IsHost) {
-                var missions = _levelManager.MissionManager.CurrentMissions;
-                for (var i = 0; i < missions.Count; i++) data.Set ((byte) (DataIndex.Mission1 + i), missions[i].Id);
-                foreach (var stock in DataIndex.Stocks) data.Set (stock.Value, _levelManager.InvestmentManager.InvestmentSource[stock.Key]);
             }
             NetworkManager.SendData (OpCode.PlayerSyncInfo, data);
         }

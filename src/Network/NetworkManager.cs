@@ -361,11 +361,6 @@ namespace Network
 					player.Happiness.SetScore(weekData.Happiness);
 					foreach (var mission in weekData.MissionData) player.Missions[mission.Id] = mission;
 					LevelManager.JobManager.SetJobOpenings(LevelManager.JobManager.GetJobs().ToDictionary(job => job.Id, job => !weekData.UnavailableJobIds.Contains(job.Id)));
-					// The host's sync also carries the match's missions and stock prices.
-					if (packet.GetInt(DataIndex.Mission1, -1) >= 0 && LevelManager.MissionManager.CurrentMissions.Count == 0)
-						LevelManager.MissionManager.OnlineAssignMissions(new[] { DataIndex.Mission1, DataIndex.Mission2, DataIndex.Mission3 }.Select(key => packet.GetInt(key, -1)).Where(id => id >= 0).ToList());
-					if (packet.Get(DataIndex.Stock) != null)
-						LevelManager.InvestmentManager.LoadInvestmentData(DataIndex.Stocks.ToDictionary(stock => stock.Key, stock => packet.GetInt(stock.Value)));
 					if (weekData.HexData != null) LevelManager.InteractionManager.SetWeekData(packet.Sender, weekData.HexData);
 					if (packet.GetInt(DataIndex.CrimeDuration) > 0) LevelManager.CrimeManager.SetCrimeOnline(packet.GetInt(DataIndex.CrimeDuration));
 					LevelManager.PlayerManager.SetNextPlayer();
@@ -374,11 +369,22 @@ namespace Network
 				}
 				case OpCode.IsReady:
 					LevelManager.PlayerManager.MarkPlayerReady(packet.Sender);
-					if (IsHost && LevelManager.PlayerManager.CheckIfReadyForMultiplayerGame()) SendData(OpCode.HostIsReady);
+					if (IsHost && LevelManager.PlayerManager.CheckIfReadyForMultiplayerGame())
+					{
+						// Before any turn the clients get the missions and stock price series the host drew.
+						var match = DataPool.Get();
+						var missions = LevelManager.MissionManager.CurrentMissions;
+						for (var i = 0; i < missions.Count; i++) match.Set((byte) (DataIndex.Mission1 + i), missions[i].Id);
+						foreach (var stock in DataIndex.Stocks) match.Set(stock.Value, LevelManager.InvestmentManager.InvestmentSource[stock.Key]);
+						SendData(OpCode.HostIsReady, match);
+						DataPool.Release(match);
+					}
 					FinishedAction();
 					break;
 				case OpCode.HostIsReady:
 					foreach (var each in Game.PlayerShepherd.GetPlayers()) LevelManager.PlayerManager.MarkPlayerReady(each.Id);
+					LevelManager.MissionManager.OnlineAssignMissions(new[] { DataIndex.Mission1, DataIndex.Mission2, DataIndex.Mission3 }.Select(key => packet.GetInt(key, -1)).Where(id => id >= 0).ToList());
+					LevelManager.InvestmentManager.LoadInvestmentData(DataIndex.Stocks.ToDictionary(stock => stock.Key, stock => packet.GetInt(stock.Value)));
 					FinishedAction();
 					break;
 				default:
