@@ -84,7 +84,7 @@ namespace Tests
 
 		/// <summary>
 		/// Joins by its invite code the two-player Competitive match the peer "steam7" hosts; it starts, the level
-		/// loads and the comic is dismissed: the host's turn is on.
+		/// loads and the comic is clicked away: the host's turn is on.
 		/// </summary>
 		private (OnlinePeer peer, LevelManager level, Players.Player host) JoinHostsMatch()
 		{
@@ -119,8 +119,8 @@ namespace Tests
 			var match = Packet((DataIndex.Mission1, 1), (DataIndex.Mission2, 2), (DataIndex.Mission3, 3));
 			foreach (var stock in DataIndex.Stocks) match.Set(stock.Value, 1);
 			peer.Send(OpCode.HostIsReady, match);
-			Assert.True(OnScreen.Do("MenuSelect"));
-			OnScreen.WaitFor("MenuSelect");
+			Assert.True(OnScreen.Click("Comic"));
+			Assert.True(Game.LoadingScreenHider.Instance.IsHidden);
 			return (peer, level, host);
 		}
 
@@ -204,6 +204,21 @@ namespace Tests
 			Assert.Equal((40, true, 1), (host.CurrentCulture.Id, host.PlayerInvestments.HasInvestment(50), host.Educations.GetProgress(EducationType.JuniorCollege)));
 			Assert.Contains(host.Appliances.GetAll(), item => item.Id == 5);
 			Assert.Contains(host.Appliances.GetAll(), item => item.Id == 22);
+		}
+
+		[Fact]
+		public void TheEmojiRowShowsOnTheHostsTurnOnly_ItsDroppingOutMidMatchLeavesMeAloneWithAMessage()
+		{
+			var (peer, level, host) = JoinHostsMatch();
+			Assert.True(EmojiCanvas.Instance.gameObject.activeSelf);
+			peer.Send(OpCode.PlayerSyncInfo, Packet((DataIndex.WeekData, new Network.NetworkData.PlayerWeekData(host))));
+			Assert.True(Until(() => level.PlayerManager.CurrentPlayer.IsMe));
+			Assert.False(EmojiCanvas.Instance.gameObject.activeSelf);
+
+			PhotonStandIn.PeerLeavesRoom(peer.Player);
+			Assert.True(Until(() => level.Game.PlayerShepherd.GetPlayers().Count == 1));
+			Assert.Equal("k_mp_player_left", MessageQueue.Instance.MessageLabel.Term);
+			Assert.True(level.PlayerManager.CurrentPlayer.IsMe);
 		}
 
 		private static QuaderiaData Packet(params (byte key, object value)[] values)
