@@ -151,5 +151,24 @@ namespace Tests
 			Assert.Contains("[FpsDropdown = 30]", OnScreen.Describe());
 			Assert.Equal(30, Application.targetFrameRate);
 		}
+
+		[Fact]
+		public void FromTheInGameMenuChangesApply_CloseSavesAndReturnsToIt_TheIcelandicSkinRenamesCluckersAsItOpensAndWhileOpen()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
+			for (var i = 0; i < 3; i++) Assert.True(OnScreen.Do("MenuSelect"));
+			Play("Menu", "Settings", "MasterVolumeSlider = 0.5", "Gameplay", "SkinDropdown = k_ui_icelandic", "Close");
+			Assert.Equal((0.5f, GameSkin.Icelandic), (MasterAudio.MasterVolumeLevel, level.Game.GameSkin));
+			Assert.Contains("\"4\":0.5", Saved());
+			Assert.Contains("\"GameSkinKey\":3", Saved());
+			Assert.Contains("In Game Menu: [Continue] [Settings] [ExitToMainMenu] [ExitGame]", OnScreen.Describe());
+			Assert.False(level.Game.SettingsVisibility);
+
+			Play("Continue");
+			LooksTests.Enter(level, BuildingType.FastFood);
+			Assert.Contains("[cluckers_burger \"k_item_ss_soup $12\"]", OnScreen.Describe());
+			Play("Menu", "Settings", "Gameplay", "SkinDropdown = k_ui_default", "Close");
+			Assert.Contains("[cluckers_burger \"k_item_cluckers_burger $12\"]", OnScreen.Describe());
+		}
 	}
 }
