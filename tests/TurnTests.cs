@@ -23,7 +23,7 @@ namespace Tests
 		}
 
 		/// <summary>Runs until the current player's hand has been dealt, then reveals every card and puts the hand away.</summary>
-		private static void PlayHand(LevelManager level)
+		internal static void PlayHand(LevelManager level)
 		{
 			for (var frame = 0; frame < 600 && !level.ActivityManager.CardsAreVisible; frame++) StandIn.Step(1f / 60f);
 			while (level.ActivityManager.CardsAreVisible) Assert.True(OnScreen.Do("MenuSelect"));

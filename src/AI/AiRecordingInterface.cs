@@ -57,5 +57,19 @@ namespace AI {
 		[DisplayAsString]
 		[HideLabel]
 		public string Message = "...";
+
+		/// <summary>
+		/// Starts the recorder, or stops it and, with AutoSave, writes the recording.
+		/// </summary>
+		private void SetRecordingState() {
+			if (IsRecording) {
+				Recorder.StartRecording();
+				Message = "Recording";
+			}
+			else {
+				Recorder.StopRecording();
+				Message = AutoSave ? "Saved " + Recorder.Save() : "Stopped";
+			}
+		}
 	}
 }

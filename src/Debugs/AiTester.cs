@@ -104,6 +104,7 @@ namespace Debugs
             if (_nextRecordingIndex == Recordings.Count)
             {
                 Debug.Log($"All Recordings Finished! It took {Time.time - _startTime} sec");
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Path));
                 File.WriteAllLines(Path, _log);
                 SceneManager.LoadScene("Menu");
                 return;
@@ -147,6 +148,11 @@ namespace Debugs
             if (GameManager.LevelManager != null)
             {
                 Time.timeScale = Speed;
+                // The tester starts the CPU itself, on the recording it set in GameManager.AiGame.
+                var director = GameManager.LevelManager.AiDirector;
+                GameManager.LevelManager.IsTestingAi = true;
+                director.enabled = true;
+                director.LoadRecordingAndPlay(_player, GameManager.Difficulty);
             }
             
         }

@@ -1,13 +1,16 @@
+using AI;
 using Educations;
 using Items;
 using Jobs;
 using Network.NetworkData;
 using Types;
+using Types.Comparers;
 
 namespace Level
 {
     /// <summary>
-    /// Analytics sink for player actions. Every event coming from a CPU player is ignored.
+    /// Analytics sink for player actions. Every event coming from a CPU player is ignored. The
+    /// successful ones also reach AiRecorder.
     /// </summary>
     public class AnalyticsActionReceiver : IActionReceiver
     {
@@ -35,14 +38,24 @@ namespace Level
 
         IActionReceiver _actionReceiverImplementation;
 
+        private static void Record(ActionType actionType, int value, int blunder = 0)
+        {
+            if (blunder == 0 && AiRecorder.Instance != null)
+            {
+                AiRecorder.Instance.Record(actionType, value);
+            }
+        }
+
 
         public void PlayerAppliedForJob(Job job, int blunder)
         {
+            Record(ActionType.ApplyForJob, job.Id, blunder);
             if(_isCpu) return;
         }
 
         public void PlayerMoving(BuildingType origin, BuildingType target, int timeCost)
         {
+            Record(ActionType.Move, (int) target);
             if(_isCpu) return;
         }
 
@@ -53,11 +66,13 @@ namespace Level
 
         public void PlayerClosedBuilding(BuildingType building)
         {
+            Record(ActionType.Exit, (int) building);
 
         }
 
         public void PlayerBuyingItem(Item item, BuildingType building, int blunder)
         {
+            Record(ActionType.Buy, item.Id, blunder);
             if(_isCpu) return;
         }
 
@@ -92,11 +107,13 @@ namespace Level
 
         public void PlayerWorking(BuildingType building, int cash, int blunder)
         {
+            Record(ActionType.Work, (int) building, blunder);
             if(_isCpu) return;
         }
 
         public void PlayerRelaxing(BuildingType building, int blunder)
         {
+            Record(ActionType.Relax, (int) building, blunder);
             if(_isCpu) return;
 
 
@@ -109,17 +126,20 @@ namespace Level
 
         public void PlayerApplyingForEducation(Education education, int cost, int success, bool cancelled)
         {
+            if (!cancelled) Record(ActionType.Enroll, (int) education.Type, success);
 
         }
 
         public void PlayerStudying(Education education, int level, int blunder)
         {
+            Record(ActionType.Study, (int) education.Type, blunder);
             if(_isCpu) return;
 
         }
 
         public void PlayerRentedApartment(BuildingType buildingType, int cash, int blunder)
         {
+            Record(ActionType.Rent, (int) buildingType, blunder);
             if(_isCpu) return;
 
 
@@ -127,31 +147,37 @@ namespace Level
 
         public void PlayerPaidRent(int cash, int week, int blunder)
         {
+            Record(ActionType.PayRent, cash, blunder);
             if(_isCpu) return;
         }
 
         public void PlayerBankDeposit(int cash, int blunder)
         {
+            Record(ActionType.Deposit, cash, blunder);
             if(_isCpu) return;
         }
 
         public void PlayerBankWithdraw(int cash, int blunder)
         {
+            Record(ActionType.Withdraw, cash, blunder);
             if(_isCpu) return;
         }
 
         public void PlayerApplyingForLoan(int cash, int amountWithInterest, int blunder)
         {
+            Record(ActionType.TakeLoan, cash, blunder);
             if(_isCpu) return;
          }
 
         public void PlayerPayingLoan(int cash, int blunder)
         {
+            Record(ActionType.PayLoan, cash, blunder);
             if(_isCpu) return;
         }
 
         public void PlayerAddingInvestment(InvestmentItem investment, int cash, int blunder)
         {
+            Record(ActionType.BuyInvestment, investment.Id, blunder);
             if(_isCpu) return;
          }
 
@@ -203,11 +229,13 @@ namespace Level
         public void PlayerBuyingHexItem(HexItem item, int itemPrice, int itemHappinessPrice, int itemHealthPrice, int timeCost,
                                         BuildingType currentBuildingType, BuildingType closeBuildingType, int blunder)
         {
+            Record(ActionType.Buy, item.Id, blunder);
 
         }
 
         public void PlayerPetting(BuildingType buildingType, int blunder)
         {
+            Record(ActionType.Pet, (int) buildingType, blunder);
             if(_isCpu) return;
         }
 

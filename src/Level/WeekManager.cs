@@ -48,6 +48,8 @@ namespace Level
 				_levelManager.ActivityManager.PushActivity(player, ActivityType.Random);
 			}
 
+			_levelManager.AiDirector.RoundStart(player);
+			_levelManager.AiRecorder.RoundStart(player);
 			if (player.WeekendStack.Count == 0)
 			{
 				FinishedWeekendCards();
@@ -65,6 +67,8 @@ namespace Level
 		public void RoundEnded(Player player)
 		{
 			var players = _levelManager.PlayerManager;
+			_levelManager.AiRecorder.RoundEnded(player);
+			_levelManager.AiDirector.RoundEnded(player);
 			player.Stress.RoundEnded();
 			players.CheckForRent(player);
 			players.CheckForWork(player);
