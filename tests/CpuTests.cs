@@ -2,12 +2,15 @@ using System;
 using System.IO;
 using System.Linq;
 using AI;
+using Debugs;
 using Events;
 using Example;
+using Game;
 using Level;
 using Types;
 using Types.Comparers;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Utils;
 using Xunit;
 
@@ -114,6 +117,26 @@ namespace Tests
 			Assert.Equal(recording.Rounds.Count, level.WeekManager.WeekCount);
 			Assert.True(level.WeekManager.HasWinner());
 			Assert.Same(cpu, level.CheckForWinner(level.Game.PlayerShepherd.GetPlayers()));
+		}
+
+		[Fact]
+		public void AiTesterReplaysEveryShippedRecordingToItsVictory_ItsLogListsEachAsFinished()
+		{
+			const string log = "./Assets/Resources/CPU Brains/Recording-Log.txt";
+			if (Directory.Exists("./Assets")) Directory.Delete("./Assets", true);
+			StandIn.Reset(_dataPath);
+			Scenes.Hook();
+			SceneManager.LoadScene("Menu");
+			OnScreen.Step();
+			var tester = new GameObject("AiTester").AddComponent<AiTester>();
+			tester.GameManager = GameObject.FindGameObjectWithTag("Game").GetComponent<GameManager>();
+			OnScreen.Step();
+
+			tester.StartAllPlaybacks();
+			for (var frame = 0; frame < 20000 && !File.Exists(log); frame++) StandIn.Step(1f / 60f);
+			var names = new[] { "Short", "Medium", "Long", "Marathon" }.SelectMany(l => Resources.LoadAll<TextAsset>("CPU Brains/" + l)).Select(r => r.name);
+			Assert.Equal(names.Select(name => name + " Finished!"), File.ReadAllLines(log).Select(line => line.Split(" (")[0]));
+			Assert.Equal(DifficultyType.Marathon, GameManager.Difficulty);
 		}
 	}
 }
