@@ -123,10 +123,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AMatchAgainstTheCpuWithoutARecordingComesBackWithTheCpu()
+		public void AMatchAgainstTheCpuComesBackWithTheCpuPlayingTheSavedRecording()
 		{
 			var level = LevelTests.NewGame(_dataPath, "LocalGame", "1 Player", "Avatar2", "No Limit", "10 Weeks", "Yes");
-			Assert.Null(level.AiDirector.AiPath);
+			var path = level.AiDirector.AiPath;
+			Assert.StartsWith("CPU Brains/Short/", path);
 			PlayHand(level);
 			Assert.True(OnScreen.Do("key U"));
 			OnScreen.Step();
@@ -135,6 +136,7 @@ namespace Tests
 
 			Assert.True(level.Game.IsAiGame);
 			Assert.True(level.AiDirector.enabled);
+			Assert.Equal(path, level.AiDirector.AiPath);
 		}
 
 		[Fact]
