@@ -24,9 +24,9 @@ namespace Tests
 
 		/// <summary>
 		/// Plays a one-player game of the length for some weeks while AiRecorder records it, and
-		/// returns the saved file. Each week the player turns the hand, then (as the buildings'
-		/// buttons call EventManager) applies for the cook's job in the first week, works, eats,
-		/// relaxes, studies and deposits 20; in the last week the player is handed the length's
+		/// returns the saved file. Each week the player turns the hand, walks into the burger bar,
+		/// (as the buildings' buttons call EventManager) applies for the cook's job in the first
+		/// week, works, eats, relaxes, studies and deposits 20, and leaves; in the last week the player is handed the length's
 		/// targets, so the week ends in victory.
 		/// </summary>
 		public static string RecordGame(string dataPath, string folder, string length, int weeks)
@@ -40,6 +40,8 @@ namespace Tests
 			for (var week = 0; week < weeks; week++)
 			{
 				TurnTests.PlayHand(level);
+				events.PlayerMoving(BuildingType.FastFood);
+				for (var frame = 0; frame < 600 && level.BuildingManager.CurrentOpenBuildingMenu == null; frame++) StandIn.Step(1f / 60f);
 				if (week == 0) events.PlayerApplyingForJob(level.JobManager.GetJob(1));
 				events.PlayerPerformingWork(player.CurrentJob.Location);
 				events.PlayerBuyingFoodItem(level.ItemManager.FastFoodItems[0]);
@@ -54,6 +56,7 @@ namespace Tests
 					player.Wallet.AddFunds(targets.Wealth);
 					player.Educations.GetDegrees().First().Progress += targets.Education;
 				}
+				Assert.True(OnScreen.Click("Exit"));
 				events.PlayerIsOutOfTime();
 				for (var frame = 0; frame < 120 && level.WeekManager.WeekCount == week; frame++) StandIn.Step(1f / 60f);
 			}
@@ -77,9 +80,9 @@ namespace Tests
 			Assert.Equal(level.InvestmentManager.InvestmentSource.Keys, game.InvestmentKeys);
 			Assert.Equal(level.InvestmentManager.InvestmentSource.Values, game.InvestmentValues);
 			var last = game.Rounds[1];
-			Assert.Equal(new[] { ActionType.Work, ActionType.Buy, ActionType.Relax, ActionType.Study, ActionType.Deposit },
+			Assert.Equal(new[] { ActionType.Move, ActionType.Work, ActionType.Buy, ActionType.Relax, ActionType.Study, ActionType.Deposit, ActionType.Exit },
 				last.RoundActions.Select(a => a.ActionType));
-			Assert.Equal(20, last.RoundActions.Last().Value);
+			Assert.Equal((int)BuildingType.FastFood, last.RoundActions.Last().Value);
 			Assert.Equal((player.Health.Score, player.Happiness.Score), (last.HealthScore, last.HappinessScore));
 			Assert.True(last.WealthScore >= 5000 && last.EducationScore >= 50);
 			Assert.NotEmpty(game.Rounds[0].WeekActivities);

@@ -122,7 +122,8 @@ namespace AI
 
 		/// <summary>
 		/// The CPU's round starts with the recorded week's hand, job openings, sales and loan offer
-		/// (a victory hand stays). Without a recorded week it has no actions and ends at once.
+		/// (a victory hand stays, with no round to play). Without a recorded week it has no actions and
+		/// ends at once.
 		/// </summary>
 		public void RoundStart(Player player)
 		{
@@ -132,7 +133,7 @@ namespace AI
 			}
 
 			var round = _round = GetRound(_levelManager.WeekManager.WeekCount);
-			_actions = round == null ? new List<AiAction>() : round.RoundActions ?? new List<AiAction>();
+			_actions = _levelManager.WeekManager.HasWinner() ? null : round?.RoundActions ?? new List<AiAction>();
 			_nextAction = 0;
 			_walking = false;
 			LastActionTime = Time.time;
@@ -197,13 +198,15 @@ namespace AI
 			}
 
 			LastActionTime = Time.time;
-			if (_nextAction < _actions.Count)
+			var last = _nextAction == _actions.Count - 1 && _actions[_nextAction].ActionType == ActionType.Exit;
+			if (_nextAction < _actions.Count && !last)
 			{
 				PlayAction(_actions[_nextAction++]);
 				return;
 			}
 
-			// Out of actions: the clock is emptied, and an open building ends the round as it closes.
+			// Out of actions (a last exit included): the clock is emptied, and an open building ends
+			// the round as it closes.
 			_actions = null;
 			if (building != null)
 			{
