@@ -110,6 +110,7 @@ namespace Example
 			Child(canvas, "EmojiCanvas").AddComponent<EmojiCanvas>();
 			BuildBuildings(level, canvas);
 			BuildEndScreen(canvas, manager);
+			BuildInput(manager, level, canvas, inputModule);
 
 			var comic = Child(canvas, "Comic");
 			Child(comic, "Comic Image").AddComponent<Image>();
