@@ -73,6 +73,7 @@ namespace Example
 		{
 			if (Time.frameCount == _shownFrame || Time.frameCount == _releasedFrame) return false;
 			if (line.StartsWith("point ", StringComparison.OrdinalIgnoreCase)) return Pointable(line.Substring(6).Trim()) != null;
+			if (OnlinePeer.Handles(line)) return OnlinePeer.Ready();
 			if (IsKnownCommand(line))
 				return _movedFrame != Time.frameCount && (_buttonsChanged && Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
 			if (line.Contains('=')) return FindSettable(line.Split('=')[0].Trim()) != null;
@@ -83,6 +84,7 @@ namespace Example
 		/// or points at the named object ("point name").</summary>
 		public static bool Act(string line)
 		{
+			if (OnlinePeer.Handles(line)) return OnlinePeer.Act();
 			var key = line.ToLowerInvariant();
 			if (Steps.TryGetValue(key, out var step))
 			{
