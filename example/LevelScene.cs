@@ -111,6 +111,7 @@ namespace Example
 			BuildBuildings(level, canvas);
 			BuildEndScreen(canvas, manager);
 			BuildInput(manager, level, canvas, inputModule);
+			BuildCreatures(level, canvas);
 
 			var comic = Child(canvas, "Comic");
 			Child(comic, "Comic Image").AddComponent<Image>();

@@ -42,7 +42,9 @@ namespace Example
 			var mouse = level.GetComponent<MouseController>();
 			Fields.Set(mouse, "_avatarWidgetRaycaster", raycaster);
 			Fields.Set(mouse, "_buildingMenuRaycaster", raycaster);
-			level.AddComponent<CheatManager>();
+			var jobs = (Data.JobStorage)typeof(Jobs.JobManager).GetField("_jobStorage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.GetValue(level.GetComponent<Jobs.JobManager>());
+			Fields.Set(level.AddComponent<CheatManager>(), "_job", System.Linq.Enumerable.Last(System.Linq.Enumerable.OrderBy(jobs.Jobs, j => j.Salary)));
 
 			var menuButton = Child(canvas, "Menu");
 			menuButton.AddComponent<Image>();

@@ -261,5 +261,28 @@ namespace Tests
 			Assert.True(contents[2].activeSelf);
 			Assert.False(contents[0].activeSelf);
 		}
+
+		[Fact]
+		public void TheMouseExplodesAPointedPeepAndZombieAndWakesTheTrex()
+		{
+			var level = Board();
+			Spine.AnimationState Clicked(string name)
+			{
+				Assert.True(OnScreen.Do("point " + name));
+				OnScreen.Step();
+				Assert.True(OnScreen.Do("click"));
+				OnScreen.Step();
+				return GameObject.Find(name).GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState;
+			}
+			Assert.Equal("Explode", Clicked("Peep 1 Character").GetCurrent(0).Animation.Name);
+			Assert.Equal("Action", Clicked("Trex").GetCurrent(0).Animation.Name);
+			Assert.Equal(BuildingType.CheapHousing, level.PlayerManager.CurrentPlayer.CurrentLocation);
+
+			level.InteractionManager.ShowZombies(true);
+			Assert.Equal("Explode", Clicked("Zombie 2").GetCurrent(0).Animation.Name);
+			Run(11f);
+			Assert.Null(GameObject.Find("Zombie 2"));
+			Assert.True(GameObject.Find("Zombie 1").activeSelf);
+		}
 	}
 }
