@@ -284,5 +284,72 @@ namespace Tests
 			Assert.Null(GameObject.Find("Zombie 2"));
 			Assert.True(GameObject.Find("Zombie 1").activeSelf);
 		}
+
+		private static Buildings.Building Enter(LevelManager level, BuildingType type)
+		{
+			level.BuildingManager.HighlightBuilding(level.BuildingManager.GetBuilding(type));
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Assert.True(OnScreen.WaitFor("Exit"));
+			return level.BuildingManager.CurrentOpenBuildingMenu;
+		}
+
+		[Fact]
+		public void InTheBankHelpTogglesItsTutorial_TheTabKeysSwapToTheBrokerAndBack()
+		{
+			var level = Board();
+			Settings.CurrentSettings.Instance.EnableTutorial = false;
+			var bank = Enter(level, BuildingType.Bank);
+			var example = bank.transform.Find("Rent Due").gameObject;
+			Assert.True(OnScreen.Do("Help"));
+			Run(0.05f);
+			Assert.True(example.activeSelf);
+			Assert.True(OnScreen.Do("Help"));
+			Run(0.05f);
+			Assert.False(example.activeSelf);
+
+			Assert.True(OnScreen.Do("TabForward"));
+			Assert.True(OnScreen.WaitFor("Go To Bank"));
+			Assert.Same(level.BuildingManager.InvestmentsMenu, level.BuildingManager.CurrentOpenBuildingMenu);
+			Assert.True(OnScreen.Do("UISwitchBack"));
+			Assert.True(OnScreen.WaitFor("See Broker"));
+			Assert.Same(bank, level.BuildingManager.CurrentOpenBuildingMenu);
+		}
+
+		[Fact]
+		public void InBuildingsAClickHidesTheTalkBubbleAndTheNewspaper_FiveOnTheFancyPaintingShowTheEasterEgg()
+		{
+			var level = Board();
+			var player = level.PlayerManager.CurrentPlayer;
+			Settings.CurrentSettings.Instance.EnableTutorial = false;
+			var bank = Enter(level, BuildingType.Bank);
+			Assert.True(OnScreen.Do("Pay Loan 100"));
+			var bubble = bank.transform.Find("Talk Bubble").gameObject;
+			Assert.True(bubble.activeSelf);
+			Input.Point(bubble);
+			Assert.True(OnScreen.Do("click"));
+			OnScreen.Step();
+			Assert.False(bubble.activeSelf);
+			Assert.True(OnScreen.Do("Exit"));
+
+			Enter(level, BuildingType.Market);
+			Assert.True(OnScreen.Do("newspaper"));
+			Assert.Contains("k_ui_newspaper", OnScreen.Describe());
+			Assert.True(OnScreen.Do("click"));
+			Run(1f);
+			Assert.DoesNotContain("k_ui_newspaper", OnScreen.Describe());
+			Assert.True(OnScreen.Do("Exit"));
+
+			player.Wallet.SetFunds(1000);
+			Enter(level, BuildingType.FancyHousing);
+			Assert.True(OnScreen.Do("Rent"));
+			Assert.True(OnScreen.Do("point Painting"));
+			for (var i = 0; i < 5; i++)
+			{
+				Assert.Null(GameObject.Find("Dralevik"));
+				Assert.True(OnScreen.Do("click"));
+				OnScreen.Step();
+			}
+			Assert.NotNull(GameObject.Find("Dralevik"));
+		}
 	}
 }
