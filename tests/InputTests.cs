@@ -351,5 +351,69 @@ namespace Tests
 			}
 			Assert.NotNull(GameObject.Find("Dralevik"));
 		}
+
+		[Fact]
+		public void TheCheatsGiveHappinessTimeTheJobSpeedClothesFurnitureAndTheWin_PfendAndF1EndTheTurn()
+		{
+			var level = Board();
+			var players = level.PlayerManager;
+			var player = players.CurrentPlayer;
+			Fields.Set(level.GetComponent<Debugs.CheatManager>(), "_enableCheats", true);
+			var happiness = player.Happiness.Score;
+			Type("PFHAPPY");
+			Assert.True(player.Happiness.Score > happiness);
+			player.TimePiece.SetTime(10);
+			Type("PFTIME");
+			Assert.Equal(240, player.TimePiece.TimeLeft);
+			Type("IDDQD");
+			Assert.Equal(System.Linq.Enumerable.Max(level.JobManager.GetJobs(), j => j.Salary), player.CurrentJob.Salary);
+			try
+			{
+				Type("IDKFA");
+				Assert.Equal(0.0001f, Maps.MapManager.AvatarMapSpeed);
+			}
+			finally
+			{
+				Maps.MapManager.AvatarMapSpeed = 0.1f;
+			}
+			Type("PFOKM");
+			Assert.Equal((ClothesType.None, 0), (player.Clothes.Current, player.Wallet.Funds));
+			Type("PFIKEA");
+			Assert.All(level.BuildingManager.PlayerHousingMenu.ApartmentAppliances, a => Assert.True(player.Appliances.HasAppliance(a.Type)));
+			Type("PFWIN");
+			Assert.Equal((8887, 6400), (player.Wallet.Funds, player.JobExperience.Xp));
+
+			Type("PFEND");
+			Run(1f);
+			Assert.NotSame(player, players.CurrentPlayer);
+			var second = players.CurrentPlayer;
+			Type(KeyCode.F1);
+			Run(1f);
+			Assert.NotSame(second, players.CurrentPlayer);
+		}
+
+		[Fact]
+		public void OnTheScoreScreenAKeyReselectsTheMainMenuButtonAndSelectPressesIt()
+		{
+			var level = Board();
+			Fields.Set(level.GetComponent<Debugs.CheatManager>(), "_enableCheats", true);
+			Type("PFWIN");
+			Type("PFEND");
+			Run(1f);
+			Type(KeyCode.F1);
+			for (var frame = 0; frame < 600 && !OnScreen.Describe().Contains("k_card_victory_header"); frame++) OnScreen.Step();
+			Run(2f);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			for (var frame = 0; frame < 2000 && !OnScreen.Ready("Main Menu"); frame++) OnScreen.Step(0.05f);
+			Assert.Equal(InputMenuMode.ScoreScreen, level.InputOverlord.GetMenuMode());
+			// A click beside the button loses the selection.
+			EventSystem.current.SetSelectedGameObject(null);
+			Assert.True(OnScreen.Do("down"));
+			OnScreen.Step();
+			Assert.Equal("Main Menu", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			for (var frame = 0; frame < 120 && SceneManager.GetActiveScene().name != "Menu"; frame++) OnScreen.Step();
+			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		}
 	}
 }
