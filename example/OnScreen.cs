@@ -164,7 +164,9 @@ namespace Example
 			foreach (var axis in _heldAxes) Pad.SetAxis(axis, 0f);
 			if (_heldAxes.Length > 0) _releasedFrame = Time.frameCount;
 			_heldAxes = new int[0];
-			if (DG.Tweening.DOTween.TotalPlayingTweens() > 0) _movedFrame = Time.frameCount;
+			// The townspeople walk on their own; their steps are no move of the screen.
+			var walking = UnityEngine.Object.FindObjectsOfType<Maps.Peep>().Sum(p => DG.Tweening.DOTween.TweensByTarget(p.Character.transform, true)?.Count ?? 0);
+			if (DG.Tweening.DOTween.TotalPlayingTweens() > walking) _movedFrame = Time.frameCount;
 			var screen = Describe();
 			if (screen == _shown) return null;
 			var buttons = Clickables().Select(c => c.name).ToList();

@@ -157,6 +157,13 @@ namespace DG.Tweening
         /// <summary>The tweens playing now; one that loops forever is not counted, as it never ends.</summary>
         public static int TotalPlayingTweens() => Tweens.Count(t => t.Active && t.Playing && t.Loops >= 0);
 
+        /// <summary>The tweens of that target (playing ones only, if asked), or null when there are none.</summary>
+        public static List<Tween> TweensByTarget(object target, bool playingOnly = false)
+        {
+            var tweens = Tweens.Where(t => t.Active && t.Target == target && (!playingOnly || t.Playing)).ToList();
+            return tweens.Count > 0 ? tweens : null;
+        }
+
         internal static float Lerp(float a, float b, float t) => a + (b - a) * t;
         internal static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * t;
         internal static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
