@@ -261,5 +261,159 @@ namespace Tests
 			Assert.True(contents[2].activeSelf);
 			Assert.False(contents[0].activeSelf);
 		}
+
+		[Fact]
+		public void TheMouseExplodesAPointedPeepAndZombieAndWakesTheTrex()
+		{
+			var level = Board();
+			Spine.AnimationState Clicked(string name)
+			{
+				Assert.True(OnScreen.Do("point " + name));
+				OnScreen.Step();
+				Assert.True(OnScreen.Do("click"));
+				OnScreen.Step();
+				return GameObject.Find(name).GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState;
+			}
+			Assert.Equal("Explode", Clicked("Peep 1 Character").GetCurrent(0).Animation.Name);
+			Assert.Equal("Action", Clicked("Trex").GetCurrent(0).Animation.Name);
+			Assert.Equal(BuildingType.CheapHousing, level.PlayerManager.CurrentPlayer.CurrentLocation);
+
+			level.InteractionManager.ShowZombies(true);
+			Assert.Equal("Explode", Clicked("Zombie 2").GetCurrent(0).Animation.Name);
+			Run(11f);
+			Assert.Null(GameObject.Find("Zombie 2"));
+			Assert.True(GameObject.Find("Zombie 1").activeSelf);
+		}
+
+		private static Buildings.Building Enter(LevelManager level, BuildingType type)
+		{
+			level.BuildingManager.HighlightBuilding(level.BuildingManager.GetBuilding(type));
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Assert.True(OnScreen.WaitFor("Exit"));
+			return level.BuildingManager.CurrentOpenBuildingMenu;
+		}
+
+		[Fact]
+		public void InTheBankHelpTogglesItsTutorial_TheTabKeysSwapToTheBrokerAndBack()
+		{
+			var level = Board();
+			Settings.CurrentSettings.Instance.EnableTutorial = false;
+			var bank = Enter(level, BuildingType.Bank);
+			var example = bank.transform.Find("Rent Due").gameObject;
+			Assert.True(OnScreen.Do("Help"));
+			Run(0.05f);
+			Assert.True(example.activeSelf);
+			Assert.True(OnScreen.Do("Help"));
+			Run(0.05f);
+			Assert.False(example.activeSelf);
+
+			Assert.True(OnScreen.Do("TabForward"));
+			Assert.True(OnScreen.WaitFor("Go To Bank"));
+			Assert.Same(level.BuildingManager.InvestmentsMenu, level.BuildingManager.CurrentOpenBuildingMenu);
+			Assert.True(OnScreen.Do("UISwitchBack"));
+			Assert.True(OnScreen.WaitFor("See Broker"));
+			Assert.Same(bank, level.BuildingManager.CurrentOpenBuildingMenu);
+		}
+
+		[Fact]
+		public void InBuildingsAClickHidesTheTalkBubbleAndTheNewspaper_FiveOnTheFancyPaintingShowTheEasterEgg()
+		{
+			var level = Board();
+			var player = level.PlayerManager.CurrentPlayer;
+			Settings.CurrentSettings.Instance.EnableTutorial = false;
+			var bank = Enter(level, BuildingType.Bank);
+			Assert.True(OnScreen.Do("Pay Loan 100"));
+			var bubble = bank.transform.Find("Talk Bubble").gameObject;
+			Assert.True(bubble.activeSelf);
+			Input.Point(bubble);
+			Assert.True(OnScreen.Do("click"));
+			OnScreen.Step();
+			Assert.False(bubble.activeSelf);
+			Assert.True(OnScreen.Do("Exit"));
+
+			Enter(level, BuildingType.Market);
+			Assert.True(OnScreen.Do("newspaper"));
+			Assert.Contains("k_ui_newspaper", OnScreen.Describe());
+			Assert.True(OnScreen.Do("click"));
+			Run(1f);
+			Assert.DoesNotContain("k_ui_newspaper", OnScreen.Describe());
+			Assert.True(OnScreen.Do("Exit"));
+
+			player.Wallet.SetFunds(1000);
+			Enter(level, BuildingType.FancyHousing);
+			Assert.True(OnScreen.Do("Rent"));
+			Assert.True(OnScreen.Do("point Painting"));
+			for (var i = 0; i < 5; i++)
+			{
+				Assert.Null(GameObject.Find("Dralevik"));
+				Assert.True(OnScreen.Do("click"));
+				OnScreen.Step();
+			}
+			Assert.NotNull(GameObject.Find("Dralevik"));
+		}
+
+		[Fact]
+		public void TheCheatsGiveHappinessTimeTheJobSpeedClothesFurnitureAndTheWin_PfendAndF1EndTheTurn()
+		{
+			var level = Board();
+			var players = level.PlayerManager;
+			var player = players.CurrentPlayer;
+			Fields.Set(level.GetComponent<Debugs.CheatManager>(), "_enableCheats", true);
+			var happiness = player.Happiness.Score;
+			Type("PFHAPPY");
+			Assert.True(player.Happiness.Score > happiness);
+			player.TimePiece.SetTime(10);
+			Type("PFTIME");
+			Assert.Equal(240, player.TimePiece.TimeLeft);
+			Type("IDDQD");
+			Assert.Equal(System.Linq.Enumerable.Max(level.JobManager.GetJobs(), j => j.Salary), player.CurrentJob.Salary);
+			try
+			{
+				Type("IDKFA");
+				Assert.Equal(0.0001f, Maps.MapManager.AvatarMapSpeed);
+			}
+			finally
+			{
+				Maps.MapManager.AvatarMapSpeed = 0.1f;
+			}
+			Type("PFOKM");
+			Assert.Equal((ClothesType.None, 0), (player.Clothes.Current, player.Wallet.Funds));
+			Type("PFIKEA");
+			Assert.All(level.BuildingManager.PlayerHousingMenu.ApartmentAppliances, a => Assert.True(player.Appliances.HasAppliance(a.Type)));
+			Type("PFWIN");
+			Assert.Equal((8887, 6400), (player.Wallet.Funds, player.JobExperience.Xp));
+
+			Type("PFEND");
+			Run(1f);
+			Assert.NotSame(player, players.CurrentPlayer);
+			var second = players.CurrentPlayer;
+			Type(KeyCode.F1);
+			Run(1f);
+			Assert.NotSame(second, players.CurrentPlayer);
+		}
+
+		[Fact]
+		public void OnTheScoreScreenAKeyReselectsTheMainMenuButtonAndSelectPressesIt()
+		{
+			var level = Board();
+			Fields.Set(level.GetComponent<Debugs.CheatManager>(), "_enableCheats", true);
+			Type("PFWIN");
+			Type("PFEND");
+			Run(1f);
+			Type(KeyCode.F1);
+			for (var frame = 0; frame < 600 && !OnScreen.Describe().Contains("k_card_victory_header"); frame++) OnScreen.Step();
+			Run(2f);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			for (var frame = 0; frame < 2000 && !OnScreen.Ready("Main Menu"); frame++) OnScreen.Step(0.05f);
+			Assert.Equal(InputMenuMode.ScoreScreen, level.InputOverlord.GetMenuMode());
+			// A click beside the button loses the selection.
+			EventSystem.current.SetSelectedGameObject(null);
+			Assert.True(OnScreen.Do("down"));
+			OnScreen.Step();
+			Assert.Equal("Main Menu", EventSystem.current.currentSelectedGameObject.name);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			for (var frame = 0; frame < 120 && SceneManager.GetActiveScene().name != "Menu"; frame++) OnScreen.Step();
+			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		}
 	}
 }
