@@ -146,14 +146,15 @@ namespace Example
 			}
 		}
 
-		/// <summary>Pointer click on the active interactable button of that name, after the pointer enters it.</summary>
+		/// <summary>Pointer click on the active interactable button of that name, after the pointer enters it;
+		/// as in Unity, every click handler on the button's object gets it.</summary>
 		public static bool Click(string name)
 		{
 			var button = Find(name);
 			if (button == null) return false;
 			var data = new PointerEventData(EventSystem.current);
 			foreach (var handler in button.GetComponents<IPointerEnterHandler>()) handler.OnPointerEnter(data);
-			((IPointerClickHandler)button).OnPointerClick(data);
+			foreach (var handler in button.GetComponents<IPointerClickHandler>()) handler.OnPointerClick(data);
 			return true;
 		}
 

@@ -78,13 +78,14 @@ namespace Tests
 			Assert.Equal(sent.Select(p => (p.Id, p.Order, p.Avatar)), players.Select(p => (p.Id, p.Order, (int)p.AvatarType)));
 			Assert.Equal(AvatarType.Avatar2, players.Single(p => p.IsMe).AvatarType);
 			Assert.True(players.All(p => p.IsReady));
+			Assert.True(Game.LoadingScreenHider.Instance.IsHidden);
 			Assert.Single(peer.ReceivedOf(OpCode.HostIsReady));
 			Assert.False(room.IsOpen);
 		}
 
 		/// <summary>
 		/// Joins by its invite code the two-player Competitive match the peer "steam7" hosts; it starts, the level
-		/// loads and the comic is clicked away: the host's turn is on.
+		/// loads, and with the host's ready the comic goes by itself: the host's turn is on.
 		/// </summary>
 		private (OnlinePeer peer, LevelManager level, Players.Player host) JoinHostsMatch()
 		{
@@ -118,9 +119,9 @@ namespace Tests
 			Assert.Equal("steam7", host.Id);
 			var match = Packet((DataIndex.Mission1, 1), (DataIndex.Mission2, 2), (DataIndex.Mission3, 3));
 			foreach (var stock in DataIndex.Stocks) match.Set(stock.Value, 1);
+			Assert.False(Game.LoadingScreenHider.Instance.IsHidden);
 			peer.Send(OpCode.HostIsReady, match);
-			Assert.True(OnScreen.Click("Comic"));
-			Assert.True(Game.LoadingScreenHider.Instance.IsHidden);
+			Assert.True(Until(() => Game.LoadingScreenHider.Instance.IsHidden));
 			return (peer, level, host);
 		}
 
@@ -207,10 +208,17 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheEmojiRowShowsOnTheHostsTurnOnly_ItsDroppingOutMidMatchLeavesMeAloneWithAMessage()
+		public void TheEmojiRowShowsOnTheHostsTurnOnly_MyClickedAndKeyedEmojisReachItAndItsShows_ItsDroppingOutMidMatchLeavesMeAloneWithAMessage()
 		{
 			var (peer, level, host) = JoinHostsMatch();
 			Assert.True(EmojiCanvas.Instance.gameObject.activeSelf);
+			Assert.True(OnScreen.Click("Emoji Negative"));
+			Assert.True(OnScreen.Do("right"));
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Assert.True(Until(() => peer.ReceivedOf(OpCode.EmojiClicked).Count() == 2));
+			Assert.Equal(new[] { (EmojiType.Negative, 1), (EmojiType.Neutral, 1) }, peer.ReceivedOf(OpCode.EmojiClicked).Select(p => ((EmojiType)p.GetInt(DataIndex.Type), p.GetInt(DataIndex.Number))));
+			peer.Send(OpCode.EmojiClicked, Packet((DataIndex.Type, (int)EmojiType.Positive), (DataIndex.Number, 1)));
+			Assert.True(OnScreen.WaitFor("up") && OnScreen.Describe().Contains("k_emoji_positive_1"));
 			peer.Send(OpCode.PlayerSyncInfo, Packet((DataIndex.WeekData, new Network.NetworkData.PlayerWeekData(host))));
 			Assert.True(Until(() => level.PlayerManager.CurrentPlayer.IsMe));
 			Assert.False(EmojiCanvas.Instance.gameObject.activeSelf);

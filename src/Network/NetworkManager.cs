@@ -378,6 +378,8 @@ namespace Network
 						foreach (var stock in DataIndex.Stocks) match.Set(stock.Value, LevelManager.InvestmentManager.InvestmentSource[stock.Key]);
 						SendData(OpCode.HostIsReady, match);
 						DataPool.Release(match);
+						// Everyone is ready: the first round starts, as no key dismisses the comic online.
+						if (!LevelManager.LoadingScreenHider.IsHidden) LevelManager.LoadingScreenHider.Hide();
 					}
 					FinishedAction();
 					break;
@@ -385,6 +387,7 @@ namespace Network
 					foreach (var each in Game.PlayerShepherd.GetPlayers()) LevelManager.PlayerManager.MarkPlayerReady(each.Id);
 					LevelManager.MissionManager.OnlineAssignMissions(new[] { DataIndex.Mission1, DataIndex.Mission2, DataIndex.Mission3 }.Select(key => packet.GetInt(key, -1)).Where(id => id >= 0).ToList());
 					LevelManager.InvestmentManager.LoadInvestmentData(DataIndex.Stocks.ToDictionary(stock => stock.Key, stock => packet.GetInt(stock.Value)));
+					if (!LevelManager.LoadingScreenHider.IsHidden) LevelManager.LoadingScreenHider.Hide();
 					FinishedAction();
 					break;
 				default:
