@@ -229,6 +229,18 @@ namespace Tests
 			Assert.True(level.PlayerManager.CurrentPlayer.IsMe);
 		}
 
+		[Fact]
+		public void QuittingThroughTheInGameMenuOnTheHostsTurnLeavesItsRoom()
+		{
+			var (peer, level, host) = JoinHostsMatch();
+			var room = PhotonStandIn.Rooms.Single(r => r.Name == "QRST");
+			Assert.Equal(2, room.PlayerCount);
+			foreach (var line in new[] { "Start", "ExitGame", "Yes" }) Assert.True(OnScreen.Do(line), line);
+			Assert.True(StandIn.QuitRequested);
+			Assert.True(Until(() => !PhotonNetwork.InRoom));
+			Assert.Equal(new[] { "steam7" }, room.Players.Values.Select(p => p.UserId));
+		}
+
 		private static QuaderiaData Packet(params (byte key, object value)[] values)
 		{
 			var packet = new QuaderiaData();
