@@ -24,10 +24,11 @@ namespace Tests
 		private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid());
 
 		/// <summary>A fresh start of the game in the Menu scene; the back ends' session state starts anew.</summary>
-		private void Start(bool steamRunning)
+		private void Start(bool steamRunning, string country = null)
 		{
 			StandIn.Reset(_dataPath);
 			SteamStandIn.ClientRunning = steamRunning;
+			if (country != null) SteamStandIn.IPCountry = country;
 			PhotonManager.ConnectedToMaster = false;
 			NetworkManager.IsHost = false;
 			NetworkManager.OtherPlayers.Clear();
@@ -240,6 +241,83 @@ namespace Tests
 			Assert.True(Until(() => !PhotonNetwork.InRoom));
 			Assert.Equal(new[] { "steam7" }, room.Players.Values.Select(p => p.UserId));
 		}
+
+		[Fact]
+		public void OnSteamAPrivateHostedLobbyShowsItsCode_InvitingOpensTheFriendsOverlay_AJoiningPeerStartsTheMatchOverP2P()
+		{
+			Start(true, "CN");
+			foreach (var line in new[] { "OnlineGame", "Host", "Private", "Submit", "Avatar2" }) Assert.True(OnScreen.Do(line), line);
+			Assert.Equal(NetworkServiceType.Steam, GameObject.FindGameObjectWithTag("Game").GetComponent<GameManager>().NetworkService);
+			var lobby = new CSteamID(Steamworks.NET.SteamManager.Instance.HookupForSteam.SteamLobbyId);
+			Assert.Equal("k_mp_private", SteamMatchmaking.GetLobbyData(lobby, "privacy_key"));
+			Assert.Contains("k_mp_private k_menu_main_players2", Screen());
+			Assert.Contains(SteamMatchmaking.GetLobbyData(lobby, "invite_code"), Screen());
+			var console = Console.Out;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			Assert.True(OnScreen.Do("InvitePlayer"));
+			Console.SetOut(console);
+			Assert.Contains("Steam overlay: friends", output.ToString());
+
+			var peer = SteamStandIn.AddPeer("Friend");
+			SteamStandIn.PeerJoinsLobby(peer, lobby);
+			SteamSend(peer, OpCode.Handshake);
+			Assert.True(Until(() => SentTo(peer).Contains(OpCode.HandshakeReply)));
+			SteamSend(peer, OpCode.HandshakeAccepted);
+			Assert.True(OnScreen.Do("ForceStart"));
+			Assert.True(Until(() => SentTo(peer).Contains(OpCode.AskToForceStart)));
+			SteamSend(peer, OpCode.AcceptForceStart);
+			Assert.True(Until(() => SceneManager.GetActiveScene().name == "Main - 2D"));
+			SteamSend(peer, OpCode.IsReady);
+			Assert.True(Until(() => LoadingScreenHider.Instance != null && LoadingScreenHider.Instance.IsHidden));
+			Assert.Equal(new[] { OpCode.HandshakeReply, OpCode.AskToForceStart, OpCode.GameReady, OpCode.HostIsReady }, SentTo(peer));
+		}
+
+		[Fact]
+		public void OnSteamPublicGamesAreBrowsedByPageAndJoined_APrivateOneByItsCode_AFriendsAcceptedInviteJoinsWithoutOnline()
+		{
+			Start(true, "CN");
+			var hosts = Enumerable.Range(1, 7).Select(n => SteamStandIn.AddPeer("Host" + n)).ToList();
+			var lobbies = hosts.Select((host, n) => SteamStandIn.PeerHostsLobby(host, ELobbyType.k_ELobbyTypePublic, 2, SteamLobbyData("Host" + (n + 1), "CODE" + n, n == 2 ? "k_mp_private" : "k_mp_public"))).ToList();
+			foreach (var line in new[] { "OnlineGame", "InviteCode = code2", "Join", "LeaveLobby" }) Assert.True(OnScreen.Do(line), line);
+			Assert.Contains(OpCode.Handshake, SentTo(hosts[2]));
+
+			Assert.True(OnScreen.Do("Find"));
+			Assert.True(OnScreen.WaitFor("NextPage"));
+			Assert.Equal(new[] { "Host1", "Host2", "Host4", "Host5", "Host6" }, new[] { 1, 2, 4, 5, 6 }.Select(n => "Host" + n).Where(Screen().Contains));
+			Assert.DoesNotContain("Host3", Screen());
+			Assert.True(OnScreen.Do("NextPage"));
+			Assert.Contains("2/2", Screen());
+			Assert.Contains("Host7", Screen());
+			SteamStandIn.PeerLeavesLobby(hosts[0], lobbies[0]);
+			Assert.True(OnScreen.Do("Refresh"));
+			Assert.True(OnScreen.WaitFor("Game"));
+			Assert.DoesNotContain("Host1", Screen());
+			Assert.True(OnScreen.Do("Game"));
+			Assert.True(OnScreen.WaitFor("LeaveLobby"));
+			Assert.Contains("Player1: Host2", Screen());
+
+			Assert.True(OnScreen.Do("LeaveLobby"));
+			SteamStandIn.InviteAccepted(lobbies[3]);
+			Assert.True(OnScreen.WaitFor("LeaveLobby"));
+			Assert.Contains("Player1: Host4", Screen());
+		}
+
+		private static Dictionary<string, string> SteamLobbyData(string host, string code, string privacy) => new Dictionary<string, string>
+		{
+			["host_name"] = host, ["length"] = "0", ["type"] = "0", ["version"] = "11100", ["privacy_key"] = privacy, ["game_mode"] = "1",
+			["turn_limit"] = "3", ["invite_code"] = code, ["using_steam_realtime_network"] = "true"
+		};
+
+		private static void SteamSend(CSteamID peer, OpCode code)
+		{
+			var data = new QuaderiaData { OpCode = (int)code };
+			SteamStandIn.PeerSendsP2P(peer, ByteSerializor.ObjectToByteArray(data));
+		}
+
+		/// <summary>What this player sent the Steam peer, in order.</summary>
+		private static List<OpCode> SentTo(CSteamID peer) =>
+			SteamStandIn.SentP2P.Where(p => p.Target == peer).Select(p => (OpCode)ByteSerializor.ByteArrayToObject<QuaderiaData>(p.Data).OpCode).ToList();
 
 		private static QuaderiaData Packet(params (byte key, object value)[] values)
 		{

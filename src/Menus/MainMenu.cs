@@ -30,6 +30,8 @@ namespace Menus
             _logoInPos = new Vector2(0, _headerRect.anchoredPosition.y);
             Menu.Game.IsAiGame = false;
             SetFirstSelectedItem();
+            // An accepted Steam invite reloads this scene with the lobby to join: it goes online at once.
+            if (Menu.Game.ExternalLobbyParams != 0) ButtonOnlineGame();
         }
 
         private void OnEnable()

@@ -2,8 +2,8 @@
 // Steam interfaces the game calls, over an in-process Steam client. There is no Steam client on this
 // machine, so SteamAPI.Init returns false unless SteamStandIn.ClientRunning (stand-in-only) says one
 // runs. Lobbies, P2P packets, stats and achievements live in this process; callbacks and call results
-// are delivered by SteamAPI.RunCallbacks. Other Steam users are peers played through SteamStandIn.
-// StandIn.Reset starts a fresh client.
+// are delivered by SteamAPI.RunCallbacks, a call's result no sooner than the next frame. Other Steam
+// users are peers played through SteamStandIn. StandIn.Reset starts a fresh client.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,7 +67,7 @@ namespace Steamworks
         internal readonly List<ISteamCallback> Callbacks = new List<ISteamCallback>();
         internal readonly List<ISteamCallResult> CallResults = new List<ISteamCallResult>();
         internal readonly List<(Type Type, object Param)> QueuedCallbacks = new List<(Type, object)>();
-        internal readonly List<(ulong Call, object Result)> QueuedResults = new List<(ulong, object)>();
+        internal readonly List<(ulong Call, object Result, int Frame)> QueuedResults = new List<(ulong, object, int)>();
 
         internal readonly Dictionary<ulong, string> Names = new Dictionary<ulong, string>();
         internal readonly Dictionary<ulong, SteamLobby> Lobbies = new Dictionary<ulong, SteamLobby>();
@@ -103,7 +103,7 @@ namespace Steamworks
         internal SteamAPICall_t Answer<T>(T result)
         {
             var call = NextCall++;
-            QueuedResults.Add((call, result));
+            QueuedResults.Add((call, result, UnityEngine.StandIn.Frame));
             return new SteamAPICall_t(call);
         }
 
@@ -192,7 +192,7 @@ namespace Steamworks
 
         public static void Shutdown() => SteamSession.S.Initialized = false;
 
-        /// <summary>Delivers the callbacks and call results that came in since the last run.</summary>
+        /// <summary>Delivers the callbacks that came in since the last run and the call results of earlier frames.</summary>
         public static void RunCallbacks()
         {
             var s = SteamSession.S;
@@ -202,9 +202,9 @@ namespace Steamworks
                 foreach (var callback in s.Callbacks.ToArray())
                     if (callback.Type == type) callback.Dispatch(param);
 
-            var results = s.QueuedResults.ToArray();
-            s.QueuedResults.Clear();
-            foreach (var (call, result) in results)
+            var results = s.QueuedResults.Where(r => r.Frame < UnityEngine.StandIn.Frame).ToArray();
+            s.QueuedResults.RemoveAll(r => r.Frame < UnityEngine.StandIn.Frame);
+            foreach (var (call, result, _) in results)
                 s.CallResults.FirstOrDefault(r => r.Call == call)?.Dispatch(result);
         }
     }
