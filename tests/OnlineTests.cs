@@ -303,6 +303,27 @@ namespace Tests
 			Assert.Contains("Player1: Host4", Screen());
 		}
 
+		[Fact]
+		public void WithSteamRunningAWalkAddsToTheMilesWalkedStat_AnExplodedPeepEarnsItsAchievement()
+		{
+			Start(true);
+			foreach (var line in new[] { "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive" }) Assert.True(OnScreen.Do(line), line);
+			Assert.True(Until(() => SceneManager.GetActiveScene().name == "Main - 2D"));
+			OnScreen.Step();
+			var level = GameObject.FindGameObjectWithTag("Level").GetComponent<LevelManager>();
+			for (var i = 0; i < 3; i++) Assert.True(OnScreen.Do("MenuSelect"));
+			Assert.True(OnScreen.WaitFor("MenuSelect"));
+			level.BuildingManager.HighlightBuilding(level.BuildingManager.GetBuilding(BuildingType.Bank));
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Assert.True(OnScreen.WaitFor("Exit"));
+			SteamUserStats.GetStat("miles_walked", out float miles);
+			Assert.True(miles > 0);
+			Assert.True(OnScreen.Do("Exit"));
+			Assert.True(OnScreen.Do("point Peep 1 Character"));
+			Assert.True(OnScreen.Do("click"));
+			Assert.True(Until(() => SteamStandIn.Achievements.Contains("why_did_you_do_this")));
+		}
+
 		private static Dictionary<string, string> SteamLobbyData(string host, string code, string privacy) => new Dictionary<string, string>
 		{
 			["host_name"] = host, ["length"] = "0", ["type"] = "0", ["version"] = "11100", ["privacy_key"] = privacy, ["game_mode"] = "1",
