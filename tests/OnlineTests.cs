@@ -57,6 +57,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AFailedPhotonConnectShowsTheMainMenuAgainWithAMessage()
+		{
+			Start(true);
+			PhotonStandIn.ServerReachable = false;
+			Assert.True(OnScreen.Do("OnlineGame"));
+			OnScreen.Step(1f);
+			Assert.Contains("MainMenu: [LocalGame] [OnlineGame]", Screen());
+			Assert.Equal("k_menu_main_error", MessageQueue.Instance.MessageLabel.Term);
+		}
+
+		[Fact]
 		public void AHostedPhotonGameThatAPeerJoinsStartsOnForceStart_TheLevelLoadsWithTheHostsOrderAndTheReadyExchangeRuns()
 		{
 			Start(true);

@@ -1,3 +1,4 @@
+using DG.Tweening;
 using Network;
 using Network.Photon;
 using Steamworks;
@@ -46,6 +47,9 @@ namespace Menus
             // Show locks the buttons itself, because AnimateInBack unlocks them but does not lock
             // them.
             ButtonGuardingOn();
+            // A slide-out still running (a failed connect) would hide the menu again as it ends.
+            _contentRect.DOKill();
+            _headerRect.DOKill();
             AnimateInBack();
         }
 

@@ -279,6 +279,14 @@ namespace DG.Tweening
                 target.rotation = Quaternion.Euler(v);
             }, endValue, duration, DOTween.Lerp);
 
+        /// <summary>Kills the target's tweens (with complete, each goes to its end first); returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            var tweens = DOTween.TweensByTarget(target) ?? new List<Tween>();
+            foreach (var tween in tweens) tween.Kill(complete);
+            return tweens.Count;
+        }
+
         public static Tweener DOFloat(this Material target, float endValue, string property, float duration) =>
             new ValueTweener<float>(target, () => target.GetFloat(property), v => target.SetFloat(property, v), endValue, duration, DOTween.Lerp);
     }
