@@ -40,6 +40,9 @@ namespace Example
 		private static bool _buttonsChanged;
 		private static int _shownFrame;
 		private static int _movedFrame;
+
+		/// <summary>Whether something on screen moved in the last frame (the townspeople's own walking aside).</summary>
+		public static bool Moving => _movedFrame == Time.frameCount;
 		private static int[] _heldAxes = new int[0];
 		private static int _releasedFrame;
 

@@ -60,7 +60,7 @@ namespace Example
 					waited = 0;
 					loadedAtLast = loaded;
 				}
-				else if (pending.Count > 0 && (waited = DG.Tweening.DOTween.TotalPlayingTweens() > 0 ? 0 : waited + FrameTime) > WaitSeconds)
+				else if (pending.Count > 0 && (waited = OnScreen.Moving ? 0 : waited + FrameTime) > WaitSeconds)
 				{
 					Console.WriteLine($"No button or action \"{pending.Dequeue()}\" on screen.");
 					waited = 0;

@@ -260,6 +260,7 @@ namespace Tests
 			Assert.True(((Component)uni).transform.Find("grad_school").GetComponent<UnityEngine.UI.Button>().interactable);
 			Click("Exit");
 
+			_player.UnavailableJobIds.Clear();
 			var office = (GovernmentBuilding)Enter(BuildingType.GovernmentOffice);
 			Assert.Contains("k_job_cook", OnScreen.Describe());
 			var manager = _level.JobManager.GetJobs().First(j => j.Name == "k_job_restaurant_manager");
