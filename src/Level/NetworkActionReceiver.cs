@@ -297,7 +297,11 @@ namespace Level {
             _network.DataPool.Release (data);
         }
 
+        /// <summary>
+        /// Leaving the match tells the others at once that this player is gone.
+        /// </summary>
         public void PlayerQuitGame (int playerCount, int week) {
+            _network.LeaveMatch ();
         }
 
         public void PlayerUsingEmoji (int emojiType, int emojiTextNumber) {
