@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using System.IO;
 using Example;
 using Inputs;
 using Level;
+using Tutorial;
 using Types;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -54,13 +56,16 @@ namespace Tests
 			Run(10f);
 			Assert.Same(buildings.GymMenu, buildings.CurrentOpenBuildingMenu);
 			Assert.Equal(BuildingType.Gym, level.PlayerManager.CurrentPlayer.CurrentLocation);
-			level.InputOverlord.SetGameMode(InputGameMode.Building);
+			Assert.True(TutorialManager.IsShowingTutorial);
+			Assert.True(OnScreen.Do("Start"));
+			Run(0.1f);
+			Assert.False(TutorialManager.IsShowingTutorial);
+			Assert.Same(buildings.GymMenu, buildings.CurrentOpenBuildingMenu);
 			Assert.True(OnScreen.Do("Start"));
 			OnScreen.Step();
 			Assert.Null(buildings.CurrentOpenBuildingMenu);
 			Assert.False(buildings.GymMenu.gameObject.activeSelf);
 
-			level.InputOverlord.SetGameMode(InputGameMode.Board);
 			Assert.True(OnScreen.Do("Inventory"));
 			OnScreen.Step();
 			Assert.True(level.PlayerManager.InformationWindow.gameObject.activeSelf);
@@ -85,12 +90,12 @@ namespace Tests
 			Assert.True(OnScreen.Do("click"));
 			Run(10f);
 			Assert.Same(buildings.GymMenu, buildings.CurrentOpenBuildingMenu);
-			level.InputOverlord.SetGameMode(InputGameMode.Building);
+			Assert.True(OnScreen.Do("rightclick"));
+			OnScreen.Step();
 			Assert.True(OnScreen.Do("rightclick"));
 			OnScreen.Step();
 			Assert.Null(buildings.CurrentOpenBuildingMenu);
 
-			level.InputOverlord.SetGameMode(InputGameMode.Board);
 			Assert.True(OnScreen.Do("point Player Widget 1"));
 			Assert.True(OnScreen.Do("click"));
 			OnScreen.Step();
@@ -215,51 +220,23 @@ namespace Tests
 			Assert.Equal("Stress_1", duplex.ControllerA.SkeletonGraphic.AnimationState.GetCurrent(0).Animation.Name);
 		}
 	
-		/// <summary>A tabbed screen stands in for a building's own (those are built with the buildings).</summary>
 		[Fact]
 		public void InABuildingTheTabKeysCycleItsTabsBothWays()
 		{
 			var level = Board();
-			var screen = new GameObject("Tabbed Screen");
-			screen.SetActive(false);
-			GameObject Part(GameObject parent, string name, params Type[] components)
-			{
-				var part = new GameObject(name, components);
-				part.transform.SetParent(parent.transform, false);
-				return part;
-			}
-			var tabs = screen.AddComponent<Buildings.WorkBuildingTabs>();
-			Fields.Set(tabs, "_type", BuildingType.Clothing);
-			Fields.Set(tabs, "_exitButton", Part(screen, "Exit", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
-			Fields.Set(tabs, "_talkBubble", Part(screen, "Talk Bubble"));
-			Part(tabs.transform.Find("Talk Bubble").gameObject, "Talk", typeof(I2.Loc.Localize));
-			Fields.Set(tabs, "_characterPortrait", Part(screen, "Clerk", typeof(Spine.Unity.SkeletonGraphic)).GetComponent<Spine.Unity.SkeletonGraphic>());
-			var contents = new System.Collections.Generic.List<GameObject>();
-			var buttons = new System.Collections.Generic.List<Menus.TabButton>();
-			for (var i = 0; i < 3; i++)
-			{
-				contents.Add(Part(screen, "Content " + i));
-				var tab = Part(screen, "Tab " + i, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
-				Part(tab, "Icon", typeof(UnityEngine.UI.Image));
-				buttons.Add(tab.AddComponent<Menus.TabButton>());
-			}
-			Fields.Set(tabs, "_contents", contents);
-			Fields.Set(tabs, "_tabs", buttons);
-			Fields.Set(tabs, "_firstButtons", contents);
 			Settings.CurrentSettings.Instance.EnableTutorial = false;
-			tabs.OpenBuilding(level.PlayerManager.CurrentPlayer);
-			OnScreen.Step();
-			level.InputOverlord.SetGameMode(InputGameMode.Building);
-			Assert.True(contents[0].activeSelf);
+			var clothing = (Buildings.WorkBuildingTabs)LooksTests.Enter(level, BuildingType.Clothing);
+			var pages = clothing.GetComponentsInChildren<Menus.TabContent>(true).Select(page => page.gameObject).ToArray();
+			Assert.True(pages[0].activeSelf);
 
 			Assert.True(OnScreen.Do("TabForward"));
 			OnScreen.Step();
-			Assert.True(contents[1].activeSelf);
+			Assert.True(pages[1].activeSelf);
 			Assert.True(OnScreen.Do("UISwitchBack"));
 			Assert.True(OnScreen.Do("UISwitchBack"));
 			OnScreen.Step();
-			Assert.True(contents[2].activeSelf);
-			Assert.False(contents[0].activeSelf);
+			Assert.True(pages[pages.Length - 1].activeSelf);
+			Assert.False(pages[0].activeSelf);
 		}
 
 		[Fact]
