@@ -38,12 +38,15 @@ namespace Tests
 		private int Time => _player.TimePiece.TimeLeft;
 
 		/// <summary>Highlights the square and presses MenuSelect; returns once the screen's exit is clickable.</summary>
-		private Building Enter(BuildingType type)
+		private Building Enter(BuildingType type) => Enter(_level, type);
+
+		/// <summary>Walks the current player to the building and returns its screen once its exit is clickable.</summary>
+		internal static Building Enter(LevelManager level, BuildingType type)
 		{
-			_level.BuildingManager.HighlightBuilding(_level.BuildingManager.GetBuilding(type));
+			level.BuildingManager.HighlightBuilding(level.BuildingManager.GetBuilding(type));
 			Assert.True(OnScreen.Do("MenuSelect"));
 			Assert.True(OnScreen.WaitFor("Exit"));
-			return _level.BuildingManager.CurrentOpenBuildingMenu;
+			return level.BuildingManager.CurrentOpenBuildingMenu;
 		}
 
 		private static void Until(Func<bool> done)

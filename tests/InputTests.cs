@@ -262,20 +262,12 @@ namespace Tests
 			Assert.True(GameObject.Find("Zombie 1").activeSelf);
 		}
 
-		private static Buildings.Building Enter(LevelManager level, BuildingType type)
-		{
-			level.BuildingManager.HighlightBuilding(level.BuildingManager.GetBuilding(type));
-			Assert.True(OnScreen.Do("MenuSelect"));
-			Assert.True(OnScreen.WaitFor("Exit"));
-			return level.BuildingManager.CurrentOpenBuildingMenu;
-		}
-
 		[Fact]
 		public void InTheBankHelpTogglesItsTutorial_TheTabKeysSwapToTheBrokerAndBack()
 		{
 			var level = Board();
 			Settings.CurrentSettings.Instance.EnableTutorial = false;
-			var bank = Enter(level, BuildingType.Bank);
+			var bank = BuildingTests.Enter(level, BuildingType.Bank);
 			var example = bank.transform.Find("Rent Due").gameObject;
 			Assert.True(OnScreen.Do("Help"));
 			Run(0.05f);
@@ -298,7 +290,7 @@ namespace Tests
 			var level = Board();
 			var player = level.PlayerManager.CurrentPlayer;
 			Settings.CurrentSettings.Instance.EnableTutorial = false;
-			var bank = Enter(level, BuildingType.Bank);
+			var bank = BuildingTests.Enter(level, BuildingType.Bank);
 			Assert.True(OnScreen.Do("Pay Loan 100"));
 			var bubble = bank.transform.Find("Talk Bubble").gameObject;
 			Assert.True(bubble.activeSelf);
@@ -308,7 +300,7 @@ namespace Tests
 			Assert.False(bubble.activeSelf);
 			Assert.True(OnScreen.Do("Exit"));
 
-			Enter(level, BuildingType.Market);
+			BuildingTests.Enter(level, BuildingType.Market);
 			Assert.True(OnScreen.Do("newspaper"));
 			Assert.Contains("k_ui_newspaper", OnScreen.Describe());
 			Assert.True(OnScreen.Do("click"));
@@ -317,7 +309,7 @@ namespace Tests
 			Assert.True(OnScreen.Do("Exit"));
 
 			player.Wallet.SetFunds(1000);
-			Enter(level, BuildingType.FancyHousing);
+			BuildingTests.Enter(level, BuildingType.FancyHousing);
 			Assert.True(OnScreen.Do("Rent"));
 			Assert.True(OnScreen.Do("point Painting"));
 			for (var i = 0; i < 5; i++)

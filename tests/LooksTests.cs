@@ -25,10 +25,7 @@ namespace Tests
 		internal static Building Enter(LevelManager level, BuildingType type)
 		{
 			level.PlayerManager.CurrentPlayer.TimePiece.ResetTime();
-			level.BuildingManager.HighlightBuilding(level.BuildingManager.GetBuilding(type));
-			Assert.True(OnScreen.Do("MenuSelect"));
-			Assert.True(OnScreen.WaitFor("Exit"));
-			return level.BuildingManager.CurrentOpenBuildingMenu;
+			return BuildingTests.Enter(level, type);
 		}
 
 		[Fact]
