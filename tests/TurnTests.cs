@@ -61,6 +61,10 @@ namespace Tests
 			Assert.Same(players[0], level.PlayerManager.CurrentPlayer);
 			Run(3f);
 			Assert.Same(players[1], level.PlayerManager.CurrentPlayer);
+			// The first widget is the current player's.
+			players[1].Wallet.SetFunds(123);
+			OnScreen.Step();
+			Assert.Contains("Player Widget 1: $ 123", OnScreen.Describe());
 			Assert.Equal(0, players[0].TimePiece.TimeLeft);
 			// The first player ate nothing this round: their next hand holds the forgot-to-eat card.
 			Assert.Contains(players[0].WeekendStack, c => c.Id == 35);

@@ -381,6 +381,7 @@ namespace Players
             }
 
             CurrentPlayer = players[_currentPlayerNum];
+            PairPlayersWithWidgets();
             _levelManager.MapManager.ClockManager.ResetClocks();
 
             // The week ends when the turn wraps back to player 0 in normal play. After a

@@ -22,7 +22,11 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour, ICanvasElement
     {
         public virtual Color color { get; set; } = Color.white;
-        public virtual Material material { get; set; }
+        private static readonly Material DefaultMaterial = new Material(null) { name = "Default UI Material" };
+        private Material _material;
+
+        /// <summary>As in Unity, a graphic without a material of its own has the shared default one.</summary>
+        public virtual Material material { get => _material ?? DefaultMaterial; set => _material = value; }
         public virtual bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
