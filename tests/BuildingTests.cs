@@ -153,7 +153,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Market_StocksTheFridge_SellsLotteryTickets_ShowsTheNewspaperUntilClosed_RefusesWithoutMoney()
+		public void Market_StocksTheFridge_SellsLotteryTickets_ShowsTheNewspaperUntilClosedOrLeft_RefusesWithoutMoney()
 		{
 			Enter(BuildingType.Market);
 			Click("food_for_2_weeks");
@@ -170,6 +170,13 @@ namespace Tests
 			Click("food_for_a_week");
 			Assert.Equal(2, _player.FoodStorage.GetFoodCount());
 			Assert.StartsWith("k_message_foodmart_no_funds", Said(_level.BuildingManager.MarketMenu));
+
+			// Leaving while the newspaper closes leaves the board playable.
+			SetFunds(1000);
+			Click("newspaper");
+			Click("MenuSelect");
+			Click("Exit");
+			Enter(BuildingType.Market);
 		}
 
 		[Fact]

@@ -33,10 +33,11 @@ namespace Buildings
 
         /// <summary>
         /// Hides the container once duration seconds have passed; a duration of 0 hides it at once.
-        /// Input goes back to the building.
+        /// A pending hide is dropped. Input goes back to the building.
         /// </summary>
         public void Hide(float duration)
         {
+            StopAllCoroutines();
             if (duration <= 0f)
             {
                 Close();
