@@ -108,7 +108,13 @@ namespace Tests
 				if (hand.Count > 0) Assert.Equal(hand.Select(c => c.Id), cpu.WeekendStack.Select(c => c.Id));
 				Assert.Equal(round.SaleIds, cpu.Sales);
 
-				// The CPU turns its cards and plays the round's actions on its own, then runs out of time.
+				// The CPU turns its cards and plays the round's actions on its own, then runs out of time;
+				// my keys do not act in its building.
+				for (var frame = 0; frame < 3000 && level.BuildingManager.CurrentOpenBuildingMenu == null; frame++) StandIn.Step(1f / 60f);
+				var building = level.BuildingManager.CurrentOpenBuildingMenu;
+				Assert.True(OnScreen.Act("MenuSelect"));
+				OnScreen.Step();
+				Assert.Same(building, level.BuildingManager.CurrentOpenBuildingMenu);
 				for (var frame = 0; frame < 3000 && !cpu.OutOfTime; frame++) StandIn.Step(1f / 60f);
 				if (week < recording.Rounds.Count - 1)
 					Assert.Equal((round.WealthScore, round.HealthScore, round.HappinessScore - round.WeekActivities.Sum(c => c.Id == 103 ? c.Happy : 0)),

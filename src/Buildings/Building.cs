@@ -107,7 +107,10 @@ namespace Buildings
                 TutorialManager.ShowTutorial(Type);
             }
             
-            SelectFirstObject();
+            if (_player.IsMe)
+            {
+                SelectFirstObject();
+            }
             
             if (!_player.IsHuman)
             {
