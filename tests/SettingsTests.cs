@@ -55,6 +55,10 @@ namespace Tests
 			Assert.Equal((0.5f, 0.5f, 0.3f), (MasterAudio.MasterVolumeLevel, MasterAudio.PlaylistMasterVolume, MasterAudio.GrabBusByName("SFX").volume));
 			Assert.True(PlaylistController.InstanceByName("Playlist Music").isMuted);
 			Assert.Equal(0f, Control<Slider>("MusicVolumeSlider").value);
+			// Dragging the muted slider unmutes it; the next drag applies as well.
+			Play("MusicVolumeSlider = 0.2", "MusicVolumeSlider = 0.3");
+			Assert.False(PlaylistController.InstanceByName("Playlist Music").isMuted);
+			Assert.Equal(0.3f, PlaylistController.InstanceByName("Playlist Music").PlaylistVolume);
 
 			Play("SfxVolumeToggle");
 			Assert.True(MasterAudio.GrabBusByName("SFX").isMuted);
@@ -118,7 +122,7 @@ namespace Tests
 		{
 			Start(bootstrap: true);
 			Play("Settings", "MasterVolumeSlider = 0.4", "MusicVolumeToggle", "SfxVolumeSlider = 0.2", "Video", "FpsDropdown = 120",
-				"ScreenDropdown = 2", "RcpYes", "ResolutionDropdown = 1600 x 900", "RcpYes", "CharacterAnimationToggle",
+				"ScreenDropdown = 2", "RcpYes", "ResolutionDropdown = 1600 x 900", "RcpYes", "CharacterAnimationToggle", "LargeCursorToggle",
 				"Gameplay", "LanguageDropdown = French", "SkinDropdown = k_ui_icelandic", "EnableTutorialToggle", "Close");
 			LocalizationManager.CurrentLanguage = "English";
 			Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
@@ -134,7 +138,7 @@ namespace Tests
 			Play("Settings");
 			Assert.Contains("[MasterVolumeSlider = 0.4] [MasterVolumeToggle off] [MusicVolumeSlider = 0] [MusicVolumeToggle on]", OnScreen.Describe());
 			Play("Video");
-			Assert.Contains("[ScreenDropdown = k_ui_windowed] [ResolutionDropdown = 1600 x 900] [FpsDropdown = 120] [BuildingAnimationToggle on] [CharacterAnimationToggle off]", OnScreen.Describe());
+			Assert.Contains("[ScreenDropdown = k_ui_windowed] [ResolutionDropdown = 1600 x 900] [FpsDropdown = 120] [BuildingAnimationToggle on] [CharacterAnimationToggle off] [LargeCursorToggle on]", OnScreen.Describe());
 			Play("Gameplay");
 			Assert.Contains("[EnableTutorialToggle off] [LanguageDropdown = French] [SkinDropdown = k_ui_icelandic]", OnScreen.Describe());
 		}

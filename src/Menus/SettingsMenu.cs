@@ -565,6 +565,7 @@ namespace Menus
             PreSetupToggle(_enableTutorialToggle, true, "13");
             PreSetupToggle(_enableOnlineEmojisToggle, true, "16");
             PreSetupToggle(_clickOutsideWindowsToCloseThem, true, "17");
+            PreSetupToggle(_largeCursorToggle, false, "15");
             PreSetupVolume(_masterVolumeSlider, _masterVolumeToggle, "4", "0", 1f);
             PreSetupVolume(_musicVolumeSlider, _musicVolumeToggle, "5", "1", 0.8f);
             PreSetupVolume(_ambienceVolumeSlider, _ambienceVolumeToggle, "6", "2", 0.8f);
@@ -1015,8 +1016,8 @@ namespace Menus
         {
             bool mute = _masterVolumeToggle.isOn;
             // Set before any slider assignment below, so the slider change that follows is ignored
-            // and does not save 0 under "4".
-            _justPressedMasterMute = true;
+            // and does not save 0 under "4". The fiddling path assigns none, so it sets nothing.
+            _justPressedMasterMute = !_fiddlingWithMasterVolumeWhenMuted;
             if (_fiddlingWithMasterVolumeWhenMuted)
             {
                 _fiddlingWithMasterVolumeWhenMuted = false;
@@ -1058,7 +1059,7 @@ namespace Menus
         void OnMusicToggleChanged()
         {
             bool mute = _musicVolumeToggle.isOn;
-            _justPressedMusicMute = true;
+            _justPressedMusicMute = !_fiddlingWithMusicVolumeWhenMuted;
             if (_fiddlingWithMusicVolumeWhenMuted)
             {
                 _fiddlingWithMusicVolumeWhenMuted = false;
@@ -1102,7 +1103,7 @@ namespace Menus
         void OnAmbienceToggleChanged()
         {
             bool mute = _ambienceVolumeToggle.isOn;
-            _justPressedAmbienceMute = true;
+            _justPressedAmbienceMute = !_fiddlingWithAmbienceVolumeWhenMuted;
             if (_fiddlingWithAmbienceVolumeWhenMuted)
             {
                 _fiddlingWithAmbienceVolumeWhenMuted = false;
@@ -1148,7 +1149,7 @@ namespace Menus
         void OnSfxToggleChanged()
         {
             bool mute = _sfxVolumeToggle.isOn;
-            _justPressedSfxMute = true;
+            _justPressedSfxMute = !_fiddlingWithSfxVolumeWhenMuted;
             if (_fiddlingWithSfxVolumeWhenMuted)
             {
                 _fiddlingWithSfxVolumeWhenMuted = false;
