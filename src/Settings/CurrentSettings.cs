@@ -233,8 +233,7 @@ namespace Settings
                 try
                 {
                     // Uses local time. Halloween covers 28 to 31 October, since the end date is
-                    // excluded. Christmas covers 1 to 31 December only up to midnight of the 31st,
-                    // because the compare includes time of day.
+                    // excluded. Christmas covers 1 to 31 December; the date alone is compared.
                     var now = DateTime.Now;
                     var halloweenBeginDate = new DateTime(now.Year, 10, 28);
                     var halloweenEndDate = new DateTime(now.Year, 11, 1);
@@ -245,7 +244,7 @@ namespace Settings
                     {
                         skin = Types.GameSkin.Halloween;
                     }
-                    else if (now >= christmasBeginDate && now <= christmasEndDate)
+                    else if (now >= christmasBeginDate && now.Date <= christmasEndDate)
                     {
                         skin = Types.GameSkin.Christmas;
                     }
