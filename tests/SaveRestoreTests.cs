@@ -54,7 +54,7 @@ namespace Tests
 				$"{p.Id} {p.AvatarType} ${p.Wallet.Funds} job {p.CurrentJob.Id} " +
 				$"degrees {string.Join(",", p.Educations.GetDegrees().Select(d => $"{d.Education.Type}:{d.Progress}:{d.Finished}"))} " +
 				$"items {string.Join(",", p.Appliances.GetAll().Select(a => a.Id))} " +
-				$"pet {p.CurrentPet.Info.Id} food {p.CurrentPet.FoodCount}/{p.CurrentPet.FoodQueue.Count} " +
+				$"pet {p.CurrentPet.Info.Id} max {p.CurrentPet.MaxHealth}/{p.CurrentPet.MaxHappiness} food {p.CurrentPet.FoodCount}/{p.CurrentPet.FoodQueue.Count} " +
 				$"missions {string.Join(",", p.Missions.Values.Select(m => m.Id + ":" + m.Value))}");
 			var week = level.InteractionManager._nextWeekData;
 			return string.Join("\n", players) +

@@ -360,9 +360,11 @@ namespace Saves
                 }
             }
 
-            // A pet id of 0 means no pet, and the pet fields are left at their defaults. Any other
-            // id is used directly as an index into PetInfos, so it must lie within that
-            // collection's range.
+            // The maximums hold for a pet bought later too. A pet id of 0 means no pet, and the
+            // other pet fields are left at their defaults. Any other id is used directly as an
+            // index into PetInfos, so it must lie within that collection's range.
+            player.CurrentPet.MaxHappiness = data.PetMaxHappiness;
+            player.CurrentPet.MaxHealth = data.PetMaxHealth;
             if (data.PetId != 0)
             {
                 PetManager.PetInfo petInfo = levelManager.PetManager.PetInfos[data.PetId];
@@ -377,8 +379,6 @@ namespace Saves
                 player.CurrentPet.WellBeingLevel = data.PetWellBeingLevel;
                 player.CurrentPet.CurrentHappiness = data.PetCurrentHappiness;
                 player.CurrentPet.CurrentHealth = data.PetCurrentHealth;
-                player.CurrentPet.MaxHappiness = data.PetMaxHappiness;
-                player.CurrentPet.MaxHealth = data.PetMaxHealth;
                     
                 if (data.PetFood != null)
                 {
