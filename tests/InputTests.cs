@@ -198,7 +198,7 @@ namespace Tests
 			{
 				Console.SetOut(console);
 			}
-			Assert.Contains("No two appliances share the same id.", log.ToString());
+			Assert.Contains("No two jobs share the same id.", log.ToString());
 
 			var content = checks.transform.Find("Card Scroll").Find("Content");
 			Assert.Equal(3, content.childCount);

@@ -44,9 +44,7 @@ namespace Tests
                 seenIds.Add(job.Id);
             }
 
-            // This success message mentions appliances, even though it is the job ids that were
-            // checked.
-            return new TestResults(true, "No two appliances share the same id.");
+            return new TestResults(true, "No two jobs share the same id.");
         }
     }
 }
