@@ -67,9 +67,9 @@ namespace Example
 		}
 
 		/// <summary>
-		/// The object tagged "Game", made once and kept across loads: the GameManager and
-		/// PlayerShepherd, the settings window (tagged "Settings", closed), the audio playlists and the
-		/// message queue.
+		/// The object tagged "Game", made once and kept across loads: the GameManager,
+		/// PlayerShepherd and AnalysisManager, the settings window (tagged "Settings", closed), the
+		/// audio playlists and the message queue.
 		/// </summary>
 		public static GameManager BuildGame()
 		{
@@ -80,6 +80,7 @@ namespace Example
 			game.tag = "Game";
 			var manager = game.AddComponent<GameManager>();
 			game.AddComponent<PlayerShepherd>();
+			game.AddComponent<Tools.Runtime.DataStructures.AnalysisManager>();
 
 			var settings = Child(game, "Settings");
 			settings.tag = "Settings";

@@ -33,7 +33,6 @@ namespace Example
 			Scenes.Hook();
 			if (Array.IndexOf(args, "--restore") >= 0) Scenes.RestoreOnMenu();
 			SceneManager.SetStartScene("Bootstrap");
-			Steamworks.SteamStandIn.ClientRunning = true;
 			BootstrapScene.Build();
 
 			var lines = new BlockingCollection<string>();

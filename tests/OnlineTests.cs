@@ -12,6 +12,7 @@ using Network.Photon;
 using Photon.Pun;
 using Photon.Realtime;
 using Steamworks;
+using Tools.Runtime.DataStructures;
 using Types;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -289,7 +290,7 @@ namespace Tests
 		{
 			Start(true, "CN");
 			var hosts = Enumerable.Range(1, 7).Select(n => SteamStandIn.AddPeer("Host" + n)).ToList();
-			var lobbies = hosts.Select((host, n) => SteamStandIn.PeerHostsLobby(host, ELobbyType.k_ELobbyTypePublic, 2, SteamLobbyData("Host" + (n + 1), "CODE" + n, n == 2 ? "k_mp_private" : "k_mp_public"))).ToList();
+			var lobbies = hosts.Select((host, n) => SteamStandIn.PeerHostsLobby(host, ELobbyType.k_ELobbyTypePublic, 2, SteamLobbyData("Host" + (n + 1), "CODE" + n, n == 2 ? "k_mp_private" : "k_mp_public", n == 0 ? "11200" : "11100"))).ToList();
 			foreach (var line in new[] { "OnlineGame", "InviteCode = code2", "Join", "LeaveLobby" }) Assert.True(OnScreen.Do(line), line);
 			Assert.Contains(OpCode.Handshake, SentTo(hosts[2]));
 
@@ -297,6 +298,11 @@ namespace Tests
 			Assert.True(OnScreen.WaitFor("NextPage"));
 			Assert.Equal(new[] { "Host1", "Host2", "Host4", "Host5", "Host6" }, new[] { 1, 2, 4, 5, 6 }.Select(n => "Host" + n).Where(Screen().Contains));
 			Assert.DoesNotContain("Host3", Screen());
+			var analytics = AnalysisManager.Instance.AnalyticsService;
+			Assert.True(OnScreen.Do("Game"));
+			Assert.True(OnScreen.WaitFor("NextPage"));
+			Assert.Equal(new[] { AnalyticsApi.NetworkJoinGameSync, AnalyticsApi.NetworkJoinGameUnsync }, analytics.Called);
+			Assert.Equal("k_mp_steam_newer_version", MessageQueue.Instance.MessageLabel.Term);
 			Assert.True(OnScreen.Do("NextPage"));
 			Assert.Contains("2/2", Screen());
 			Assert.Contains("Host7", Screen());
@@ -307,6 +313,7 @@ namespace Tests
 			Assert.True(OnScreen.Do("Game"));
 			Assert.True(OnScreen.WaitFor("LeaveLobby"));
 			Assert.Contains("Player1: Host2", Screen());
+			Assert.Equal(AnalyticsApi.NetworkJoinGameSync, analytics.Called.Last());
 
 			Assert.True(OnScreen.Do("LeaveLobby"));
 			SteamStandIn.InviteAccepted(lobbies[3]);
@@ -335,9 +342,9 @@ namespace Tests
 			Assert.True(Until(() => SteamStandIn.Achievements.Contains("why_did_you_do_this")));
 		}
 
-		private static Dictionary<string, string> SteamLobbyData(string host, string code, string privacy) => new Dictionary<string, string>
+		private static Dictionary<string, string> SteamLobbyData(string host, string code, string privacy, string version) => new Dictionary<string, string>
 		{
-			["host_name"] = host, ["length"] = "0", ["type"] = "0", ["version"] = "11100", ["privacy_key"] = privacy, ["game_mode"] = "1",
+			["host_name"] = host, ["length"] = "0", ["type"] = "0", ["version"] = version, ["privacy_key"] = privacy, ["game_mode"] = "1",
 			["turn_limit"] = "3", ["invite_code"] = code, ["using_steam_realtime_network"] = "true"
 		};
 

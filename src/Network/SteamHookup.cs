@@ -321,6 +321,8 @@ namespace Network {
 			    data.Version = lobbyVersion;
 			    data.GameLength = (DifficultyType) length;
 			    data.IsPublic = true;
+			    // Steam lists only joinable lobbies: a lobby closed with SetLobbyJoinable is not found.
+			    data.IsOpen = true;
 			    data.GameMode = (GameMode) gameModeInt;
 			    data.TimeLimit = (TimeLimitType) timeLimitInt;
 			    lobbies.Add(data);

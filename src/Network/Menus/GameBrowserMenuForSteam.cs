@@ -6,6 +6,7 @@ using Network.Photon;
 using Steamworks;
 using Steamworks.NET;
 using Types;
+using Tools.Runtime.DataStructures;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
@@ -91,10 +92,13 @@ namespace Network.Menus
         {
             yield return new WaitForSeconds(1f);
 
+            // Join attempts and failures are both reported to analytics.
+            AnalysisManager.Instance.AnalyticsService.OnCalled(AnalyticsApi.NetworkJoinGameSync);
             bool successfullyJoined = SteamManager.Instance.HookupForSteam.TryToJoinLobby(new CSteamID(SteamManager.ConvertToSteamId(gameEntryWidget.LobbyId)));
             // When the join fails, goes back to the browser, which searches again.
             if (!successfullyJoined)
             {
+                AnalysisManager.Instance.AnalyticsService.OnCalled(AnalyticsApi.NetworkJoinGameUnsync);
                 Data.NetworkMenuData.DisplayStatusMenuForSteam.Hide();
                 Show();
             }
@@ -187,8 +191,8 @@ namespace Network.Menus
                     gameWidget.Branch = matchInfo.OnlineType; 
                     gameWidget.Version = matchInfo.Version;
 
-                    // Can't join if lobby is full
-                    gameWidget.Button.interactable = matchInfo.CurrPlayers < matchInfo.MaxPlayers;
+                    // Can't join if lobby is not open or if lobby is full
+                    gameWidget.Button.interactable = matchInfo.IsOpen && matchInfo.CurrPlayers < matchInfo.MaxPlayers;
 
                     string gameLengthTerm = DifficultyUtils.GetDifficultyTerm(matchInfo.GameLength);
                     gameWidget.GameLengthLabel.Term = gameLengthTerm;
