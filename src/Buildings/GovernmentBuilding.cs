@@ -213,7 +213,7 @@ namespace Buildings
             _educationMarker.gameObject.SetActive(true);
             _educationMarker.sprite = _player.Educations.HasFinished(job.RequiredEducation) ? _yesMarker : _noMarker;
             _availableMarker.sprite = _player.UnavailableJobIds.Contains(job.Id) ? _noMarker : _yesMarker;
-            // Middle education has no badge, so the whole education row is hidden. For other
+            // A job needing no education has no badge, so the whole education row is hidden. For other
             // types, the sprite index is the enum value minus one; for example, a value of 2 uses
             // _educationSprites[1].
             if (job.RequiredEducation == EducationType.None)
@@ -250,7 +250,7 @@ namespace Buildings
             _workXpLabel.text = xp + " / " + xpNeeded;
             _workXpMarker.sprite = hasExperience ? _yesMarker : _noMarker;
 
-            // Tier0 needs no clothing, so both labels are hidden. Any tier outside Tier1 to Tier4
+            // A job needing no clothing hides both labels. Any tier outside Tier1 to Tier4
             // hides them too, through the default case.
             if (job.RequiredClothes == ClothesType.None)
             {

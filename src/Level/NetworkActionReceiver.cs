@@ -49,7 +49,7 @@ namespace Level {
         public void PlayerAppliedForJob (Job job, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.JobId, job.Id);
-            // The ERROR key carries the blunder or success value passed in by the caller,
+            // The Success key carries the blunder or success value passed in by the caller,
             // unchanged. The same key carries "success" in the other senders.
             data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.JobApplication);
@@ -65,7 +65,7 @@ namespace Level {
         public void PlayerBuyingItem (Item item, BuildingType building, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.ItemId, item.Id);
-            // Here CONDITION holds the item's own Price. The overload below sends a price passed
+            // Here CashCost holds the item's own Price. The overload below sends a price passed
             // in by the caller instead.
             data.Set (DataIndex.CashCost, item.Price);
             data.Set (DataIndex.TargetBuilding, (int) building);
@@ -213,7 +213,7 @@ namespace Level {
         }
 
         /// <summary>
-        /// CONDITION holds the amount borrowed, and PRICE holds the same loan including interest.
+        /// CashCost holds the amount borrowed, and Interest holds the same loan including interest.
         /// </summary>
         public void PlayerApplyingForLoan (int cash, int amountWithInterest, int success) {
             var data = _network.DataPool.Get ();
@@ -313,8 +313,8 @@ namespace Level {
         }
 
         /// <summary>
-        /// Carries two buildings. BUILDING_TARGET_TYPE is where the purchase happens, and
-        /// HEX_AFFECTED_BUILDINGTYPE is the building the hex item targets.
+        /// Carries two buildings. TargetBuilding is where the purchase happens, and
+        /// AffectedBuilding is the building the hex item targets.
         /// </summary>
         public void PlayerBuyingHexItem (HexItem item, int itemPrice, int happinessPrice, int healthPrice, int timeCost,
             BuildingType currentBuilding, BuildingType affectedBuilding, int blunder) {

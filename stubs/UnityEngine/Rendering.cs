@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's display side: Camera and its Rect, Screen, Cursor, Gizmos, renderers,
-// particles and 2D physics. Nothing is drawn, particles are counted only, a 2D raycast hits nothing.
+// particles and 2D physics. Nothing is drawn, particles are counted only, a 2D raycast hits the
+// collider of the object the mouse points at (Input.Point).
 // As the player does, Screen keeps the window's size and mode in PlayerPrefs and starts with them.
 using System.Linq;
 
