@@ -28,12 +28,8 @@ namespace Photon.Pun
         public virtual void OnCreateRoomFailed(short returnCode, string message) { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnJoinRoomFailed(short returnCode, string message) { }
-        public virtual void OnJoinRandomFailed(short returnCode, string message) { }
-        public virtual void OnLeftRoom() { }
         public virtual void OnPlayerEnteredRoom(Player newPlayer) { }
         public virtual void OnPlayerLeftRoom(Player otherPlayer) { }
-        public virtual void OnJoinedLobby() { }
-        public virtual void OnLeftLobby() { }
         public virtual void OnRoomListUpdate(List<RoomInfo> roomList) { }
     }
 
@@ -42,7 +38,6 @@ namespace Photon.Pun
         internal const short GameIdAlreadyExists = 32766;
         internal const short GameFull = 32765;
         internal const short GameClosed = 32764;
-        internal const short NoRandomMatchFound = 32760;
         internal const short GameDoesNotExist = 32758;
 
         /// <summary>One client and the server it talks to; made anew after each StandIn.Reset.</summary>
@@ -90,11 +85,8 @@ namespace Photon.Pun
 
         public static AuthenticationValues AuthValues { get => S.AuthValues; set => S.AuthValues = value; }
         public static bool IsConnected => S.Connected;
-        public static bool IsConnectedAndReady => S.Connected && !S.Busy;
         public static bool InRoom => S.Room != null;
         public static Room CurrentRoom => S.Room;
-        public static Player LocalPlayer => S.LocalPlayer;
-        public static Player[] PlayerList => S.Room == null ? new Player[0] : S.Room.Players.OrderBy(p => p.Key).Select(p => p.Value).ToArray();
 
         public static void AddCallbackTarget(object target)
         {
@@ -179,26 +171,6 @@ namespace Photon.Pun
             return true;
         }
 
-        public static bool JoinRandomRoom()
-        {
-            var s = S;
-            if (!s.Connected || s.Busy || s.Room != null) return false;
-            s.Busy = true;
-            Later(() =>
-            {
-                s.Busy = false;
-                var room = s.Rooms.FirstOrDefault(r => r.IsOpen && r.IsVisible && !r.IsFull);
-                if (room == null)
-                {
-                    Call<IMatchmakingCallbacks>(c => c.OnJoinRandomFailed(NoRandomMatchFound, "No match found"));
-                    return;
-                }
-                Enter(s, room);
-                Call<IMatchmakingCallbacks>(c => c.OnJoinedRoom());
-            });
-            return true;
-        }
-
         /// <summary>Leaves the room, then the client is back on the master server (OnConnectedToMaster).</summary>
         public static bool LeaveRoom(bool becomeInactive = true)
         {
@@ -208,7 +180,6 @@ namespace Photon.Pun
             {
                 if (s.Room == null) return;
                 Exit(s);
-                Call<IMatchmakingCallbacks>(c => c.OnLeftRoom());
                 Call<IConnectionCallbacks>(c => c.OnConnectedToMaster());
             });
             return true;
@@ -221,7 +192,6 @@ namespace Photon.Pun
             Later(() =>
             {
                 s.InLobby = true;
-                Call<ILobbyCallbacks>(c => c.OnJoinedLobby());
                 Call<ILobbyCallbacks>(c => c.OnRoomListUpdate(Listings(s)));
             });
             return true;
@@ -231,11 +201,7 @@ namespace Photon.Pun
         {
             var s = S;
             if (!s.InLobby) return false;
-            Later(() =>
-            {
-                s.InLobby = false;
-                Call<ILobbyCallbacks>(c => c.OnLeftLobby());
-            });
+            Later(() => s.InLobby = false);
             return true;
         }
 

@@ -176,8 +176,6 @@ namespace Photon.Realtime
         void OnCreateRoomFailed(short returnCode, string message);
         void OnJoinedRoom();
         void OnJoinRoomFailed(short returnCode, string message);
-        void OnJoinRandomFailed(short returnCode, string message);
-        void OnLeftRoom();
     }
 
     public interface IInRoomCallbacks
@@ -188,8 +186,6 @@ namespace Photon.Realtime
 
     public interface ILobbyCallbacks
     {
-        void OnJoinedLobby();
-        void OnLeftLobby();
         void OnRoomListUpdate(List<RoomInfo> roomList);
     }
 

@@ -214,7 +214,7 @@ namespace Spine.Unity
         private void Update() => AnimationState.Update(Time.deltaTime);
     }
 
-    public class SkeletonGraphic : MaskableGraphic
+    public class SkeletonGraphic : Graphic
     {
         private SkeletonInstance _instance;
 

@@ -445,8 +445,6 @@ namespace Steamworks
 
         public static string IPCountry { get => SteamSession.S.IPCountry; set => SteamSession.S.IPCountry = value; }
 
-        public static string PersonaName { get => SteamSession.S.PersonaName; set => SteamSession.S.PersonaName = value; }
-
         public static IReadOnlyCollection<string> Achievements => SteamSession.S.Achievements;
 
         /// <summary>Packets the local user sent to peers, in order.</summary>
@@ -499,7 +497,5 @@ namespace Steamworks
 
         /// <summary>The local user accepts an invitation to a lobby through the Steam overlay.</summary>
         public static void InviteAccepted(CSteamID lobbyId) => SteamSession.S.Queue(new GameLobbyJoinRequested_t { m_steamIDLobby = lobbyId });
-
-        public static void ServersDisconnect() => SteamSession.S.Queue(new SteamServersDisconnected_t { m_eResult = EResult.k_EResultNoConnection });
     }
 }

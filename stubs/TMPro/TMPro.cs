@@ -8,7 +8,7 @@ namespace TMPro
 {
     public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
 
-    public abstract class TMP_Text : MaskableGraphic
+    public abstract class TMP_Text : Graphic
     {
         public virtual string text { get; set; } = "";
     }

@@ -60,7 +60,7 @@ namespace UnityEngine
                 clone.Components.Add(copy);
                 map[component] = copy;
             }
-            foreach (Transform child in source.transform) Build(child.gameObject, map).transform.Link(transform, false);
+            foreach (var child in source.transform.Children.ToArray()) Build(child.gameObject, map).transform.Link(transform, false);
             return clone;
         }
 

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's Object, GameObject and Component: the object tree, active state, tags
 // and components, run by StandIn's frame loop. No rendering.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -151,11 +150,6 @@ namespace UnityEngine
         public static GameObject Find(string name) =>
             StandIn.Objects.FirstOrDefault(o => !o.IsDestroyed && o.activeInHierarchy && o.name == name);
 
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var behaviour in GetComponents<MonoBehaviour>()) behaviour.Invoke(methodName, value);
-        }
-
         internal override void DestroyNow()
         {
             if (IsDestroyed) return;
@@ -185,7 +179,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
 
         internal override void DestroyNow()
         {
@@ -213,7 +206,7 @@ namespace UnityEngine
         public bool isActiveAndEnabled => enabled && gameObject != null && gameObject.activeInHierarchy;
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> Children = new List<Transform>();
         private Transform _parent;
@@ -274,7 +267,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => Children[index];
         public Transform Find(string n) => Children.FirstOrDefault(c => c.name == n);
-        public int GetSiblingIndex() => _parent?.Children.IndexOf(this) ?? 0;
         public void SetAsFirstSibling() => MoveSibling(0);
         public void SetAsLastSibling() => MoveSibling(_parent == null ? 0 : _parent.Children.Count - 1);
 
@@ -284,8 +276,6 @@ namespace UnityEngine
             _parent.Children.Remove(this);
             _parent.Children.Insert(index, this);
         }
-
-        public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
     }
 
     public sealed class RectTransform : Transform

@@ -11,15 +11,8 @@ using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public interface ICanvasElement { }
-    public interface IClippable { }
-    public interface ILayoutElement { }
-    public interface IMaskable { }
-    public interface IMaterialModifier { }
-    public interface IMeshModifier { }
-
     [RequireComponent(typeof(RectTransform))]
-    public abstract class Graphic : UIBehaviour, ICanvasElement
+    public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
         public virtual Material material { get; set; }
@@ -27,27 +20,19 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class MaskableGraphic : Graphic, IMaskable, IClippable, IMaterialModifier { }
-
-    public class Image : MaskableGraphic, ILayoutElement
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
         public virtual void SetNativeSize() { }
     }
 
-    public class Text : MaskableGraphic, ILayoutElement
+    public class Text : Graphic
     {
         public virtual string text { get; set; } = "";
     }
 
-    public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier { }
-
-    public class Shadow : BaseMeshEffect
-    {
-        public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
-        public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
-    }
+    public class Shadow : UIBehaviour { }
 
     public class GraphicRaycaster : BaseRaycaster
     {
@@ -70,7 +55,6 @@ namespace UnityEngine.UI
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color selectedColor { get; set; }
         public Color disabledColor { get; set; }
         public float colorMultiplier { get; set; }
         public float fadeDuration { get; set; }
@@ -78,7 +62,7 @@ namespace UnityEngine.UI
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white,
-            selectedColor = Color.white, disabledColor = Color.white, colorMultiplier = 1f, fadeDuration = 0.1f
+            disabledColor = Color.white, colorMultiplier = 1f, fadeDuration = 0.1f
         };
     }
 
@@ -93,7 +77,6 @@ namespace UnityEngine.UI
     public struct SpriteState
     {
         public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
@@ -173,8 +156,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) => _isOn = value;
-
         public virtual void OnPointerClick(PointerEventData eventData) => Flip();
 
         public virtual void OnSubmit(BaseEventData eventData) => Flip();
@@ -190,9 +171,6 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
-        public bool wholeNumbers { get; set; }
         private float _value;
 
         public virtual float value
@@ -200,8 +178,7 @@ namespace UnityEngine.UI
             get => _value;
             set
             {
-                var v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
+                var v = Mathf.Clamp01(value);
                 if (_value == v) return;
                 _value = v;
                 onValueChanged.Invoke(v);
@@ -234,10 +211,9 @@ namespace UnityEngine.UI
     {
         public RectTransform content { get; set; }
         public float horizontalNormalizedPosition { get; set; }
-        public float verticalNormalizedPosition { get; set; } = 1f;
     }
 
-    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public class DropdownEvent : UnityEvent<int> { }
 
@@ -279,6 +255,5 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData) { }
         public virtual void OnSubmit(BaseEventData eventData) { }
-        public virtual void OnCancel(BaseEventData eventData) { }
     }
 }
