@@ -49,15 +49,10 @@ namespace Tests
 			Assert.False(bootstrap.LanguageSelectionCanvas.gameObject.activeSelf);
 			Assert.True(bootstrap.LoadingCanvas.gameObject.activeSelf);
 			Assert.Equal("German", LocalizationManager.CurrentLanguage);
-		}
 
-		[Fact]
-		public void AnUnknownSavedLanguageFallsBackToEnglish()
-		{
+			// An unknown saved language falls back to English.
 			StandIn.Reset(_dataPath);
 			SaveManager.SetInt("14", 900);
-			SaveManager.SetInt("LanguageSetForTheFirstTime", 1);
-			LocalizationManager.CurrentLanguage = "French";
 			BootstrapScene.Build();
 			StandIn.Run(0.1f);
 			Assert.Equal("English", LocalizationManager.CurrentLanguage);

@@ -74,7 +74,10 @@ namespace Tests
 			Assert.True(OnScreen.Do("key U"));
 			OnScreen.Step();
 
-			var text = Wolfenstein3D.Blazkowicz(File.ReadAllText(Path.Combine(_dataPath, "Game_000.sav")));
+			var file = File.ReadAllText(Path.Combine(_dataPath, "Game_000.sav"));
+			Assert.False(file.StartsWith("{1}"));
+			Assert.DoesNotContain("CurrentWeek", file);
+			var text = Wolfenstein3D.Blazkowicz(file);
 			Assert.StartsWith("{1}\n", text);
 			var save = JsonUtility.FromJson<SaveGameData>(text.Substring(4));
 			Assert.Equal(level.Game.PlayerShepherd.GetPlayers().Select(p => p.Id), save.Players.Select(p => p.Id));

@@ -137,19 +137,14 @@ namespace Tests
 			Assert.Contains("[ScreenDropdown = k_ui_windowed] [ResolutionDropdown = 1600 x 900] [FpsDropdown = 120] [BuildingAnimationToggle on] [CharacterAnimationToggle off]", OnScreen.Describe());
 			Play("Gameplay");
 			Assert.Contains("[EnableTutorialToggle off] [LanguageDropdown = French] [SkinDropdown = k_ui_icelandic]", OnScreen.Describe());
-		}
 
-		[Fact]
-		public void AnUnknownSavedFpsIsAppliedAndShownAs30()
-		{
-			StandIn.Reset(_dataPath);
+			// An unknown saved fps is applied and shown as 30.
 			SaveManager.SetInt("8", 45);
 			SaveManager.Save();
 			Start();
 			Assert.Equal(30, Application.targetFrameRate);
 			Play("Settings", "Video");
 			Assert.Contains("[FpsDropdown = 30]", OnScreen.Describe());
-			Assert.Equal(30, Application.targetFrameRate);
 		}
 
 		[Fact]

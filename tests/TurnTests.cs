@@ -136,11 +136,21 @@ namespace Tests
 				PlayHand(level);
 				if (week == 2)
 				{
-					// The second player reaches every target of the game length.
+					// The second player reaches every target of the game length; without the last one, or
+					// with a debt that takes its wealth under the target, it does not win, nor has it
+					// reached a longer game's targets. Education counts up to its target and scores on
+					// the health scale.
 					players[1].Health.AddScore(targets.Health);
 					players[1].Happiness.AddScore(targets.Happiness);
 					players[1].Wallet.AddFunds(targets.Wealth);
-					players[1].Educations.GetDegrees().First().Progress = targets.Education;
+					Assert.Null(level.CheckForWinner(players));
+					players[1].Educations.GetDegrees().First().Progress = targets.Education + 10;
+					players[1].LoanDept = players[1].Wealth - targets.Wealth + 1;
+					Assert.Null(level.CheckForWinner(players));
+					players[1].LoanDept = 0;
+					Assert.Null(level.Difficulty.CheckForVictory(players, DifficultyType.Medium));
+					Assert.Equal(targets.Education, level.Difficulty.GetEducationProgressForPlayer(players[1], DifficultyType.Short));
+					Assert.Equal(targets.Health, level.Difficulty.GetEducationScoreForPlayer(players[1], DifficultyType.Short));
 				}
 				EndRound(level);
 			}
