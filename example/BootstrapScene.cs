@@ -7,6 +7,7 @@ using Game;
 using I2.Loc;
 using Menus;
 using Players;
+using Rewired.Integration.UnityUI;
 using Settings;
 using Spine.Unity;
 using TMPro;
@@ -40,8 +41,8 @@ namespace Example
 		public static Bootstrap.Bootstrap Build()
 		{
 			BuildGame();
-			new GameObject("EventSystem", typeof(EventSystem));
 			var bootstrap = new GameObject("Bootstrap").AddComponent<Bootstrap.Bootstrap>();
+			bootstrap.RewiredInputModule = BuildEventSystem();
 
 			var loading = Canvas(bootstrap, "LoadingCanvas").AddComponent<LoadingCanvas>();
 			loading.LoadingValue = Child(loading.gameObject, "LoadingValue").AddComponent<TextMeshProUGUI>();
@@ -50,7 +51,10 @@ namespace Example
 			var languages = Canvas(bootstrap, "LanguageSelectionCanvas").AddComponent<LanguageSelectionCanvas>();
 			var buttons = new Button[LanguageButtons.Length];
 			for (var i = 0; i < buttons.Length; i++)
+			{
 				buttons[i] = Child(languages.gameObject, LanguageButtons[i]).AddComponent<Button>();
+				buttons[i].transform.localPosition = new Vector3(0, -60 * i, 0);
+			}
 			languages.EnglishButton = buttons[0];
 			languages.GermanButton = buttons[1];
 			languages.SimplifiedChineseButton = buttons[2];
@@ -104,6 +108,18 @@ namespace Example
 			foreach (var field in typeof(SettingsMenu).GetFields(Flags))
 				if (field.IsDefined(typeof(SerializeField)) && (field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)))
 					Make(field);
+			// The tabs in a row on top, each panel's controls in a column below (the first and last held by the
+			// panel), Default and Close at the bottom, the resolution prompt's Yes and No side by side.
+			var tabs = menu.GetComponentsInChildren<Button>(true).Where(b => b.transform.parent == menu.transform).ToArray();
+			for (var i = 0; i < tabs.Length; i++)
+				tabs[i].transform.localPosition = new Vector3(150 * i, tabs[i].name == "Default" || tabs[i].name == "Close" ? -600 : 0, 0);
+			foreach (var panel in menu.GetComponentsInChildren<SettingsMenuPanel>(true))
+			{
+				var controls = panel.GetComponentsInChildren<Selectable>(true);
+				for (var i = 0; i < controls.Length; i++) controls[i].transform.localPosition = new Vector3(0, -60 * (i + 1), 0);
+				if (controls.Length > 0) (panel.FirstSelectedObject, panel.LastSelectedObject) = (controls[0], controls[^1]);
+			}
+			made["_rcpYesButton"].transform.localPosition = new Vector3(-150, 0, 0);
 			made["_resolutionConfirmationPanel"].SetActive(false);
 			Options(made["_skinDropdown"], "Default", "Halloween", "Christmas", "Icelandic");
 			Options(made["_languageDropdown"], LanguageButtons);
@@ -123,6 +139,17 @@ namespace Example
 			MenuScene.BuildOnlineServices(game);
 			game.SetActive(true);
 			return manager;
+		}
+
+		/// <summary>The scene's event system with Rewired's UI input module on the UI axes and MenuSelect.</summary>
+		internal static RewiredStandaloneInputModule BuildEventSystem()
+		{
+			var eventSystem = new GameObject("EventSystem", typeof(EventSystem));
+			var inputModule = eventSystem.AddComponent<RewiredStandaloneInputModule>();
+			inputModule.horizontalAxis = (int)Actions.UIHorizontal;
+			inputModule.verticalAxis = (int)Actions.UIVertical;
+			inputModule.submitButton = (int)Inputs.KeyboardControlsIndexes.MenuSelect;
+			return inputModule;
 		}
 
 		private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

@@ -62,9 +62,7 @@ namespace Example
 			var camera = Root("Main Camera", true);
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
-			var eventSystem = Root("EventSystem", true);
-			eventSystem.AddComponent<EventSystem>();
-			var inputModule = eventSystem.AddComponent<RewiredStandaloneInputModule>();
+			var inputModule = BootstrapScene.BuildEventSystem();
 			Root("Tutorial", true).AddComponent<TutorialManager>().tag = "Tutorial";
 
 			var level = Root("Level", false);
@@ -96,7 +94,7 @@ namespace Example
 			BuildTown(buildings, map, level.AddComponent<SceneSkinManager>());
 			var canvas = Root("Canvas", false);
 			canvas.AddComponent<RectTransform>();
-			BuildClock(canvas, map);
+			BuildClock(canvas, map, buildings);
 			buildings.HoverText = Text(Child(Child(canvas, "Hover Panel"), "Frame"), "Hover Text").gameObject.AddComponent<Localize>();
 			BuildWidgets(canvas, players);
 			BuildLooks(level, canvas);
@@ -110,7 +108,7 @@ namespace Example
 			BuildEmojis(canvas);
 			BuildBuildings(level, canvas);
 			BuildEndScreen(canvas, manager);
-			BuildInput(manager, level, canvas, inputModule);
+			BuildInput(manager, level, canvas);
 			BuildCreatures(level, canvas);
 
 			var comic = Child(canvas, "Comic");
@@ -120,6 +118,7 @@ namespace Example
 
 			level.SetActive(true);
 			canvas.SetActive(true);
+			BuildChecks(manager, 0);
 			return manager;
 		}
 
@@ -203,19 +202,25 @@ namespace Example
 			}
 		}
 
-		private static void BuildClock(GameObject canvas, MapManager map)
+		private static void BuildClock(GameObject canvas, MapManager map, BuildingManager buildings)
 		{
 			var blur = Child(canvas, "Blur Overlay");
 			blur.SetActive(false);
 			var overlay = blur.AddComponent<BlurOverlay>();
-			Fields.Set(overlay, "_image", blur.AddComponent<Image>());
+			Fields.Set(overlay, "_image", blur.GetComponent<Image>());
+			// While a building is open the overlay catches clicks outside its screen (the pointer finds it at a corner).
+			blur.AddComponent<Button>().onClick.AddListener(buildings.ClickedOutsideBuildingMenu);
+			blur.transform.localPosition = new Vector3(900, 500, 0);
+			blur.GetComponent<Image>().raycastTarget = false;
 			Fields.Set(overlay, "_blurSprite", Child(blur, "Blur").AddComponent<SpriteRenderer>());
 			overlay._cullingObjects = new GameObject[0];
 			map.BlurOverlay = overlay;
 
 			var clockObject = Child(canvas, "Clock");
 			var clock = clockObject.AddComponent<Clock>();
-			Fields.Set(clock, "_radial", Child(clockObject, "Radial").AddComponent<Image>());
+			var radial = Child(clockObject, "Radial").AddComponent<Image>();
+			radial.fillAmount = 0;
+			Fields.Set(clock, "_radial", radial);
 			Fields.Set(clock, "_clockHand", Child(clockObject, "Hand").AddComponent<Image>());
 			clock.RealTimeRadial = Child(clockObject, "Realtime Radial").AddComponent<Image>();
 			clock.RealTimeClockHandle = Child(clockObject, "Realtime Hand").AddComponent<Image>();
@@ -238,9 +243,16 @@ namespace Example
 				Fields.Set(skins, "FemaleSkeletonGraphic", Child(avatar, "Female").AddComponent<SkeletonGraphic>());
 				Fields.Set(skins, "AvatarOverlord", avatar.AddComponent<AvatarOverlord>());
 				Fields.Set(widgets[i], "_avatarController", skins);
-				foreach (var circle in new[] { "_circleTop", "_circleLeft", "_circleRight", "_circleBottom", "_circleLineTop", "_circleLineLeft", "_circleLineRight", "_circleLineBottom" })
-					Fields.Set(widgets[i], circle, Child(widget, circle.TrimStart('_')).AddComponent<Image>());
 				Fields.Set(widgets[i], "_cashUiText", Child(widget, "Cash").AddComponent<TextMeshProUGUI>());
+				// The rings, each around its circle: health on top, wealth left, education right, happiness at the bottom.
+				foreach (var (side, ring) in new[] { ("Top", "Health"), ("Left", "Wealth"), ("Right", "Education"), ("Bottom", "Happiness") })
+				{
+					Fields.Set(widgets[i], "_circle" + side, Child(widget, ring + " Circle").AddComponent<Image>());
+					var line = Child(widget, ring + " Ring").AddComponent<Image>();
+					line.material = new Material(null);
+					line.material.SetFloat("_Angle", OnScreen.RingEmpty);
+					Fields.Set(widgets[i], "_circleLine" + side, line);
+				}
 				var bubble = Child(widget, "Talk Bubble");
 				Text(bubble, "Talk").gameObject.AddComponent<Localize>();
 				Fields.Set(widgets[i], "_talkBubble", bubble);

@@ -57,6 +57,7 @@ namespace Example
 				return account;
 			}
 			Fields.Set(bank, "_depositButtons", new[] { Account("Deposit 100", "$100"), Account("Deposit 500", "$500"), Account("Deposit All", "All") });
+			First(bank, bank.transform.Find("Deposit 100"));
 			Fields.Set(bank, "_withdrawButtons", new[] { Account("Withdraw 100", "$100"), Account("Withdraw 500", "$500"), Account("Withdraw All", "All") });
 			Fields.Set(bank, "_loanButton", Account("Loan", "$0"));
 			Fields.Set(bank, "_payLoanButtons", new[] { Account("Pay Loan 100", "$100"), Account("Pay Loan 500", "$500"), Account("Pay Loan All", "All") });
@@ -94,6 +95,7 @@ namespace Example
 				stocks.Add(stock);
 			}
 			Fields.Set(broker, "_investmentButtons", stocks);
+			First(broker, stocks[0]);
 			var chart = Child(broker.gameObject, "Chart");
 			var weeks = new List<Localize>();
 			var pylons = new List<RectTransform>();
@@ -200,13 +202,27 @@ namespace Example
 
 			var rental = Screen<RentableApartment>(canvas, "Rental Office", BuildingType.RentableApartment);
 			Fields.Set(rental, "_rentButton", Button(rental.gameObject, "Rent"));
+			First(rental, rental.transform.Find("Rent"));
 			Fields.Set(rental, "_rentPrice", Text(rental.gameObject, "Rent Price"));
 			rental.CrappySpine = Child(rental.gameObject, "Cheap Apartment").AddComponent<SkeletonGraphic>();
 			Text(rental.CrappySpine.gameObject, "Offer").text = "k_building_cheap_housing";
 			rental.FancySpine = Child(rental.gameObject, "Fancy Apartment").AddComponent<SkeletonGraphic>();
 			Text(rental.FancySpine.gameObject, "Offer").text = "k_building_fancy_housing";
 			buildings.RentableApartmentMenu = rental;
+
+			// Each screen's buttons apart in a column, in the order they were made, the job office's job
+			// lists beside them; a shop selects its first item first.
+			foreach (var screen in canvas.GetComponentsInChildren<Building>(true))
+			{
+				var controls = screen.GetComponentsInChildren<Selectable>(true);
+				for (var i = 0; i < controls.Length; i++) controls[i].transform.position = new Vector3(0, -60 * i, 0);
+				if (screen.GetComponentInChildren<ItemButton>(true) is ItemButton item) First(screen, item);
+			}
+			buildings.GovernmentMenu.transform.Find("Jobs").position = new Vector3(400, 0, 0);
 		}
+
+		/// <summary>The button the screen selects first.</summary>
+		private static void First(Building building, Component button) => Fields.Set(building, "_firstSelectedObject", button.gameObject);
 
 		private static Uni BuildUniversity(GameObject canvas, GameObject level)
 		{
@@ -233,6 +249,7 @@ namespace Example
 				skills.Add(skill);
 			}
 			Fields.Set(uni, "_skills", skills);
+			First(uni, skills[0]);
 			var bubble = Child(uni.gameObject, "Enroll");
 			Fields.Set(uni, "_enrollBubble", bubble);
 			var question = Term(bubble, "Question", "");
@@ -253,6 +270,7 @@ namespace Example
 			Fields.Set(office, "_buildings", Workplaces.ToList());
 			var content = Child(Child(office.gameObject, "Jobs"), "Workplace");
 			content.AddComponent<TabContent>();
+			content.AddComponent<VerticalLayoutGroup>().spacing = 60;
 			content.SetActive(false);
 			Fields.Set(office, "_contentDummy", content);
 			var job = Button(content, "Job");
@@ -296,6 +314,7 @@ namespace Example
 		{
 			var home = Screen<PlayerHousing>(canvas, "Home", BuildingType.Housing);
 			Fields.Set(home, "_relaxButton", Button(home.gameObject, "Relax"));
+			First(home, home.transform.Find("Relax"));
 			Fields.Set(home, "_petButton", Button(home.gameObject, "Pet"));
 			Fields.Set(home, "_petButtonHole", Child(home.gameObject, "Pet Hole"));
 			Fields.Set(home, "_shittyBackground", Child(home.gameObject, "Cheap Background"));

@@ -7,7 +7,6 @@ using Inputs;
 using Level;
 using Menus;
 using Players;
-using Rewired.Integration.UnityUI;
 using Spine.Unity;
 using TMPro;
 using Types;
@@ -17,17 +16,14 @@ using UnityEngine.UI;
 namespace Example
 {
 	/// <summary>
-	/// The level's input parts: the UI input module's actions, colliders on the building squares,
+	/// The level's input parts: colliders on the building squares,
 	/// raycast targets for the mouse, the in-game menu with its button and the cheat manager (cheats off,
 	/// as shipped).
 	/// </summary>
 	public static partial class LevelScene
 	{
-		private static void BuildInput(LevelManager manager, GameObject level, GameObject canvas, RewiredStandaloneInputModule inputModule)
+		private static void BuildInput(LevelManager manager, GameObject level, GameObject canvas)
 		{
-			inputModule.horizontalAxis = (int)Actions.UIHorizontal;
-			inputModule.verticalAxis = (int)Actions.UIVertical;
-			inputModule.submitButton = (int)KeyboardControlsIndexes.MenuSelect;
 			foreach (var square in Object.FindObjectsOfType<BuildingSquare>())
 			{
 				square.tag = "Building";
@@ -87,9 +83,9 @@ namespace Example
 		}
 
 		/// <summary>
-		/// The in-game checks and tools the level can hold, on a "Checks" object: the job check (Left
-		/// Shift + R), the Steam and Switch testers, a card tester showing the first random weekend cards, a
-		/// card finder by term, and two avatars for the animation and dressing testers.
+		/// The in-game checks and tools the level holds, on a "Checks" object: the job check (Left Shift +
+		/// R), the Steam and Switch testers, a card tester showing that many of the first weekend cards (the
+		/// level's shows none), a card finder by term, and two avatars for the animation and dressing testers.
 		/// </summary>
 		public static GameObject BuildChecks(LevelManager level, int cards)
 		{
@@ -99,7 +95,7 @@ namespace Example
 			checks.AddComponent<Steamworks.NET.SteamTester>();
 			checks.AddComponent<SwitchInputTester>();
 			checks.AddComponent<Nintendo.SwitchManager>();
-			var storage = level.ActivityManager.ActivityStorage;
+			var storage = level.GetComponent<Activities.ActivityManager>().ActivityStorage;
 
 			var scroll = Child(checks, "Card Scroll");
 			scroll.AddComponent<ScrollRect>();
@@ -110,6 +106,8 @@ namespace Example
 
 			var finderCard = BuildCard(checks, "Card Finder");
 			finderCard.gameObject.SetActive(true);
+			// The finder shows the face of the card it finds.
+			finderCard.transform.Find("backside").gameObject.SetActive(false);
 			var finder = finderCard.gameObject.AddComponent<JapaneseDebug>();
 			finder.Storage = storage;
 			finder.Header = finderCard.transform.Find("Header").GetComponent<TextMeshProUGUI>();

@@ -26,7 +26,7 @@ namespace Example
 		public static MenuController Build()
 		{
 			BuildGame();
-			new GameObject("EventSystem", typeof(EventSystem));
+			BuildEventSystem();
 			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 			camera.AddComponent<Camera>();
 
@@ -137,9 +137,10 @@ namespace Example
 		{
 			if (!(menu is MainMenu)) buttons = buttons.Append(("Back", menu.OnBackButtonClicked)).ToArray();
 			var content = menu.transform.Find("Content").gameObject;
-			var made = buttons.Select(b =>
+			var made = buttons.Select((b, row) =>
 			{
 				var button = Child(content, b.name).AddComponent<Button>();
+				button.transform.localPosition = new Vector3(0, -60 * row, 0);
 				button.gameObject.AddComponent<Image>();
 				Child(button.gameObject, "Label").AddComponent<TextMeshProUGUI>().text = b.name;
 				button.gameObject.AddComponent<TextMeshProButtonEffects>();

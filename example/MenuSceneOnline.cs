@@ -86,6 +86,12 @@ namespace Example
 			system.DisplayStatusMenu = status;
 			system.DisplayStatusMenuForPhoton = Off(status.gameObject.AddComponent<DisplayStatusMenuForPhoton>());
 			system.DisplayStatusMenuForSteam = Off(status.gameObject.AddComponent<DisplayStatusMenuForSteam>());
+			// Each screen's controls in a column.
+			foreach (var menu in system.GetComponentsInChildren<BaseOnlineMenu>(true))
+			{
+				var controls = menu.GetComponentsInChildren<Selectable>(true);
+				for (var i = 0; i < controls.Length; i++) controls[i].transform.position = new Vector3(0, -60 * i, 0);
+			}
 		}
 
 		private static T Off<T>(T behaviour) where T : Behaviour

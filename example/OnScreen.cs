@@ -45,6 +45,7 @@ namespace Example
 		public static bool Moving => _movedFrame == Time.frameCount;
 		private static int[] _heldAxes = new int[0];
 		private static int _releasedFrame;
+		private static GameObject _pointed;
 
 		private static Player Pad => ReInput.players.GetPlayer(0);
 
@@ -55,10 +56,10 @@ namespace Example
 			var labels = new HashSet<TMP_Text>(UnityEngine.Object.FindObjectsOfType<Selectable>().SelectMany(c => c.GetComponentsInChildren<TMP_Text>()));
 			var clickables = new HashSet<Selectable>(Clickables().Concat(Settables()));
 			var items = UnityEngine.Object.FindObjectsOfType<Component>()
-				.Where(c => c is TMP_Text t && !labels.Contains(t) && t.enabled || c is Text || c is Selectable s && clickables.Contains(s));
+				.Where(c => c is TMP_Text t && !labels.Contains(t) && t.enabled || c is Text || c is Selectable s && clickables.Contains(s) || c is Image i && Drawn(i) != null);
 			foreach (var item in items)
 			{
-				var entry = item is Selectable ? $"[{item.name}{ValueOf(item)}{Label(item)}]" : Flat(TextOf(item));
+				var entry = item is Selectable ? $"[{NameOf(item)}{ValueOf(item)}{Label(item)}]" : item is Image image ? Drawn(image) : Flat(TextOf(item));
 				if (entry.Length == 0) continue;
 				var panel = PanelOf(item.gameObject);
 				var index = panels.FindIndex(p => p.panel == panel);
@@ -77,6 +78,7 @@ namespace Example
 			if (Time.frameCount == _shownFrame || Time.frameCount == _releasedFrame) return false;
 			if (line.StartsWith("point ", StringComparison.OrdinalIgnoreCase)) return Pointable(line.Substring(6).Trim()) != null;
 			if (OnlinePeer.Handles(line)) return OnlinePeer.Ready();
+			if (MouseButtons.ContainsKey(line.ToLowerInvariant()) && !Hovered()) return false;
 			if (IsKnownCommand(line))
 				return _movedFrame != Time.frameCount && (_buttonsChanged && Clickables().Any() || Time.frameCount - Math.Max(_shownFrame, _movedFrame) >= SettleFrames);
 			if (line.Contains('=')) return FindSettable(line.Split('=')[0].Trim()) != null;
@@ -101,7 +103,7 @@ namespace Example
 			}
 			if (key.StartsWith("point "))
 			{
-				Input.Point(Pointable(line.Substring(6).Trim()));
+				Input.Point(_pointed = Pointable(line.Substring(6).Trim()));
 				return true;
 			}
 			if (Enum.TryParse(line, true, out KeyboardControlsIndexes control) && Enum.IsDefined(control))
@@ -116,7 +118,7 @@ namespace Example
 			}
 			if (IsKey(line, out var pressed))
 			{
-				UnityEngine.Input.Press(pressed);
+				foreach (var down in pressed) UnityEngine.Input.Press(down);
 				return true;
 			}
 			if (line.Contains('='))
@@ -168,17 +170,20 @@ namespace Example
 			foreach (var axis in _heldAxes) Pad.SetAxis(axis, 0f);
 			if (_heldAxes.Length > 0) _releasedFrame = Time.frameCount;
 			_heldAxes = new int[0];
-			// The townspeople walk on their own; their steps are no move of the screen.
-			var walking = UnityEngine.Object.FindObjectsOfType<Maps.Peep>().Sum(p => DG.Tweening.DOTween.TweensByTarget(p.Character.transform, true)?.Count ?? 0);
-			if (DG.Tweening.DOTween.TotalPlayingTweens() > walking) _movedFrame = Time.frameCount;
+			// The townspeople walk and the realtime clock ticks on their own; neither is a move of the screen.
+			var own = UnityEngine.Object.FindObjectsOfType<Maps.Peep>().Sum(p => Tweens(p.Character.transform)) +
+				UnityEngine.Object.FindObjectsOfType<Maps.Clock>().Sum(c => Tweens(c.RealTimeRadial));
+			if (DG.Tweening.DOTween.TotalPlayingTweens() > own) _movedFrame = Time.frameCount;
 			var screen = Describe();
 			if (screen == _shown) return null;
-			var buttons = Clickables().Select(c => c.name).ToList();
+			var buttons = Clickables().Select(NameOf).ToList();
 			_buttonsChanged = buttons.Except(_buttons).Any();
 			_buttons = buttons;
 			_shownFrame = Time.frameCount;
 			return _shown = screen;
 		}
+
+		private static int Tweens(object target) => DG.Tweening.DOTween.TweensByTarget(target, true)?.Count ?? 0;
 
 		/// <summary>Runs frames until the line is ready, then acts; false when it never got ready.</summary>
 		public static bool Do(string line) => WaitFor(line) && Act(line);
@@ -194,11 +199,22 @@ namespace Example
 			return false;
 		}
 
-		/// <summary>"key U": the keyboard key U, pressed for one frame.</summary>
-		private static bool IsKey(string line, out KeyCode key)
+		/// <summary>Whether the board's mouse hover (a physics tick after the pointer moves) has taken up the
+		/// pointed 2D object, so that a click acts on it; elsewhere at once.</summary>
+		private static bool Hovered()
 		{
-			key = KeyCode.None;
-			return line.StartsWith("key ", StringComparison.OrdinalIgnoreCase) && Enum.TryParse(line.Substring(4), true, out key) && Enum.IsDefined(key);
+			var mouse = UnityEngine.Object.FindObjectOfType<MouseController>();
+			return mouse == null || _pointed == null || _pointed.GetComponent<Collider2D>() == null ||
+				Fields.Get<Types.InputGameMode>(mouse, "_currentGameMode") != Types.InputGameMode.Board || Fields.Get<Transform>(mouse, "_lastObject") == _pointed.transform;
+		}
+
+		/// <summary>"key U": the keyboard key U, pressed for one frame; "key LeftShift+R" presses the keys together.</summary>
+		private static bool IsKey(string line, out KeyCode[] keys)
+		{
+			keys = line.StartsWith("key ", StringComparison.OrdinalIgnoreCase)
+				? line.Substring(4).Split('+').Select(k => Enum.TryParse(k.Trim(), true, out KeyCode key) && Enum.IsDefined(key) ? key : KeyCode.None).ToArray()
+				: new KeyCode[0];
+			return keys.Length > 0 && !keys.Contains(KeyCode.None);
 		}
 
 		private static bool IsKnownCommand(string line) =>
@@ -211,7 +227,11 @@ namespace Example
 			UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => string.Equals(t.name, name, StringComparison.OrdinalIgnoreCase))?.gameObject;
 
 		private static Selectable Find(string name) =>
-			Clickables().FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));
+			Clickables().FirstOrDefault(c => string.Equals(NameOf(c), name, StringComparison.OrdinalIgnoreCase));
+
+		/// <summary>A button's name; one copied at run time (a job button) goes by its label.</summary>
+		private static string NameOf(Component button) =>
+			button.name.EndsWith("(Clone)") && button.GetComponentInChildren<TMP_Text>() is TMP_Text label ? Flat(label.text) : button.name;
 
 		private static Selectable FindSettable(string name) =>
 			Settables().FirstOrDefault(c => string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase));
@@ -229,11 +249,28 @@ namespace Example
 			_ => ""
 		};
 
-		/// <summary>While the menus' animation guard is up, a pointer click lands on it, not on a button.</summary>
+		/// <summary>While the menus' animation guard is up, a pointer click lands on it, not on a button; a button
+		/// whose graphic is no raycast target lets clicks through.</summary>
 		private static IEnumerable<Selectable> Clickables() =>
 			UnityEngine.Object.FindObjectsOfType<AnimationGuard>().Any(g => g.TheGuard.activeInHierarchy)
 				? Enumerable.Empty<Selectable>()
-				: UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s is IPointerClickHandler && s.enabled && s.interactable);
+				: UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s is IPointerClickHandler && s.enabled && s.interactable && s.GetComponent<Graphic>()?.raycastTarget != false);
+
+		/// <summary>What an image shows only as drawing, as a value: a player widget's ring, the share of its target
+		/// that its angle draws (PlayerWidget.RotateLine), and the clock's radial, the time left of the day. Read
+		/// while nothing moves, so a turning ring or hand shows where it settles.</summary>
+		private static string Drawn(Image image)
+		{
+			var value = image.name.EndsWith(" Ring") ? $"{image.name.Split(' ')[0].ToLowerInvariant()} {1 - image.material.GetFloat("_Angle") / RingEmpty:0%}"
+				: image.transform.parent.GetComponent<Maps.Clock>() != null && image.name == "Radial" ? $"time left {Maps.Clock.TimeSlices * (1 - image.fillAmount):0}"
+				: null;
+			if (value != null && (!Moving || !DrawnShown.ContainsKey(image))) DrawnShown[image] = value;
+			return value == null ? null : DrawnShown[image];
+		}
+
+		private static readonly Dictionary<Image, string> DrawnShown = new Dictionary<Image, string>();
+		/// <summary>The angle of an empty ring.</summary>
+		internal static readonly float RingEmpty = (float)typeof(Players.PlayerWidget).GetField("LowValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetRawConstantValue();
 
 		private static string TextOf(Component c) => c is TMP_Text t ? t.text : ((Text)c).text;
 
@@ -242,7 +279,7 @@ namespace Example
 		private static string Label(Component button)
 		{
 			var label = Flat(string.Join(" ", button.GetComponentsInChildren<TMP_Text>().Select(t => t.text)
-				.Where(t => !string.Equals(t.Replace(" ", ""), button.name.Replace(" ", ""), StringComparison.OrdinalIgnoreCase))));
+				.Where(t => !string.Equals(t.Replace(" ", ""), NameOf(button).Replace(" ", ""), StringComparison.OrdinalIgnoreCase))));
 			return label.Length == 0 ? "" : $" \"{label}\"";
 		}
 

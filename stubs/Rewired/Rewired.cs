@@ -1,6 +1,7 @@
 // Stand-in for Rewired: players whose buttons and axes the host sets (stand-in-only Press and
 // SetAxis calls); no input device is read. Its UI input module passes player 0's navigation and
-// submit to the selected UI element, and a left click to the pointed one (UnityEngine.Input.Point).
+// submit to the selected UI element, and a left click to the pointed one (UnityEngine.Input.Point) unless
+// its graphic is no raycast target.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -107,7 +108,8 @@ namespace Rewired.Integration.UnityUI
             _moving = move;
             if (selected != null && player.GetButtonDown(submitButton))
                 foreach (var handler in selected.GetComponents<ISubmitHandler>()) handler.OnSubmit(new BaseEventData(eventSystem));
-            if (allowMouseInput && Input.Pointed != null && player.GetButtonDown((int)ActionElementMap.MouseBindings.LeftClick))
+            if (allowMouseInput && Input.Pointed != null && Input.Pointed.GetComponent<Graphic>()?.raycastTarget != false &&
+                player.GetButtonDown((int)ActionElementMap.MouseBindings.LeftClick))
             {
                 var clicked = Input.Pointed.GetComponentInParent<IPointerClickHandler>();
                 clicked?.OnPointerClick(new PointerEventData(eventSystem) { pointerEnter = Input.Pointed });

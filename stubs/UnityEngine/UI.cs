@@ -3,7 +3,8 @@
 // Dropdown and Scrollbar raise onValueChanged when their value changes. A GraphicRaycaster finds
 // the pointed object (Input.Point) and the objects above it that hold an active raycast-target
 // graphic, when they lie under the raycaster. Navigation without explicit neighbours picks the
-// nearest selectable in that direction, as Unity's automatic navigation does.
+// nearest selectable in that direction, as Unity's automatic navigation does. A vertical layout group
+// stacks its children.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -230,6 +231,24 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
+    /// <summary>Lays its active children out in a column, spacing apart, each frame.</summary>
+    public class VerticalLayoutGroup : UIBehaviour
+    {
+        public float spacing { get; set; }
+
+        private void LateUpdate()
+        {
+            var y = 0f;
+            for (var i = 0; i < transform.childCount; i++)
+            {
+                var child = transform.GetChild(i);
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3(0, y, 0);
+                y -= spacing;
+            }
+        }
+    }
+
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
