@@ -15,7 +15,6 @@ using Maps;
 using Network;
 using Pets;
 using Players;
-using Rewired.Integration.UnityUI;
 using Spine.Unity;
 using Settings;
 using Spines;
@@ -23,7 +22,6 @@ using TMPro;
 using Tutorial;
 using Types;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example

@@ -10,7 +10,6 @@ using TMPro;
 using Types;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Example.BootstrapScene;
 

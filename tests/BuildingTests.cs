@@ -214,6 +214,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ByKeys_AScreenSelectsItsFirstItem_TheArrowsStepThroughItsButtonsAndJobs_MenuSelectBuys_AClickOutsideLeavesWhenSetTo()
+		{
+			var office = Enter(BuildingType.GovernmentOffice);
+			foreach (var line in new[] { "down", "MenuSelect" }) Assert.True(OnScreen.Do(line), line);
+			Until(() => Said(office).StartsWith("k_message_government_office_edu_req_not_met"));
+			Click("Exit");
+
+			var cluckers = Enter(BuildingType.FastFood);
+			foreach (var line in new[] { "down", "MenuSelect" }) Assert.True(OnScreen.Do(line), line);
+			Until(() => _player.Wallet.Funds == 1000 - ItemById(0).Price);
+
+			Settings.CurrentSettings.Instance.EnableClickOutsideWindowsToCloseThem = false;
+			foreach (var line in new[] { "point Blur Overlay", "click" }) Assert.True(OnScreen.Do(line), line);
+			OnScreen.Step();
+			Assert.Same(cluckers, _level.BuildingManager.CurrentOpenBuildingMenu);
+			Settings.CurrentSettings.Instance.EnableClickOutsideWindowsToCloseThem = true;
+			Assert.True(OnScreen.Do("click"));
+			Until(() => _level.BuildingManager.CurrentOpenBuildingMenu == null);
+		}
+
+		[Fact]
 		public void TechStartupAndClothing_SellTransportPhoneClothesFurniturePetsAndPetFood_RefuseAWorseVehicle()
 		{
 			SetFunds(5000);
@@ -264,16 +285,15 @@ namespace Tests
 			Click("Exit");
 
 			_player.UnavailableJobIds.Clear();
-			var office = (GovernmentBuilding)Enter(BuildingType.GovernmentOffice);
-			Assert.Contains("k_job_cook", OnScreen.Describe());
-			var manager = _level.JobManager.GetJobs().First(j => j.Name == "k_job_restaurant_manager");
-			Press(office.GetJobButtonById(manager.Id).Button);
+			var office = Enter(BuildingType.GovernmentOffice);
+			Assert.Contains("[k_job_cook]", OnScreen.Describe());
+			Click("k_job_restaurant_manager");
 			Assert.Equal("k_message_not_enough_experience", Said(office));
 			Assert.Equal(0, _player.CurrentJob.Id);
 			Click("Gym Tab");
-			Assert.Contains("k_job_trainer", OnScreen.Describe());
+			Assert.Contains("[k_job_trainer]", OnScreen.Describe());
 			var janitor = _level.JobManager.GetJobs().First(j => j.Name == "k_job_janitor");
-			Press(office.GetJobButtonById(janitor.Id).Button);
+			Click("k_job_janitor");
 			Assert.Equal(janitor, _player.CurrentJob);
 			Assert.Contains("hired", OnScreen.Describe());
 		}
@@ -336,8 +356,5 @@ namespace Tests
 			Assert.True(OnScreen.WaitFor("quit"));
 			Assert.False(_level.PlayerManager.InformationWindow.gameObject.activeSelf);
 		}
-
-		/// <summary>A pointer click on a button the screen lists under a shared name.</summary>
-		private static void Press(UnityEngine.UI.Button button) => button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
 	}
 }

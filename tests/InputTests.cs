@@ -184,7 +184,6 @@ namespace Tests
 		public void TheChecksRunOnTheLevel_JobIdsOnShiftR_CardsPerActivity_ACardFoundByTerm_TheTestedAvatarPlaysItsStressAnimation()
 		{
 			var level = Board();
-			var checks = LevelScene.BuildChecks(level, 3);
 			var log = new StringWriter();
 			var console = Console.Out;
 			Console.SetOut(log);
@@ -200,7 +199,10 @@ namespace Tests
 			}
 			Assert.Contains("No two appliances share the same id.", log.ToString());
 
-			var content = checks.transform.Find("Card Scroll").Find("Content");
+			// The level's card tester shows none; a developer's shows one card per listed activity.
+			var checks = GameObject.Find("Checks");
+			Assert.Equal(0, checks.transform.Find("Card Scroll").Find("Content").childCount);
+			var content = LevelScene.BuildChecks(level, 3).transform.Find("Card Scroll").Find("Content");
 			Assert.Equal(3, content.childCount);
 			var first = System.Linq.Enumerable.First(level.ActivityManager.ActivityStorage.Activities);
 			Assert.Equal(first.name, content.GetChild(0).name);
@@ -246,7 +248,6 @@ namespace Tests
 			Spine.AnimationState Clicked(string name)
 			{
 				Assert.True(OnScreen.Do("point " + name));
-				OnScreen.Step();
 				Assert.True(OnScreen.Do("click"));
 				OnScreen.Step();
 				return GameObject.Find(name).GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState;

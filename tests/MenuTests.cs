@@ -15,7 +15,7 @@ namespace Tests
 		private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid());
 
 		[Fact]
-		public void TheNewGameChainLoadsTheLevelWithTheChoices_BackInTheMenuTheGameObjectIsTheSame()
+		public void TheNewGameChainLoadsTheLevelWithTheChoices_BackInTheMenuTheGameObjectIsTheSameAndTheKeysWalkTheChain()
 		{
 			StandIn.Reset(_dataPath);
 			string loaded = null;
@@ -30,8 +30,11 @@ namespace Tests
 			Assert.Equal((TimeLimitType.Short, DifficultyType.Medium, GameMode.Competitive, false),
 				(game.TimeLimit, GameManager.Difficulty, game.GameMode, game.IsAiGame));
 
+			// By keys: each screen selects its first button, the arrows move the selection and MenuSelect presses it.
 			SceneManager.LoadScene("Menu");
-			Play(ref loaded, "LocalGame", "1 Player", "Avatar2", "No Limit", "10 Weeks", "Yes");
+			Play(ref loaded, "MenuSelect", "MenuSelect", "down", "MenuSelect", "down", "down", "down", "MenuSelect", "MenuSelect", "MenuSelect");
+			Assert.Equal(AvatarType.Avatar2, game.PlayerShepherd.GetPlayers()[0].AvatarType);
+			Assert.Equal((TimeLimitType.NoLimit, DifficultyType.Short), (game.TimeLimit, GameManager.Difficulty));
 			Assert.Same(game, GameObject.FindGameObjectsWithTag("Game").Single().GetComponent<GameManager>());
 			Assert.Equal((2, true, GameMode.Peaceful), (game.PlayerCount, game.IsAiGame, game.GameMode));
 			Assert.Equal(new[] { true, false }, game.PlayerShepherd.GetPlayers().Select(p => p.IsHuman));
@@ -56,8 +59,11 @@ namespace Tests
 			var header = (RectTransform)GameObject.Find("MainMenu").transform.Find("Header");
 			var headerPosition = header.anchoredPosition;
 
-			Assert.True(OnScreen.Do("Settings"));
+			// The settings window by keys: down from its Audio tab to the master slider, its mute, and MenuSelect.
+			foreach (var line in new[] { "down", "down", "MenuSelect", "down", "down", "MenuSelect" }) Assert.True(OnScreen.Do(line), line);
 			Assert.True(game.SettingsVisibility);
+			OnScreen.Step();
+			Assert.Contains("[MasterVolumeToggle on]", OnScreen.Describe());
 			Assert.True(OnScreen.Do("Close"));
 			Assert.False(game.SettingsVisibility);
 
