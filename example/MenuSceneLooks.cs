@@ -49,6 +49,8 @@ namespace Example
 			{
 				var button = root.transform.Find(name).gameObject;
 				button.transform.SetParent(root.transform.Find("MainMenu").Find("Content"), false);
+				// Below the main menu's own buttons.
+				button.transform.localPosition = new Vector3(0, -60 * (button.transform.parent.childCount - 1), 0);
 				button.AddComponent<Button>().onClick.AddListener(click);
 			}
 		}
