@@ -207,7 +207,9 @@ namespace Example
 			var overlay = blur.AddComponent<BlurOverlay>();
 			Fields.Set(overlay, "_image", blur.GetComponent<Image>());
 			// While a building is open the overlay catches clicks outside its screen (the pointer finds it at a corner).
-			blur.AddComponent<Button>().onClick.AddListener(buildings.ClickedOutsideBuildingMenu);
+			var outside = blur.AddComponent<Button>();
+			outside.onClick.AddListener(buildings.ClickedOutsideBuildingMenu);
+			outside.navigation = new Navigation { mode = Navigation.Mode.None };
 			blur.transform.localPosition = new Vector3(900, 500, 0);
 			blur.GetComponent<Image>().raycastTarget = false;
 			Fields.Set(overlay, "_blurSprite", Child(blur, "Blur").AddComponent<SpriteRenderer>());

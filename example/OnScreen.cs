@@ -45,6 +45,7 @@ namespace Example
 		public static bool Moving => _movedFrame == Time.frameCount;
 		private static int[] _heldAxes = new int[0];
 		private static int _releasedFrame;
+		private static int _pressedFrame = -2;
 		private static GameObject _pointed;
 
 		private static Player Pad => ReInput.players.GetPlayer(0);
@@ -72,10 +73,11 @@ namespace Example
 		/// <summary>Whether the line can act now: its button is clickable, its object can be pointed at,
 		/// or for an action, direction, mouse button or quit, nothing moves and the screen's last change
 		/// brought new clickable buttons, or it has not changed or moved for a second of frames. Never
-		/// in the frame the screen changed or a stepped axis was let go (a frame must read it released).</summary>
+		/// in the frame the screen changed or a stepped axis was let go (a frame must read it released),
+		/// nor before a pressed button has been let go.</summary>
 		public static bool Ready(string line)
 		{
-			if (Time.frameCount == _shownFrame || Time.frameCount == _releasedFrame) return false;
+			if (Time.frameCount == _shownFrame || Time.frameCount == _releasedFrame || Time.frameCount >= _pressedFrame && Time.frameCount < _pressedFrame + 2) return false;
 			if (line.StartsWith("point ", StringComparison.OrdinalIgnoreCase)) return Pointable(line.Substring(6).Trim()) != null;
 			if (OnlinePeer.Handles(line)) return OnlinePeer.Ready();
 			if (MouseButtons.ContainsKey(line.ToLowerInvariant()) && !Hovered()) return false;
@@ -99,6 +101,7 @@ namespace Example
 			if (MouseButtons.TryGetValue(key, out var button))
 			{
 				Pad.Press((int)button, ControllerType.Mouse);
+				_pressedFrame = Time.frameCount;
 				return true;
 			}
 			if (key.StartsWith("point "))
@@ -109,16 +112,19 @@ namespace Example
 			if (Enum.TryParse(line, true, out KeyboardControlsIndexes control) && Enum.IsDefined(control))
 			{
 				Pad.Press((int)control);
+				_pressedFrame = Time.frameCount;
 				return true;
 			}
 			if (Enum.TryParse(line, true, out InputActionType action) && Enum.IsDefined(action))
 			{
 				Pad.Press((int)action);
+				_pressedFrame = Time.frameCount;
 				return true;
 			}
 			if (IsKey(line, out var pressed))
 			{
 				foreach (var down in pressed) UnityEngine.Input.Press(down);
+				_pressedFrame = Time.frameCount;
 				return true;
 			}
 			if (line.Contains('='))

@@ -73,6 +73,12 @@ namespace UnityEngine.UI
 
     public struct Navigation
     {
+        public enum Mode { None, Horizontal, Vertical, Automatic, Explicit }
+
+        private Mode? _mode;
+
+        /// <summary>Automatic unless set; a selectable with None is never navigated to.</summary>
+        public Mode mode { get => _mode ?? Mode.Automatic; set => _mode = value; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
         public Selectable selectOnLeft { get; set; }
@@ -107,7 +113,7 @@ namespace UnityEngine.UI
             var bestScore = 0f;
             foreach (var other in FindObjectsOfType<Selectable>())
             {
-                if (other == this || !other.IsActive() || !other.IsInteractable()) continue;
+                if (other == this || !other.IsActive() || !other.IsInteractable() || other.navigation.mode == Navigation.Mode.None) continue;
                 var d = other.transform.position - transform.position;
                 var dot = d.x * direction.x + d.y * direction.y;
                 if (dot <= 0) continue;
