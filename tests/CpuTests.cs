@@ -6,6 +6,9 @@ using Debugs;
 using Events;
 using Example;
 using Game;
+using Educations;
+using Items;
+using Jobs;
 using Level;
 using Types;
 using Types.Comparers;
@@ -23,44 +26,78 @@ namespace Tests
 		private static AiGame Read(string text) => JsonUtility.FromJson<AiGame>(Wolfenstein3D.Blazkowicz(text));
 
 		/// <summary>
-		/// Plays a one-player game of the length for some weeks while AiRecorder records it, and
-		/// returns the saved file. Each week the player turns the hand, walks into the burger bar,
-		/// (as the buildings' buttons call EventManager) applies for the cook's job in the first
-		/// week, works, eats, relaxes, studies and deposits 20, and leaves; in the last week the player is handed the length's
-		/// targets, so the week ends in victory.
+		/// Plays a one-player game of the length for some weeks, or until the player wins, while
+		/// AiRecorder records it, and returns the saved file. Each week the player turns the hand and
+		/// walks into buildings to use their buttons while the clock allows: at the job office it
+		/// applies for the best-paid job, at least $10 a shift above its own, that its degrees,
+		/// experience, the openings and its clothes (or the money for them) allow; worn-out clothes, or
+		/// ones below the job's, are replaced at the clothing store; at Cluckers it has a burger and a
+		/// shake (no hunger, no stress); it works while more than an hour is left; at the bank it pays
+		/// the rent when due, deposits $100 when the wallet holds $400 and takes $100 out when it holds
+		/// less than $50; with the time left it studies the first degree, in the university's order, it
+		/// may take. Clothes and fees are bought only when $100 and the rent due are left.
 		/// </summary>
 		public static string RecordGame(string dataPath, string folder, string length, int weeks)
 		{
 			var level = LevelTests.NewGame(dataPath, "LocalGame", "1 Player", "Avatar2", "No Limit", length, "No");
 			var player = level.Game.PlayerShepherd.GetPlayers().Single();
+			var events = EventManager.Instance;
+			var degrees = Enum.GetValues<EducationType>().Skip(1).Select(level.EducationManager.GetEducationForType).ToList();
+			ClothesItem ClothesFor(Job job) => level.ItemManager.GetClothesItem((ClothesType)Math.Max((int)job.RequiredClothes, (int)ClothesType.Tier1));
+			bool Affords(int price) => price + 100 + player.Rent.DueRent <= player.Wallet.Funds;
+			Education NextDegree() => degrees.FirstOrDefault(d => level.PlayerManager.CanGetTheEducation(d).Successful && (player.Educations.HasDegree(d.Type) || Affords(d.Cost)));
+			void Click(string button) => Assert.True(OnScreen.Click(button), button);
+			bool Visit(BuildingType building)
+			{
+				if (level.BuildingManager.CurrentOpenBuildingMenu?.Type == building) return true;
+				if (events.CalculateMovementTimeCost(player.CurrentLocation, building) >= player.TimePiece.TimeLeft) return false;
+				if (level.BuildingManager.CurrentOpenBuildingMenu != null) Click("Exit");
+				Assert.True(events.PlayerMoving(building).Successful);
+				Assert.True(OnScreen.WaitFor("Exit"));
+				return true;
+			}
 			level.AiRecorder.Folder = folder;
 			level.AiRecorder.StartRecording();
-			var events = EventManager.Instance;
 			Assert.True(OnScreen.Do("MenuSelect"));
-			for (var week = 0; week < weeks; week++)
+			for (var week = 0; week < weeks && !level.WeekManager.HasWinner(); week++)
 			{
 				TurnTests.PlayHand(level);
-				events.PlayerMoving(BuildingType.FastFood);
-				for (var frame = 0; frame < 600 && level.BuildingManager.CurrentOpenBuildingMenu == null; frame++) StandIn.Step(1f / 60f);
-				if (week == 0) events.PlayerApplyingForJob(level.JobManager.GetJob(1));
-				events.PlayerPerformingWork(player.CurrentJob.Location);
-				events.PlayerBuyingFoodItem(level.ItemManager.FastFoodItems[0]);
-				events.PlayerRelaxing();
-				events.PlayerStudying(level.PlayerManager.StartingEducation);
-				events.PlayerBankDeposit(20);
-				if (week == weeks - 1)
+				var job = level.JobManager.GetJobs().Where(j => j.Salary >= player.CurrentJob.Salary + 10 && level.PlayerManager.CanGetTheJob(j).Successful
+					&& (player.Clothes.CompareClothes(j.RequiredClothes) || Affords(ClothesFor(j).Price))).MaxBy(j => j.Salary);
+				if (job != null && Visit(BuildingType.GovernmentOffice))
 				{
-					var targets = level.Difficulty.GetVictoryCondition(Game.GameManager.Difficulty);
-					player.Health.AddScore(targets.Health);
-					player.Happiness.AddScore(targets.Happiness);
-					player.Wallet.AddFunds(targets.Wealth);
-					player.Educations.GetDegrees().First().Progress += targets.Education;
+					OnScreen.Click(job.Location + " Tab");
+					var office = (Buildings.GovernmentBuilding)level.BuildingManager.CurrentOpenBuildingMenu;
+					office.GetJobButtonById(job.Id).Button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
 				}
-				Assert.True(OnScreen.Click("Exit"));
-				events.PlayerIsOutOfTime();
+				var clothes = ClothesFor(player.CurrentJob);
+				if ((player.Clothes.Deterioration == 0 || !player.Clothes.CompareClothes(clothes.Type)) && Affords(clothes.Price) && Visit(BuildingType.Clothing))
+					Click(clothes.Name.Replace("k_item_", ""));
+				if (Visit(BuildingType.FastFood))
+				{
+					Click("cluckers_burger");
+					Click("shake");
+				}
+				if (player.CurrentJob.Salary > 0 && Visit(player.CurrentJob.Location))
+					for (var shift = 0; shift < 4 && player.TimePiece.TimeLeft > 60; shift++) Click("Work");
+				if ((player.Rent.IsDue() || player.Wallet.Funds >= 400) && Visit(BuildingType.Bank))
+				{
+					if (player.Rent.IsDue()) Click("Pay Rent");
+					if (player.Wallet.Funds >= 400) Click("Deposit 100");
+					if (player.Wallet.Funds < 50 && player.BankDeposit >= 100) Click("Withdraw 100");
+				}
+				if (NextDegree() != null && Visit(BuildingType.University))
+					for (var lesson = 0; lesson < 8 && !player.OutOfTime && NextDegree() is { } degree; lesson++)
+					{
+						var enrolled = player.Educations.HasDegree(degree.Type);
+						Click(degree.Name.Replace("k_education_", ""));
+						if (!enrolled) Click("Yes");
+					}
+				if (!player.OutOfTime) events.PlayerIsOutOfTime();
+				if (level.BuildingManager.CurrentOpenBuildingMenu != null) Click("Exit");
 				for (var frame = 0; frame < 120 && level.WeekManager.WeekCount == week; frame++) StandIn.Step(1f / 60f);
+				Assert.Equal(week + 1, level.WeekManager.WeekCount);
 			}
-			Assert.True(level.WeekManager.HasWinner());
 			level.AiRecorder.StopRecording();
 			return level.AiRecorder.Save();
 		}
@@ -72,6 +109,7 @@ namespace Tests
 			var path = RecordGame(_dataPath, folder, "20 Weeks", 2);
 			var level = GameObject.FindGameObjectWithTag("Level").GetComponent<LevelManager>();
 			var player = level.Game.PlayerShepherd.GetPlayers().Single();
+			var job = player.CurrentJob;
 
 			Assert.Equal(Path.Combine(folder, "Medium"), Path.GetDirectoryName(path));
 			var game = Read(File.ReadAllText(path));
@@ -79,17 +117,20 @@ namespace Tests
 			Assert.Equal(2, game.Rounds.Count);
 			Assert.Equal(level.InvestmentManager.InvestmentSource.Keys, game.InvestmentKeys);
 			Assert.Equal(level.InvestmentManager.InvestmentSource.Values, game.InvestmentValues);
+			var first = game.Rounds[0].RoundActions.Select(a => (a.ActionType, a.Value)).ToList();
+			Assert.Equal(new[] { (ActionType.Move, (int)BuildingType.GovernmentOffice), (ActionType.ApplyForJob, job.Id), (ActionType.Exit, (int)BuildingType.GovernmentOffice) }, first.Take(3));
+			Assert.Equal(new[] { (ActionType.Move, (int)BuildingType.FastFood), (ActionType.Buy, 1), (ActionType.Buy, 3) },
+				first.SkipWhile(a => a != (ActionType.Move, (int)BuildingType.FastFood)).Take(3));
+			Assert.Contains((ActionType.Work, (int)job.Location), first);
 			var last = game.Rounds[1];
-			Assert.Equal(new[] { ActionType.Move, ActionType.Work, ActionType.Buy, ActionType.Relax, ActionType.Study, ActionType.Deposit, ActionType.Exit },
-				last.RoundActions.Select(a => a.ActionType));
-			Assert.Equal((int)BuildingType.FastFood, last.RoundActions.Last().Value);
-			Assert.Equal((player.Health.Score, player.Happiness.Score), (last.HealthScore, last.HappinessScore));
-			Assert.True(last.WealthScore >= 5000 && last.EducationScore >= 50);
+			Assert.Equal(ActionType.Exit, last.RoundActions.Last().ActionType);
+			Assert.Equal((player.Wealth, player.Health.Score, player.Happiness.Score, player.Educations.GetDegrees().Sum(d => d.Progress)),
+				(last.WealthScore, last.HealthScore, last.HappinessScore, last.EducationScore));
 			Assert.NotEmpty(game.Rounds[0].WeekActivities);
 		}
 
 		[Fact]
-		public void AOnePlayerGameAgainstTheCpu_TheCpuPlaysItsRecordingWeekByWeekAndWinsWhenItDid()
+		public void AOnePlayerGameAgainstTheCpu_TheCpuPlaysItsRecordedRoundsAndItsScoresFollowThem()
 		{
 			var level = LevelTests.NewGame(_dataPath, "LocalGame", "1 Player", "Avatar3", "No Limit", "10 Weeks", "Yes");
 			var (human, cpu) = (level.Game.PlayerShepherd.GetPlayers()[0], level.Game.PlayerShepherd.GetPlayers()[1]);
@@ -97,7 +138,7 @@ namespace Tests
 			Assert.StartsWith("CPU Brains/Short/", level.AiDirector.AiPath);
 			var recording = Read(Resources.Load<TextAsset>(level.AiDirector.AiPath).text);
 			Assert.True(OnScreen.Do("MenuSelect"));
-			for (var week = 0; week < recording.Rounds.Count; week++)
+			for (var week = 0; week < 3; week++)
 			{
 				var round = recording.Rounds[week];
 				TurnTests.PlayHand(level);
@@ -108,22 +149,26 @@ namespace Tests
 				if (hand.Count > 0) Assert.Equal(hand.Select(c => c.Id), cpu.WeekendStack.Select(c => c.Id));
 				Assert.Equal(round.SaleIds, cpu.Sales);
 
-				// The CPU turns its cards and plays the round's actions on its own, then runs out of time.
-				for (var frame = 0; frame < 3000 && !cpu.OutOfTime; frame++) StandIn.Step(1f / 60f);
-				if (week < recording.Rounds.Count - 1)
-					Assert.Equal((round.WealthScore, round.HealthScore, round.HappinessScore - round.WeekActivities.Sum(c => c.Id == 103 ? c.Happy : 0)),
-						(cpu.Wealth, cpu.Health.Score, cpu.Happiness.Score));
-				Assert.Equal(recording.Rounds[0].RoundActions.Single(a => a.ActionType == ActionType.ApplyForJob).Value, cpu.CurrentJob.Id);
-				for (var frame = 0; frame < 120 && level.PlayerManager.CurrentPlayer == cpu; frame++) StandIn.Step(1f / 60f);
+				// The CPU turns its cards and plays the round's actions on its own until out of time: its
+				// scores are then those the recorded player earned (less the online game card it is not dealt).
+				for (var frame = 0; frame < 6000 && !cpu.OutOfTime; frame++) StandIn.Step(1f / 60f);
+				Assert.Equal((round.WealthScore, round.HealthScore, round.HappinessScore - round.WeekActivities.Sum(c => c.Id == 103 ? c.Happy : 0), round.EducationScore),
+					(cpu.Wealth, cpu.Health.Score, cpu.Happiness.Score, cpu.Educations.GetDegrees().Sum(d => d.Progress)));
+				Assert.Equal(recording.Rounds.Take(week + 1).SelectMany(r => r.RoundActions).Last(a => a.ActionType == ActionType.ApplyForJob).Value, cpu.CurrentJob.Id);
+				for (var frame = 0; frame < 300 && level.PlayerManager.CurrentPlayer == cpu; frame++) StandIn.Step(1f / 60f);
 			}
 			Assert.Same(human, level.PlayerManager.CurrentPlayer);
-			Assert.Equal(recording.Rounds.Count, level.WeekManager.WeekCount);
-			Assert.True(level.WeekManager.HasWinner());
-			Assert.Same(cpu, level.CheckForWinner(level.Game.PlayerShepherd.GetPlayers()));
+			Assert.Equal(3, level.WeekManager.WeekCount);
+			Assert.False(level.WeekManager.HasWinner());
 		}
 
+		/// <summary>
+		/// No shipped recording reaches its length's targets, so no replay ends in a victory: the tester
+		/// plays the first one, the short game, and the CPU goes on past its last round, where it has no
+		/// actions and only turns its cards before its round ends, week after week; no outcome is logged.
+		/// </summary>
 		[Fact]
-		public void AiTesterReplaysEveryShippedRecordingToItsVictory_ItsLogListsEachAsFinished()
+		public void AiTesterReplaysTheFirstShippedRecording_PastItsLastRoundTheCpuOnlyTurnsItsCards_NothingIsLogged()
 		{
 			const string log = "./Assets/Resources/CPU Brains/Recording-Log.txt";
 			if (Directory.Exists("./Assets")) Directory.Delete("./Assets", true);
@@ -136,10 +181,24 @@ namespace Tests
 			OnScreen.Step();
 
 			tester.StartAllPlaybacks();
-			for (var frame = 0; frame < 20000 && !File.Exists(log); frame++) StandIn.Step(1f / 60f);
-			var names = new[] { "Short", "Medium", "Long", "Marathon" }.SelectMany(l => Resources.LoadAll<TextAsset>("CPU Brains/" + l)).Select(r => r.name);
-			Assert.Equal(names.Select(name => name + " Finished!"), File.ReadAllLines(log).Select(line => line.Split(" (")[0]));
-			Assert.Equal(DifficultyType.Marathon, GameManager.Difficulty);
+			var recording = Read(Resources.LoadAll<TextAsset>("CPU Brains/Short")[0].text);
+			OnScreen.Step();
+			var level = tester.GameManager.LevelManager;
+			var cpu = tester.GameManager.PlayerShepherd.GetPlayers().Single();
+			var actions = recording.Rounds.SelectMany(r => r.RoundActions).ToList();
+			for (var frame = 0; frame < 20000 && level.WeekManager.WeekCount < recording.Rounds.Count; frame++) StandIn.Step(1f / 60f);
+			Assert.Equal((DifficultyType.Short, recording.Id), (GameManager.Difficulty, tester.GameManager.AiGame.Id));
+			Assert.Equal(actions.Last(a => a.ActionType == ActionType.ApplyForJob).Value, cpu.CurrentJob.Id);
+			var (xp, education) = (cpu.JobExperience.Xp, cpu.Educations.GetDegrees().Sum(d => d.Progress));
+			Assert.Equal(actions.Count(a => a.ActionType == ActionType.Work) * 25, xp); // each a level-1 job's shift
+			Assert.Equal(recording.Rounds.Last().EducationScore, education);
+
+			// A week past the recording: no work and no study.
+			for (var frame = 0; frame < 3000 && level.WeekManager.WeekCount == recording.Rounds.Count; frame++) StandIn.Step(1f / 60f);
+			Assert.Equal(recording.Rounds.Count + 1, level.WeekManager.WeekCount);
+			Assert.Equal((xp, education), (cpu.JobExperience.Xp, cpu.Educations.GetDegrees().Sum(d => d.Progress)));
+			Assert.False(level.WeekManager.HasWinner());
+			Assert.False(File.Exists(log));
 		}
 	}
 }
