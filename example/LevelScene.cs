@@ -53,7 +53,8 @@ namespace Example
 			(BuildingType.FancyHousing, "k_building_fancy_housing")
 		};
 
-		private const int ActivityCardCount = 6;
+		/// <summary>The weekend card slots: a hand piles up one card per unmet need (rent, food, clothes, a lost job, ...).</summary>
+		private const int ActivityCardCount = 12;
 
 		public static LevelManager Build()
 		{

@@ -123,7 +123,7 @@ namespace AI
 		/// <summary>
 		/// The CPU's round starts with the recorded week's hand, job openings, sales and loan offer
 		/// (a victory hand stays, with no round to play). Without a recorded week it has no actions and
-		/// ends at once.
+		/// ends at once, which is no action of the CPU's (AiTester's hang check sees it stop).
 		/// </summary>
 		public void RoundStart(Player player)
 		{
@@ -136,11 +136,12 @@ namespace AI
 			_actions = _levelManager.WeekManager.HasWinner() ? null : round?.RoundActions ?? new List<AiAction>();
 			_nextAction = 0;
 			_walking = false;
-			LastActionTime = Time.time;
 			if (round == null || _levelManager.WeekManager.HasWinner())
 			{
 				return;
 			}
+
+			LastActionTime = Time.time;
 
 			// The online game card is no CPU's (ActivityManager.LoadCards drops it), so a hand of only
 			// that card goes straight to the board.
@@ -197,7 +198,10 @@ namespace AI
 				return;
 			}
 
-			LastActionTime = Time.time;
+			if (_round != null)
+			{
+				LastActionTime = Time.time;
+			}
 			var last = _nextAction == _actions.Count - 1 && _actions[_nextAction].ActionType == ActionType.Exit;
 			if (_nextAction < _actions.Count && !last)
 			{
