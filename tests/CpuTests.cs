@@ -162,6 +162,8 @@ namespace Tests
 					(cpu.Wealth, cpu.Health.Score, cpu.Happiness.Score, cpu.Educations.GetDegrees().Sum(d => d.Progress)));
 				Assert.Equal(recording.Rounds.Take(week + 1).SelectMany(r => r.RoundActions).Last(a => a.ActionType == ActionType.ApplyForJob).Value, cpu.CurrentJob.Id);
 				for (var frame = 0; frame < 300 && level.PlayerManager.CurrentPlayer == cpu; frame++) StandIn.Step(1f / 60f);
+				// Its recorded shifts count as worked: no skipped work towards losing the job.
+				Assert.Equal(0, cpu.SkippedWorkCount);
 			}
 			Assert.Same(human, level.PlayerManager.CurrentPlayer);
 			Assert.Equal(3, level.WeekManager.WeekCount);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Buildings;
 using Events;
 using Game;
 using Items;
@@ -240,7 +241,8 @@ namespace AI
 					_levelManager.BuildingManager.CurrentOpenBuildingMenu?.AiGetExitButton().onClick.Invoke();
 					break;
 				case ActionType.Work:
-					events.PlayerPerformingWork((BuildingType) value);
+					// The workplace's own button, which also counts the shift as worked this round.
+					(_levelManager.BuildingManager.CurrentOpenBuildingMenu as WorkBuilding)?.AiGetWorkButton().onClick.Invoke();
 					break;
 				case ActionType.Relax:
 					events.PlayerRelaxing();
