@@ -51,10 +51,8 @@ namespace Example
 			var languages = Canvas(bootstrap, "LanguageSelectionCanvas").AddComponent<LanguageSelectionCanvas>();
 			var buttons = new Button[LanguageButtons.Length];
 			for (var i = 0; i < buttons.Length; i++)
-			{
 				buttons[i] = Child(languages.gameObject, LanguageButtons[i]).AddComponent<Button>();
-				buttons[i].transform.localPosition = new Vector3(0, -60 * i, 0);
-			}
+			Column(buttons);
 			languages.EnglishButton = buttons[0];
 			languages.GermanButton = buttons[1];
 			languages.SimplifiedChineseButton = buttons[2];
@@ -117,7 +115,7 @@ namespace Example
 			foreach (var panel in menu.GetComponentsInChildren<SettingsMenuPanel>(true))
 			{
 				var controls = panel.GetComponentsInChildren<Selectable>(true);
-				for (var i = 0; i < controls.Length; i++) controls[i].transform.localPosition = new Vector3(0, -60 * (i + 1), 0);
+				Column(controls, 1);
 				if (controls.Length > 0) (panel.FirstSelectedObject, panel.LastSelectedObject) = (controls[0], controls[^1]);
 			}
 			made["_rcpYesButton"].transform.localPosition = new Vector3(-150, 0, 0);
@@ -151,6 +149,13 @@ namespace Example
 			inputModule.verticalAxis = (int)Actions.UIVertical;
 			inputModule.submitButton = (int)Inputs.KeyboardControlsIndexes.MenuSelect;
 			return inputModule;
+		}
+
+		/// <summary>Lays the controls out apart in a column, from the given row down, for the navigation to step between.</summary>
+		internal static void Column(IEnumerable<Component> controls, int firstRow = 0)
+		{
+			var row = firstRow;
+			foreach (var control in controls) control.transform.position = new Vector3(0, -60 * row++, 0);
 		}
 
 		private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

@@ -206,13 +206,14 @@ namespace Example
 			var blur = Child(canvas, "Blur Overlay");
 			blur.SetActive(false);
 			var overlay = blur.AddComponent<BlurOverlay>();
-			Fields.Set(overlay, "_image", blur.GetComponent<Image>());
+			var image = blur.GetComponent<Image>();
+			image.raycastTarget = false;
+			Fields.Set(overlay, "_image", image);
 			// While a building is open the overlay catches clicks outside its screen (the pointer finds it at a corner).
 			var outside = blur.AddComponent<Button>();
 			outside.onClick.AddListener(buildings.ClickedOutsideBuildingMenu);
 			outside.navigation = new Navigation { mode = Navigation.Mode.None };
 			blur.transform.localPosition = new Vector3(900, 500, 0);
-			blur.GetComponent<Image>().raycastTarget = false;
 			Fields.Set(overlay, "_blurSprite", Child(blur, "Blur").AddComponent<SpriteRenderer>());
 			overlay._cullingObjects = new GameObject[0];
 			map.BlurOverlay = overlay;

@@ -214,8 +214,7 @@ namespace Example
 			// lists beside them; a shop selects its first item first.
 			foreach (var screen in canvas.GetComponentsInChildren<Building>(true))
 			{
-				var controls = screen.GetComponentsInChildren<Selectable>(true);
-				for (var i = 0; i < controls.Length; i++) controls[i].transform.position = new Vector3(0, -60 * i, 0);
+				BootstrapScene.Column(screen.GetComponentsInChildren<Selectable>(true));
 				if (screen.GetComponentInChildren<ItemButton>(true) is ItemButton item) First(screen, item);
 			}
 			buildings.GovernmentMenu.transform.Find("Jobs").position = new Vector3(400, 0, 0);

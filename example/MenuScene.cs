@@ -136,16 +136,16 @@ namespace Example
 		{
 			if (!(menu is MainMenu)) buttons = buttons.Append(("Back", menu.OnBackButtonClicked)).ToArray();
 			var content = menu.transform.Find("Content").gameObject;
-			var made = buttons.Select((b, row) =>
+			var made = buttons.Select(b =>
 			{
 				var button = Child(content, b.name).AddComponent<Button>();
-				button.transform.localPosition = new Vector3(0, -60 * row, 0);
 				button.gameObject.AddComponent<Image>();
 				Child(button.gameObject, "Label").AddComponent<TextMeshProUGUI>().text = b.name;
 				button.gameObject.AddComponent<TextMeshProButtonEffects>();
 				if (b.click != null) button.onClick.AddListener(b.click);
 				return button;
 			}).ToArray();
+			Column(made);
 			Fields.Set(menu, "_menuButtons", made);
 			Fields.Set(menu, "_buttonEffects", made.Select(b => b.GetComponent<TextMeshProButtonEffects>()).ToArray());
 			Fields.Set(menu, "_firstSelectedItem", made[0].gameObject);

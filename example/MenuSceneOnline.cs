@@ -88,10 +88,7 @@ namespace Example
 			system.DisplayStatusMenuForSteam = Off(status.gameObject.AddComponent<DisplayStatusMenuForSteam>());
 			// Each screen's controls in a column.
 			foreach (var menu in system.GetComponentsInChildren<BaseOnlineMenu>(true))
-			{
-				var controls = menu.GetComponentsInChildren<Selectable>(true);
-				for (var i = 0; i < controls.Length; i++) controls[i].transform.position = new Vector3(0, -60 * i, 0);
-			}
+				Column(menu.GetComponentsInChildren<Selectable>(true));
 		}
 
 		private static T Off<T>(T behaviour) where T : Behaviour

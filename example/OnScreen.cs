@@ -101,8 +101,7 @@ namespace Example
 			if (MouseButtons.TryGetValue(key, out var button))
 			{
 				Pad.Press((int)button, ControllerType.Mouse);
-				_pressedFrame = Time.frameCount;
-				return true;
+				return Pressed();
 			}
 			if (key.StartsWith("point "))
 			{
@@ -112,20 +111,17 @@ namespace Example
 			if (Enum.TryParse(line, true, out KeyboardControlsIndexes control) && Enum.IsDefined(control))
 			{
 				Pad.Press((int)control);
-				_pressedFrame = Time.frameCount;
-				return true;
+				return Pressed();
 			}
 			if (Enum.TryParse(line, true, out InputActionType action) && Enum.IsDefined(action))
 			{
 				Pad.Press((int)action);
-				_pressedFrame = Time.frameCount;
-				return true;
+				return Pressed();
 			}
 			if (IsKey(line, out var pressed))
 			{
 				foreach (var down in pressed) UnityEngine.Input.Press(down);
-				_pressedFrame = Time.frameCount;
-				return true;
+				return Pressed();
 			}
 			if (line.Contains('='))
 			{
@@ -187,6 +183,13 @@ namespace Example
 			_buttons = buttons;
 			_shownFrame = Time.frameCount;
 			return _shown = screen;
+		}
+
+		/// <summary>Notes the frame a button went down in (the next line waits until it is let go).</summary>
+		private static bool Pressed()
+		{
+			_pressedFrame = Time.frameCount;
+			return true;
 		}
 
 		private static int Tweens(object target) => DG.Tweening.DOTween.TweensByTarget(target, true)?.Count ?? 0;
