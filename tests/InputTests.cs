@@ -242,7 +242,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheMouseExplodesAPointedPeepAndZombieAndWakesTheTrex()
+		public void TheMouseExplodesAPointedPeepThatComesBackIdle_AndAZombie_AndWakesTheTrex()
 		{
 			var level = Board();
 			Spine.AnimationState Clicked(string name)
@@ -252,7 +252,11 @@ namespace Tests
 				OnScreen.Step();
 				return GameObject.Find(name).GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState;
 			}
-			Assert.Equal("Explode", Clicked("Peep 1 Character").GetCurrent(0).Animation.Name);
+			var peep = Clicked("Peep 1 Character");
+			Assert.Equal("Explode", peep.GetCurrent(0).Animation.Name);
+			// It comes back ten seconds later, standing idle until it first walks.
+			Run(10.5f);
+			Assert.Equal("idle", peep.GetCurrent(0).Animation.Name);
 			Assert.Equal("Action", Clicked("Trex").GetCurrent(0).Animation.Name);
 			Assert.Equal(BuildingType.CheapHousing, level.PlayerManager.CurrentPlayer.CurrentLocation);
 

@@ -36,6 +36,8 @@ namespace Maps
 			Character.Skeleton.SetSlotsToSetupPose();
 
 			Character.transform.position = Waypoints[0].transform.position;
+			// A respawn stands idle until it first walks, not in the explode pose.
+			Character.AnimationState.SetAnimation(0, "idle", true);
 
 			_coroutineLoop = StartCoroutine(Loop());
 		}
