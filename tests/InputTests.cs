@@ -268,6 +268,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AClickOnAPlayerWidgetsRingInFrontOfAHoveredPeepLeavesThePeep()
+		{
+			Board();
+			Assert.True(OnScreen.Do("point Peep 1 Character"));
+			Assert.True(OnScreen.WaitFor("click"));
+			// The board's hover still has the peep behind the widget when the pointer clicks the widget's ring.
+			Input.Point(GameObject.Find("Player Widget 1").transform.Find("Health Ring").gameObject);
+			Assert.True(OnScreen.Act("click"));
+			OnScreen.Step();
+			Assert.NotEqual("Explode", GameObject.Find("Peep 1 Character").GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState.GetCurrent(0).Animation.Name);
+		}
+
+		[Fact]
 		public void InTheBankHelpTogglesItsTutorial_TheTabKeysSwapToTheBrokerAndBack()
 		{
 			var level = Board();

@@ -243,6 +243,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void OnTheHostsTurnAnArrowKeyHeldForSomeFramesStepsTheEmojiRowOnce()
+		{
+			var (peer, _, _) = JoinHostsMatch();
+			Assert.True(OnScreen.Click("Emoji Negative"));
+			// A tap of the right arrow lasts a few frames.
+			var pad = Rewired.ReInput.players.GetPlayer(0);
+			var right = new[] { (int)Menus.Actions.UIHorizontal, (int)Inputs.InputActionType.UINavigationFourAxis };
+			foreach (var axis in right) pad.SetAxis(axis, 1f);
+			for (var frame = 0; frame < 5; frame++) OnScreen.Step();
+			foreach (var axis in right) pad.SetAxis(axis, 0f);
+			Assert.True(OnScreen.Do("MenuSelect"));
+			Assert.True(Until(() => peer.ReceivedOf(OpCode.EmojiClicked).Count() == 2));
+			Assert.Equal(EmojiType.Neutral, (EmojiType)peer.ReceivedOf(OpCode.EmojiClicked).Last().GetInt(DataIndex.Type));
+		}
+
+		[Fact]
 		public void QuittingThroughTheInGameMenuOnTheHostsTurnLeavesItsRoom()
 		{
 			var (peer, level, host) = JoinHostsMatch();

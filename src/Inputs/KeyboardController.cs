@@ -37,6 +37,7 @@ namespace Inputs
         /// </summary>
         private bool _readyToMoveX = true;
         private bool _readyToMoveY = true;
+        private bool _readyToMoveEmoji = true;
         private bool _anyAxis; //Used for rewired keyboards that have axis for menus
         private bool _comicTimedOut; //If comic didn't disappear for some reason.
 
@@ -173,12 +174,13 @@ namespace Inputs
             // becomes 1 and -0.2 becomes -1. Zero stays zero.
             axis.x = axis.x <= 0 ? Mathf.Floor(axis.x) : Mathf.Ceil(axis.x);
             axis.y = axis.y <= 0 ? Mathf.Floor(axis.y) : Mathf.Ceil(axis.y);
-            // Up and right both move forward, down and left both move back. The check runs every
-            // frame with no latch, so a held direction steps again each frame.
-            if (axis.y > 0 || axis.x > 0)
+            // Up and right both move forward, down and left both move back. Like the board's
+            // latches, a held direction steps once and must be let go before it steps again.
+            if (_readyToMoveEmoji && (axis.y > 0 || axis.x > 0))
                 EmojiCanvas.Instance.SelectNextButton();
-            else if (axis.y < 0 || axis.x < 0)
+            else if (_readyToMoveEmoji && (axis.y < 0 || axis.x < 0))
                 EmojiCanvas.Instance.SelectPrevButton();
+            _readyToMoveEmoji = axis.x == 0 && axis.y == 0;
             if (_playerControls.GetButtonDown((int) KeyboardControlsIndexes.MenuSelect))
                 EmojiCanvas.Instance.ClickCurrentButton();
         }

@@ -183,8 +183,9 @@ namespace Inputs
                 }
 
                 // Creatures are clicked through the hover target, not with a fresh raycast. This
-                // works only while hover is tracking, that is, while the mouse is enabled.
-                if(_lastObject != null) {
+                // works only while hover is tracking, that is, while the mouse is enabled, and not
+                // through the avatar UI.
+                if(raycastResults.Count == 0 && InputOverlord.MouseEnabled && _lastObject != null) {
                     if(_lastObject.CompareTag("Peep")) {
                         // Peep is looked up on a parent, while Zombie and Trex must sit on the
                         // tagged object itself.
