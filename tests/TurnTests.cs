@@ -102,6 +102,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ABurglaryCardTakesTheStolenItemsOwnEffects_NotAnEarlierBurglarysPenalty()
+		{
+			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");
+			var players = level.Game.PlayerShepherd.GetPlayers();
+			// The fancy TV gives happiness only, the refrigerator health only.
+			players[0].Appliances.Add(level.ItemManager.GetApartmentItem(8));
+			level.ActivityManager.PushActivity(players[0], ActivityType.Burglarized);
+			players[1].Appliances.Add(level.ItemManager.GetApartmentItem(15));
+			level.ActivityManager.PushActivity(players[1], ActivityType.Burglarized);
+			var stolen = players[1].WeekendStack.Single(c => c.Id == ActivityManager.BurglarizedActivityId);
+			Assert.Equal((0, -10), (stolen.Happy, stolen.Health));
+		}
+
+		[Fact]
 		public void AWeekEndsAfterTheLastPlayer_ChecksInterestHexesAndMissionsCount()
 		{
 			var level = LevelTests.NewGame(_dataPath, "LocalGame", "2 Players", "Avatar3", "Avatar1", "No Limit", "10 Weeks", "Competitive");

@@ -459,20 +459,13 @@ namespace Activities
                         // An item is picked at random. With no appliances, nothing is pushed.
                         var index = UnityEngine.Random.Range(0, allItems.Count);
                         var item = allItems[index];
-                        if (item.Happiness != 0)
-                        {
-                            // The burglary values are written onto the shared activity asset
-                            // before GetCardData reads them. A zero effect leaves the asset's
-                            // current value in place.
-                            _burglarizedActivity.MinHappiness = -item.Happiness;
-                            _burglarizedActivity.MaxHappiness = -item.Happiness;
-                        }
-
-                        if (item.HealthEffect != 0)
-                        {
-                            _burglarizedActivity.MinFitness = -item.HealthEffect;
-                            _burglarizedActivity.MaxFitness = -item.HealthEffect;
-                        }
+                        // The burglary values are written onto the shared activity asset before
+                        // GetCardData reads them, a zero effect too, so no earlier item's
+                        // penalty stays on it.
+                        _burglarizedActivity.MinHappiness = -item.Happiness;
+                        _burglarizedActivity.MaxHappiness = -item.Happiness;
+                        _burglarizedActivity.MinFitness = -item.HealthEffect;
+                        _burglarizedActivity.MaxFitness = -item.HealthEffect;
 
                         var cardData = _burglarizedActivity.GetCardData(player);
                         cardData.Special = item.Id;
