@@ -160,8 +160,9 @@ namespace Buildings
                     foreach (var s in _skills)
                     {
                         // A skill counts as unlocked if either of its prerequisites is the degree
-                        // just finished; skills already finished are left alone.
-                        if (s.Prerequisite == skill.Type || s.PrerequisiteAlt == skill.Type)
+                        // just finished; skills already finished are left alone. As on entering, a
+                        // PrerequisiteAlt of 0 counts as having no alternative.
+                        if (s.Prerequisite == skill.Type || (s.PrerequisiteAlt == skill.Type && s.PrerequisiteAlt != 0))
                         {
                             if (!_player.Educations.HasFinished(s.Type))
                             {

@@ -17,8 +17,8 @@ namespace Educations
         }
 
         /// <summary>
-        /// Ranks by Progress. When other is finished, Progress is ignored and only this instance's
-        /// Finished flag decides the result.
+        /// Ranks by Progress. When either is finished, Progress is ignored: an unfinished degree
+        /// ranks above a finished one, and two finished ones are equal.
         /// </summary>
         public int CompareTo(Degree other)
         {
@@ -30,6 +30,10 @@ namespace Educations
                 }
 
                 return 0;
+            }
+            if (Finished)
+            {
+                return -1;
             }
             if (Progress > other.Progress)
             {

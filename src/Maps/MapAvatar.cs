@@ -61,9 +61,9 @@ namespace Maps
             
             if (type == TransportationType.None)
             {
-                // This sets the world position while riding sets the local position, so walking
-                // puts the avatar at the world origin.
-                Avatar.position = Vector3.zero;
+                // Walking puts the avatar back at its rest place on the marker, undoing the
+                // riding raise.
+                Avatar.localPosition = Vector3.zero;
                 SkeletonAnimation.gameObject.SetActive(false);
             }
             else

@@ -51,28 +51,30 @@ namespace Pets
         }
 
         /// <summary>
-        /// Draws 6 cats and 6 dogs without repeats. It removes them from Cats and Dogs themselves,
-        /// so the lists shrink on every call and the same seed gives a different result the second
-        /// time. It needs at least 6 of each, or RemoveAt throws.
+        /// Draws 6 cats and 6 dogs without repeats. It draws from copies of Cats and Dogs, so the
+        /// lists stay whole and the same seed gives the same result every time. It needs at least
+        /// 6 of each, or RemoveAt throws.
         /// </summary>
         public List<PetInfo> GetRandomizedAvailablePets(int seed)
         {
             var rnd = new System.Random(seed);
             
             var availablePets = new List<PetInfo>(12);
+            var cats = new List<PetInfo>(Cats);
+            var dogs = new List<PetInfo>(Dogs);
 
             for (var i = 0; i < 6; i++)
             {
-                var catIndex = rnd.Next(0, Cats.Count);
-                availablePets.Add(Cats[catIndex]);
-                Cats.RemoveAt(catIndex);
+                var catIndex = rnd.Next(0, cats.Count);
+                availablePets.Add(cats[catIndex]);
+                cats.RemoveAt(catIndex);
             }
             
             for (var j = 0; j < 6; j++)
             {
-                var dogIndex = rnd.Next(0, Dogs.Count);
-                availablePets.Add(Dogs[dogIndex]);
-                Dogs.RemoveAt(dogIndex);
+                var dogIndex = rnd.Next(0, dogs.Count);
+                availablePets.Add(dogs[dogIndex]);
+                dogs.RemoveAt(dogIndex);
             }
             
             return availablePets;

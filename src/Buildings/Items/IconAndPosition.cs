@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Buildings.Items
 {
-    [SerializeField]
+    [System.Serializable]
     public class IconAndPosition
     {
         public Sprite Icon;
