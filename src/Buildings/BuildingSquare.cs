@@ -14,7 +14,7 @@ namespace Buildings
     /// </summary>
     public class BuildingSquare : MonoBehaviour
     {
-        private static readonly Vector2 ScaledSize = new Vector2(1.05f, 1.05f);
+        private static readonly Vector3 ScaledSize = new Vector3(1.05f, 1.05f, 1f);
 
         private static readonly int GrayScaleAmount = Shader.PropertyToID("_GrayscaleAmount");
 
@@ -90,7 +90,7 @@ namespace Buildings
             // Pulses to 105% over 0.15 s, then back to normal size over another 0.15 s.
             transform
                 .DOScale(ScaledSize, 0.15f)
-                .OnComplete(() => transform.DOScale(Vector2.one, 0.15f));
+                .OnComplete(() => transform.DOScale(Vector3.one, 0.15f));
 
             _skeletonGraphic.AnimationState.SetAnimation(1, "Hover On", false);
             _skeletonGraphic.AnimationState.SetAnimation(2, "Door Open", false);

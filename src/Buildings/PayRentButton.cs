@@ -28,6 +28,7 @@ namespace Buildings
         /// </summary>
         void OnEnable()
         {
+            _tweener.Kill();
             _rectTransform.anchoredPosition = _originalPosition;
         }
 

@@ -452,18 +452,19 @@ namespace Buildings
         }
 
         /// <summary>
-        /// Shared completion handler for both skeleton eggs: disables whichever is enabled and
-        /// unsubscribes, so each reveal fires the handler once.
+        /// Shared completion handler for both skeleton eggs: disables the one whose animation
+        /// completed and unsubscribes it, so each reveal fires the handler once and an overlapping
+        /// one plays on.
         /// </summary>
         private void DisableEasterEggs(TrackEntry trackEntry)
         {
-            if (_easterEggSkeletonEllaza.enabled)
+            if (_easterEggSkeletonEllaza.enabled && _easterEggSkeletonEllaza.AnimationState.GetCurrent(0) == trackEntry)
             {
                 _easterEggSkeletonEllaza.enabled = false;
                 _easterEggSkeletonEllaza.AnimationState.Complete -= DisableEasterEggs;
             }
 
-            if (_easterEggSkeleton.enabled)
+            if (_easterEggSkeleton.enabled && _easterEggSkeleton.AnimationState.GetCurrent(0) == trackEntry)
             {
                 _easterEggSkeleton.enabled = false;
                 _easterEggSkeleton.AnimationState.Complete -= DisableEasterEggs;

@@ -106,6 +106,7 @@ namespace Debugs
                 Debug.Log($"All Recordings Finished! It took {Time.time - _startTime} sec");
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Path));
                 File.WriteAllLines(Path, _log);
+                Time.timeScale = 1f;
                 SceneManager.LoadScene("Menu");
                 return;
             }

@@ -115,8 +115,9 @@ namespace Maps
             fillAmount += _lagCompensation;
             
             if(fillAmount > 1) fillAmount = 1;
-            // The earlier tween isn't killed here, so a new update can run alongside it on the
-            // same radial.
+            // The earlier tween is killed, so only the latest update runs on the radial and Stop
+            // ends it.
+            _realtimeTweener.Kill();
             _realtimeTweener = _clock.RealTimeRadial.DOFillAmount(fillAmount, 1).OnUpdate(() =>
             {
                 _clock.RealTimeClockHandle.transform.rotation = Quaternion.Euler(0, 0, -360 * _clock.RealTimeRadial.fillAmount);

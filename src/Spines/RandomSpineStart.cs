@@ -18,7 +18,7 @@ namespace Spines
         public float Range;
 
         private void OnEnable() {
-            if (Animation.AnimationState?.Tracks?.Items != null && Animation.AnimationState.Tracks.Items.Length > 0) {
+            if (Animation.AnimationState?.Tracks?.Items != null && Animation.AnimationState.Tracks.Items.Length > 0 && Animation.AnimationState.Tracks.Items[0] != null) {
                 // TrackTime is a value between 0 and Range seconds, and only the first track entry
                 // is changed.
                 Animation.AnimationState.Tracks.Items[0].TrackTime = Random.Range(0, Range);

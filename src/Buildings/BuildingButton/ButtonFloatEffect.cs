@@ -24,6 +24,8 @@ namespace Buildings.BuildingButton
 
         private void Reset()
         {
+            // Unity also calls Reset in the editor, before any Awake.
+            if (_rectTransform == null) return;
             _tweener.Kill();
             _rectTransform.anchoredPosition = _originalPosition;
         }
