@@ -125,7 +125,7 @@ namespace Players
 		}
 
 		// Create a player based on a save game data
-		public Player(Saves.PlayerSaveGameData saveGameData, LevelManager levelManager)
+		public Player(Saves.PlayerSaveGameData saveGameData, LevelManager levelManager) : this()
 		{
 			Id = saveGameData.Id;
 			NickName = saveGameData.NickName;

@@ -960,12 +960,12 @@ namespace Players
                 // missions. The -1 goes through the default += case.
                 if (id != 67)
                 {
-                    _levelManager.PlayerManager.AddToMission(MissionType.OnlyEatBearCombos, -1);
+                    _levelManager.PlayerManager.AddToMission(player, MissionType.OnlyEatBearCombos, -1);
                 }
 
                 if (id != 2)
                 {
-                    _levelManager.PlayerManager.AddToMission(MissionType.OnlyEatFries, -1);
+                    _levelManager.PlayerManager.AddToMission(player, MissionType.OnlyEatFries, -1);
                 }
             }
             else
@@ -973,8 +973,8 @@ namespace Players
                 player.Stress.Medicated = true;
             }
 
-            AddToMission(MissionType.AteTheHealthiest, health, -1);
-            AddToMission(MissionType.EatXOfItem, 1, id);
+            AddToMission(player, MissionType.AteTheHealthiest, health, -1);
+            AddToMission(player, MissionType.EatXOfItem, 1, id);
             AddToHealth(player, health);
             AddToHappiness(player, happy);
         }
@@ -1590,9 +1590,14 @@ namespace Players
 
         public void AddToMission(MissionType missionType, int value = 1, int itemId = -1)
         {
+            AddToMission(CurrentPlayer, missionType, value, itemId);
+        }
+
+        public void AddToMission(Player player, MissionType missionType, int value = 1, int itemId = -1)
+        {
             // Only the first mission of the matching type is updated, except that EatXOfItem skips
             // missions for other items and keeps searching.
-            foreach (PlayerMission playerMission in CurrentPlayer.Missions.Values)
+            foreach (PlayerMission playerMission in player.Missions.Values)
             {
                 GameMission mission = _levelManager.MissionManager.MissionStorage.GetItem(playerMission.Id);
                 if (mission.Type == missionType)

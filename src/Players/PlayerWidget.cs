@@ -283,6 +283,11 @@ namespace Players
                 {
                     _playerName.gameObject.SetActive(false);
                 }
+
+                if (PetWidget != null)
+                {
+                    PetWidget.SetPlayer(player);
+                }
             }
         }
 
