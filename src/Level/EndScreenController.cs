@@ -813,8 +813,8 @@ namespace Level
         public IEnumerator AnimateScoreToZero(int player, float time, int maxIncrement)
         {
             var currentScore = _players[player].TotalScore;
-            var increment = currentScore / (currentScore / maxIncrement);
-            var result = time / increment;
+            var increment = maxIncrement;
+            var result = time / Mathf.Max(1, Mathf.Ceil((float) currentScore / maxIncrement));
             var wfs = new WaitForSeconds(result);
 
             while (currentScore > 0)
