@@ -246,8 +246,7 @@ namespace Level {
         /// <summary>
         /// Sends the weekly sync. The week data is always included. The crime duration is added
         /// only when this client is host and a crime starts next week, so receivers have to treat
-        /// that key as optional. Unlike the other senders, this method never returns the data
-        /// object to the pool.
+        /// that key as optional.
         /// </summary>
         public void PlayerSendData (PlayerWeekData playerWeekData) {
             var data = _network.DataPool.Get ();
@@ -258,6 +257,7 @@ namespace Level {
                 data.Set (DataIndex.CrimeDuration, _levelManager.CrimeManager.Duration);
             }
             NetworkManager.SendData (OpCode.PlayerSyncInfo, data);
+            _network.DataPool.Release (data);
         }
 
         /// <summary>

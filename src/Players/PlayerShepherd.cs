@@ -13,10 +13,10 @@ namespace Players
 
         public void AddPlayer(Player player)
         {
-            _players.Add(player);
-            // Dictionary.Add throws on a duplicate Id, but only after the list has already taken
-            // the player, which leaves the two collections out of step.
+            // Dictionary.Add throws on a duplicate Id before the list takes the player, so the two
+            // collections stay in step.
             _playerDict.Add(player.Id, player);
+            _players.Add(player);
         }
 
         public void SetPlayers(List<Player> players)
