@@ -98,6 +98,14 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AResolutionPickedAfterALanguageChangeKeepsTheWindowMode()
+		{
+			Start();
+			Play("Settings", "Video", "ScreenDropdown = 2", "RcpYes", "Gameplay", "LanguageDropdown = German", "Video", "ResolutionDropdown = 1280 x 720", "RcpYes");
+			Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+		}
+
+		[Fact]
 		public void GameplayChangesTakeEffectAtOnce_DefaultResetsOnlyTheVisiblePanel()
 		{
 			var game = Start();

@@ -589,6 +589,7 @@ namespace Menus
             // the switch in OnResolutionChanged: 0 exclusive, 1 borderless, 2 windowed.
             switch (Screen.fullScreenMode)
             {
+                case FullScreenMode.MaximizedWindow:
                 case FullScreenMode.Windowed:
                     _screenDropdown.value = 2;
                     break;
@@ -672,8 +673,10 @@ namespace Menus
             options.Add(LocalizationManager.GetTermTranslation("k_ui_fullscreen"));
             options.Add(LocalizationManager.GetTermTranslation("k_ui_windowed_fullscreen"));
             options.Add(LocalizationManager.GetTermTranslation("k_ui_windowed"));
+            int screenMode = _screenDropdown.value;
             _screenDropdown.ClearOptions();
             _screenDropdown.AddOptions(options);
+            _screenDropdown.SetValueWithoutNotify(screenMode);
 
             _skinDropdown.options[0].text = LocalizationManager.GetTermTranslation("k_ui_default");
             _skinDropdown.options[1].text = LocalizationManager.GetTermTranslation("k_ui_halloween");
@@ -928,6 +931,9 @@ namespace Menus
                 }
                 EventSystem.current.SetSelectedGameObject(_resolutionDropdown.gameObject);
             }
+            // Cleared here too when no dropdown changed (nothing to restore, or the old size is not
+            // listed), so the next change asks again.
+            _cancelingResolutionChange = false;
         }
 
         /// <summary>

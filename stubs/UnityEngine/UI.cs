@@ -272,6 +272,8 @@ namespace UnityEngine.UI
             }
         }
 
+        public void SetValueWithoutNotify(int input) => _value = options.Count == 0 ? 0 : Mathf.Clamp(input, 0, options.Count - 1);
+
         public void AddOptions(List<string> options) => this.options.AddRange(options.Select(o => new OptionData(o)));
 
         public void ClearOptions()
