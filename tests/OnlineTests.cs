@@ -69,7 +69,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AHostedPhotonGameThatAPeerJoinsStartsOnForceStart_TheLevelLoadsWithTheHostsOrderAndTheReadyExchangeRuns()
+		public void AHostedPhotonGameThatAPeerJoinsStartsOnForceStart_NotOnALateAccept_TheLevelLoadsWithTheHostsOrderAndTheReadyExchangeRuns()
 		{
 			Start(true);
 			foreach (var line in new[] { "OnlineGame", "Host", "Private", "3 Players", "Competitive", "Submit", "Avatar2" }) Assert.True(OnScreen.Do(line), line);
@@ -80,6 +80,15 @@ namespace Tests
 
 			Assert.True(OnScreen.Do(OnlinePeer.Line));
 			var peer = OnlinePeer.Current;
+			// A peer that answers after 3 s: the force start fails and its late accept starts nothing.
+			Assert.True(OnScreen.WaitFor("ForceStart"));
+			peer.enabled = false;
+			Assert.True(OnScreen.Do("ForceStart"));
+			Assert.True(OnScreen.WaitFor("ForceStart"));
+			peer.enabled = true;
+			Assert.False(Until(() => SceneManager.GetActiveScene().name != "Menu"));
+			Assert.Single(peer.ReceivedOf(OpCode.ForceStartFailed));
+
 			Assert.True(OnScreen.Do("ForceStart"));
 			for (var frame = 0; frame < 300 && SceneManager.GetActiveScene().name != "Main - 2D"; frame++) OnScreen.Step();
 			Assert.Equal("Main - 2D", SceneManager.GetActiveScene().name);
@@ -105,11 +114,7 @@ namespace Tests
 			Start(true);
 			var peer = new GameObject("Host").AddComponent<OnlinePeer>();
 			UnityEngine.Object.DontDestroyOnLoad(peer.gameObject);
-			peer.Player = PhotonStandIn.PeerHostsRoom("QRST", new RoomOptions
-			{
-				MaxPlayers = 2,
-				CustomRoomProperties = new Hashtable { { "mode", GameMode.Competitive }, { "length", DifficultyType.Short }, { "branch", OnlineType.Live }, { "host", "Host" }, { "version", 11100 }, { "turn_limit", TimeLimitType.NoLimit } }
-			}, "steam7", "Host");
+			peer.Player = PhotonStandIn.PeerHostsRoom("QRST", PhotonRoom("Host"), "steam7", "Host");
 			Assert.True(OnScreen.Do("OnlineGame"));
 			Assert.True(OnScreen.Do("InviteCode = qrst"));
 			Assert.True(OnScreen.Do("Join"));
@@ -136,6 +141,31 @@ namespace Tests
 			peer.Send(OpCode.HostIsReady, match);
 			Assert.True(Until(() => Game.LoadingScreenHider.Instance.IsHidden));
 			return (peer, level, host);
+		}
+
+		/// <summary>A two-player Competitive room of 10 weeks and no time limit on this build, listed in the lobby as the
+		/// game lists its own.</summary>
+		private static RoomOptions PhotonRoom(string host) => new RoomOptions
+		{
+			MaxPlayers = 2,
+			CustomRoomProperties = new Hashtable { { "mode", GameMode.Competitive }, { "length", DifficultyType.Short }, { "branch", OnlineType.Live }, { "host", host }, { "version", 11100 }, { "turn_limit", TimeLimitType.NoLimit } },
+			CustomRoomPropertiesForLobby = new[] { "mode", "length", "branch", "host", "version", "turn_limit" }
+		};
+
+		[Fact]
+		public void PhotonGamesFoundStayListedWhenAnotherOneIsGone()
+		{
+			Start(true);
+			var hosts = new[] { "Host1", "Host2", "Host3" };
+			var peers = hosts.Select(host => PhotonStandIn.PeerHostsRoom(host.ToUpperInvariant(), PhotonRoom(host), "steam" + host, host)).ToList();
+			foreach (var line in new[] { "OnlineGame", "Find" }) Assert.True(OnScreen.Do(line), line);
+			Assert.True(OnScreen.WaitFor("Game"));
+			Assert.Equal(hosts, hosts.Where(Screen().Contains));
+
+			PhotonStandIn.PeerLeavesRoom(peers[2]);
+			Assert.True(OnScreen.Do("Refresh"));
+			Assert.True(OnScreen.WaitFor("Game"));
+			Assert.Equal(new[] { "Host1", "Host2" }, hosts.Where(Screen().Contains));
 		}
 
 		/// <summary>Steps frames until the condition holds (at most 20 seconds of them).</summary>
@@ -283,6 +313,21 @@ namespace Tests
 			SteamSend(peer, OpCode.IsReady);
 			Assert.True(Until(() => LoadingScreenHider.Instance != null && LoadingScreenHider.Instance.IsHidden));
 			Assert.Equal(new[] { OpCode.HandshakeReply, OpCode.AskToForceStart, OpCode.GameReady, OpCode.HostIsReady }, SentTo(peer));
+		}
+
+		[Fact]
+		public void OnSteamAForceStartUnansweredFor3SecondsFails_ALateAcceptStartsNothing()
+		{
+			Start(true, "CN");
+			foreach (var line in new[] { "OnlineGame", "Host", "Private", "3 Players", "Submit", "Avatar2" }) Assert.True(OnScreen.Do(line), line);
+			var peer = SteamStandIn.AddPeer("Friend");
+			SteamStandIn.PeerJoinsLobby(peer, new CSteamID(Steamworks.NET.SteamManager.Instance.HookupForSteam.SteamLobbyId));
+			SteamSend(peer, OpCode.Handshake);
+			SteamSend(peer, OpCode.HandshakeAccepted);
+			Assert.True(OnScreen.Do("ForceStart"));
+			Assert.True(Until(() => SentTo(peer).Contains(OpCode.ForceStartFailed)));
+			SteamSend(peer, OpCode.AcceptForceStart);
+			Assert.False(Until(() => SceneManager.GetActiveScene().name != "Menu"));
 		}
 
 		[Fact]

@@ -235,10 +235,10 @@ namespace Photon.Pun
 
         internal static List<RoomInfo> Listings(Session s) => s.Rooms.Where(r => r.IsVisible).Select(r => r.Listing()).ToList();
 
-        /// <summary>Tells the local client of a change in the room list, while it is in the lobby.</summary>
-        internal static void ListChanged(Session s)
+        /// <summary>Tells the local client, while it is in the lobby, of the room that changed (and only of it).</summary>
+        internal static void ListChanged(Session s, Room room)
         {
-            if (s.InLobby) Later(() => Call<ILobbyCallbacks>(c => c.OnRoomListUpdate(Listings(s))));
+            if (s.InLobby) Later(() => Call<ILobbyCallbacks>(c => c.OnRoomListUpdate(new List<RoomInfo> { room.Listing(!s.Rooms.Contains(room) || !room.IsVisible) })));
         }
 
         private static void Enter(Session s, Room room)
@@ -291,7 +291,7 @@ namespace Photon.Pun
             s.Rooms.Add(room);
             var peer = new Player(0, userId, nickName, false);
             room.Add(peer);
-            PhotonNetwork.ListChanged(s);
+            PhotonNetwork.ListChanged(s, room);
             return peer;
         }
 
@@ -303,7 +303,7 @@ namespace Photon.Pun
             var peer = new Player(0, userId, nickName, false);
             room.Add(peer);
             if (s.Room == room) PhotonNetwork.Later(() => PhotonNetwork.Call<IInRoomCallbacks>(c => c.OnPlayerEnteredRoom(peer)));
-            PhotonNetwork.ListChanged(s);
+            PhotonNetwork.ListChanged(s, room);
             return peer;
         }
 
@@ -315,7 +315,7 @@ namespace Photon.Pun
             room.Remove(peer);
             if (room.Players.Count == 0) s.Rooms.Remove(room);
             if (s.Room == room) PhotonNetwork.Later(() => PhotonNetwork.Call<IInRoomCallbacks>(c => c.OnPlayerLeftRoom(peer)));
-            PhotonNetwork.ListChanged(s);
+            PhotonNetwork.ListChanged(s, room);
         }
 
         /// <summary>A peer raises an event to the local player, if both are in the same room.</summary>

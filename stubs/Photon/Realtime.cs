@@ -109,6 +109,8 @@ namespace Photon.Realtime
         public bool IsVisible => isVisible;
         public byte MaxPlayers => maxPlayers;
         public int PlayerCount { get; internal set; }
+        /// <summary>In a lobby update: the room is gone or hidden, so no longer listed.</summary>
+        public bool RemovedFromList { get; internal set; }
     }
 
     public class Room : RoomInfo
@@ -153,12 +155,12 @@ namespace Photon.Realtime
                 MasterClientId = Players.Count == 0 ? 0 : Players.Keys.Min();
         }
 
-        internal RoomInfo Listing()
+        internal RoomInfo Listing(bool removed = false)
         {
             var listed = new Hashtable();
             foreach (var key in ListedProperties)
                 if (CustomProperties.ContainsKey(key)) listed[key] = CustomProperties[key];
-            return new RoomInfo(Name, listed) { isOpen = isOpen, isVisible = isVisible, maxPlayers = maxPlayers, PlayerCount = Players.Count };
+            return new RoomInfo(Name, listed) { isOpen = isOpen, isVisible = isVisible, maxPlayers = maxPlayers, PlayerCount = Players.Count, RemovedFromList = removed };
         }
     }
 

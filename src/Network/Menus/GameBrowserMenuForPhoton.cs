@@ -31,7 +31,9 @@ namespace Network.Menus
 
         public void Show()
         {
-            // Joins the Photon lobby to receive room lists; Hide leaves it again.
+            // Joins the Photon lobby to receive room lists, the first with every room; Hide leaves
+            // it again.
+            PhotonManager.LobbyInfos.Clear();
             PhotonNetwork.JoinLobby();
 
             // Waits 3 s before reading lobby infos so room list updates have time to come in.

@@ -447,6 +447,7 @@ namespace Network.Menus {
 		/// </summary>
 		private IEnumerator ForceStartSafetyRoutine() {
 			yield return new WaitForSeconds(3f);
+			_data.ForceStartSafetyRoutine = null;
 			NetworkManager.SendData(OpCode.ForceStartFailed, null);
 			LockLobby(false);
 		}

@@ -402,6 +402,7 @@ namespace Network.Menus {
             // If not every client accepts within 3 seconds, the attempt is cancelled for all and
             // the lobby unlocks.
             yield return new WaitForSeconds(3f);
+            this._data.ForceStartSafetyRoutine = null;
             NetworkManager.SendData(OpCode.ForceStartFailed, null);
             this.LockLobby(false);
         }

@@ -251,11 +251,12 @@ namespace Network.Photon
 
         public override void OnRoomListUpdate(List<RoomInfo> roomList)
         {
-            LobbyInfos.Clear();
-
+            // An update lists only the rooms that changed: each replaces its entry, or drops it
+            // when no longer listed.
             foreach (var room in roomList)
             {
-                if (room.CustomProperties.Count == 0) continue;
+                LobbyInfos.RemoveAll(lobby => lobby.Id == room.Name);
+                if (room.RemovedFromList || room.CustomProperties.Count == 0) continue;
 
                 var lobby = new LobbyData
                 {
