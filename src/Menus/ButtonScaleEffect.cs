@@ -74,6 +74,7 @@ namespace Menus
 
         public void OnPointerExit(PointerEventData eventData)
         {
+            _flag = false;
             Exit();
         }
 

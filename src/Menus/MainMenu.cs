@@ -37,8 +37,7 @@ namespace Menus
 
         private void OnEnable()
         {
-            // Runs every time the menu is enabled, so a language change made in settings updates
-            // the logo.
+            // Runs every time the menu is enabled, so the logo follows the current language.
             ChangeLogo();
         }
 
@@ -148,6 +147,9 @@ namespace Menus
         {
             _content.SetActive(true);
             _header.SetActive(true);
+            // Only the children were hidden, so OnEnable does not run: the logo follows a language
+            // changed in settings here.
+            ChangeLogo();
             SetFirstSelectedItem();
         }
         

@@ -232,7 +232,8 @@ namespace Menus
                 colorMultiplier = _defaultColorBlock.colorMultiplier,
                 disabledColor = _defaultColorBlock.disabledColor,
                 fadeDuration = _defaultColorBlock.fadeDuration,
-                pressedColor = _defaultColorBlock.pressedColor
+                pressedColor = _defaultColorBlock.pressedColor,
+                selectedColor = _defaultColorBlock.selectedColor
             };
         }
 

@@ -161,7 +161,7 @@ namespace Network
                         {
                             MessageQueue.Instance.AddMessage("k_mp_game_does_not_exist");
                         }
-                        Network.Photon.PhotonManager.UnableToJoinLobby();
+                        Network.Photon.PhotonManager.UnableToJoinLobby?.Invoke();
                     }
 
                     SteamMatchmaking.LeaveLobby(lobbyId);

@@ -61,13 +61,14 @@ namespace UnityEngine.UI
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
         public Color disabledColor { get; set; }
+        public Color selectedColor { get; set; }
         public float colorMultiplier { get; set; }
         public float fadeDuration { get; set; }
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white,
-            disabledColor = Color.white, colorMultiplier = 1f, fadeDuration = 0.1f
+            disabledColor = Color.white, selectedColor = Color.white, colorMultiplier = 1f, fadeDuration = 0.1f
         };
     }
 

@@ -214,7 +214,8 @@ namespace Buildings.BuildingButton
                 colorMultiplier = _defaultColorBlock.colorMultiplier,
                 disabledColor = _defaultColorBlock.disabledColor,
                 fadeDuration = _defaultColorBlock.fadeDuration,
-                pressedColor = _defaultColorBlock.pressedColor
+                pressedColor = _defaultColorBlock.pressedColor,
+                selectedColor = _defaultColorBlock.selectedColor
             };
         }
 

@@ -221,7 +221,7 @@ namespace Network.Photon
         {
             Debug.Log(" :: Photon OnJoinRoomFailed: " + message);
             DisplayErrorMessage(returnCode);
-            UnableToJoinLobby();
+            UnableToJoinLobby?.Invoke();
         }
 
         public override void OnPlayerEnteredRoom(Player newPlayer)
