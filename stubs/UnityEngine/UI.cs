@@ -61,13 +61,14 @@ namespace UnityEngine.UI
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
         public Color disabledColor { get; set; }
+        public Color selectedColor { get; set; }
         public float colorMultiplier { get; set; }
         public float fadeDuration { get; set; }
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white,
-            disabledColor = Color.white, colorMultiplier = 1f, fadeDuration = 0.1f
+            disabledColor = Color.white, selectedColor = Color.white, colorMultiplier = 1f, fadeDuration = 0.1f
         };
     }
 
@@ -271,6 +272,8 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
+
+        public void SetValueWithoutNotify(int input) => _value = options.Count == 0 ? 0 : Mathf.Clamp(input, 0, options.Count - 1);
 
         public void AddOptions(List<string> options) => this.options.AddRange(options.Select(o => new OptionData(o)));
 
