@@ -33,6 +33,7 @@ namespace Buildings
                 normalColor = _normalColor,
                 highlightedColor = _highlightColor,
                 pressedColor = _highlightColor,
+                selectedColor = _highlightColor,
                 colorMultiplier = 1,
                 disabledColor = Color.grey
             };
@@ -41,6 +42,7 @@ namespace Buildings
                 normalColor = _normalColorBought,
                 highlightedColor = _highlightColorBought,
                 pressedColor = _highlightColorBought,
+                selectedColor = _highlightColorBought,
                 colorMultiplier = 1,
                 disabledColor = Color.gray
             };

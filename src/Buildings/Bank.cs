@@ -52,6 +52,7 @@ namespace Buildings
             {
                 normalColor = new Color(0.84f, 0.84f, 0.84f, 1),
                 highlightedColor = new Color(0.77f, 0.77f, 0.77f, 1),
+                selectedColor = new Color(0.77f, 0.77f, 0.77f, 1),
                 pressedColor = new Color(0.5f, 0.5f, 0.5f, 1),
                 colorMultiplier = 1
             };

@@ -60,6 +60,7 @@ namespace Buildings
                 normalColor = _normalColor,
                 highlightedColor = _highlightColor,
                 pressedColor = _highlightColor,
+                selectedColor = _highlightColor,
                 colorMultiplier = 1,
                 disabledColor = Color.grey
             };
@@ -68,6 +69,7 @@ namespace Buildings
                 normalColor = _normalColorBought,
                 highlightedColor = _highlightColorBought,
                 pressedColor = _highlightColorBought,
+                selectedColor = _highlightColorBought,
                 colorMultiplier = 1,
                 disabledColor = Color.gray
             };

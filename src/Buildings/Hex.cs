@@ -52,6 +52,7 @@ namespace Buildings
                 normalColor = _normalColor,
                 highlightedColor = _highlightColor,
                 pressedColor = _highlightColor,
+                selectedColor = _highlightColor,
                 colorMultiplier = 1f,
                 disabledColor = Color.grey
             };
@@ -60,6 +61,7 @@ namespace Buildings
                 normalColor = _normalColorBought,
                 highlightedColor = _highlightColorBought,
                 pressedColor = _highlightColorBought,
+                selectedColor = _highlightColorBought,
                 colorMultiplier = 1f,
                 disabledColor = Color.gray
             };

@@ -43,6 +43,7 @@ namespace Buildings
                 normalColor = _normalColor,
                 highlightedColor = _highlightColor,
                 pressedColor = _highlightColor,
+                selectedColor = _highlightColor,
                 colorMultiplier = 1.0f,
                 disabledColor = Color.grey
             };
@@ -51,6 +52,7 @@ namespace Buildings
                 normalColor = _normalColorBought,
                 highlightedColor = _highlightColorBought,
                 pressedColor = _highlightColorBought,
+                selectedColor = _highlightColorBought,
                 colorMultiplier = 1.0f,
                 disabledColor = Color.gray
             };
