@@ -206,9 +206,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheHostsHandInfoWindowJobPurchasesStudiesInvestmentAndRentReplay_CatchUpStepsRunBeforeTheWaitingMove()
+		public void TheHostsCardsPassAfterAnUnlistedPacket_HandInfoWindowJobPurchasesStudiesInvestmentAndRentReplay_CatchUpStepsRunBeforeTheWaitingMove()
 		{
 			var (peer, level, host) = JoinHostsMatch();
+			Assert.True(Until(() => level.ActivityManager.CardsAreVisible && !level.ActivityManager.LoadingCards));
+			peer.Send(OpCode.DeselectCloseBuilding);
 			for (var card = 0; card <= host.WeekendStack.Count; card++) peer.Send(OpCode.ShowNextCard);
 			Assert.True(Until(() => !level.ActivityManager.CardsAreVisible));
 			peer.Send(OpCode.ShowInfo);
