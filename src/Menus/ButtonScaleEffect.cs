@@ -22,7 +22,7 @@ namespace Menus
 
         private RectTransform _rectTransform;
         private Tweener _tweener;
-        private bool _flag;
+        private bool _pointerOver;
 
         private void Awake()
         {
@@ -68,23 +68,23 @@ namespace Menus
 
         public void OnPointerEnter(PointerEventData eventData)
         {
-            _flag = true;
+            _pointerOver = true;
             Enter();
         }
 
         public void OnPointerExit(PointerEventData eventData)
         {
-            _flag = false;
+            _pointerOver = false;
             Exit();
         }
 
         public void OnSelect(BaseEventData eventData)
         {
-            // Pointer entry sets _flag, so a selection caused by the pointer uses the hover effect
+            // Pointer entry sets _pointerOver, so a selection caused by the pointer uses the hover effect
             // and does not start the looping pulse.
-            if (_flag)
+            if (_pointerOver)
             {
-                _flag = false;
+                _pointerOver = false;
                 return;
             }
 
