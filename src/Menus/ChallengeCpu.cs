@@ -11,8 +11,8 @@ namespace Menus
     {
         private void Start()
         {
-            var x = _contentRect.anchoredPosition.y;
-            _contentInPos = new Vector2(0, x);
+            var y = _contentRect.anchoredPosition.y;
+            _contentInPos = new Vector2(0, y);
             _logoOutPos = new Vector2(0, _headerRect.sizeDelta.y + 25f);
             _logoInPos = new Vector2(0, _headerRect.anchoredPosition.y);
         }
