@@ -221,10 +221,10 @@ namespace Menus
       {
         // Pops first, then animates the popped menu out toward the new top; with one item left the
         // stack empties and nothing animates.
-        IGameMenu oldStack = _menuStack.Pop();
+        IGameMenu oldMenu = _menuStack.Pop();
         if (_menuStack.Count > 0)
         {
-          oldStack.AnimateOutBack(_menuStack.Peek());
+          oldMenu.AnimateOutBack(_menuStack.Peek());
         }
       }
     }
