@@ -21,10 +21,10 @@ namespace Menus
         [Button]
         public void AddBackers()
         {
-            var on = BackerList.text.Trim();
-            string[] lines = on.Split('\n');
+            var backerText = BackerList.text.Trim();
+            string[] lines = backerText.Split('\n');
             
-            Debug.Log(on);
+            Debug.Log(backerText);
             for (var i = 0; i < lines.Length; i++)
             {
                 lines[i] = lines[i].Trim();
