@@ -505,9 +505,9 @@ namespace Menus
             ChangeDropdownsTranslations();
 
             int lang = 100;
-            if (SaveManager.HasKey("14"))
+            if (SaveManager.HasKey(SettingsConstants.LanguageKey))
             {
-                lang = SaveManager.GetInt("14", 0);
+                lang = SaveManager.GetInt(SettingsConstants.LanguageKey, 0);
             }
             // Language is stored as a multiple of 100 under key "14". Unknown or missing values
             // fall back to the first entry. This mapping must stay in step with the one in
@@ -562,26 +562,26 @@ namespace Menus
                     break;
             }
 
-            PreSetupToggle(_enableTutorialToggle, true, "13");
-            PreSetupToggle(_enableOnlineEmojisToggle, true, "16");
-            PreSetupToggle(_clickOutsideWindowsToCloseThem, true, "17");
-            PreSetupToggle(_largeCursorToggle, false, "15");
-            PreSetupVolume(_masterVolumeSlider, _masterVolumeToggle, "4", "0", 1f);
-            PreSetupVolume(_musicVolumeSlider, _musicVolumeToggle, "5", "1", 0.8f);
-            PreSetupVolume(_ambienceVolumeSlider, _ambienceVolumeToggle, "6", "2", 0.8f);
-            PreSetupVolume(_sfxVolumeSlider, _sfxVolumeToggle, "7", "3", 0.8f);
+            PreSetupToggle(_enableTutorialToggle, true, SettingsConstants.TutorialKey);
+            PreSetupToggle(_enableOnlineEmojisToggle, true, SettingsConstants.OnlineEmojisKey);
+            PreSetupToggle(_clickOutsideWindowsToCloseThem, true, SettingsConstants.ClickOutsideWindowsToCloseThemKey);
+            PreSetupToggle(_largeCursorToggle, false, SettingsConstants.LargeCursorKey);
+            PreSetupVolume(_masterVolumeSlider, _masterVolumeToggle, SettingsConstants.MasterVolumeKey, SettingsConstants.MasterVolumeMutedKey, 1f);
+            PreSetupVolume(_musicVolumeSlider, _musicVolumeToggle, SettingsConstants.MusicVolumeKey, SettingsConstants.MusicVolumeMutedKey, 0.8f);
+            PreSetupVolume(_ambienceVolumeSlider, _ambienceVolumeToggle, SettingsConstants.AmbienceVolumeKey, SettingsConstants.AmbienceVolumeMutedKey, 0.8f);
+            PreSetupVolume(_sfxVolumeSlider, _sfxVolumeToggle, SettingsConstants.SfxVolumeKey, SettingsConstants.SfxVolumeMutedKey, 0.8f);
 
             bool animateBuildings = true;
-            if (SaveManager.HasKey("12"))
+            if (SaveManager.HasKey(SettingsConstants.BuildingAnimationKey))
             {
-                animateBuildings = SaveManager.GetInt("12", 0) == 1;
+                animateBuildings = SaveManager.GetInt(SettingsConstants.BuildingAnimationKey, 0) == 1;
             }
             _buildingAnimationToggle.isOn = animateBuildings;
 
             bool animateCharacters = true;
-            if (SaveManager.HasKey("11"))
+            if (SaveManager.HasKey(SettingsConstants.CharacterAnimationKey))
             {
-                animateCharacters = SaveManager.GetInt("11", 0) == 1;
+                animateCharacters = SaveManager.GetInt(SettingsConstants.CharacterAnimationKey, 0) == 1;
             }
             _characterAnimationToggle.isOn = animateCharacters;
 
@@ -602,9 +602,9 @@ namespace Menus
             }
 
             int fps = 60;
-            if (SaveManager.HasKey("8"))
+            if (SaveManager.HasKey(SettingsConstants.FpsValueKey))
             {
-                fps = SaveManager.GetInt("8", 0);
+                fps = SaveManager.GetInt(SettingsConstants.FpsValueKey, 0);
             }
             // Only 30, 60, 120 and 240 are accepted. Any other saved value becomes 30, both in the
             // dropdown and as the applied target frame rate.
@@ -742,7 +742,7 @@ namespace Menus
                     break;
             }
 
-            SaveManager.SetInt("14", languageSave);
+            SaveManager.SetInt(SettingsConstants.LanguageKey, languageSave);
             
             ChangeDropdownsTranslations();
         }
@@ -788,28 +788,28 @@ namespace Menus
                 }
             }
             
-            SaveManager.SetInt("GameSkinKey", skin);
+            SaveManager.SetInt(SettingsConstants.GameSkinKey, skin);
             Game.ChangeGameSkin(skinSave);
         }
 
         void OnTutorialToggleChanged()
         {
             bool isOn = _enableTutorialToggle.isOn;
-            SaveManager.SetInt("13", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.TutorialKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableTutorial = isOn;
         }
 
         void OnOnlineEmojisChanged()
         {
             bool isOn = _enableOnlineEmojisToggle.isOn;
-            SaveManager.SetInt("16", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.OnlineEmojisKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnabledOnlineEmojis = isOn;
         }
 
         void OnClickOutsideWindowsToCloseThemChanged()
         {
             bool isOn = _clickOutsideWindowsToCloseThem.isOn;
-            SaveManager.SetInt("17", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.ClickOutsideWindowsToCloseThemKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableClickOutsideWindowsToCloseThem = isOn;
         }
 
@@ -954,26 +954,26 @@ namespace Menus
             
             Application.targetFrameRate = fps;
             
-            SaveManager.SetInt("8", fps);
+            SaveManager.SetInt(SettingsConstants.FpsValueKey, fps);
         }
 
         void OnLargeCursorToggleChanged()
         {
             bool isOn = _largeCursorToggle.isOn;
-            SaveManager.SetInt("15", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.LargeCursorKey, isOn ? 1 : 0);
         }
 
         void OnCharacterAnimationToggleChanged()
         {
             bool isOn = _characterAnimationToggle.isOn;
-            SaveManager.SetInt("11", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.CharacterAnimationKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableCharacterAnimations = isOn;
         }
 
         void OnBuildingAnimationToggleChanged()
         {
             bool isOn = _buildingAnimationToggle.isOn;
-            SaveManager.SetInt("12", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.BuildingAnimationKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableBuildingAnimations = isOn;
         }
 
@@ -1044,9 +1044,9 @@ namespace Menus
                     MasterAudio.UnmuteEverything();
                     CheckTogglers();
 
-                    if (SaveManager.HasKey("4"))
+                    if (SaveManager.HasKey(SettingsConstants.MasterVolumeKey))
                     {
-                        _masterVolumeSlider.value = SaveManager.GetFloat("4", 0f);
+                        _masterVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.MasterVolumeKey, 0f);
                     }
                     else
                     {
@@ -1055,7 +1055,7 @@ namespace Menus
                 }
             }
 
-            SaveManager.SetInt("0", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.MasterVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1088,9 +1088,9 @@ namespace Menus
                         MasterAudio.UnmutePlaylist("Playlist Music");
                     }
 
-                    if (SaveManager.HasKey("5"))
+                    if (SaveManager.HasKey(SettingsConstants.MusicVolumeKey))
                     {
-                        _musicVolumeSlider.value = SaveManager.GetFloat("5", 0f);
+                        _musicVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.MusicVolumeKey, 0f);
                     }
                     else
                     {
@@ -1099,7 +1099,7 @@ namespace Menus
                 }
             }
 
-            SaveManager.SetInt("1", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.MusicVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1135,9 +1135,9 @@ namespace Menus
                         MasterAudio.UnmutePlaylist("Playlist Ambience Outside");
                     }
 
-                    if (SaveManager.HasKey("6"))
+                    if (SaveManager.HasKey(SettingsConstants.AmbienceVolumeKey))
                     {
-                        _ambienceVolumeSlider.value = SaveManager.GetFloat("6", 0f);
+                        _ambienceVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.AmbienceVolumeKey, 0f);
                     }
                     else
                     {
@@ -1146,7 +1146,7 @@ namespace Menus
                 }
             }
 
-            SaveManager.SetInt("2", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.AmbienceVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1178,9 +1178,9 @@ namespace Menus
                         MasterAudio.UnmuteBus("SFX", true);
                     }
 
-                    if (SaveManager.HasKey("7"))
+                    if (SaveManager.HasKey(SettingsConstants.SfxVolumeKey))
                     {
-                        _sfxVolumeSlider.value = SaveManager.GetFloat("7", 0f);
+                        _sfxVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.SfxVolumeKey, 0f);
                     }
                     else
                     {
@@ -1189,7 +1189,7 @@ namespace Menus
                 }
             }
 
-            SaveManager.SetInt("3", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.SfxVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1224,17 +1224,17 @@ namespace Menus
             // its level once it is unmuted.
             if (_musicVolumeToggle.isOn)
             {
-                musicVolume = SaveManager.GetFloat("5", 0.8f);
+                musicVolume = SaveManager.GetFloat(SettingsConstants.MusicVolumeKey, 0.8f);
             }
 
             if (_ambienceVolumeToggle.isOn)
             {
-                ambienceVolume = SaveManager.GetFloat("6", 0.8f);
+                ambienceVolume = SaveManager.GetFloat(SettingsConstants.AmbienceVolumeKey, 0.8f);
             }
 
             if (_sfxVolumeToggle.isOn)
             {
-                sfxVolume = SaveManager.GetFloat("7", 0.8f);
+                sfxVolume = SaveManager.GetFloat(SettingsConstants.SfxVolumeKey, 0.8f);
             }
             
             MasterAudio.FadeBusToVolume("SFX", sfxVolume, 0.0f);
@@ -1245,7 +1245,7 @@ namespace Menus
             // and ambience follow it as well as bussed sounds.
             MasterAudio.MasterVolumeLevel = masterVolume;
             MasterAudio.PlaylistMasterVolume = masterVolume;
-            SaveManager.SetFloat("4", masterVolume);
+            SaveManager.SetFloat(SettingsConstants.MasterVolumeKey, masterVolume);
             Settings.CurrentSettings.CurrentMasterVolume = masterVolume;
         }
 
@@ -1269,7 +1269,7 @@ namespace Menus
             float volume = _musicVolumeSlider.value;
 
             MasterAudio.FadePlaylistToVolume("Playlist Music", volume, 0.0f);
-            SaveManager.SetFloat("5", volume);
+            SaveManager.SetFloat(SettingsConstants.MusicVolumeKey, volume);
             Settings.CurrentSettings.CurrentMusicVolume = volume;
         }
 
@@ -1294,7 +1294,7 @@ namespace Menus
 
             MasterAudio.FadePlaylistToVolume("Playlist Ambience Inside", volume, 0.0f);
             MasterAudio.FadePlaylistToVolume("Playlist Ambience Outside", volume, 0.0f);
-            SaveManager.SetFloat("6", volume);
+            SaveManager.SetFloat(SettingsConstants.AmbienceVolumeKey, volume);
             Settings.CurrentSettings.CurrentAmbienceVolume = volume;
         }
 
@@ -1318,7 +1318,7 @@ namespace Menus
             float volume = _sfxVolumeSlider.value;
 
             MasterAudio.FadeBusToVolume("SFX", volume, 0.0f);
-            SaveManager.SetFloat("7", volume);
+            SaveManager.SetFloat(SettingsConstants.SfxVolumeKey, volume);
             Settings.CurrentSettings.CurrentSfxVolume = volume;
         }
 

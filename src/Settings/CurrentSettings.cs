@@ -1,6 +1,7 @@
 using System;
 using DarkTonic.MasterAudio;
 using Game;
+using Menus;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -45,8 +46,8 @@ namespace Settings
         /// </summary>
         public static void LoadAudioSettings()
         {
-             PreSetupVolume("4", "0", out CurrentMasterVolume, out var isMasterMuted);
-             PreSetupVolume("6", "2", out CurrentAmbienceVolume, out var isAmbienceMuted);
+             PreSetupVolume(SettingsConstants.MasterVolumeKey, SettingsConstants.MasterVolumeMutedKey, out CurrentMasterVolume, out var isMasterMuted);
+             PreSetupVolume(SettingsConstants.AmbienceVolumeKey, SettingsConstants.AmbienceVolumeMutedKey, out CurrentAmbienceVolume, out var isAmbienceMuted);
             // A fade time of 0 sets the level at once rather than fading.
             MasterAudio.FadePlaylistToVolume("Playlist Ambience Inside", CurrentAmbienceVolume, 0);
             MasterAudio.FadePlaylistToVolume("Playlist Ambience Outside", CurrentAmbienceVolume, 0);
@@ -61,7 +62,7 @@ namespace Settings
                 MasterAudio.UnmutePlaylist("Playlist Ambience Outside");
             }
 
-          PreSetupVolume("5", "1", out CurrentMusicVolume, out var isMusicMuted);
+          PreSetupVolume(SettingsConstants.MusicVolumeKey, SettingsConstants.MusicVolumeMutedKey, out CurrentMusicVolume, out var isMusicMuted);
             MasterAudio.FadePlaylistToVolume("Playlist Music",  CurrentMusicVolume, 0);
             if (isMusicMuted){
                 MasterAudio.MutePlaylist("Playlist Music");
@@ -71,7 +72,7 @@ namespace Settings
                 MasterAudio.UnmutePlaylist("Playlist Music");
             }
 
-            PreSetupVolume("7", "3", out CurrentSfxVolume, out var isSfxMuted);
+            PreSetupVolume(SettingsConstants.SfxVolumeKey, SettingsConstants.SfxVolumeMutedKey, out CurrentSfxVolume, out var isSfxMuted);
             MasterAudio.FadeBusToVolume("SFX", CurrentSfxVolume, 0);
             if (isSfxMuted)
             {
@@ -115,7 +116,7 @@ namespace Settings
             }
             else
             {
-                volume = sliderKey == "4" ? 1f : 0.8f;
+                volume = sliderKey == SettingsConstants.MasterVolumeKey ? 1f : 0.8f;
             }
 
             if (SaveManager.HasKey(toggleKey))
@@ -138,36 +139,36 @@ namespace Settings
             LoadAudioSettings();
             
 
-            if (SaveManager.HasKey("11"))
-                EnableCharacterAnimations = SaveManager.GetInt("11", 0) == 1;
+            if (SaveManager.HasKey(SettingsConstants.CharacterAnimationKey))
+                EnableCharacterAnimations = SaveManager.GetInt(SettingsConstants.CharacterAnimationKey, 0) == 1;
             else
                 EnableCharacterAnimations = true;
 
-            if (SaveManager.HasKey("12"))
-                EnableBuildingAnimations = SaveManager.GetInt("12", 0) == 1;
+            if (SaveManager.HasKey(SettingsConstants.BuildingAnimationKey))
+                EnableBuildingAnimations = SaveManager.GetInt(SettingsConstants.BuildingAnimationKey, 0) == 1;
             else
                 EnableBuildingAnimations = true;
 
-            if (SaveManager.HasKey("13"))
-                EnableTutorial = SaveManager.GetInt("13", 0) == 1;
+            if (SaveManager.HasKey(SettingsConstants.TutorialKey))
+                EnableTutorial = SaveManager.GetInt(SettingsConstants.TutorialKey, 0) == 1;
             else
                 EnableTutorial = true;
 
-            if (SaveManager.HasKey("16"))
-                EnabledOnlineEmojis = SaveManager.GetInt("16", 0) == 1;
+            if (SaveManager.HasKey(SettingsConstants.OnlineEmojisKey))
+                EnabledOnlineEmojis = SaveManager.GetInt(SettingsConstants.OnlineEmojisKey, 0) == 1;
             else
                 EnabledOnlineEmojis = true;
 
-            if (SaveManager.HasKey("17"))
+            if (SaveManager.HasKey(SettingsConstants.ClickOutsideWindowsToCloseThemKey))
                 EnableClickOutsideWindowsToCloseThem =
-                    SaveManager.GetInt("17", 0) == 1;
+                    SaveManager.GetInt(SettingsConstants.ClickOutsideWindowsToCloseThemKey, 0) == 1;
             else
                 EnableClickOutsideWindowsToCloseThem = true;
 
             int tempTarget;
-            if (SaveManager.HasKey("8"))
+            if (SaveManager.HasKey(SettingsConstants.FpsValueKey))
             {
-                tempTarget = SaveManager.GetInt("8", 0);
+                tempTarget = SaveManager.GetInt(SettingsConstants.FpsValueKey, 0);
                 // The settings window's rates 30, 60, 120 and 240 are accepted; any other stored
                 // rate, such as 45, falls back to 30 as the window shows it.
                 switch (tempTarget)
@@ -188,9 +189,9 @@ namespace Settings
             }
             Application.targetFrameRate = tempTarget;
 
-            if (SaveManager.HasKey("10"))
+            if (SaveManager.HasKey(SettingsConstants.GraphicsQualityKey))
             {
-                var tempQuality = SaveManager.GetInt("10", 0);
+                var tempQuality = SaveManager.GetInt(SettingsConstants.GraphicsQualityKey, 0);
                 // Only a stored 100 turns high quality off; 200, any other value or a missing key
                 // leaves it on.
                 switch (tempQuality)
@@ -217,9 +218,9 @@ namespace Settings
 
             // A saved skin choice always wins over the date; unknown numbers map to Default.
             var skin = Types.GameSkin.Default;
-            if (SaveManager.HasKey("GameSkinKey"))
+            if (SaveManager.HasKey(SettingsConstants.GameSkinKey))
             {
-                var skinKey = SaveManager.GetInt("GameSkinKey", 0);
+                var skinKey = SaveManager.GetInt(SettingsConstants.GameSkinKey, 0);
                 skin = skinKey switch
                 {
                     1 => Types.GameSkin.Halloween,
