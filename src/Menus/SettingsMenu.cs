@@ -364,7 +364,7 @@ namespace Menus
         {
             _characterAnimationToggle.isOn = true;
             _buildingAnimationToggle.isOn = true;
-            _fpsDropdown.value = 1;
+            _fpsDropdown.value = SettingsConstants.Fps60;
 
             Screen.SetResolution(Screen.width, Screen.height, Screen.fullScreenMode);
         }
@@ -380,7 +380,7 @@ namespace Menus
             Settings.CurrentSettings.Instance.EnabledOnlineEmojis = _enableOnlineEmojisToggle.isOn;
             _clickOutsideWindowsToCloseThem.isOn = true;
             Settings.CurrentSettings.Instance.EnableClickOutsideWindowsToCloseThem = _clickOutsideWindowsToCloseThem.isOn;
-            _languageDropdown.value = 0;
+            _languageDropdown.value = SettingsConstants.English;
         }
 
         /// <summary>
@@ -393,10 +393,10 @@ namespace Menus
             _musicVolumeToggle.isOn = false;
             _ambienceVolumeToggle.isOn = false;
             _sfxVolumeToggle.isOn = false;
-            _masterVolumeSlider.value = 1f;
-            _musicVolumeSlider.value = 0.8f;
-            _ambienceVolumeSlider.value = 0.8f;
-            _sfxVolumeSlider.value = 0.8f;
+            _masterVolumeSlider.value = SettingsConstants.DefaultMasterVolume;
+            _musicVolumeSlider.value = SettingsConstants.DefaultVolume;
+            _ambienceVolumeSlider.value = SettingsConstants.DefaultVolume;
+            _sfxVolumeSlider.value = SettingsConstants.DefaultVolume;
         }
         
         private UnityEngine.UI.ColorBlock _defaultHeaderColorBlock;
@@ -504,7 +504,7 @@ namespace Menus
             // below.
             ChangeDropdownsTranslations();
 
-            int lang = 100;
+            int lang = SettingsConstants.DefaultLanguage;
             if (SaveManager.HasKey(SettingsConstants.LanguageKey))
             {
                 lang = SaveManager.GetInt(SettingsConstants.LanguageKey, 0);
@@ -514,51 +514,51 @@ namespace Menus
             // OnLanguageChanged.
             switch (lang)
             {
-                case 100:
-                    _languageDropdown.value = 0;
+                case SettingsConstants.EnglishValue:
+                    _languageDropdown.value = SettingsConstants.English;
                     break;
-                case 200:
-                    _languageDropdown.value = 1;
+                case SettingsConstants.GermanValue:
+                    _languageDropdown.value = SettingsConstants.German;
                     break;
-                case 300:
-                    _languageDropdown.value = 2;
+                case SettingsConstants.SimplifiedChineseValue:
+                    _languageDropdown.value = SettingsConstants.SimplifiedChinese;
                     break;
-                case 400:
-                    _languageDropdown.value = 3;
+                case SettingsConstants.FrenchValue:
+                    _languageDropdown.value = SettingsConstants.French;
                     break;
-                case 500:
-                    _languageDropdown.value = 4;
+                case SettingsConstants.BrazilianPortugueseValue:
+                    _languageDropdown.value = SettingsConstants.BrazilianPortuguese;
                     break;
-                case 600:
-                    _languageDropdown.value = 5;
+                case SettingsConstants.RussianValue:
+                    _languageDropdown.value = SettingsConstants.Russian;
                     break;
-                case 700:
-                    _languageDropdown.value = 6;
+                case SettingsConstants.JapaneseValue:
+                    _languageDropdown.value = SettingsConstants.Japanese;
                     break;
-                case 800:
-                    _languageDropdown.value = 7;
+                case SettingsConstants.IcelandicValue:
+                    _languageDropdown.value = SettingsConstants.Icelandic;
                     break;
                 default:
-                    _languageDropdown.value = 0;
+                    _languageDropdown.value = SettingsConstants.English;
                     break;
             }
 
             switch (Game.GameSkin)
             {
                 case Types.GameSkin.Halloween:
-                    _skinDropdown.value = 1;
+                    _skinDropdown.value = SettingsConstants.HalloweenSkin;
                     break;
                 
                 case Types.GameSkin.Christmas:
-                    _skinDropdown.value = 2;
+                    _skinDropdown.value = SettingsConstants.ChristmasSkin;
                     break;
                 
                 case Types.GameSkin.Icelandic:
-                    _skinDropdown.value = 3;
+                    _skinDropdown.value = SettingsConstants.IcelandicSkin;
                     break;
                 
                 default:
-                    _skinDropdown.value = 0;
+                    _skinDropdown.value = SettingsConstants.DefaultSkin;
                     break;
             }
 
@@ -566,10 +566,10 @@ namespace Menus
             PreSetupToggle(_enableOnlineEmojisToggle, true, SettingsConstants.OnlineEmojisKey);
             PreSetupToggle(_clickOutsideWindowsToCloseThem, true, SettingsConstants.ClickOutsideWindowsToCloseThemKey);
             PreSetupToggle(_largeCursorToggle, false, SettingsConstants.LargeCursorKey);
-            PreSetupVolume(_masterVolumeSlider, _masterVolumeToggle, SettingsConstants.MasterVolumeKey, SettingsConstants.MasterVolumeMutedKey, 1f);
-            PreSetupVolume(_musicVolumeSlider, _musicVolumeToggle, SettingsConstants.MusicVolumeKey, SettingsConstants.MusicVolumeMutedKey, 0.8f);
-            PreSetupVolume(_ambienceVolumeSlider, _ambienceVolumeToggle, SettingsConstants.AmbienceVolumeKey, SettingsConstants.AmbienceVolumeMutedKey, 0.8f);
-            PreSetupVolume(_sfxVolumeSlider, _sfxVolumeToggle, SettingsConstants.SfxVolumeKey, SettingsConstants.SfxVolumeMutedKey, 0.8f);
+            PreSetupVolume(_masterVolumeSlider, _masterVolumeToggle, SettingsConstants.MasterVolumeKey, SettingsConstants.MasterVolumeMutedKey, SettingsConstants.DefaultMasterVolume);
+            PreSetupVolume(_musicVolumeSlider, _musicVolumeToggle, SettingsConstants.MusicVolumeKey, SettingsConstants.MusicVolumeMutedKey, SettingsConstants.DefaultVolume);
+            PreSetupVolume(_ambienceVolumeSlider, _ambienceVolumeToggle, SettingsConstants.AmbienceVolumeKey, SettingsConstants.AmbienceVolumeMutedKey, SettingsConstants.DefaultVolume);
+            PreSetupVolume(_sfxVolumeSlider, _sfxVolumeToggle, SettingsConstants.SfxVolumeKey, SettingsConstants.SfxVolumeMutedKey, SettingsConstants.DefaultVolume);
 
             bool animateBuildings = true;
             if (SaveManager.HasKey(SettingsConstants.BuildingAnimationKey))
@@ -591,17 +591,17 @@ namespace Menus
             {
                 case FullScreenMode.MaximizedWindow:
                 case FullScreenMode.Windowed:
-                    _screenDropdown.value = 2;
+                    _screenDropdown.value = SettingsConstants.Windowed;
                     break;
                 case FullScreenMode.FullScreenWindow:
-                    _screenDropdown.value = 1;
+                    _screenDropdown.value = SettingsConstants.FullscreenWindowed;
                     break;
                 default:
-                    _screenDropdown.value = 0;
+                    _screenDropdown.value = SettingsConstants.Fullscreen;
                     break;
             }
 
-            int fps = 60;
+            int fps = SettingsConstants.DefaultFps;
             if (SaveManager.HasKey(SettingsConstants.FpsValueKey))
             {
                 fps = SaveManager.GetInt(SettingsConstants.FpsValueKey, 0);
@@ -610,21 +610,21 @@ namespace Menus
             // dropdown and as the applied target frame rate.
             switch (fps)
             {
-                case 30:
-                    _fpsDropdown.value = 0;
+                case SettingsConstants.Fps30Value:
+                    _fpsDropdown.value = SettingsConstants.Fps30;
                     break;
-                case 60:
-                    _fpsDropdown.value = 1;
+                case SettingsConstants.Fps60Value:
+                    _fpsDropdown.value = SettingsConstants.Fps60;
                     break;
-                case 120:
-                    _fpsDropdown.value = 2;
+                case SettingsConstants.Fps120Value:
+                    _fpsDropdown.value = SettingsConstants.Fps120;
                     break;
-                case 240:
-                    _fpsDropdown.value = 3;
+                case SettingsConstants.Fps240Value:
+                    _fpsDropdown.value = SettingsConstants.Fps240;
                     break;
                 default:
-                    _fpsDropdown.value = 0;
-                    fps = 30;
+                    _fpsDropdown.value = SettingsConstants.Fps30;
+                    fps = SettingsConstants.Fps30Value;
                     break;
             }
             Application.targetFrameRate = fps;
@@ -678,10 +678,10 @@ namespace Menus
             _screenDropdown.AddOptions(options);
             _screenDropdown.SetValueWithoutNotify(screenMode);
 
-            _skinDropdown.options[0].text = LocalizationManager.GetTermTranslation("k_ui_default");
-            _skinDropdown.options[1].text = LocalizationManager.GetTermTranslation("k_ui_halloween");
-            _skinDropdown.options[2].text = LocalizationManager.GetTermTranslation("k_ui_christmas");
-            _skinDropdown.options[3].text = LocalizationManager.GetTermTranslation("k_ui_icelandic");
+            _skinDropdown.options[SettingsConstants.DefaultSkin].text = LocalizationManager.GetTermTranslation("k_ui_default");
+            _skinDropdown.options[SettingsConstants.HalloweenSkin].text = LocalizationManager.GetTermTranslation("k_ui_halloween");
+            _skinDropdown.options[SettingsConstants.ChristmasSkin].text = LocalizationManager.GetTermTranslation("k_ui_christmas");
+            _skinDropdown.options[SettingsConstants.IcelandicSkin].text = LocalizationManager.GetTermTranslation("k_ui_icelandic");
             _skinDropdown.RefreshShownValue();
         }
 
@@ -696,48 +696,48 @@ namespace Menus
 
             switch (language)
             {
-                case 0:
-                    languageSave = 100;
+                case SettingsConstants.English:
+                    languageSave = SettingsConstants.EnglishValue;
                     LocalizationManager.CurrentLanguage = "English";
                     break;
 
-                case 1:
-                    languageSave = 200;
+                case SettingsConstants.German:
+                    languageSave = SettingsConstants.GermanValue;
                     LocalizationManager.CurrentLanguage = "German";
                     break;
 
-                case 2:
-                    languageSave = 300;
+                case SettingsConstants.SimplifiedChinese:
+                    languageSave = SettingsConstants.SimplifiedChineseValue;
                     LocalizationManager.CurrentLanguage = "Simplified Chinese";
                     break;
 
-                case 3:
-                    languageSave = 400;
+                case SettingsConstants.French:
+                    languageSave = SettingsConstants.FrenchValue;
                     LocalizationManager.CurrentLanguage = "French";
                     break;
 
-                case 4:
-                    languageSave = 500;
+                case SettingsConstants.BrazilianPortuguese:
+                    languageSave = SettingsConstants.BrazilianPortugueseValue;
                     LocalizationManager.CurrentLanguage = "Portuguese Brazil";
                     break;
 
-                case 5:
-                    languageSave = 600;
+                case SettingsConstants.Russian:
+                    languageSave = SettingsConstants.RussianValue;
                     LocalizationManager.CurrentLanguage = "Russian";
                     break;
 
-                case 6:
-                    languageSave = 700;
+                case SettingsConstants.Japanese:
+                    languageSave = SettingsConstants.JapaneseValue;
                     LocalizationManager.CurrentLanguage = "Japanese";
                     break;
 
-                case 7:
-                    languageSave = 800;
+                case SettingsConstants.Icelandic:
+                    languageSave = SettingsConstants.IcelandicValue;
                     LocalizationManager.CurrentLanguage = "Icelandic";
                     break;
 
                 default:
-                    languageSave = 100;
+                    languageSave = SettingsConstants.EnglishValue;
                     LocalizationManager.CurrentLanguage = "English";
                     break;
             }
@@ -758,15 +758,15 @@ namespace Menus
 
             switch (skin)
             {
-                case 1:
+                case SettingsConstants.HalloweenSkin:
                     skinSave = Types.GameSkin.Halloween;
                     break;
                 
-                case 2:
+                case SettingsConstants.ChristmasSkin:
                     skinSave = Types.GameSkin.Christmas;
                     break;
                 
-                case 3:
+                case SettingsConstants.IcelandicSkin:
                     skinSave = Types.GameSkin.Icelandic;
                     break;
                 
@@ -784,7 +784,7 @@ namespace Menus
                 
                 if (Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu != null && Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu.Type == Types.BuildingType.FastFood)
                 {
-                    ((Buildings.Cluckers)Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu).ToggleIcelandicMode(skin == 3);
+                    ((Buildings.Cluckers)Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu).ToggleIcelandicMode(skin == SettingsConstants.IcelandicSkin);
                 }
             }
             
@@ -824,8 +824,8 @@ namespace Menus
 
             FullScreenMode screen = _screenDropdown.value switch
             {
-                2 => FullScreenMode.Windowed,
-                1 => FullScreenMode.FullScreenWindow,
+                SettingsConstants.Windowed => FullScreenMode.Windowed,
+                SettingsConstants.FullscreenWindowed => FullScreenMode.FullScreenWindow,
                 _ => FullScreenMode.ExclusiveFullScreen
             };
             // Assumes the dropdown index lines up with _availableMenuResolutions, which PreSetup
@@ -900,18 +900,18 @@ namespace Menus
                 switch (_oldFullScreenMode)
                 {
                     case FullScreenMode.ExclusiveFullScreen:
-                        _screenDropdown.value = 0;
+                        _screenDropdown.value = SettingsConstants.Fullscreen;
                         break;
                     
                     case FullScreenMode.FullScreenWindow:
-                        _screenDropdown.value = 1;
+                        _screenDropdown.value = SettingsConstants.FullscreenWindowed;
                         break;
                     
                     // MaximizedWindow has no entry of its own in the dropdown and is shown as
                     // windowed.
                     case FullScreenMode.MaximizedWindow:
                     case FullScreenMode.Windowed:
-                        _screenDropdown.value = 2;
+                        _screenDropdown.value = SettingsConstants.Windowed;
                         break;
                     
                 }
@@ -945,11 +945,11 @@ namespace Menus
             int fps = _fpsDropdown.value;
             fps = fps switch
             {
-                0 => 30,
-                1 => 60,
-                2 => 120,
-                3 => 240,
-                _ => 30
+                SettingsConstants.Fps30 => SettingsConstants.Fps30Value,
+                SettingsConstants.Fps60 => SettingsConstants.Fps60Value,
+                SettingsConstants.Fps120 => SettingsConstants.Fps120Value,
+                SettingsConstants.Fps240 => SettingsConstants.Fps240Value,
+                _ => SettingsConstants.Fps30Value
             };
             
             Application.targetFrameRate = fps;
@@ -1050,7 +1050,7 @@ namespace Menus
                     }
                     else
                     {
-                        _masterVolumeSlider.value = 1f;
+                        _masterVolumeSlider.value = SettingsConstants.DefaultMasterVolume;
                     }
                 }
             }
@@ -1094,7 +1094,7 @@ namespace Menus
                     }
                     else
                     {
-                        _musicVolumeSlider.value = 0.8f;
+                        _musicVolumeSlider.value = SettingsConstants.DefaultVolume;
                     }
                 }
             }
@@ -1141,7 +1141,7 @@ namespace Menus
                     }
                     else
                     {
-                        _ambienceVolumeSlider.value = 0.8f;
+                        _ambienceVolumeSlider.value = SettingsConstants.DefaultVolume;
                     }
                 }
             }
@@ -1184,7 +1184,7 @@ namespace Menus
                     }
                     else
                     {
-                        _sfxVolumeSlider.value = 0.8f;
+                        _sfxVolumeSlider.value = SettingsConstants.DefaultVolume;
                     }
                 }
             }
@@ -1224,17 +1224,17 @@ namespace Menus
             // its level once it is unmuted.
             if (_musicVolumeToggle.isOn)
             {
-                musicVolume = SaveManager.GetFloat(SettingsConstants.MusicVolumeKey, 0.8f);
+                musicVolume = SaveManager.GetFloat(SettingsConstants.MusicVolumeKey, SettingsConstants.DefaultVolume);
             }
 
             if (_ambienceVolumeToggle.isOn)
             {
-                ambienceVolume = SaveManager.GetFloat(SettingsConstants.AmbienceVolumeKey, 0.8f);
+                ambienceVolume = SaveManager.GetFloat(SettingsConstants.AmbienceVolumeKey, SettingsConstants.DefaultVolume);
             }
 
             if (_sfxVolumeToggle.isOn)
             {
-                sfxVolume = SaveManager.GetFloat(SettingsConstants.SfxVolumeKey, 0.8f);
+                sfxVolume = SaveManager.GetFloat(SettingsConstants.SfxVolumeKey, SettingsConstants.DefaultVolume);
             }
             
             MasterAudio.FadeBusToVolume("SFX", sfxVolume, 0.0f);
