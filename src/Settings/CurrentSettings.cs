@@ -116,7 +116,7 @@ namespace Settings
             }
             else
             {
-                volume = sliderKey == SettingsConstants.MasterVolumeKey ? 1f : 0.8f;
+                volume = sliderKey == SettingsConstants.MasterVolumeKey ? SettingsConstants.DefaultMasterVolume : SettingsConstants.DefaultVolume;
             }
 
             if (SaveManager.HasKey(toggleKey))
@@ -173,19 +173,19 @@ namespace Settings
                 // rate, such as 45, falls back to 30 as the window shows it.
                 switch (tempTarget)
                 {
-                    case 30:
-                    case 60:
-                    case 120:
-                    case 240:
+                    case SettingsConstants.Fps30Value:
+                    case SettingsConstants.Fps60Value:
+                    case SettingsConstants.Fps120Value:
+                    case SettingsConstants.Fps240Value:
                         break;
                     default:
-                        tempTarget = 30;
+                        tempTarget = SettingsConstants.Fps30Value;
                         break;
                 }
             }
             else
             {
-                tempTarget = 60;
+                tempTarget = SettingsConstants.DefaultFps;
             }
             Application.targetFrameRate = tempTarget;
 
@@ -196,12 +196,12 @@ namespace Settings
                 // leaves it on.
                 switch (tempQuality)
                 {
-                    case 100:
+                    case SettingsConstants.LowQualityValue:
                     {
                         EnableHighQualityGraphics = false;
                         break;
                     }
-                    case 200:
+                    case SettingsConstants.HighQualityValue:
                     {
                         EnableHighQualityGraphics = true;
                         break;
@@ -223,9 +223,9 @@ namespace Settings
                 var skinKey = SaveManager.GetInt(SettingsConstants.GameSkinKey, 0);
                 skin = skinKey switch
                 {
-                    1 => Types.GameSkin.Halloween,
-                    2 => Types.GameSkin.Christmas,
-                    3 => Types.GameSkin.Icelandic,
+                    SettingsConstants.HalloweenSkin => Types.GameSkin.Halloween,
+                    SettingsConstants.ChristmasSkin => Types.GameSkin.Christmas,
+                    SettingsConstants.IcelandicSkin => Types.GameSkin.Icelandic,
                     _ => Types.GameSkin.Default
                 };
             }
