@@ -364,7 +364,7 @@ namespace Menus
         {
             _characterAnimationToggle.isOn = true;
             _buildingAnimationToggle.isOn = true;
-            _fpsDropdown.value = 1;
+            _fpsDropdown.value = SettingsConstants.Fps60;
 
             Screen.SetResolution(Screen.width, Screen.height, Screen.fullScreenMode);
         }
@@ -380,7 +380,7 @@ namespace Menus
             Settings.CurrentSettings.Instance.EnabledOnlineEmojis = _enableOnlineEmojisToggle.isOn;
             _clickOutsideWindowsToCloseThem.isOn = true;
             Settings.CurrentSettings.Instance.EnableClickOutsideWindowsToCloseThem = _clickOutsideWindowsToCloseThem.isOn;
-            _languageDropdown.value = 0;
+            _languageDropdown.value = SettingsConstants.English;
         }
 
         /// <summary>
@@ -393,10 +393,10 @@ namespace Menus
             _musicVolumeToggle.isOn = false;
             _ambienceVolumeToggle.isOn = false;
             _sfxVolumeToggle.isOn = false;
-            _masterVolumeSlider.value = 1f;
-            _musicVolumeSlider.value = 0.8f;
-            _ambienceVolumeSlider.value = 0.8f;
-            _sfxVolumeSlider.value = 0.8f;
+            _masterVolumeSlider.value = SettingsConstants.DefaultMasterVolume;
+            _musicVolumeSlider.value = SettingsConstants.DefaultVolume;
+            _ambienceVolumeSlider.value = SettingsConstants.DefaultVolume;
+            _sfxVolumeSlider.value = SettingsConstants.DefaultVolume;
         }
         
         private UnityEngine.UI.ColorBlock _defaultHeaderColorBlock;
@@ -504,84 +504,84 @@ namespace Menus
             // below.
             ChangeDropdownsTranslations();
 
-            int lang = 100;
-            if (SaveManager.HasKey("14"))
+            int lang = SettingsConstants.DefaultLanguage;
+            if (SaveManager.HasKey(SettingsConstants.LanguageKey))
             {
-                lang = SaveManager.GetInt("14", 0);
+                lang = SaveManager.GetInt(SettingsConstants.LanguageKey, 0);
             }
             // Language is stored as a multiple of 100 under key "14". Unknown or missing values
             // fall back to the first entry. This mapping must stay in step with the one in
             // OnLanguageChanged.
             switch (lang)
             {
-                case 100:
-                    _languageDropdown.value = 0;
+                case SettingsConstants.EnglishValue:
+                    _languageDropdown.value = SettingsConstants.English;
                     break;
-                case 200:
-                    _languageDropdown.value = 1;
+                case SettingsConstants.GermanValue:
+                    _languageDropdown.value = SettingsConstants.German;
                     break;
-                case 300:
-                    _languageDropdown.value = 2;
+                case SettingsConstants.SimplifiedChineseValue:
+                    _languageDropdown.value = SettingsConstants.SimplifiedChinese;
                     break;
-                case 400:
-                    _languageDropdown.value = 3;
+                case SettingsConstants.FrenchValue:
+                    _languageDropdown.value = SettingsConstants.French;
                     break;
-                case 500:
-                    _languageDropdown.value = 4;
+                case SettingsConstants.BrazilianPortugueseValue:
+                    _languageDropdown.value = SettingsConstants.BrazilianPortuguese;
                     break;
-                case 600:
-                    _languageDropdown.value = 5;
+                case SettingsConstants.RussianValue:
+                    _languageDropdown.value = SettingsConstants.Russian;
                     break;
-                case 700:
-                    _languageDropdown.value = 6;
+                case SettingsConstants.JapaneseValue:
+                    _languageDropdown.value = SettingsConstants.Japanese;
                     break;
-                case 800:
-                    _languageDropdown.value = 7;
+                case SettingsConstants.IcelandicValue:
+                    _languageDropdown.value = SettingsConstants.Icelandic;
                     break;
                 default:
-                    _languageDropdown.value = 0;
+                    _languageDropdown.value = SettingsConstants.English;
                     break;
             }
 
             switch (Game.GameSkin)
             {
                 case Types.GameSkin.Halloween:
-                    _skinDropdown.value = 1;
+                    _skinDropdown.value = SettingsConstants.HalloweenSkin;
                     break;
                 
                 case Types.GameSkin.Christmas:
-                    _skinDropdown.value = 2;
+                    _skinDropdown.value = SettingsConstants.ChristmasSkin;
                     break;
                 
                 case Types.GameSkin.Icelandic:
-                    _skinDropdown.value = 3;
+                    _skinDropdown.value = SettingsConstants.IcelandicSkin;
                     break;
                 
                 default:
-                    _skinDropdown.value = 0;
+                    _skinDropdown.value = SettingsConstants.DefaultSkin;
                     break;
             }
 
-            PreSetupToggle(_enableTutorialToggle, true, "13");
-            PreSetupToggle(_enableOnlineEmojisToggle, true, "16");
-            PreSetupToggle(_clickOutsideWindowsToCloseThem, true, "17");
-            PreSetupToggle(_largeCursorToggle, false, "15");
-            PreSetupVolume(_masterVolumeSlider, _masterVolumeToggle, "4", "0", 1f);
-            PreSetupVolume(_musicVolumeSlider, _musicVolumeToggle, "5", "1", 0.8f);
-            PreSetupVolume(_ambienceVolumeSlider, _ambienceVolumeToggle, "6", "2", 0.8f);
-            PreSetupVolume(_sfxVolumeSlider, _sfxVolumeToggle, "7", "3", 0.8f);
+            PreSetupToggle(_enableTutorialToggle, true, SettingsConstants.TutorialKey);
+            PreSetupToggle(_enableOnlineEmojisToggle, true, SettingsConstants.OnlineEmojisKey);
+            PreSetupToggle(_clickOutsideWindowsToCloseThem, true, SettingsConstants.ClickOutsideWindowsToCloseThemKey);
+            PreSetupToggle(_largeCursorToggle, false, SettingsConstants.LargeCursorKey);
+            PreSetupVolume(_masterVolumeSlider, _masterVolumeToggle, SettingsConstants.MasterVolumeKey, SettingsConstants.MasterVolumeMutedKey, SettingsConstants.DefaultMasterVolume);
+            PreSetupVolume(_musicVolumeSlider, _musicVolumeToggle, SettingsConstants.MusicVolumeKey, SettingsConstants.MusicVolumeMutedKey, SettingsConstants.DefaultVolume);
+            PreSetupVolume(_ambienceVolumeSlider, _ambienceVolumeToggle, SettingsConstants.AmbienceVolumeKey, SettingsConstants.AmbienceVolumeMutedKey, SettingsConstants.DefaultVolume);
+            PreSetupVolume(_sfxVolumeSlider, _sfxVolumeToggle, SettingsConstants.SfxVolumeKey, SettingsConstants.SfxVolumeMutedKey, SettingsConstants.DefaultVolume);
 
             bool animateBuildings = true;
-            if (SaveManager.HasKey("12"))
+            if (SaveManager.HasKey(SettingsConstants.BuildingAnimationKey))
             {
-                animateBuildings = SaveManager.GetInt("12", 0) == 1;
+                animateBuildings = SaveManager.GetInt(SettingsConstants.BuildingAnimationKey, 0) == 1;
             }
             _buildingAnimationToggle.isOn = animateBuildings;
 
             bool animateCharacters = true;
-            if (SaveManager.HasKey("11"))
+            if (SaveManager.HasKey(SettingsConstants.CharacterAnimationKey))
             {
-                animateCharacters = SaveManager.GetInt("11", 0) == 1;
+                animateCharacters = SaveManager.GetInt(SettingsConstants.CharacterAnimationKey, 0) == 1;
             }
             _characterAnimationToggle.isOn = animateCharacters;
 
@@ -591,40 +591,40 @@ namespace Menus
             {
                 case FullScreenMode.MaximizedWindow:
                 case FullScreenMode.Windowed:
-                    _screenDropdown.value = 2;
+                    _screenDropdown.value = SettingsConstants.Windowed;
                     break;
                 case FullScreenMode.FullScreenWindow:
-                    _screenDropdown.value = 1;
+                    _screenDropdown.value = SettingsConstants.FullscreenWindowed;
                     break;
                 default:
-                    _screenDropdown.value = 0;
+                    _screenDropdown.value = SettingsConstants.Fullscreen;
                     break;
             }
 
-            int fps = 60;
-            if (SaveManager.HasKey("8"))
+            int fps = SettingsConstants.DefaultFps;
+            if (SaveManager.HasKey(SettingsConstants.FpsValueKey))
             {
-                fps = SaveManager.GetInt("8", 0);
+                fps = SaveManager.GetInt(SettingsConstants.FpsValueKey, 0);
             }
             // Only 30, 60, 120 and 240 are accepted. Any other saved value becomes 30, both in the
             // dropdown and as the applied target frame rate.
             switch (fps)
             {
-                case 30:
-                    _fpsDropdown.value = 0;
+                case SettingsConstants.Fps30Value:
+                    _fpsDropdown.value = SettingsConstants.Fps30;
                     break;
-                case 60:
-                    _fpsDropdown.value = 1;
+                case SettingsConstants.Fps60Value:
+                    _fpsDropdown.value = SettingsConstants.Fps60;
                     break;
-                case 120:
-                    _fpsDropdown.value = 2;
+                case SettingsConstants.Fps120Value:
+                    _fpsDropdown.value = SettingsConstants.Fps120;
                     break;
-                case 240:
-                    _fpsDropdown.value = 3;
+                case SettingsConstants.Fps240Value:
+                    _fpsDropdown.value = SettingsConstants.Fps240;
                     break;
                 default:
-                    _fpsDropdown.value = 0;
-                    fps = 30;
+                    _fpsDropdown.value = SettingsConstants.Fps30;
+                    fps = SettingsConstants.Fps30Value;
                     break;
             }
             Application.targetFrameRate = fps;
@@ -678,10 +678,10 @@ namespace Menus
             _screenDropdown.AddOptions(options);
             _screenDropdown.SetValueWithoutNotify(screenMode);
 
-            _skinDropdown.options[0].text = LocalizationManager.GetTermTranslation("k_ui_default");
-            _skinDropdown.options[1].text = LocalizationManager.GetTermTranslation("k_ui_halloween");
-            _skinDropdown.options[2].text = LocalizationManager.GetTermTranslation("k_ui_christmas");
-            _skinDropdown.options[3].text = LocalizationManager.GetTermTranslation("k_ui_icelandic");
+            _skinDropdown.options[SettingsConstants.DefaultSkin].text = LocalizationManager.GetTermTranslation("k_ui_default");
+            _skinDropdown.options[SettingsConstants.HalloweenSkin].text = LocalizationManager.GetTermTranslation("k_ui_halloween");
+            _skinDropdown.options[SettingsConstants.ChristmasSkin].text = LocalizationManager.GetTermTranslation("k_ui_christmas");
+            _skinDropdown.options[SettingsConstants.IcelandicSkin].text = LocalizationManager.GetTermTranslation("k_ui_icelandic");
             _skinDropdown.RefreshShownValue();
         }
 
@@ -696,53 +696,53 @@ namespace Menus
 
             switch (language)
             {
-                case 0:
-                    languageSave = 100;
+                case SettingsConstants.English:
+                    languageSave = SettingsConstants.EnglishValue;
                     LocalizationManager.CurrentLanguage = "English";
                     break;
 
-                case 1:
-                    languageSave = 200;
+                case SettingsConstants.German:
+                    languageSave = SettingsConstants.GermanValue;
                     LocalizationManager.CurrentLanguage = "German";
                     break;
 
-                case 2:
-                    languageSave = 300;
+                case SettingsConstants.SimplifiedChinese:
+                    languageSave = SettingsConstants.SimplifiedChineseValue;
                     LocalizationManager.CurrentLanguage = "Simplified Chinese";
                     break;
 
-                case 3:
-                    languageSave = 400;
+                case SettingsConstants.French:
+                    languageSave = SettingsConstants.FrenchValue;
                     LocalizationManager.CurrentLanguage = "French";
                     break;
 
-                case 4:
-                    languageSave = 500;
+                case SettingsConstants.BrazilianPortuguese:
+                    languageSave = SettingsConstants.BrazilianPortugueseValue;
                     LocalizationManager.CurrentLanguage = "Portuguese Brazil";
                     break;
 
-                case 5:
-                    languageSave = 600;
+                case SettingsConstants.Russian:
+                    languageSave = SettingsConstants.RussianValue;
                     LocalizationManager.CurrentLanguage = "Russian";
                     break;
 
-                case 6:
-                    languageSave = 700;
+                case SettingsConstants.Japanese:
+                    languageSave = SettingsConstants.JapaneseValue;
                     LocalizationManager.CurrentLanguage = "Japanese";
                     break;
 
-                case 7:
-                    languageSave = 800;
+                case SettingsConstants.Icelandic:
+                    languageSave = SettingsConstants.IcelandicValue;
                     LocalizationManager.CurrentLanguage = "Icelandic";
                     break;
 
                 default:
-                    languageSave = 100;
+                    languageSave = SettingsConstants.EnglishValue;
                     LocalizationManager.CurrentLanguage = "English";
                     break;
             }
 
-            SaveManager.SetInt("14", languageSave);
+            SaveManager.SetInt(SettingsConstants.LanguageKey, languageSave);
             
             ChangeDropdownsTranslations();
         }
@@ -758,15 +758,15 @@ namespace Menus
 
             switch (skin)
             {
-                case 1:
+                case SettingsConstants.HalloweenSkin:
                     skinSave = Types.GameSkin.Halloween;
                     break;
                 
-                case 2:
+                case SettingsConstants.ChristmasSkin:
                     skinSave = Types.GameSkin.Christmas;
                     break;
                 
-                case 3:
+                case SettingsConstants.IcelandicSkin:
                     skinSave = Types.GameSkin.Icelandic;
                     break;
                 
@@ -784,32 +784,32 @@ namespace Menus
                 
                 if (Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu != null && Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu.Type == Types.BuildingType.FastFood)
                 {
-                    ((Buildings.Cluckers)Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu).ToggleIcelandicMode(skin == 3);
+                    ((Buildings.Cluckers)Game.LevelManager.BuildingManager.CurrentOpenBuildingMenu).ToggleIcelandicMode(skin == SettingsConstants.IcelandicSkin);
                 }
             }
             
-            SaveManager.SetInt("GameSkinKey", skin);
+            SaveManager.SetInt(SettingsConstants.GameSkinKey, skin);
             Game.ChangeGameSkin(skinSave);
         }
 
         void OnTutorialToggleChanged()
         {
             bool isOn = _enableTutorialToggle.isOn;
-            SaveManager.SetInt("13", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.TutorialKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableTutorial = isOn;
         }
 
         void OnOnlineEmojisChanged()
         {
             bool isOn = _enableOnlineEmojisToggle.isOn;
-            SaveManager.SetInt("16", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.OnlineEmojisKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnabledOnlineEmojis = isOn;
         }
 
         void OnClickOutsideWindowsToCloseThemChanged()
         {
             bool isOn = _clickOutsideWindowsToCloseThem.isOn;
-            SaveManager.SetInt("17", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.ClickOutsideWindowsToCloseThemKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableClickOutsideWindowsToCloseThem = isOn;
         }
 
@@ -824,8 +824,8 @@ namespace Menus
 
             FullScreenMode screen = _screenDropdown.value switch
             {
-                2 => FullScreenMode.Windowed,
-                1 => FullScreenMode.FullScreenWindow,
+                SettingsConstants.Windowed => FullScreenMode.Windowed,
+                SettingsConstants.FullscreenWindowed => FullScreenMode.FullScreenWindow,
                 _ => FullScreenMode.ExclusiveFullScreen
             };
             // Assumes the dropdown index lines up with _availableMenuResolutions, which PreSetup
@@ -900,18 +900,18 @@ namespace Menus
                 switch (_oldFullScreenMode)
                 {
                     case FullScreenMode.ExclusiveFullScreen:
-                        _screenDropdown.value = 0;
+                        _screenDropdown.value = SettingsConstants.Fullscreen;
                         break;
                     
                     case FullScreenMode.FullScreenWindow:
-                        _screenDropdown.value = 1;
+                        _screenDropdown.value = SettingsConstants.FullscreenWindowed;
                         break;
                     
                     // MaximizedWindow has no entry of its own in the dropdown and is shown as
                     // windowed.
                     case FullScreenMode.MaximizedWindow:
                     case FullScreenMode.Windowed:
-                        _screenDropdown.value = 2;
+                        _screenDropdown.value = SettingsConstants.Windowed;
                         break;
                     
                 }
@@ -945,35 +945,35 @@ namespace Menus
             int fps = _fpsDropdown.value;
             fps = fps switch
             {
-                0 => 30,
-                1 => 60,
-                2 => 120,
-                3 => 240,
-                _ => 30
+                SettingsConstants.Fps30 => SettingsConstants.Fps30Value,
+                SettingsConstants.Fps60 => SettingsConstants.Fps60Value,
+                SettingsConstants.Fps120 => SettingsConstants.Fps120Value,
+                SettingsConstants.Fps240 => SettingsConstants.Fps240Value,
+                _ => SettingsConstants.Fps30Value
             };
             
             Application.targetFrameRate = fps;
             
-            SaveManager.SetInt("8", fps);
+            SaveManager.SetInt(SettingsConstants.FpsValueKey, fps);
         }
 
         void OnLargeCursorToggleChanged()
         {
             bool isOn = _largeCursorToggle.isOn;
-            SaveManager.SetInt("15", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.LargeCursorKey, isOn ? 1 : 0);
         }
 
         void OnCharacterAnimationToggleChanged()
         {
             bool isOn = _characterAnimationToggle.isOn;
-            SaveManager.SetInt("11", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.CharacterAnimationKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableCharacterAnimations = isOn;
         }
 
         void OnBuildingAnimationToggleChanged()
         {
             bool isOn = _buildingAnimationToggle.isOn;
-            SaveManager.SetInt("12", isOn ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.BuildingAnimationKey, isOn ? 1 : 0);
             Settings.CurrentSettings.Instance.EnableBuildingAnimations = isOn;
         }
 
@@ -1044,18 +1044,18 @@ namespace Menus
                     MasterAudio.UnmuteEverything();
                     CheckTogglers();
 
-                    if (SaveManager.HasKey("4"))
+                    if (SaveManager.HasKey(SettingsConstants.MasterVolumeKey))
                     {
-                        _masterVolumeSlider.value = SaveManager.GetFloat("4", 0f);
+                        _masterVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.MasterVolumeKey, 0f);
                     }
                     else
                     {
-                        _masterVolumeSlider.value = 1f;
+                        _masterVolumeSlider.value = SettingsConstants.DefaultMasterVolume;
                     }
                 }
             }
 
-            SaveManager.SetInt("0", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.MasterVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1088,18 +1088,18 @@ namespace Menus
                         MasterAudio.UnmutePlaylist("Playlist Music");
                     }
 
-                    if (SaveManager.HasKey("5"))
+                    if (SaveManager.HasKey(SettingsConstants.MusicVolumeKey))
                     {
-                        _musicVolumeSlider.value = SaveManager.GetFloat("5", 0f);
+                        _musicVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.MusicVolumeKey, 0f);
                     }
                     else
                     {
-                        _musicVolumeSlider.value = 0.8f;
+                        _musicVolumeSlider.value = SettingsConstants.DefaultVolume;
                     }
                 }
             }
 
-            SaveManager.SetInt("1", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.MusicVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1135,18 +1135,18 @@ namespace Menus
                         MasterAudio.UnmutePlaylist("Playlist Ambience Outside");
                     }
 
-                    if (SaveManager.HasKey("6"))
+                    if (SaveManager.HasKey(SettingsConstants.AmbienceVolumeKey))
                     {
-                        _ambienceVolumeSlider.value = SaveManager.GetFloat("6", 0f);
+                        _ambienceVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.AmbienceVolumeKey, 0f);
                     }
                     else
                     {
-                        _ambienceVolumeSlider.value = 0.8f;
+                        _ambienceVolumeSlider.value = SettingsConstants.DefaultVolume;
                     }
                 }
             }
 
-            SaveManager.SetInt("2", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.AmbienceVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1178,18 +1178,18 @@ namespace Menus
                         MasterAudio.UnmuteBus("SFX", true);
                     }
 
-                    if (SaveManager.HasKey("7"))
+                    if (SaveManager.HasKey(SettingsConstants.SfxVolumeKey))
                     {
-                        _sfxVolumeSlider.value = SaveManager.GetFloat("7", 0f);
+                        _sfxVolumeSlider.value = SaveManager.GetFloat(SettingsConstants.SfxVolumeKey, 0f);
                     }
                     else
                     {
-                        _sfxVolumeSlider.value = 0.8f;
+                        _sfxVolumeSlider.value = SettingsConstants.DefaultVolume;
                     }
                 }
             }
 
-            SaveManager.SetInt("3", mute ? 1 : 0);
+            SaveManager.SetInt(SettingsConstants.SfxVolumeMutedKey, mute ? 1 : 0);
         }
 
         /// <summary>
@@ -1224,17 +1224,17 @@ namespace Menus
             // its level once it is unmuted.
             if (_musicVolumeToggle.isOn)
             {
-                musicVolume = SaveManager.GetFloat("5", 0.8f);
+                musicVolume = SaveManager.GetFloat(SettingsConstants.MusicVolumeKey, SettingsConstants.DefaultVolume);
             }
 
             if (_ambienceVolumeToggle.isOn)
             {
-                ambienceVolume = SaveManager.GetFloat("6", 0.8f);
+                ambienceVolume = SaveManager.GetFloat(SettingsConstants.AmbienceVolumeKey, SettingsConstants.DefaultVolume);
             }
 
             if (_sfxVolumeToggle.isOn)
             {
-                sfxVolume = SaveManager.GetFloat("7", 0.8f);
+                sfxVolume = SaveManager.GetFloat(SettingsConstants.SfxVolumeKey, SettingsConstants.DefaultVolume);
             }
             
             MasterAudio.FadeBusToVolume("SFX", sfxVolume, 0.0f);
@@ -1245,7 +1245,7 @@ namespace Menus
             // and ambience follow it as well as bussed sounds.
             MasterAudio.MasterVolumeLevel = masterVolume;
             MasterAudio.PlaylistMasterVolume = masterVolume;
-            SaveManager.SetFloat("4", masterVolume);
+            SaveManager.SetFloat(SettingsConstants.MasterVolumeKey, masterVolume);
             Settings.CurrentSettings.CurrentMasterVolume = masterVolume;
         }
 
@@ -1269,7 +1269,7 @@ namespace Menus
             float volume = _musicVolumeSlider.value;
 
             MasterAudio.FadePlaylistToVolume("Playlist Music", volume, 0.0f);
-            SaveManager.SetFloat("5", volume);
+            SaveManager.SetFloat(SettingsConstants.MusicVolumeKey, volume);
             Settings.CurrentSettings.CurrentMusicVolume = volume;
         }
 
@@ -1294,7 +1294,7 @@ namespace Menus
 
             MasterAudio.FadePlaylistToVolume("Playlist Ambience Inside", volume, 0.0f);
             MasterAudio.FadePlaylistToVolume("Playlist Ambience Outside", volume, 0.0f);
-            SaveManager.SetFloat("6", volume);
+            SaveManager.SetFloat(SettingsConstants.AmbienceVolumeKey, volume);
             Settings.CurrentSettings.CurrentAmbienceVolume = volume;
         }
 
@@ -1318,7 +1318,7 @@ namespace Menus
             float volume = _sfxVolumeSlider.value;
 
             MasterAudio.FadeBusToVolume("SFX", volume, 0.0f);
-            SaveManager.SetFloat("7", volume);
+            SaveManager.SetFloat(SettingsConstants.SfxVolumeKey, volume);
             Settings.CurrentSettings.CurrentSfxVolume = volume;
         }
 
