@@ -179,14 +179,14 @@ namespace Buildings
             _petItems.Clear();
 
             int index = 0;
-            foreach (var gang in currentAppliances)
+            foreach (var ownedItem in currentAppliances)
             {
-                if (_allAppliancesDictionary.ContainsKey(gang.Id))
+                if (_allAppliancesDictionary.ContainsKey(ownedItem.Id))
                 {
-                    var appliance = _allAppliancesDictionary[gang.Id];
+                    var appliance = _allAppliancesDictionary[ownedItem.Id];
                     if (appliance.IsPetItem)
                     {
-                        _petItems.Add(gang);
+                        _petItems.Add(ownedItem);
                     }
 
                     if (appliance.HideIfShitty && _player.CurrentApartment.BuildingType == BuildingType.CheapHousing)
