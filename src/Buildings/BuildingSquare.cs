@@ -46,24 +46,24 @@ namespace Buildings
         public SkeletonAnimation PlagueCloud;
         public bool IsPlagued;
 
-        private SkeletonAnimation _skeletonGraphic;
+        private SkeletonAnimation _skeletonAnimation;
         private float _actionAnimationLength;
 
         #region Initialization
 
         private void Awake()
         {
-            _skeletonGraphic = GetComponent<SkeletonAnimation>();
+            _skeletonAnimation = GetComponent<SkeletonAnimation>();
         }
 
         private void Start()
         {
             // Track 0 holds the base loop, track 1 the hover state, and track 2 the door, so each
             // layer can change on its own.
-            _skeletonGraphic.AnimationState.SetAnimation(0, "Idle", true);
-            _skeletonGraphic.AnimationState.SetAnimation(1, "Hover Off", false);
+            _skeletonAnimation.AnimationState.SetAnimation(0, "Idle", true);
+            _skeletonAnimation.AnimationState.SetAnimation(1, "Hover Off", false);
 
-            Spine.Animation actionAnimation = _skeletonGraphic.Skeleton.Data.FindAnimation("Action");
+            Spine.Animation actionAnimation = _skeletonAnimation.Skeleton.Data.FindAnimation("Action");
             // Buildings without an "Action" animation get length 0, which makes SetAction just
             // requeue Idle.
             _actionAnimationLength = actionAnimation?.Duration ?? 0f;
@@ -79,39 +79,39 @@ namespace Buildings
         {
             // Writes to the shared material of the first atlas, so it can also affect every other
             // skeleton using that material.
-            _skeletonGraphic.skeletonDataAsset.atlasAssets[0].PrimaryMaterial.SetFloat(GrayScaleAmount, isGray ? 1f : 0f);
+            _skeletonAnimation.skeletonDataAsset.atlasAssets[0].PrimaryMaterial.SetFloat(GrayScaleAmount, isGray ? 1f : 0f);
         }
 
         public void SetHover()
         {
             if (_hasOverAnimation)
-                _skeletonGraphic.AnimationState.SetAnimation(0, "Over", true);
+                _skeletonAnimation.AnimationState.SetAnimation(0, "Over", true);
             
             // Pulses to 105% over 0.15 s, then back to normal size over another 0.15 s.
             transform
                 .DOScale(ScaledSize, 0.15f)
                 .OnComplete(() => transform.DOScale(Vector3.one, 0.15f));
 
-            _skeletonGraphic.AnimationState.SetAnimation(1, "Hover On", false);
-            _skeletonGraphic.AnimationState.SetAnimation(2, "Door Open", false);
+            _skeletonAnimation.AnimationState.SetAnimation(1, "Hover On", false);
+            _skeletonAnimation.AnimationState.SetAnimation(2, "Door Open", false);
         }
 
         public void SetIdle()
         {
             if (_hasOverAnimation)
-                _skeletonGraphic.AnimationState.SetAnimation(0, "Idle", true);
+                _skeletonAnimation.AnimationState.SetAnimation(0, "Idle", true);
             
-            _skeletonGraphic.AnimationState.SetAnimation(1, "Hover Off", false);
-            _skeletonGraphic.AnimationState.SetAnimation(2, "Door Close", false);
+            _skeletonAnimation.AnimationState.SetAnimation(1, "Hover Off", false);
+            _skeletonAnimation.AnimationState.SetAnimation(2, "Door Close", false);
         }
 
         public void SetAction()
         {
             if (_actionAnimationLength > 0f)
-                _skeletonGraphic.AnimationState.SetAnimation(0, "Action", false);
+                _skeletonAnimation.AnimationState.SetAnimation(0, "Action", false);
             
             // Queues Idle to follow the action once its full duration has played.
-            _skeletonGraphic.AnimationState.AddAnimation(0, "Idle", true, _actionAnimationLength);
+            _skeletonAnimation.AnimationState.AddAnimation(0, "Idle", true, _actionAnimationLength);
         }
 
         #endregion Animations
