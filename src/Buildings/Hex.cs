@@ -165,18 +165,18 @@ namespace Buildings
 
             // Only one building can be the current close target. Its button is disabled and
             // dimmed, and the button blocked on the previous opening is re-enabled first.
-            var closeBuidlingAction = InteractionManager.CloseBuildingType;
+            var closeBuildingType = InteractionManager.CloseBuildingType;
             if (_blockedBuildingButton != null)
             {
                 _blockedBuildingButton.Button.interactable = true;
                 _blockedBuildingButton.Icon.color = Color.white;
                 _blockedBuildingButton = null;
             }
-            if (closeBuidlingAction != BuildingType.None)
+            if (closeBuildingType != BuildingType.None)
             {
                 foreach (var closeBuildingButton in CloseBuildingButtons)
                 {
-                    if (closeBuildingButton.BuildingType == closeBuidlingAction)
+                    if (closeBuildingButton.BuildingType == closeBuildingType)
                     {
                         closeBuildingButton.Button.interactable = false;
                         _blockedBuildingButton = closeBuildingButton;
@@ -188,9 +188,9 @@ namespace Buildings
 
         public void HideCloseBuildingSelection()
         {
-            foreach (var buildingButton in _closeBuildingButtonsDict.Keys)
+            foreach (var buildingType in _closeBuildingButtonsDict.Keys)
             {
-                _closeBuildingButtonsDict[buildingButton].TriggerDeselectEffect();
+                _closeBuildingButtonsDict[buildingType].TriggerDeselectEffect();
             }
 
             ButtonParent.gameObject.SetActive(true);
