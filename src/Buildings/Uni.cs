@@ -342,8 +342,8 @@ namespace Buildings
                 _heldSkill = null;
             }
             // Set the badge icons on all the education skill buttons
-            var numNotEnrolled = 0;
-            var exitButton = _exitButton.gameObject;
+            var numNotFinished = 0;
+            var firstSelected = _exitButton.gameObject;
             foreach (var skill in _skills)
             {
                 // Enrolled
@@ -365,8 +365,8 @@ namespace Buildings
 
                         // Focus goes to the first skill that is not finished, whether enrolled or
                         // not; if every skill is finished it stays on the exit button.
-                        exitButton = numNotEnrolled == 0 ? skill.gameObject : exitButton;
-                        numNotEnrolled++;
+                        firstSelected = numNotFinished == 0 ? skill.gameObject : firstSelected;
+                        numNotFinished++;
                     }
                 }
                 // Not yet enrolled
@@ -382,12 +382,12 @@ namespace Buildings
                     var prereqFinished = _player.Educations.HasFinished(skill.Prerequisite) || prereqAltFinished;
                     skill.SetState(false, prereqFinished);
 
-                    exitButton = numNotEnrolled == 0 ? skill.gameObject : exitButton;
-                    numNotEnrolled++;
+                    firstSelected = numNotFinished == 0 ? skill.gameObject : firstSelected;
+                    numNotFinished++;
                 }
             }
-            _firstSelectedObject = exitButton;
-            InputOverlord.Instance.SetSelectedGameObject(exitButton);
+            _firstSelectedObject = firstSelected;
+            InputOverlord.Instance.SetSelectedGameObject(firstSelected);
         }
     }
 }
