@@ -66,16 +66,16 @@ namespace Buildings
         }
 
         private void UpdateView() {
-            foreach (var t in _itemButtons)
+            foreach (var itemButton in _itemButtons)
             {
                 // All buttons turn invalid together whenever CurrentCulture is set.
                 if (_player.CurrentCulture)
                 {
-                    t.Button.colors = _itemInvalidColorBlock;
+                    itemButton.Button.colors = _itemInvalidColorBlock;
                 }
                 else
                 {
-                    t.Button.colors = _itemDefaultColorBlock;
+                    itemButton.Button.colors = _itemDefaultColorBlock;
                 }
             }
         }

@@ -243,8 +243,8 @@ namespace Buildings
                 // Clamped to 1 so surplus XP cannot stretch the bar; for example, 450 XP of 300
                 // needed gives a scale of 1, not 1.5. The float cast keeps the division from
                 // rounding down to 0.
-                float p = Mathf.Min(xp / (float) xpNeeded, 1f);
-                _workXpBar.localScale = new Vector2(p, 1);
+                float progress = Mathf.Min(xp / (float) xpNeeded, 1f);
+                _workXpBar.localScale = new Vector2(progress, 1);
             }
 
             _workXpLabel.text = xp + " / " + xpNeeded;

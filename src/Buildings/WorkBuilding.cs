@@ -124,8 +124,8 @@ namespace Buildings
         protected virtual void Work(bool successful, Types.GameEventType eventType)
         {
             // Animate the work button bouncing
-            var w = _workButton.transform.DOLocalMoveY(24, 0.1f).SetEase(Ease.Linear);
-            w.OnComplete(() => { _workButton.transform.DOLocalMoveY(45, 0.1f);});
+            var tween = _workButton.transform.DOLocalMoveY(24, 0.1f).SetEase(Ease.Linear);
+            tween.OnComplete(() => { _workButton.transform.DOLocalMoveY(45, 0.1f);});
             
             if (successful)
             {
