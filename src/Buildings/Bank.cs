@@ -222,12 +222,12 @@ namespace Buildings
             // amounts never ask for more than the wallet holds.
             value = value > _player.Wallet.Funds ? _player.Wallet.Funds : value;
 
-            var expectedDepost = _player.BankDeposit + value;
+            var expectedDeposit = _player.BankDeposit + value;
             // The second cap keeps the deposit at MaxDeposit or below: with 99900 saved, a 500
             // deposit shrinks to 99.
-            if (expectedDepost > MaxDeposit)
+            if (expectedDeposit > MaxDeposit)
             {
-                value -= expectedDepost - MaxDeposit;
+                value -= expectedDeposit - MaxDeposit;
             }
             
             var gameEvent = Events.EventManager.Instance.PlayerBankDeposit(value);
