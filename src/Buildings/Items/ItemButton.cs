@@ -89,7 +89,7 @@ namespace Buildings.Items
 			if(OnSale)
 			{
 				// Cast after multiplying, so 99 on sale gives 74, not 74.25 rounded.
-				return (int)((float)_item.Price * SalePercentage);
+				return (int)(_item.Price * SalePercentage);
 			}
 			else
 			{
@@ -125,7 +125,7 @@ namespace Buildings.Items
 			{
 				// Uses the same truncation as GetItemPrice so the label and the charged price
 				// agree.
-				_priceLabel.text = "$" + (int)((float)_item.Price * SalePercentage);
+				_priceLabel.text = "$" + (int)(_item.Price * SalePercentage);
 			}
 			else
             {
