@@ -90,7 +90,7 @@ namespace Buildings
             // Set before BuyingItem because BuyingItem reads it to choose particles.
             _currentSelectedItemButton = itemButton;
             BuyingItem(itemButton, item.Happiness, item.HealthEffect, evt.Successful, evt.Type);
-            if (item.Id == 1) { //It's the burger
+            if (item.Id == Types.ItemIds.CluckerBurger) { //It's the burger
                 // While the easter-egg animation is still running, burger clicks do not count
                 // toward the next trigger.
                 if (_easterEggSkeleton.enabled && !_easterEggSkeleton.AnimationState.GetCurrent(0).IsComplete) return;

@@ -92,7 +92,7 @@ namespace Buildings
             GameEvent evt = EventManager.Instance.PlayerBuyingCultural(item);
             
             BuyingCulture(itemButton, item.Happiness, item.Health, evt.Successful, evt.Type);
-            if (item.Id == 41) { //It's the guitar
+            if (item.Id == Types.ItemIds.CultureConcertTickets) { //It's the guitar
                 // Clicks made while the animation is still playing do not count.
                 if (_easterEggSkeleton.enabled && !_easterEggSkeleton.AnimationState.GetCurrent(0).IsComplete) return;
                 // Each fifth counted guitar click in a row starts the animation; any other item

@@ -84,7 +84,7 @@ namespace Buildings
             {
                 // Item 70 gets its own handler that opens the building picker instead of buying
                 // straight away.
-                if (button.Item.Id == 70) // Close building hex
+                if (button.Item.Id == ItemIds.HexCloseBuilding) // Close building hex
                 {
                     button.Button.onClick.AddListener(OnCloseBuildingHexClicked);
                 }
@@ -122,7 +122,7 @@ namespace Buildings
         private void OnCloseBuildingHexClicked()
         {
             // Returns silently when hex 70 is unavailable, so the picker never opens.
-            if (!InteractionManager.IsHexAvailable(70)) return;
+            if (!InteractionManager.IsHexAvailable(ItemIds.HexCloseBuilding)) return;
             ShowCloseBuildingSelection();
             _firstSelectedObject = CloseBuildingButtons[0].Button.gameObject;
             InputOverlord.Instance.SetSelectedGameObject(_firstSelectedObject);
@@ -140,7 +140,7 @@ namespace Buildings
         {
             foreach (ItemButton button in ItemButtons)
             {
-                if (button.Item.Id == 70) // Close building hex
+                if (button.Item.Id == ItemIds.HexCloseBuilding) // Close building hex
                 {
                     var gameEvent = EventManager.Instance.PlayerBuyingHexItem((HexItem) button.Item, buildingType);
                     HexAction(button, gameEvent.Successful, _player.Id, gameEvent.Type, (int) buildingType);
@@ -282,22 +282,22 @@ namespace Buildings
 
                 switch (button.Item.Id)
                 {
-                    case 70:
+                    case ItemIds.HexCloseBuilding:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "close_building_"));
                         break;
-                    case 71:
+                    case ItemIds.HexCrimeWave:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "zombies_"));
                         break;
-                    case 72:
+                    case ItemIds.HexFirstPlayerToken:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "1p_token_"));
                         break;
-                    case 73:
+                    case ItemIds.HexPlagueTown:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "plague_"));
                         break;
-                    case 74:
+                    case ItemIds.HexSlowDown:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "slow_"));
                         break;
-                    case 75:
+                    case ItemIds.HexStressOut:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "stress_"));
                         break;
                     default:
@@ -323,7 +323,7 @@ namespace Buildings
                 else if (eventType == GameEventType.NotAvailable)
                 {
                     // Hex 72 has its own not-available message.
-                    if (button.Item.Id == 72)
+                    if (button.Item.Id == ItemIds.HexFirstPlayerToken)
                     {
                         ShowTalkBubble("k_message_hex_1p_not_available");
                     }

@@ -101,11 +101,11 @@ namespace Buildings
             Item item = itemButton.Item;
             GameEvent gameEvent;
             
-            if (item.Id == 59) // lottery
+            if (item.Id == ItemIds.MarketLotteryTicket) // lottery
             {
                 gameEvent = EventManager.Instance.PlayerBuyingLotteryTickets(item);
             }
-            else if (item.Id == 66) // newspaper
+            else if (item.Id == ItemIds.MarketNewspaper) // newspaper
             {
                 gameEvent = EventManager.Instance.PlayerBuyingNewspaper(item);
             }
@@ -133,7 +133,7 @@ namespace Buildings
                 
                 // The newspaper (66) spawns no particles, and every other non-lottery item uses
                 // food particles.
-                if (item.Id == 59)
+                if (item.Id == ItemIds.MarketLotteryTicket)
                 {
                     ParticleManager.Instance.EmitParticles(ParticleType.Lottery1, 1, buttonPos);
                     ParticleManager.Instance.EmitParticles(ParticleType.Lottery2, 1, buttonPos);
@@ -141,7 +141,7 @@ namespace Buildings
                     ParticleManager.Instance.EmitParticles(ParticleType.Lottery4, 1, buttonPos);
                     // spawn lottery particles
                 }
-                else if (item.Id != 66)
+                else if (item.Id != ItemIds.MarketNewspaper)
                 {
                     ParticleManager.Instance.EmitParticles(ParticleType.Food1, 1, buttonPos);
                     ParticleManager.Instance.EmitParticles(ParticleType.Food2, 1, buttonPos);
@@ -152,23 +152,23 @@ namespace Buildings
 
                 switch (item.Id)
                 {
-                    case 66: // newspaper
+                    case ItemIds.MarketNewspaper: // newspaper
                         Newspaper.Instance.Show();
                         break;
                     
-                    case 56:
+                    case ItemIds.MarketFoodForAWeek:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "food1_"), true);
                         break;
-                    case 57:
+                    case ItemIds.MarketFoodFor2Weeks:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "food2_"), true);
                         break;
-                    case 58:
+                    case ItemIds.MarketFoodFor4Weeks:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "food4_"), true);
                         break;
-                    case 59: // lottery
+                    case ItemIds.MarketLotteryTicket: // lottery
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "lottery"), true);
                         break;
-                    case 60:
+                    case ItemIds.MarketCleansingFood:
                         ShowTalkBubble(MessageManager.Instance.GetRandomMessageForBuilding(Type, "organic"), true);
                         break;
                     default:
@@ -209,11 +209,11 @@ namespace Buildings
             
             if(successful) 
             {
-                if(item.Id == 59)
+                if(item.Id == ItemIds.MarketLotteryTicket)
                 {
                     EventManager.Instance.PlayerBuyingLotteryTickets(price, timeCost);
                 }
-                else if(item.Id == 66)
+                else if(item.Id == ItemIds.MarketNewspaper)
                 {
                     EventManager.Instance.PlayerBuyingNewspaper(price, timeCost);
                 }
