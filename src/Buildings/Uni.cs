@@ -162,7 +162,7 @@ namespace Buildings
                         // A skill counts as unlocked if either of its prerequisites is the degree
                         // just finished; skills already finished are left alone. As on entering, a
                         // PrerequisiteAlt of 0 counts as having no alternative.
-                        if (s.Prerequisite == skill.Type || (s.PrerequisiteAlt == skill.Type && s.PrerequisiteAlt != 0))
+                        if (s.Prerequisite == skill.Type || (s.PrerequisiteAlt == skill.Type && s.PrerequisiteAlt != Types.EducationType.None))
                         {
                             if (!_player.Educations.HasFinished(s.Type))
                             {
@@ -378,7 +378,7 @@ namespace Buildings
 
                     // A PrerequisiteAlt of 0 counts as having no alternative, so finishing type 0
                     // does not unlock through it.
-                    var prereqAltFinished = _player.Educations.HasFinished(skill.PrerequisiteAlt) && skill.PrerequisiteAlt != 0;
+                    var prereqAltFinished = _player.Educations.HasFinished(skill.PrerequisiteAlt) && skill.PrerequisiteAlt != Types.EducationType.None;
                     var prereqFinished = _player.Educations.HasFinished(skill.Prerequisite) || prereqAltFinished;
                     skill.SetState(false, prereqFinished);
 
