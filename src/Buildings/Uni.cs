@@ -162,7 +162,7 @@ namespace Buildings
                         // A skill counts as unlocked if either of its prerequisites is the degree
                         // just finished; skills already finished are left alone. As on entering, a
                         // PrerequisiteAlt of 0 counts as having no alternative.
-                        if (s.Prerequisite == skill.Type || (s.PrerequisiteAlt == skill.Type && s.PrerequisiteAlt != 0))
+                        if (s.Prerequisite == skill.Type || (s.PrerequisiteAlt == skill.Type && s.PrerequisiteAlt != Types.EducationType.None))
                         {
                             if (!_player.Educations.HasFinished(s.Type))
                             {
@@ -342,8 +342,8 @@ namespace Buildings
                 _heldSkill = null;
             }
             // Set the badge icons on all the education skill buttons
-            var numNotEnrolled = 0;
-            var exitButton = _exitButton.gameObject;
+            var numNotFinished = 0;
+            var firstSelected = _exitButton.gameObject;
             foreach (var skill in _skills)
             {
                 // Enrolled
@@ -365,8 +365,8 @@ namespace Buildings
 
                         // Focus goes to the first skill that is not finished, whether enrolled or
                         // not; if every skill is finished it stays on the exit button.
-                        exitButton = numNotEnrolled == 0 ? skill.gameObject : exitButton;
-                        numNotEnrolled++;
+                        firstSelected = numNotFinished == 0 ? skill.gameObject : firstSelected;
+                        numNotFinished++;
                     }
                 }
                 // Not yet enrolled
@@ -378,16 +378,16 @@ namespace Buildings
 
                     // A PrerequisiteAlt of 0 counts as having no alternative, so finishing type 0
                     // does not unlock through it.
-                    var prereqAltFinished = _player.Educations.HasFinished(skill.PrerequisiteAlt) && skill.PrerequisiteAlt != 0;
+                    var prereqAltFinished = _player.Educations.HasFinished(skill.PrerequisiteAlt) && skill.PrerequisiteAlt != Types.EducationType.None;
                     var prereqFinished = _player.Educations.HasFinished(skill.Prerequisite) || prereqAltFinished;
                     skill.SetState(false, prereqFinished);
 
-                    exitButton = numNotEnrolled == 0 ? skill.gameObject : exitButton;
-                    numNotEnrolled++;
+                    firstSelected = numNotFinished == 0 ? skill.gameObject : firstSelected;
+                    numNotFinished++;
                 }
             }
-            _firstSelectedObject = exitButton;
-            InputOverlord.Instance.SetSelectedGameObject(exitButton);
+            _firstSelectedObject = firstSelected;
+            InputOverlord.Instance.SetSelectedGameObject(firstSelected);
         }
     }
 }
