@@ -506,8 +506,8 @@ namespace Players
                 // 5% weekly interest, truncated and capped at 99999. For example, 1000 becomes
                 // 1050, and 99 becomes 103 (103.95 truncated).
                 int base_deposit = (int) (player.BankDeposit * 1.05f);
-                if(base_deposit > 99999)
-                    base_deposit = 99999;
+                if(base_deposit > Bank.MaxDeposit)
+                    base_deposit = Bank.MaxDeposit;
                 
                 player.BankDeposit = base_deposit; //Increase deposit
                 
@@ -958,12 +958,12 @@ namespace Players
 
                 // Eating anything other than these ids counts against the matching "only eat"
                 // missions. The -1 goes through the default += case.
-                if (id != 67)
+                if (id != ItemIds.CluckerBearCombo)
                 {
                     _levelManager.PlayerManager.AddToMission(player, MissionType.OnlyEatBearCombos, -1);
                 }
 
-                if (id != 2)
+                if (id != ItemIds.CluckerFries)
                 {
                     _levelManager.PlayerManager.AddToMission(player, MissionType.OnlyEatFries, -1);
                 }
@@ -1276,7 +1276,7 @@ namespace Players
         public GameEvent CanStoreFood(RefrigeratorFoodItem item)
         {
             // Stored food is limited to 4 units.
-            if (CurrentPlayer.FoodStorage.GetFoodCount() + item.Quantity > 4)
+            if (CurrentPlayer.FoodStorage.GetFoodCount() + item.Quantity > FoodStorage.MaxStorage)
             {
                 return new GameEvent(false, null, GameEventType.FullFoodStorage);
             }
@@ -1572,7 +1572,7 @@ namespace Players
 
         public void BoughtPetFood(Item item)
         {
-            CurrentPlayer.CurrentPet.BoughtPetFood(item.Id == 95);
+            CurrentPlayer.CurrentPet.BoughtPetFood(item.Id == ItemIds.MallUltraPetFood);
         }
 
         public void ShowPetWidget(Player player, bool value)
@@ -1640,19 +1640,19 @@ namespace Players
         {
             switch (itemId)
             {
-                case 96:
+                case BusPassId:
                     CurrentPlayer.Inventory.CurrentTransport = TransportationType.Bus;
                     break;
 
-                case 97:
+                case ElectricScooterId:
                     CurrentPlayer.Inventory.CurrentTransport = TransportationType.Scooter;
                     break;
 
-                case 98:
+                case ElectricCarId:
                     CurrentPlayer.Inventory.CurrentTransport = TransportationType.ElectricCar;
                     break;
 
-                case 99:
+                case VexPhoneId:
                     CurrentPlayer.Inventory.CurrentPhone = VexPhoneType.VexPhone;
                     break;
             }
