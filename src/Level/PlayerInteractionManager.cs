@@ -530,12 +530,12 @@ namespace Level
                         {
                             // Weekend card cash counts as available funds, except for cards with
                             // Id 36.
-                            if (cardData.Id != 36)
+                            if (cardData.Id != ActivityManager.MoneyFromRelativesId)
                             {
                                 availableFunds += cardData.Cash;
                             }
 
-                            if (cardData.Id == 31)
+                            if (cardData.Id == ActivityManager.BurglarizedActivityId)
                             {
                                 assuranceItemId = cardData.Special;
                             }
@@ -581,7 +581,7 @@ namespace Level
                             default:
                                 // The fallback cost is the price of food item 2, or 0 when that
                                 // item is missing.
-                                FoodItem foodItem = _levelManager.ItemManager.GetFoodItem(2);
+                                FoodItem foodItem = _levelManager.ItemManager.GetFoodItem(ItemIds.CluckerFries);
                                 cost = foodItem == null ? 0 : foodItem.Price;
                                 break;
                         }
