@@ -326,7 +326,7 @@ namespace AI
 						events.PlayerBuyingStartupItem(item);
 					else if (item.Source == BuildingType.Clothing)
 						events.PlayerBuyingPetFood(item, price, BuildingType.Clothing);
-					else if (item.Id == 59)
+					else if (item.Id == ItemIds.MarketLotteryTicket)
 						events.PlayerBuyingLotteryTickets(item);
 					else
 						events.PlayerBuyingNewspaper(item);
