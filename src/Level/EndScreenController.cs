@@ -330,13 +330,13 @@ namespace Level
 
             // The wait matches the stagger in AnimateInPodiums: the last podium starts (n - 1) *
             // 0.25 seconds in. For four players that is 0.45 + 0.75 = 1.2 seconds.
-            var podiumAnimationTime = PodiumAnimationTime + 0.25f * (_playerCount - 1);
+            var podiumAnimationTime = PodiumAnimationTime + PodiumAnimationDelay * (_playerCount - 1);
             yield return new WaitForSeconds(podiumAnimationTime);
             AnimateInAvatars();
 
             // The avatars are staggered by 0.25 seconds each, so this wait allows for the last one
             // plus a margin of one more step.
-            var avatarTime = AvatarAnimationTime + 0.25f * _playerCount;
+            var avatarTime = AvatarAnimationTime + AvatarAnimationDelay * _playerCount;
             yield return new WaitForSeconds(avatarTime);
 
             var basicWait = new WaitForSeconds(1.2f);
@@ -466,7 +466,7 @@ namespace Level
             }
 
             Machine.DOAnchorPosY(-1300f, 1.25f);
-            podiumAnimationTime = PodiumAnimationTime + 0.25f * (_playerCount - 1);
+            podiumAnimationTime = PodiumAnimationTime + PodiumAnimationDelay * (_playerCount - 1);
             yield return new WaitForSeconds(podiumAnimationTime);
 
             // Sorting reorders _players, but podium slots stay fixed. From here on, slot i shows
