@@ -116,7 +116,7 @@ namespace Level
     {
       // One winner list per current mission, in CurrentMissions order; an empty list means nobody
       // won it.
-      var ret = new List<List<string>>(3);
+      var ret = new List<List<string>>(MissionCount);
 
       var playerCount = players.Count;
 
