@@ -1,4 +1,5 @@
 using I2.Loc;
+using Menus;
 using Rewired;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -36,42 +37,42 @@ namespace Bootstrap
             // back to English on the next launch.
             EnglishButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("English", 100);
+                SetLanguagePrefs("English", SettingsConstants.EnglishValue);
             });
 
             GermanButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("German", 200);
+                SetLanguagePrefs("German", SettingsConstants.GermanValue);
             });
 
             SimplifiedChineseButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("Simplified Chinese", 300);
+                SetLanguagePrefs("Simplified Chinese", SettingsConstants.SimplifiedChineseValue);
             });
 
             FrenchButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("French", 400);
+                SetLanguagePrefs("French", SettingsConstants.FrenchValue);
             });
 
             BrazilianPortugueseButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("Portuguese Brazil", 500);
+                SetLanguagePrefs("Portuguese Brazil", SettingsConstants.BrazilianPortugueseValue);
             });
 
             RussianButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("Russian", 600);
+                SetLanguagePrefs("Russian", SettingsConstants.RussianValue);
             });
 
             JapaneseButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("Japanese", 700);
+                SetLanguagePrefs("Japanese", SettingsConstants.JapaneseValue);
             });
 
             IcelandicButton.onClick.AddListener(() => 
             {
-                SetLanguagePrefs("Icelandic", 800);
+                SetLanguagePrefs("Icelandic", SettingsConstants.IcelandicValue);
             });
         }
 
@@ -79,7 +80,7 @@ namespace Bootstrap
         {
             // When nothing is selected, stick or d-pad movement selects English first, so gamepad
             // navigation has a starting point.
-            var axis = _playerControls.GetAxis2D(4, 1);
+            var axis = _playerControls.GetAxis2D((int) Actions.UIHorizontal, (int) Actions.UIVertical);
 
             if (axis.x != 0 || axis.y != 0)
             {

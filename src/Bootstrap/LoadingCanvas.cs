@@ -1,5 +1,6 @@
 using System.Collections;
 using I2.Loc;
+using Menus;
 using Sirenix.OdinInspector;
 using Spine.Unity;
 using TMPro;
@@ -29,31 +30,31 @@ namespace Bootstrap
             {
                 switch(Game.SaveManager.GetInt("14", 0))
                 {
-                    case 200:
+                    case SettingsConstants.GermanValue:
                         LocalizationManager.CurrentLanguage = "German";
                         break;
             
-                    case 300:
+                    case SettingsConstants.SimplifiedChineseValue:
                         LocalizationManager.CurrentLanguage = "Simplified Chinese";
                         break;
             
-                    case 400:
+                    case SettingsConstants.FrenchValue:
                         LocalizationManager.CurrentLanguage = "French";
                         break;
             
-                    case 500:
+                    case SettingsConstants.BrazilianPortugueseValue:
                         LocalizationManager.CurrentLanguage = "Portuguese Brazil";
                         break;
             
-                    case 600:
+                    case SettingsConstants.RussianValue:
                         LocalizationManager.CurrentLanguage = "Russian";
                         break;
             
-                    case 700:
+                    case SettingsConstants.JapaneseValue:
                         LocalizationManager.CurrentLanguage = "Japanese";
                         break;
 
-                    case 800:
+                    case SettingsConstants.IcelandicValue:
                         LocalizationManager.CurrentLanguage = "Icelandic";
                         break;
                     
