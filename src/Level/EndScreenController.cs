@@ -595,9 +595,7 @@ namespace Level
             // assigned.
             var missionNumber = LocalizationManager.GetTranslation("k_ui_mission") + $" #{index}: ";
             
-            var label = MissionLabelTMP.text;
-            label = missionNumber + label;
-            MissionLabelTMP.text = label;
+            MissionLabelTMP.text = missionNumber + MissionLabelTMP.text;
         }
 
         private static void YoYoVictorAvatar(RectTransform rectTransform)
@@ -690,7 +688,6 @@ namespace Level
         
         private float AnimatePlayerScore(int playerIndex, ScoreType scoreType)
         {
-            const float maxScoreBarSize = MaxScoreBarSize;
             var fullBarSize = Podiums[0].ScoreGroup.sizeDelta.x;
 
             // Bar height is the score as a fraction of the health win target, times
@@ -698,7 +695,7 @@ namespace Level
             // the bar and pedestal rise 39 units over 0.5 seconds. A score above the target gives
             // a bar taller than 78.
             var value = _players[playerIndex].Scores[(int)scoreType] / _difficultyScalar;
-            var addScoreSize = value * maxScoreBarSize;
+            var addScoreSize = value * MaxScoreBarSize;
             var newScorePosition = Podiums[playerIndex].ScoreGroup.anchoredPosition.y + addScoreSize;
             var newPedestalPosition = Podiums[playerIndex].PedestalRectTransform.anchoredPosition.y + addScoreSize;
             var animationTime = value * ScoreBarAnimationTime;
@@ -744,7 +741,6 @@ namespace Level
         [Button(ButtonSizes.Large)]
         public float AnimateAllPlayerScore(ScoreType scoreType)
         {
-            const float maxScoreBarSize = MaxScoreBarSize;
             var totalDelay = 0f;
             var fullBarSize = Podiums[0].ScoreGroup.sizeDelta.x;
 
@@ -753,7 +749,7 @@ namespace Level
                 // Each player's rise is scaled the same way as in AnimatePlayerScore. With a
                 // target of 1000, a 250 score gives 19.5 units over 0.25 seconds.
                 var value = _players[i].Scores[(int) scoreType] / _difficultyScalar;
-                var addScoreSize = value * maxScoreBarSize;
+                var addScoreSize = value * MaxScoreBarSize;
                 var newScorePosition = Podiums[i].ScoreGroup.anchoredPosition.y + addScoreSize;
                 var newPedestalPosition = Podiums[i].PedestalRectTransform.anchoredPosition.y + addScoreSize;
                 var animationTime = value * ScoreBarAnimationTime;
@@ -813,13 +809,12 @@ namespace Level
         public IEnumerator AnimateScoreToZero(int player, float time, int maxIncrement)
         {
             var currentScore = _players[player].TotalScore;
-            var increment = maxIncrement;
             var result = time / Mathf.Max(1, Mathf.Ceil((float) currentScore / maxIncrement));
             var wfs = new WaitForSeconds(result);
 
             while (currentScore > 0)
             {
-                currentScore = Math.Max(0, currentScore - increment);
+                currentScore = Math.Max(0, currentScore - maxIncrement);
                 Podiums[player].ScoreLabel.text = currentScore.ToString();
                 yield return wfs;
             }

@@ -798,7 +798,7 @@ namespace Players
             }
 
             // A null result means no case found a conflict, so the purchase is allowed.
-            return gameEvent ?? (gameEvent = new GameEvent(true));
+            return gameEvent ?? new GameEvent(true);
         }
 
         public GameEvent CanPayForItem(int price)
