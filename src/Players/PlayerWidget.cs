@@ -102,7 +102,7 @@ namespace Players
         #endregion  Colors
 
         private LevelManager _levelManager;
-        private Condition _difficulty;
+        private Condition _victoryCondition;
 
         private Tweener _widgetTweener;
         private Coroutine _closeTalkBubble;
@@ -158,7 +158,7 @@ namespace Players
         /// </summary>
         private void Start()
         {
-            _difficulty = _levelManager.Difficulty.GetVictoryCondition(GameManager.Difficulty);
+            _victoryCondition = _levelManager.Difficulty.GetVictoryCondition(GameManager.Difficulty);
             _talkBubbleText = _talkBubble.GetComponentInChildren<Localize>();
 
             _playerName.gameObject.SetActive(GameManager.IsOnline);
@@ -195,11 +195,11 @@ namespace Players
             var cash = _player.Wallet.Funds;
             var health = _player.Health.Score;
             var happy = _player.Happiness.Score;
-            var educationCount = _levelManager.Difficulty.GetEducationProgressForPlayer(_player, _difficulty.Type);
+            var educationCount = _levelManager.Difficulty.GetEducationProgressForPlayer(_player, _victoryCondition.Type);
 
             if (_lastWealth != wealth)
             {
-                RotateLine(wealth, _difficulty.Wealth, Axis.Left);
+                RotateLine(wealth, _victoryCondition.Wealth, Axis.Left);
             }
 
             if (_lastCash != cash)
@@ -209,17 +209,17 @@ namespace Players
 
             if (_lastHealth != health)
             {
-                RotateLine(health, _difficulty.Health, Axis.Top);
+                RotateLine(health, _victoryCondition.Health, Axis.Top);
             }
 
             if (_lastHappy != happy)
             {
-                RotateLine(happy, _difficulty.Happiness, Axis.Bottom);
+                RotateLine(happy, _victoryCondition.Happiness, Axis.Bottom);
             }
 
             if (_lastEducationCount != educationCount)
             {
-                RotateLine(educationCount, _difficulty.Education, Axis.Right);
+                RotateLine(educationCount, _victoryCondition.Education, Axis.Right);
             }
 
             _lastWealth = wealth;
