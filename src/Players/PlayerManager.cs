@@ -260,20 +260,20 @@ namespace Players
                 // Widgets are laid out relative to the current player: widget 0 always shows
                 // CurrentPlayer, widget 1 the player before, and so on. With 3 players and current
                 // order 1, i=0 gives 1, i=1 gives 0, and i=2 gives -1, which wraps to 2.
-                int hookup = playerNum - i;
-                if (hookup < 0)
+                int playerIndex = playerNum - i;
+                if (playerIndex < 0)
                 {
-                    hookup = playerCount + hookup;
+                    playerIndex = playerCount + playerIndex;
                 }
 
-                if (hookup < playerCount)
+                if (playerIndex < playerCount)
                 {
-                    Player player = players[hookup];
+                    Player player = players[playerIndex];
                     if (animate)
                     {
-                        Tokens[hookup].rectTransform.DOAnchorMin(_tokenOriginalAnchorMin[i], 1).SetEase(Ease.InOutBack);
-                        Tokens[hookup].rectTransform.DOAnchorMax(_tokenOriginalAnchorMax[i], 1).SetEase(Ease.InOutBack);
-                        _tokenTweener = Tokens[hookup].rectTransform.DOAnchorPos3D(_tokenOriginalPositions[i], 1).SetEase(Ease.InOutBack);
+                        Tokens[playerIndex].rectTransform.DOAnchorMin(_tokenOriginalAnchorMin[i], 1).SetEase(Ease.InOutBack);
+                        Tokens[playerIndex].rectTransform.DOAnchorMax(_tokenOriginalAnchorMax[i], 1).SetEase(Ease.InOutBack);
+                        _tokenTweener = Tokens[playerIndex].rectTransform.DOAnchorPos3D(_tokenOriginalPositions[i], 1).SetEase(Ease.InOutBack);
                     }
                     else
                     {
@@ -281,12 +281,12 @@ namespace Players
                         // stops that one tween from later overriding the snapped position. It is
                         // null until an animated pairing has run.
                         _tokenTweener.Kill();
-                        Tokens[hookup].rectTransform.anchorMin = _tokenOriginalAnchorMin[i];
-                        Tokens[hookup].rectTransform.anchorMax = _tokenOriginalAnchorMax[i];
-                        Tokens[hookup].rectTransform.anchoredPosition3D = _tokenOriginalPositions[i];
+                        Tokens[playerIndex].rectTransform.anchorMin = _tokenOriginalAnchorMin[i];
+                        Tokens[playerIndex].rectTransform.anchorMax = _tokenOriginalAnchorMax[i];
+                        Tokens[playerIndex].rectTransform.anchoredPosition3D = _tokenOriginalPositions[i];
                     }
 
-                    _widgetByPlayerOrder.Add(hookup, _playerWidgets[i]);
+                    _widgetByPlayerOrder.Add(playerIndex, _playerWidgets[i]);
                     _playerWidgets[i].SetPlayer(player, animate);
                 }
             }
@@ -505,11 +505,11 @@ namespace Players
             {
                 // 5% weekly interest, truncated and capped at 99999. For example, 1000 becomes
                 // 1050, and 99 becomes 103 (103.95 truncated).
-                int base_deposit = (int) (player.BankDeposit * 1.05f);
-                if(base_deposit > Bank.MaxDeposit)
-                    base_deposit = Bank.MaxDeposit;
+                int newDeposit = (int) (player.BankDeposit * 1.05f);
+                if(newDeposit > Bank.MaxDeposit)
+                    newDeposit = Bank.MaxDeposit;
                 
-                player.BankDeposit = base_deposit; //Increase deposit
+                player.BankDeposit = newDeposit; //Increase deposit
                 
                 AchievementManager.Instance.CheckDepositAchievements(player);
             }
