@@ -134,10 +134,10 @@ namespace Saves
         {
             // The header sits on its own line so LoadSaveFile can split it off with a single
             // ReadLine before the JSON is parsed.
-            string gameStateTarget = "{" + CurrentVersion + "}\n";
+            string versionHeader = "{" + CurrentVersion + "}\n";
             
             string json = JsonUtility.ToJson(saveGameData);
-            json = gameStateTarget + json;
+            json = versionHeader + json;
             // LoadSaveFile sends the file text through this same call before reading it. A file
             // saved by this method is only readable after that call, so the two sides must always
             // use the same function.
@@ -662,10 +662,10 @@ namespace Saves
                 int i = 0;
                 // Keys and values are written in one pass, so the pair at index i stays matched
                 // whatever order the dictionary enumerates in.
-                foreach (var spot in timeSpentStudyingInWeek)
+                foreach (var entry in timeSpentStudyingInWeek)
                 {
-                    timeSpentStudyingInWeekIds[i] = spot.Key;
-                    timeSpentStudyingInWeekValues[i] = spot.Value;
+                    timeSpentStudyingInWeekIds[i] = entry.Key;
+                    timeSpentStudyingInWeekValues[i] = entry.Value;
 
                     i++;
                 }
@@ -696,10 +696,10 @@ namespace Saves
                 timeSpentInCultureInWeekIds = new int[timeSpentInCultureInWeekCount];
                 timeSpentInCultureInWeekValues = new int[timeSpentInCultureInWeekCount];
                 int i = 0;
-                foreach (var spot in timeSpentInCultureInWeek)
+                foreach (var entry in timeSpentInCultureInWeek)
                 {
-                    timeSpentInCultureInWeekIds[i] = spot.Key;
-                    timeSpentInCultureInWeekValues[i] = spot.Value;
+                    timeSpentInCultureInWeekIds[i] = entry.Key;
+                    timeSpentInCultureInWeekValues[i] = entry.Value;
 
                     i++;
                 }
