@@ -124,9 +124,9 @@ namespace Level
 
         }
 
-        public void PlayerApplyingForEducation(Education education, int cost, int success, bool cancelled)
+        public void PlayerApplyingForEducation(Education education, int cost, int blunder, bool cancelled)
         {
-            if (!cancelled) Record(ActionType.Enroll, (int) education.Type, success);
+            if (!cancelled) Record(ActionType.Enroll, (int) education.Type, blunder);
 
         }
 

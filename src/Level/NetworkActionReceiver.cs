@@ -49,8 +49,8 @@ namespace Level {
         public void PlayerAppliedForJob (Job job, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.JobId, job.Id);
-            // The Success key carries the blunder or success value passed in by the caller,
-            // unchanged. The same key carries "success" in the other senders.
+            // The Success key carries the blunder passed in by the caller, unchanged, as in the
+            // other senders.
             data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.JobApplication);
             NetworkManager.SendData (OpCode.ApplyForJob, data);
@@ -129,13 +129,13 @@ namespace Level {
         /// With a null education, only the cancelled flag is sent. The education type, time cost,
         /// cost and result keys are then absent from the message, not zero.
         /// </summary>
-        public void PlayerApplyingForEducation (Education education, int cost, int success, bool cancelled) {
+        public void PlayerApplyingForEducation (Education education, int cost, int blunder, bool cancelled) {
             var data = _network.DataPool.Get ();
             if (education != null) {
                 data.Set (DataIndex.Education, (int) education.Type);
                 data.Set (DataIndex.TimeCost, TimeCost.Education);
                 data.Set (DataIndex.CashCost, cost);
-                data.Set (DataIndex.Success, success);
+                data.Set (DataIndex.Success, blunder);
             }
             // The bool goes on the wire as an int: 1 means cancelled, 0 means not cancelled.
             data.Set (DataIndex.Cancelled, cancelled ? 1 : 0);
@@ -143,11 +143,11 @@ namespace Level {
             _network.DataPool.Release (data);
         }
 
-        public void PlayerStudying (Education education, int level, int success) {
+        public void PlayerStudying (Education education, int level, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.Education, (int) education.Type);
             data.Set (DataIndex.EducationLevel, level);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.Education);
             NetworkManager.SendData (OpCode.Study, data);
             _network.DataPool.Release (data);
@@ -156,18 +156,18 @@ namespace Level {
         /// <summary>
         /// No TIME_COST is set for work, unlike most other actions.
         /// </summary>
-        public void PlayerWorking (BuildingType building, int cash, int success) {
+        public void PlayerWorking (BuildingType building, int cash, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.TargetBuilding, (int) building);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             NetworkManager.SendData (OpCode.PerformWork, data);
             _network.DataPool.Release (data);
         }
 
-        public void PlayerRelaxing (BuildingType buildingType, int success) {
+        public void PlayerRelaxing (BuildingType buildingType, int blunder) {
             var data = _network.DataPool.Get ();
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             // Relaxing always reports a fixed time cost of 25, whatever the building.
             data.Set (DataIndex.TimeCost, 25);
             data.Set (DataIndex.TargetBuilding, (int) buildingType);
@@ -175,38 +175,38 @@ namespace Level {
             _network.DataPool.Release (data);
         }
 
-        public void PlayerRentedApartment (BuildingType buildingType, int cash, int success) {
+        public void PlayerRentedApartment (BuildingType buildingType, int cash, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.TargetBuilding, (int) buildingType);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.RentApartment, data);
             _network.DataPool.Release (data);
         }
 
-        public void PlayerPaidRent (int cash, int week, int success) {
+        public void PlayerPaidRent (int cash, int week, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.PayRent, data);
             _network.DataPool.Release (data);
         }
 
-        public void PlayerBankDeposit (int cash, int success) {
+        public void PlayerBankDeposit (int cash, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.BankDeposit, data);
             _network.DataPool.Release (data);
         }
 
-        public void PlayerBankWithdraw (int cash, int success) {
+        public void PlayerBankWithdraw (int cash, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.BankWithdraw, data);
             _network.DataPool.Release (data);
@@ -215,30 +215,30 @@ namespace Level {
         /// <summary>
         /// CashCost holds the amount borrowed, and Interest holds the same loan including interest.
         /// </summary>
-        public void PlayerApplyingForLoan (int cash, int amountWithInterest, int success) {
+        public void PlayerApplyingForLoan (int cash, int amountWithInterest, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
             data.Set (DataIndex.Interest, amountWithInterest);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.ApplyForLoan, data);
             _network.DataPool.Release (data);
         }
 
-        public void PlayerPayingLoan (int cash, int success) {
+        public void PlayerPayingLoan (int cash, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.CashCost, cash);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             data.Set (DataIndex.TimeCost, TimeCost.Buy);
             NetworkManager.SendData (OpCode.PayLoan, data);
             _network.DataPool.Release (data);
         }
 
-        public void PlayerAddingInvestment (InvestmentItem investment, int price, int success) {
+        public void PlayerAddingInvestment (InvestmentItem investment, int price, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.ItemId, investment.Id);
             data.Set (DataIndex.CashCost, price);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             NetworkManager.SendData (OpCode.BuyInvestment, data);
             _network.DataPool.Release (data);
         }
@@ -331,9 +331,9 @@ namespace Level {
             _network.DataPool.Release (data);
         }
 
-        public void PlayerPetting (BuildingType buildingType, int success) {
+        public void PlayerPetting (BuildingType buildingType, int blunder) {
             var data = _network.DataPool.Get ();
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             // Petting always reports a fixed time cost of 20.
             data.Set (DataIndex.TimeCost, 20);
             data.Set (DataIndex.TargetBuilding, (int) buildingType);
@@ -344,13 +344,13 @@ namespace Level {
         /// <summary>
         /// A pet purchase also goes out as BuyItem, with a fixed time cost of 5.
         /// </summary>
-        public void PlayerBuyingPet (PetItem item, int price, BuildingType buildingType, int success) {
+        public void PlayerBuyingPet (PetItem item, int price, BuildingType buildingType, int blunder) {
             var data = _network.DataPool.Get ();
             data.Set (DataIndex.ItemId, item.Id);
             data.Set (DataIndex.CashCost, price);
             data.Set (DataIndex.TimeCost, 5);
             data.Set (DataIndex.TargetBuilding, (int) buildingType);
-            data.Set (DataIndex.Success, success);
+            data.Set (DataIndex.Success, blunder);
             NetworkManager.SendData (OpCode.BuyItem, data);
             _network.DataPool.Release (data);
         }
