@@ -6,7 +6,7 @@ using Items;
 using Jobs;
 using Pets;
 using UnityEngine;
-using Type = Types.BuildingType;
+using BuildingType = Types.BuildingType;
 using Level;
 using Network;
 using Random = UnityEngine.Random;
@@ -38,7 +38,7 @@ namespace Players
 		public readonly JobExperience JobExperience;
 		public Job CurrentJob;
 		public Apartment CurrentApartment;
-		public Type CurrentLocation;
+		public BuildingType CurrentLocation;
 		public CultureItem CurrentCulture;
 
 		public int BankDeposit;
@@ -100,7 +100,7 @@ namespace Players
 			EatenItems = new List<FoodStorage.EdibleItem>();
 			JobExperience = new JobExperience();
 			Stress = new Stress();
-			CurrentLocation = Type.CheapHousing;
+			CurrentLocation = BuildingType.CheapHousing;
 			HasEaten = false;
 
 			IsHuman = true;
@@ -135,7 +135,7 @@ namespace Players
 			BankDeposit = saveGameData.BankDeposit;
 			LoanDept = saveGameData.LoanDept;
 			LotteryTickets = saveGameData.LotteryTickets;
-			CurrentLocation = (Type)saveGameData.CurrentLocation;
+			CurrentLocation = (BuildingType)saveGameData.CurrentLocation;
 			Wallet = new Wallet(saveGameData.Cash);
 			TimePiece = new TimePiece(saveGameData.TimeLeft);
 
@@ -181,7 +181,7 @@ namespace Players
 			Health = new Health(saveGameData.Health);
 			Clothes = new Clothes.PlayerClothes((Types.ClothesType)saveGameData.Clothes, saveGameData.ClothesDeterioration);
 			CurrentJob = levelManager.JobManager.GetJob(saveGameData.Job);
-			CurrentApartment = levelManager.BuildingManager.GetApartment((Type)saveGameData.Apartment);
+			CurrentApartment = levelManager.BuildingManager.GetApartment((BuildingType)saveGameData.Apartment);
 			JobExperience = new JobExperience(saveGameData.JobXp);
 
 			EatenItems = new List<FoodStorage.EdibleItem>();
