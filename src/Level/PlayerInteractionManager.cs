@@ -525,7 +525,7 @@ namespace Level
                         int value = data.Value;
 
                         int availableFunds = player.Wallet.Funds;
-                        int assuranceItemId = -1;
+                        int burglarizedItemId = -1;
                         foreach (PlayerWeekData.CardData cardData in player.WeekendStack)
                         {
                             // Weekend card cash counts as available funds, except for cards with
@@ -537,7 +537,7 @@ namespace Level
 
                             if (cardData.Id == ActivityManager.BurglarizedActivityId)
                             {
-                                assuranceItemId = cardData.Special;
+                                burglarizedItemId = cardData.Special;
                             }
                         }
 
@@ -556,7 +556,7 @@ namespace Level
 
                         // A card with Id 31 protects the appliance named in its Special field, so
                         // stealing that item turns into a theft of nothing.
-                        if (zombieType == HexType.ZombieStealItem && assuranceItemId == value)
+                        if (zombieType == HexType.ZombieStealItem && burglarizedItemId == value)
                         {
                             zombieType = HexType.ZombieStealNothing;
                         }
