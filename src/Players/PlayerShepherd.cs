@@ -80,8 +80,8 @@ namespace Players
 
         /// <summary>
         /// Rotates the turn order so the given player comes first while the cyclic order is kept.
-        /// With A,B,C,D and C first, the result is C,B? No: it is C,D,A,B, with Order renumbered
-        /// 0..3. This assumes each Order matches its list index.
+        /// With A,B,C,D and C first, the result is C,D,A,B, with Order renumbered 0..3. This
+        /// assumes each Order matches its list index.
         /// </summary>
         public void SetFirstPlayer(string id)
         {
