@@ -1,4 +1,5 @@
 using Game;
+using Menus;
 using Rewired.Integration.UnityUI;
 using UnityEngine;
 
@@ -18,7 +19,7 @@ namespace Bootstrap
 		{
 			// The key marks that a language was chosen once; until then the language picker
 			// replaces the loading screen.
-			if (!SaveManager.HasKey("LanguageSetForTheFirstTime"))
+			if (!SaveManager.HasKey(SettingsConstants.HasSetLanguageFirstTime))
 			{
 				LoadingCanvas.gameObject.SetActive(false);
 				LanguageSelectionCanvas.gameObject.SetActive(true);

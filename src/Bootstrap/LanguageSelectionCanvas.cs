@@ -98,8 +98,8 @@ namespace Bootstrap
             LocalizationManager.CurrentLanguage = localizationName;
             // Key "14" holds the language code that LoadingCanvas reads back; changing the key in
             // one file alone loses the saved choice.
-            Game.SaveManager.SetInt("14", languageValue);
-            Game.SaveManager.SetInt("LanguageSetForTheFirstTime", 1);
+            Game.SaveManager.SetInt(SettingsConstants.LanguageKey, languageValue);
+            Game.SaveManager.SetInt(SettingsConstants.HasSetLanguageFirstTime, 1);
             // Saved before the canvas switch, so the choice survives even if the game closes
             // during loading.
             Game.SaveManager.Save();

@@ -26,9 +26,9 @@ namespace Bootstrap
         {
             // A missing key or an unknown code both fall back to English, so the English code 100
             // needs no case of its own.
-            if (Game.SaveManager.HasKey("14"))
+            if (Game.SaveManager.HasKey(SettingsConstants.LanguageKey))
             {
-                switch(Game.SaveManager.GetInt("14", 0))
+                switch(Game.SaveManager.GetInt(SettingsConstants.LanguageKey, 0))
                 {
                     case SettingsConstants.GermanValue:
                         LocalizationManager.CurrentLanguage = "German";
