@@ -330,13 +330,13 @@ namespace Level
 
             // The wait matches the stagger in AnimateInPodiums: the last podium starts (n - 1) *
             // 0.25 seconds in. For four players that is 0.45 + 0.75 = 1.2 seconds.
-            var podiumAnimationTime = PodiumAnimationTime + 0.25f * (_playerCount - 1);
+            var podiumAnimationTime = PodiumAnimationTime + PodiumAnimationDelay * (_playerCount - 1);
             yield return new WaitForSeconds(podiumAnimationTime);
             AnimateInAvatars();
 
             // The avatars are staggered by 0.25 seconds each, so this wait allows for the last one
             // plus a margin of one more step.
-            var avatarTime = AvatarAnimationTime + 0.25f * _playerCount;
+            var avatarTime = AvatarAnimationTime + AvatarAnimationDelay * _playerCount;
             yield return new WaitForSeconds(avatarTime);
 
             var basicWait = new WaitForSeconds(1.2f);
@@ -466,7 +466,7 @@ namespace Level
             }
 
             Machine.DOAnchorPosY(-1300f, 1.25f);
-            podiumAnimationTime = PodiumAnimationTime + 0.25f * (_playerCount - 1);
+            podiumAnimationTime = PodiumAnimationTime + PodiumAnimationDelay * (_playerCount - 1);
             yield return new WaitForSeconds(podiumAnimationTime);
 
             // Sorting reorders _players, but podium slots stay fixed. From here on, slot i shows
@@ -595,9 +595,7 @@ namespace Level
             // assigned.
             var missionNumber = LocalizationManager.GetTranslation("k_ui_mission") + $" #{index}: ";
             
-            var label = MissionLabelTMP.text;
-            label = missionNumber + label;
-            MissionLabelTMP.text = label;
+            MissionLabelTMP.text = missionNumber + MissionLabelTMP.text;
         }
 
         private static void YoYoVictorAvatar(RectTransform rectTransform)
@@ -690,7 +688,6 @@ namespace Level
         
         private float AnimatePlayerScore(int playerIndex, ScoreType scoreType)
         {
-            const float maxScoreBarSize = MaxScoreBarSize;
             var fullBarSize = Podiums[0].ScoreGroup.sizeDelta.x;
 
             // Bar height is the score as a fraction of the health win target, times
@@ -698,7 +695,7 @@ namespace Level
             // the bar and pedestal rise 39 units over 0.5 seconds. A score above the target gives
             // a bar taller than 78.
             var value = _players[playerIndex].Scores[(int)scoreType] / _difficultyScalar;
-            var addScoreSize = value * maxScoreBarSize;
+            var addScoreSize = value * MaxScoreBarSize;
             var newScorePosition = Podiums[playerIndex].ScoreGroup.anchoredPosition.y + addScoreSize;
             var newPedestalPosition = Podiums[playerIndex].PedestalRectTransform.anchoredPosition.y + addScoreSize;
             var animationTime = value * ScoreBarAnimationTime;
@@ -744,7 +741,6 @@ namespace Level
         [Button(ButtonSizes.Large)]
         public float AnimateAllPlayerScore(ScoreType scoreType)
         {
-            const float maxScoreBarSize = MaxScoreBarSize;
             var totalDelay = 0f;
             var fullBarSize = Podiums[0].ScoreGroup.sizeDelta.x;
 
@@ -753,7 +749,7 @@ namespace Level
                 // Each player's rise is scaled the same way as in AnimatePlayerScore. With a
                 // target of 1000, a 250 score gives 19.5 units over 0.25 seconds.
                 var value = _players[i].Scores[(int) scoreType] / _difficultyScalar;
-                var addScoreSize = value * maxScoreBarSize;
+                var addScoreSize = value * MaxScoreBarSize;
                 var newScorePosition = Podiums[i].ScoreGroup.anchoredPosition.y + addScoreSize;
                 var newPedestalPosition = Podiums[i].PedestalRectTransform.anchoredPosition.y + addScoreSize;
                 var animationTime = value * ScoreBarAnimationTime;
@@ -813,13 +809,12 @@ namespace Level
         public IEnumerator AnimateScoreToZero(int player, float time, int maxIncrement)
         {
             var currentScore = _players[player].TotalScore;
-            var increment = maxIncrement;
             var result = time / Mathf.Max(1, Mathf.Ceil((float) currentScore / maxIncrement));
             var wfs = new WaitForSeconds(result);
 
             while (currentScore > 0)
             {
-                currentScore = Math.Max(0, currentScore - increment);
+                currentScore = Math.Max(0, currentScore - maxIncrement);
                 Podiums[player].ScoreLabel.text = currentScore.ToString();
                 yield return wfs;
             }

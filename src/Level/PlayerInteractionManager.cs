@@ -525,19 +525,19 @@ namespace Level
                         int value = data.Value;
 
                         int availableFunds = player.Wallet.Funds;
-                        int assuranceItemId = -1;
+                        int burglarizedItemId = -1;
                         foreach (PlayerWeekData.CardData cardData in player.WeekendStack)
                         {
                             // Weekend card cash counts as available funds, except for cards with
                             // Id 36.
-                            if (cardData.Id != 36)
+                            if (cardData.Id != ActivityManager.MoneyFromRelativesId)
                             {
                                 availableFunds += cardData.Cash;
                             }
 
-                            if (cardData.Id == 31)
+                            if (cardData.Id == ActivityManager.BurglarizedActivityId)
                             {
-                                assuranceItemId = cardData.Special;
+                                burglarizedItemId = cardData.Special;
                             }
                         }
 
@@ -556,7 +556,7 @@ namespace Level
 
                         // A card with Id 31 protects the appliance named in its Special field, so
                         // stealing that item turns into a theft of nothing.
-                        if (zombieType == HexType.ZombieStealItem && assuranceItemId == value)
+                        if (zombieType == HexType.ZombieStealItem && burglarizedItemId == value)
                         {
                             zombieType = HexType.ZombieStealNothing;
                         }
@@ -581,7 +581,7 @@ namespace Level
                             default:
                                 // The fallback cost is the price of food item 2, or 0 when that
                                 // item is missing.
-                                FoodItem foodItem = _levelManager.ItemManager.GetFoodItem(2);
+                                FoodItem foodItem = _levelManager.ItemManager.GetFoodItem(ItemIds.CluckerFries);
                                 cost = foodItem == null ? 0 : foodItem.Price;
                                 break;
                         }
