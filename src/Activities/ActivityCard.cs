@@ -151,18 +151,18 @@ namespace Activities
                     // The card's colour comes from the sign of the change, which overrides the
                     // activity's own type before the visuals are loaded.
                     activity.Type = ActivityCardType.Positive;
-                    int el = (currentMoney - startingMoney);
+                    int gain = (currentMoney - startingMoney);
                     // A zero gain is replaced by 1 so the division below cannot divide by zero.
-                    if (el == 0) {
-                        el = 1;
+                    if (gain == 0) {
+                        gain = 1;
                     }
-                    // Integer division, e.g. start 100, current 150, change 200 gives el 50 and
+                    // Integer division, e.g. start 100, current 150, change 200 gives gain 50 and
                     // multiplier 4, shown as "4 x $50 = $200".
-                    int multiplier = difference / el;
-                    _bodyParams.SetParameterValue("CASH3", $"{multiplier} x ${el} = ${difference}");
+                    int multiplier = difference / gain;
+                    _bodyParams.SetParameterValue("CASH3", $"{multiplier} x ${gain} = ${difference}");
                     // Adds the part of the change not already in Cash; with the numbers above, 150
                     // + (200 - 50) makes 350.
-                    cardData.Cash = cardData.Cash + (difference - el);
+                    cardData.Cash = cardData.Cash + (difference - gain);
                 }else if(difference < 0) {
                     activity.Type = ActivityCardType.Negative;
                     _bodyParams.SetParameterValue("CASH3", $"{difference}");
