@@ -31,9 +31,9 @@ namespace Debugs
         private void Start()
         {
             // Combines the regular and static activities into one list for searching.
-            var winterholidays = Storage.Activities;
+            var activities = Storage.Activities;
             var staticActivities = Storage.StaticActivities;
-            _activities = new List<Activity>(winterholidays);
+            _activities = new List<Activity>(activities);
             _activities.AddRange(staticActivities);
             // Expects an ActivityCard component on the same GameObject.
             _card = GetComponent<ActivityCard>();
