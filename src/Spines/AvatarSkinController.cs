@@ -97,10 +97,10 @@ namespace Spines
 				{
 					if (AvatarOverlord.BaseSkinSaves.ContainsKey(_baseSkin.Name))
 					{
-						foreach (var b in AvatarOverlord.BaseSkinSaves[_baseSkin.Name])
+						foreach (var saved in AvatarOverlord.BaseSkinSaves[_baseSkin.Name])
 						{
-							var array = b.Key;
-							_baseSkin.AddAttachment(array.slotIndex, array.name, b.Value);
+							var key = saved.Key;
+							_baseSkin.AddAttachment(key.slotIndex, key.name, saved.Value);
 						}
 					}
 				}
