@@ -17,11 +17,11 @@ namespace Educations
         /// </summary>
         public Education GetEducationForType(EducationType type)
         {
-            foreach (var degree in _education)
+            foreach (var education in _education)
             {
-                if (degree.Type == type)
+                if (education.Type == type)
                 {
-                    return degree;
+                    return education;
                 }
             }
 
