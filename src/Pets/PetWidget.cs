@@ -154,18 +154,18 @@ namespace Pets
             var value = Mathf.Clamp((float) Math.Abs(currentValue) / (float) victoryValue, 0, 1);
             var material = _circleLineTop.material;
 
-            var tempLine = _circleLineTop;
-            var tempCircle = _circleTop;
-            var tempColor = _defaultColor;
-            var tempColor2 = _defaultColor;
+            var line = _circleLineTop;
+            var circle = _circleTop;
+            var lineColor = _defaultColor;
+            var circleColor = _defaultColor;
 
             if (axis == Axis.Bottom)
             {
                 material = _circleLineBottom.material;
-                tempLine = _circleLineBottom;
-                tempCircle = _circleBottom;
-                tempColor = _defaultColor;
-                tempColor2 = _defaultColor;
+                line = _circleLineBottom;
+                circle = _circleBottom;
+                lineColor = _defaultColor;
+                circleColor = _defaultColor;
             }
  
             // Linear mapping from the fraction onto the angle range.
@@ -185,20 +185,20 @@ namespace Pets
             // the default colours are applied.
             if (currentValue <= 0)
             {
-                tempLine.color = _zeroGrayColor;
-                tempCircle.color = _zeroGrayColor;
+                line.color = _zeroGrayColor;
+                circle.color = _zeroGrayColor;
                 return;
             }
 
             if (value >= 1)
             {
-                tempLine.color = _finishedColor;
-                tempCircle.color = _finishedColor;
+                line.color = _finishedColor;
+                circle.color = _finishedColor;
                 return;
             }
 
-            tempLine.color = tempColor;
-            tempCircle.color = tempColor2;
+            line.color = lineColor;
+            circle.color = circleColor;
         }
     }
 }
