@@ -308,9 +308,9 @@ namespace Maps
                 // location is set without a menu, and online play reports the action as finished.
                 if (player.IsMe || !player.IsHuman)
                 {
-                    var endNode = journey.GetEndNode().Type;
+                    var endBuilding = journey.GetEndNode().Type;
 
-                    _levelManager.PlayerManager.SetPlayerLocation(player, endNode);
+                    _levelManager.PlayerManager.SetPlayerLocation(player, endBuilding);
 
                     if (player.OutOfTime)
                     {
@@ -318,8 +318,8 @@ namespace Maps
                         return;
                     }
 
-                    _levelManager.BuildingManager.ShowBuildingMenu(endNode);
-                    _levelManager.EventManager.ActionReceiver.PlayerOpenBuilding(endNode);
+                    _levelManager.BuildingManager.ShowBuildingMenu(endBuilding);
+                    _levelManager.EventManager.ActionReceiver.PlayerOpenBuilding(endBuilding);
                 }
                 else
                 {
