@@ -37,14 +37,14 @@ namespace Maps
             switch (timeLimit)
             {
                 case TimeLimitType.Medium:
-                    _secondsToAdd = (float)60;
+                    _secondsToAdd = 60;
                     // Lag compensation is a fill fraction added to received positions, e.g. 0.025
                     // out of 60 s is about 1.5 s.
                     _lagCompensation = .25f  / 10;
                     break;
                 
                 case TimeLimitType.Short:
-                    _secondsToAdd = (float)30;
+                    _secondsToAdd = 30;
                     _lagCompensation = .5f / 10;
                     break;
                 
@@ -53,7 +53,7 @@ namespace Maps
                     break;
                 
                 default:
-                    _secondsToAdd = (float)120;
+                    _secondsToAdd = 120;
                     _lagCompensation = .125f / 10;
                     break;
             }

@@ -151,7 +151,7 @@ namespace Pets
         {
             // Abs and Clamp keep the fraction between 0 and 1 even for negative or over-limit
             // values.
-            var value = Mathf.Clamp((float) Math.Abs(currentValue) / (float) victoryValue, 0, 1);
+            var value = Mathf.Clamp((float) Math.Abs(currentValue) / victoryValue, 0, 1);
             var material = _circleLineTop.material;
 
             var line = _circleLineTop;
