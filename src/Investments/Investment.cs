@@ -16,8 +16,7 @@ namespace Investments {
 		/// True only in the exact week ReturnTime after purchase; a skipped week never pays.
 		/// </summary>
 		public bool GetReturn(int week) {
-			var dif = week - WeekPurchased == ReturnTime;
-			return dif;
+			return week - WeekPurchased == ReturnTime;
 		}
 	}
 }
