@@ -134,16 +134,16 @@ namespace Investments {
 							mod++;
 
 						switch (item.Id) {
-							case 50:
-							case 52:
-							case 54:
-							case 55:
+							case ItemIds.InvestmentBonds:
+							case ItemIds.InvestmentGold:
+							case ItemIds.InvestmentSilver:
+							case ItemIds.InvestmentStock:
 								mod++;
 								break;
-							case 51:
+							case ItemIds.InvestmentByteCoin:
 								mod += 2;
 								break;
-							case 53:
+							case ItemIds.InvestmentPorkButts:
 								mod += 3;
 								break;
 						}
