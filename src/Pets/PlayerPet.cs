@@ -34,12 +34,12 @@ namespace Pets
         /// <summary>
         /// True while the storage holds fewer than the full four portions.
         /// </summary>
-        public bool HasFoodStorage => FoodCount < 4;
+        public bool HasFoodStorage => FoodCount < PetManager.MaxPetFoodCount;
 
         public PlayerPet()
         {
             _info = new PetManager.PetInfo {Id = 0, Type = Types.PetType.None};
-            FoodQueue = new Queue<int>(4);
+            FoodQueue = new Queue<int>(PetManager.MaxPetFoodCount);
         }
 
         /// <summary>
@@ -79,16 +79,16 @@ namespace Pets
             if (isFancy)
             {
                 FoodQueue.Clear();
-                for (var i = 0; i < 4; i++)
+                for (var i = 0; i < PetManager.MaxPetFoodCount; i++)
                     FoodQueue.Enqueue(FancyFood);
             }
             else
             {
-                var range = 4 - FoodQueue.Count;
+                var range = PetManager.MaxPetFoodCount - FoodQueue.Count;
                 for (var i = 0; i < range; i++)
                     FoodQueue.Enqueue(RegularFood);
             }
-            FoodCount = 4;
+            FoodCount = PetManager.MaxPetFoodCount;
         }
 
         public bool HasPet()
