@@ -24,7 +24,7 @@ namespace Maps
         public Image RealTimeClockHandle;
         
         void Start () {
-            _sliceSize = .004166667f;
+            _sliceSize = 1f / TimeSlices;
             _currentSlice = 0;
             // The pulsing colour loop is built paused and runs only while the slow effect is on.
             _colorTweener = _radial.DOColor(_slowColor, 1.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo).Pause();
