@@ -420,7 +420,7 @@ namespace Players
             {
                 if (_levelManager.CrimeManager.CheckPlayerForMugging(player))
                 {
-                    if (player.CurrentPet.HasPet() && Random.Range(0f, 1f) < 0.33f)
+                    if (player.CurrentPet.HasPet() && Random.Range(0f, 1f) < PetManager.PetMuggerStopChance)
                     {
                         _levelManager.ActivityManager.PushActivity(player, ActivityType.PetStopMugger);
                     }
@@ -1562,7 +1562,7 @@ namespace Players
             }
 
             // Pet food storage is limited to 4.
-            if (CurrentPlayer.CurrentPet.FoodCount < 4)
+            if (CurrentPlayer.CurrentPet.FoodCount < PetManager.MaxPetFoodCount)
             {
                 return new GameEvent(true);
             }
