@@ -65,7 +65,7 @@ namespace Network
         public void CreateAndAddCloseBuildingDummy(Types.BuildingType target, string senderId)
         {
             var action = new QuaderiaData();
-            action.Set((byte) DataIndex.TargetBuilding, (int) target);
+            action.Set(DataIndex.TargetBuilding, (int) target);
             action.OpCode = (int) Types.OpCode.ShowCloseBuildingMenu;
             action.Sender = senderId;
             
@@ -80,9 +80,9 @@ namespace Network
             var action = new QuaderiaData();
             action.OpCode = (int) Types.OpCode.MoveToBuilding;
             action.Sender = senderId;
-            action.Set((byte) DataIndex.OriginBuilding, (int) origin);
-            action.Set((byte) DataIndex.TargetBuilding, (int) target);
-            action.Set((byte) DataIndex.TimeCost, cost);
+            action.Set(DataIndex.OriginBuilding, (int) origin);
+            action.Set(DataIndex.TargetBuilding, (int) target);
+            action.Set(DataIndex.TimeCost, cost);
                     
             _actions.Enqueue(action);
         }
@@ -92,7 +92,7 @@ namespace Network
             var action = new QuaderiaData();
             action.OpCode = (int) Types.OpCode.OpenBuilding;
             action.Sender = senderId;
-            action.Set((byte) DataIndex.TargetBuilding, (int) target);
+            action.Set(DataIndex.TargetBuilding, (int) target);
             
             _actions.Enqueue(action);
         }
@@ -102,8 +102,8 @@ namespace Network
             var action = new QuaderiaData();
             action.OpCode = (int) Types.OpCode.ChangeTab;
             action.Sender = senderId;
-            action.Set((byte) DataIndex.Index, tabIndex);
-            action.Set((byte) DataIndex.TargetBuilding, (int) building);
+            action.Set(DataIndex.Index, tabIndex);
+            action.Set(DataIndex.TargetBuilding, (int) building);
                     
             _actions.Enqueue(action);
         }

@@ -173,7 +173,7 @@ namespace Network.Menus {
                 // Each tick is broadcast so clients show the same number; the pooled data is
                 // released only after sending.
                 var data = NetworkManager.Instance.DataPool.Get();
-                data.Set((int) RtDataIndex.Countdown, this._data.CountdownTimer);
+                data.Set(RtDataIndex.Countdown, this._data.CountdownTimer);
                 NetworkManager.SendData(OpCode.LobbyCountdown, data);
                 NetworkManager.Instance.DataPool.Release(data);
             }
