@@ -83,9 +83,9 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							// Relax and Petting fall back to building type 7 when key 4 is
-							// missing, the others below to type 3.
-							var type1 = (BuildingType) packet.GetInt(4, 7);
+							// Relax and Petting fall back to CheapHousing when the target
+							// building is missing, the others below to FastFood.
+							var type1 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing);
 							HideCardsGoToBuildingAndAction(type1);
 							_networkManager.FinishedAction();
 							return;
@@ -93,7 +93,7 @@ namespace Network
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(4, 3);
+							var type2 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
 							HideCardsGoToBuildingAndAction(type2);
 							_networkManager.FinishedAction();
 							return;
@@ -119,9 +119,9 @@ namespace Network
 							_networkManager.LevelManager.ActivityManager.HideCardsAndShowBoard();
 							MoveToBuilding(BuildingType.Bank);
 							OpenBuilding(BuildingType.Bank);
-							// Dummies run in queue order: move, open the bank, switch to tab 6,
-							// then the real packet.
-							_actionQueue.CreateAndAddSwapTabDummy(6, BuildingType.Bank, senderId);
+							// Dummies run in queue order: move, open the bank, switch to the
+							// Investments tab, then the real packet.
+							_actionQueue.CreateAndAddSwapTabDummy((int) BuildingType.Investments, BuildingType.Bank, senderId);
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;
@@ -132,7 +132,7 @@ namespace Network
 							return;
 						case OpCode.OpenBuilding:
 							_networkManager.LevelManager.ActivityManager.HideCardsAndShowBoard();
-							var type3 = (BuildingType) packet.GetInt(4, 3);
+							var type3 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
 							MoveToBuilding(type3);
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
@@ -154,7 +154,7 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							var type1 = (BuildingType) packet.GetInt(4, 7);
+							var type1 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing);
 							CloseBuildingGoToBuildingAndAction(type1);
 							_networkManager.FinishedAction();
 							return;
@@ -162,7 +162,7 @@ namespace Network
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(4, 3);
+							var type2 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
 							CloseBuildingGoToBuildingAndAction(type2);
 							_networkManager.FinishedAction();
 							return;
@@ -191,7 +191,7 @@ namespace Network
 							CloseCurrentBuilding();
 							MoveToBuilding(BuildingType.Bank);
 							OpenBuilding(BuildingType.Bank);
-							_actionQueue.CreateAndAddSwapTabDummy(6, BuildingType.Bank, senderId);
+							_actionQueue.CreateAndAddSwapTabDummy((int) BuildingType.Investments, BuildingType.Bank, senderId);
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;
@@ -201,7 +201,7 @@ namespace Network
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.OpenBuilding:
-							var type3 = (BuildingType) packet.GetInt(4, 3);
+							var type3 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
 							CloseBuildingGoToBuildingAndAction(type3);
 							_networkManager.FinishedAction();
 							return;
@@ -223,7 +223,7 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							var type1 = (BuildingType) packet.GetInt(4, 7);
+							var type1 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing);
 							GotoBuildingAndAction(type1);
 							_networkManager.FinishedAction();
 							return;
@@ -231,7 +231,7 @@ namespace Network
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(4, 3);
+							var type2 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
 							GotoBuildingAndAction(type2);
 							_networkManager.FinishedAction();
 							return;
@@ -259,7 +259,7 @@ namespace Network
 						case OpCode.BuyInvestment:
 							MoveToBuilding(BuildingType.Bank);
 							OpenBuilding(BuildingType.Bank);
-							_actionQueue.CreateAndAddSwapTabDummy(6, BuildingType.Bank, senderId);
+							_actionQueue.CreateAndAddSwapTabDummy((int) BuildingType.Investments, BuildingType.Bank, senderId);
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;
