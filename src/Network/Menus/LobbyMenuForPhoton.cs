@@ -196,7 +196,7 @@ namespace Network.Menus {
 				_data.CountdownTimer--;
 				UpdateCountdown(_data.CountdownTimer);
 				var p = new QuaderiaData();
-				p.Set(7, _data.CountdownTimer);
+				p.Set(RtDataIndex.Countdown, _data.CountdownTimer);
 				NetworkManager.SendData(OpCode.LobbyCountdown, p);
 			}
 

@@ -67,7 +67,7 @@ namespace Network.Menus {
             this._data.LeaveLobby.onClick.AddListener(this.OnLeaveLobbyButtonClicked);
             this._data.ForceStart.onClick.AddListener(this.OnForceStartButtonClicked);
             // Created here, not in Show, so ResetMenu in Show assumes Start has already run.
-            this._data.ChosenAvatars = new Dictionary<string, AvatarType>(7);
+            this._data.ChosenAvatars = new Dictionary<string, AvatarType>(LobbyMenu.AvatarCount);
             // Incremental 180-degree loops give an endless spin while avatar data is still
             // loading.
             this._data.AvatarsLoadingImage.DORotate(new Vector3(0f, 0f, 180f), 1f, RotateMode.Fast)
@@ -131,7 +131,7 @@ namespace Network.Menus {
             host.HasHandshaked = true;
 
             // Only four slots exist; slots 1 to 3 stay hidden until players join.
-            for (var i = 1; i < 4; i++) {
+            for (var i = 1; i < LobbyMenu.MaxPlayers; i++) {
                 this._data.Widgets[i].gameObject.SetActive(false);
             }
             this._data.NetworkPlayers = new List<NetworkPlayer>();
@@ -192,7 +192,7 @@ namespace Network.Menus {
                 this.UpdateWidget(widget, networkPlayer, i);
             }
             // Hides the unused slots; slot 0 is never hidden here, even with an empty list.
-            for (var i = networkPLayerCount; i < 4; i++) {
+            for (var i = networkPLayerCount; i < LobbyMenu.MaxPlayers; i++) {
                 if (i == 0) {
                     continue;
                 }
@@ -210,10 +210,10 @@ namespace Network.Menus {
                 this._data.WaitingLabel.gameObject.SetActive(false);
                 this._data.CountdownLabel.gameObject.SetActive(true);
                 this._data.Countdown.gameObject.SetActive(true);
-                this._data.Countdown.text = 10.ToString();
-                this._data.CountdownShadow.text = 10.ToString();
+                this._data.Countdown.text = LobbyMenu.CountdownLength.ToString();
+                this._data.CountdownShadow.text = LobbyMenu.CountdownLength.ToString();
                 if (isHost && this._data.CountDownRoutine == null) {
-                    this._data.CountdownTimer = 10;
+                    this._data.CountdownTimer = LobbyMenu.CountdownLength;
                     this._data.CountDownRoutine = this.StartCoroutine(this.CountdownRoutine());
                 }
             }
@@ -240,7 +240,7 @@ namespace Network.Menus {
             this._data.MyWidgetIndex = -1;
             this._data.CurrentAvatar = -1;
             this._data.ChosenAvatars.Clear();
-            this._data.CountdownTimer = 10;
+            this._data.CountdownTimer = LobbyMenu.CountdownLength;
             this._data.LeaveLobby.interactable = true;
             this._data.InvitePlayer.interactable = true;
             foreach (var widget in this._data.Widgets) {
@@ -357,7 +357,7 @@ namespace Network.Menus {
             this._data.ChosenAvatars.Clear();
             this._data.MyWidgetIndex = -1;
             this._data.CurrentAvatar = -1;
-            this._data.CountdownTimer = 10;
+            this._data.CountdownTimer = LobbyMenu.CountdownLength;
             this._data.AvatarsLoadingImage.gameObject.SetActive(false);
             if (this._data.CountDownRoutine != null) {
                 this.StopCoroutine(this._data.CountDownRoutine);
