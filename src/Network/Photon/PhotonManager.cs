@@ -354,7 +354,7 @@ namespace Network.Photon
         {
             switch (returnCode)
             {
-                case -3:
+                case OperationNotAllowedInCurrentState:
                     MessageQueue.Instance.AddMessage("k_mp_operation_not_allowed_in_current_state");
                     break;
                 case InvalidOperationCode:
