@@ -25,7 +25,7 @@ namespace Network
 		/// <summary>
 		/// Lobbies of other builds are refused; the back ends publish the same number.
 		/// </summary>
-		private const int BuildVersion = 11100;
+		public const int BuildVersion = 11100;
 		private const string InviteCodeCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
 		private const int InviteCodeLength = 4;
 

@@ -149,7 +149,7 @@ namespace Network {
 		    SteamMatchmaking.SetLobbyData(id, "host_name", host.DisplayName);
 		    SteamMatchmaking.SetLobbyData(id, "length", lengthInt.ToString());
 		    SteamMatchmaking.SetLobbyData(id, "type", branch.ToString());
-		    SteamMatchmaking.SetLobbyData(id, "version", 11100.ToString());
+		    SteamMatchmaking.SetLobbyData(id, "version", NetworkManager.BuildVersion.ToString());
 		    SteamMatchmaking.SetLobbyData(id, "privacy_key", _publicGame ? "k_mp_public" : "k_mp_private");
 		    SteamMatchmaking.SetLobbyData(id, "game_mode", gameModeInt.ToString());
 		    SteamMatchmaking.SetLobbyData(id, "turn_limit", timeLimit.ToString());
@@ -235,10 +235,10 @@ namespace Network {
 			    MessageQueue.Instance.AddMessage("k_mp_steam_wrong_branch");
 			    return false;
 		    }
-		    if(convValues < 11100) {
+		    if(convValues < NetworkManager.BuildVersion) {
 			    MessageQueue.Instance.AddMessage("k_mp_steam_older_version");
 			    return false;
-		    }else if(convValues > 11100) {
+		    }else if(convValues > NetworkManager.BuildVersion) {
 			    MessageQueue.Instance.AddMessage("k_mp_steam_newer_version");
 			    return false;
 		    }

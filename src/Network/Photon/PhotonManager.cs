@@ -75,7 +75,7 @@ namespace Network.Photon
                 {"length", Game.GameManager.Difficulty},
                 {"branch", NetworkManager.Instance.Game.GameBranch},
                 {"host", host},
-                {"version", 11100},
+                {"version", NetworkManager.BuildVersion},
                 {"turn_limit", NetworkManager.Instance.Game.TimeLimit}
             };
 
