@@ -27,7 +27,7 @@ namespace Network
 		/// </summary>
 		public const int BuildVersion = 11100;
 		private const string InviteCodeCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
-		private const int InviteCodeLength = 4;
+		public const int InviteCodeLength = 4;
 
 		public static NetworkManager Instance { get; set; }
 		public static bool IsHost;

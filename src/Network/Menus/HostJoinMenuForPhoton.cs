@@ -112,7 +112,7 @@ namespace Network.Menus
 		void OnJoinButtonClicked()
 		{
 			// Codes shorter than four characters are ignored, and the menu stays open.
-			if (_data.InviteCode.text.Length < 4)
+			if (_data.InviteCode.text.Length < NetworkManager.InviteCodeLength)
 			{
 				return;
 			}

@@ -54,7 +54,7 @@ namespace Network.Menus
 
 		void OnJoinButtonClicked()
 		{
-			if (_data.InviteCode.text.Length < 4)
+			if (_data.InviteCode.text.Length < NetworkManager.InviteCodeLength)
 			{
 				return;
 			}
