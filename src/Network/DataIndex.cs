@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Types;
 
 namespace Network
 {
@@ -57,7 +58,7 @@ namespace Network
         /// </summary>
         public static readonly Dictionary<int, byte> Stocks = new Dictionary<int, byte>
         {
-            { 50, Bonds }, { 51, Bytecoin }, { 52, Gold }, { 53, PorkButts }, { 54, Silver }, { 55, Stock }
+            { ItemIds.InvestmentBonds, Bonds }, { ItemIds.InvestmentByteCoin, Bytecoin }, { ItemIds.InvestmentGold, Gold }, { ItemIds.InvestmentPorkButts, PorkButts }, { ItemIds.InvestmentSilver, Silver }, { ItemIds.InvestmentStock, Stock }
         };
     }
 }
