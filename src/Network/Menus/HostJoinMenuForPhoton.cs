@@ -1,5 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
+using Inputs;
+using Menus;
 using Photon.Pun;
 using Rewired;
 using UnityEngine;
@@ -41,19 +43,19 @@ namespace Network.Menus
 
 		/// <summary>
 		/// While typing in the field, gamepad input moves the selection: up goes to Find, down to
-		/// Back, right or the action-7 button to Join.
+		/// Back, right or the Start button to Join.
 		/// </summary>
 		public void Update()
 		{
 			if (_selected)
 			{
-				if (_playerControls.GetButtonDown(7))
+				if (_playerControls.GetButtonDown((int) InputActionType.Start))
 				{
 					MoveFromInputToButton(_data.JoinButton.gameObject);
 				}
 				else
 				{
-					Vector2 dir = _playerControls.GetAxis2D(4, 1);
+					Vector2 dir = _playerControls.GetAxis2D((int) Actions.UIHorizontal, (int) Actions.UIVertical);
 					if (dir.y > 0.1f)
 					{
 						MoveFromInputToButton(_data.FindButton.gameObject);
