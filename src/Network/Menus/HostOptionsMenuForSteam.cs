@@ -82,7 +82,7 @@ namespace Network.Menus
             yield return new WaitForSeconds(0.5f);
             // Players are index + 2, so index 0 asks for 2; privacy index 0 passes true. The enum
             // casts rely on button order matching enum order.
-            Steamworks.NET.SteamManager.Instance.HookupForSteam.CreateLobby(_data.CurrentPlayerCount + 2, (Types.DifficultyType)_data.CurrentGameLength, _data.CurrentPrivacy == 0, (Types.GameMode)_data.CurrentGameMode, (Types.TimeLimitType)_data.CurrentTimeLimit);
+            Steamworks.NET.SteamManager.Instance.HookupForSteam.CreateLobby(_data.CurrentPlayerCount + 2, (Types.DifficultyType)_data.CurrentGameLength, _data.CurrentPrivacy == HostOptions.Public, (Types.GameMode)_data.CurrentGameMode, (Types.TimeLimitType)_data.CurrentTimeLimit);
             // Cleared only after CreateLobby is called, unlike the Photon path, which clears it
             // first.
             Steamworks.NET.SteamManager.Instance.HookupForSteam.CancelEnteringLobby = false;
