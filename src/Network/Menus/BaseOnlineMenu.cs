@@ -30,7 +30,7 @@ namespace Network.Menus
             StartCoroutine(HideRoutine());
         }
 
-        private IEnumerator ShowRoutine(float delay = 0.5f)
+        private IEnumerator ShowRoutine(float delay = NetworkMenuSystem.AnimationTime)
         {
             Root.SetActive(true);
 
@@ -50,7 +50,7 @@ namespace Network.Menus
             NetworkMenuData.AnimationGuard.Show(false);
         }
 
-        private IEnumerator HideRoutine(float delay = 0.5f)
+        private IEnumerator HideRoutine(float delay = NetworkMenuSystem.AnimationTime)
         {
             // Clears focus first so input cannot reach a menu that is leaving.
             EventSystem.current.SetSelectedGameObject(null);

@@ -90,7 +90,7 @@ namespace Network.Menus
 
         private IEnumerator JoinLate(GameEntryWidget gameEntryWidget)
         {
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(NetworkMenuSystem.AnimationTime);
 
             bool successfullyJoined = TryToJoinLobby(gameEntryWidget.LobbyId, gameEntryWidget.Branch, gameEntryWidget.Version);
             

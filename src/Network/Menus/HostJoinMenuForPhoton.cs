@@ -129,7 +129,7 @@ namespace Network.Menus
 
 		IEnumerator JoinLate()
 		{
-			yield return new WaitForSeconds(0.5f);
+			yield return new WaitForSeconds(NetworkMenuSystem.AnimationTime);
 
 			// The code is upper-cased so that entry is case-insensitive.
 			PhotonNetwork.JoinRoom(_data.InviteCode.text.ToUpper());

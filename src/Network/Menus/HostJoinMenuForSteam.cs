@@ -69,7 +69,7 @@ namespace Network.Menus
 
 		IEnumerator JoinLate()
 		{
-			yield return new WaitForSeconds(0.5f);
+			yield return new WaitForSeconds(NetworkMenuSystem.AnimationTime);
 
 			SteamManager.Instance.HookupForSteam.JoinLobbyWithInviteCode(_data.InviteCode.text.ToUpper());
 		}

@@ -83,7 +83,7 @@ namespace Network.Menus
         /// </summary>
         private IEnumerator SubmitLate()
         {
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(NetworkMenuSystem.AnimationTime);
             // Cleared so a cancel from an earlier attempt does not abort this lobby.
             Network.Photon.PhotonManager.CancelEnteringLobby = false;
             // Privacy index 0 maps to true, index 1 to false.

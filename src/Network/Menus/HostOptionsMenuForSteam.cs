@@ -79,7 +79,7 @@ namespace Network.Menus
         /// </summary>
         private IEnumerator SubmitLate()
         {
-            yield return new WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(NetworkMenuSystem.AnimationTime);
             // Players are index + 2, so index 0 asks for 2; privacy index 0 passes true. The enum
             // casts rely on button order matching enum order.
             Steamworks.NET.SteamManager.Instance.HookupForSteam.CreateLobby(_data.CurrentPlayerCount + 2, (Types.DifficultyType)_data.CurrentGameLength, _data.CurrentPrivacy == HostOptions.Public, (Types.GameMode)_data.CurrentGameMode, (Types.TimeLimitType)_data.CurrentTimeLimit);

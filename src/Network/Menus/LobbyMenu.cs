@@ -144,7 +144,7 @@ namespace Network.Menus {
 			InternalHide();
 			// Matches the 0.5 s hide tween so the slide-out finishes before the loading screen
 			// appears.
-			yield return new WaitForSeconds(0.5f);
+			yield return new WaitForSeconds(NetworkMenuSystem.AnimationTime);
 
 			NetworkMenuData.MenuController.ShowLoadingScreen();
 		}
