@@ -22,8 +22,7 @@ namespace Network
 
 		public bool CheckPacketWeek(QuaderiaData packet)
 		{
-			var weekOverlord = packet.Week;
-			if (_networkManager.LevelManager != null && _networkManager.LevelManager.WeekManager.WeekCount == weekOverlord) return true;
+			if (_networkManager.LevelManager != null && _networkManager.LevelManager.WeekManager.WeekCount == packet.Week) return true;
 			return false;
 		}
 
@@ -85,16 +84,14 @@ namespace Network
 						case OpCode.Petting:
 							// Relax and Petting fall back to CheapHousing when the target
 							// building is missing, the others below to FastFood.
-							var type1 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing);
-							HideCardsGoToBuildingAndAction(type1);
+							HideCardsGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BuyItem:
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
-							HideCardsGoToBuildingAndAction(type2);
+							HideCardsGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BankDeposit:
@@ -132,8 +129,7 @@ namespace Network
 							return;
 						case OpCode.OpenBuilding:
 							_networkManager.LevelManager.ActivityManager.HideCardsAndShowBoard();
-							var type3 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
-							MoveToBuilding(type3);
+							MoveToBuilding((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;
@@ -154,16 +150,14 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							var type1 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing);
-							CloseBuildingGoToBuildingAndAction(type1);
+							CloseBuildingGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BuyItem:
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
-							CloseBuildingGoToBuildingAndAction(type2);
+							CloseBuildingGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.ShowNextCard:
@@ -201,8 +195,7 @@ namespace Network
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.OpenBuilding:
-							var type3 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
-							CloseBuildingGoToBuildingAndAction(type3);
+							CloseBuildingGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.RoundEnded:
@@ -223,16 +216,14 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							var type1 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing);
-							GotoBuildingAndAction(type1);
+							GotoBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BuyItem:
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood);
-							GotoBuildingAndAction(type2);
+							GotoBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.ShowNextCard:
