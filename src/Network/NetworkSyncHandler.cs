@@ -33,11 +33,11 @@ namespace Network
 		/// </summary>
 		public int CheckPacketPlayer(string packetSender, int week)
 		{
-			var packet = _networkManager.LevelManager;
+			var levelManager = _networkManager.LevelManager;
 
-			if (packet != null)
+			if (levelManager != null)
 			{
-				if (week < packet.WeekManager.WeekCount) return 2;
+				if (week < levelManager.WeekManager.WeekCount) return 2;
 
 				var currentPlayer = _networkManager.LevelManager.PlayerManager.CurrentPlayer;
 
