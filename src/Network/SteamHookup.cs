@@ -98,10 +98,10 @@ namespace Network {
 	    }
 
 	    private bool ExpectingClient(ulong clientId) {
-		    CSteamID player = new CSteamID(SteamLobbyId);
-		    int memberCount = SteamMatchmaking.GetNumLobbyMembers(player);
+		    CSteamID lobbyId = new CSteamID(SteamLobbyId);
+		    int memberCount = SteamMatchmaking.GetNumLobbyMembers(lobbyId);
 		    for (int i = 0; i < memberCount; i++) {
-			    CSteamID memberSteamId = SteamMatchmaking.GetLobbyMemberByIndex(player, i);
+			    CSteamID memberSteamId = SteamMatchmaking.GetLobbyMemberByIndex(lobbyId, i);
 			    if (clientId == memberSteamId.m_SteamID) return true;
 		    }
 
@@ -225,9 +225,9 @@ namespace Network {
 			    return false;
 		    }
 
-		    int convValues = 0;
+		    int versionInt = 0;
 		    int branchInt;
-		    if(!int.TryParse(branchStr, out branchInt) || !int.TryParse(lobbyVersion, out convValues)) {
+		    if(!int.TryParse(branchStr, out branchInt) || !int.TryParse(lobbyVersion, out versionInt)) {
 			    MessageQueue.Instance.AddMessage("k_mp_steam_invite_data_wrong");
 			    return false;
 		    }
@@ -235,10 +235,10 @@ namespace Network {
 			    MessageQueue.Instance.AddMessage("k_mp_steam_wrong_branch");
 			    return false;
 		    }
-		    if(convValues < NetworkManager.BuildVersion) {
+		    if(versionInt < NetworkManager.BuildVersion) {
 			    MessageQueue.Instance.AddMessage("k_mp_steam_older_version");
 			    return false;
-		    }else if(convValues > NetworkManager.BuildVersion) {
+		    }else if(versionInt > NetworkManager.BuildVersion) {
 			    MessageQueue.Instance.AddMessage("k_mp_steam_newer_version");
 			    return false;
 		    }
@@ -290,14 +290,14 @@ namespace Network {
 				    continue;
 			    
 			    string hostname = SteamMatchmaking.GetLobbyData(steamId, "host_name");
-			    string lengthChar = SteamMatchmaking.GetLobbyData(steamId, "length");
+			    string lengthStr = SteamMatchmaking.GetLobbyData(steamId, "length");
 			    string lobbyBranchStr = SteamMatchmaking.GetLobbyData(steamId, "type");
 			    string lobbyVersionStr = SteamMatchmaking.GetLobbyData(steamId, "version");
 			    string gameMode = SteamMatchmaking.GetLobbyData(steamId, "game_mode");
 			    string timeLimit = SteamMatchmaking.GetLobbyData(steamId, "turn_limit");
 			    int maxPlayers = SteamMatchmaking.GetLobbyMemberLimit(steamId);
 			    int currPlayers = SteamMatchmaking.GetNumLobbyMembers(steamId);
-			    if (string.IsNullOrEmpty(hostname) || string.IsNullOrEmpty(lengthChar) || string.IsNullOrEmpty(lobbyBranchStr) ||
+			    if (string.IsNullOrEmpty(hostname) || string.IsNullOrEmpty(lengthStr) || string.IsNullOrEmpty(lobbyBranchStr) ||
 			        string.IsNullOrEmpty(lobbyVersionStr) || string.IsNullOrEmpty(gameMode) ||
 			        string.IsNullOrEmpty(timeLimit) || maxPlayers < 2) continue;
 
@@ -305,7 +305,7 @@ namespace Network {
 			    int lobbyVersion = 0;
 			    int gameModeInt = 0;
 			    int timeLimitInt = 0;
-			    bool ifConversionSucceed = int.TryParse(lengthChar, out int length) &&
+			    bool ifConversionSucceed = int.TryParse(lengthStr, out int length) &&
 			                               int.TryParse(lobbyBranchStr, out lobbyBranch) &&
 			                               int.TryParse(lobbyVersionStr, out lobbyVersion) &&
 			                               int.TryParse(gameMode, out gameModeInt) &&
