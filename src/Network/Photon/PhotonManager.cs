@@ -134,15 +134,15 @@ namespace Network.Photon
 
         public static void HideMenuOnNetworkError()
         {
-            var myOBJ = GameObject.FindGameObjectWithTag("MenuController");
+            var menuController = GameObject.FindGameObjectWithTag("MenuController");
             PhotonNetwork.LeaveRoom();
-            if (myOBJ != null)
+            if (menuController != null)
             {
-                var MenuSystem = myOBJ.GetComponent<MenuController>();
-                if (MenuSystem != null)
+                var menuControllerScript = menuController.GetComponent<MenuController>();
+                if (menuControllerScript != null)
                 {
-                    MenuSystem.NetworkMenuData.DisplayStatusMenuForPhoton.Hide();
-                    MenuSystem.NetworkMenuData.HostJoinMenuForPhoton.Show();
+                    menuControllerScript.NetworkMenuData.DisplayStatusMenuForPhoton.Hide();
+                    menuControllerScript.NetworkMenuData.HostJoinMenuForPhoton.Show();
                 }
             }
             else
