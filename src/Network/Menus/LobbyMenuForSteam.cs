@@ -181,8 +181,8 @@ namespace Network.Menus {
         }
 
         private void UpdateLobby() {
-            var networkPLayerCount = this._data.NetworkPlayers.Count;
-            for (var i = 0; i < networkPLayerCount; i++) {
+            var networkPlayerCount = this._data.NetworkPlayers.Count;
+            for (var i = 0; i < networkPlayerCount; i++) {
                 var widget = this._data.Widgets[i];
                 widget.gameObject.SetActive(true);
                 var networkPlayer = this._data.NetworkPlayers[i];
@@ -192,7 +192,7 @@ namespace Network.Menus {
                 this.UpdateWidget(widget, networkPlayer, i);
             }
             // Hides the unused slots; slot 0 is never hidden here, even with an empty list.
-            for (var i = networkPLayerCount; i < LobbyMenu.MaxPlayers; i++) {
+            for (var i = networkPlayerCount; i < LobbyMenu.MaxPlayers; i++) {
                 if (i == 0) {
                     continue;
                 }
@@ -202,10 +202,10 @@ namespace Network.Menus {
             if (isHost) {
                 this.SetForceStartState();
             }
-            var multiplayerMode = SteamManager.Instance.HookupForSteam.GetCurrentLobbyMemberLimit();
+            var memberLimit = SteamManager.Instance.HookupForSteam.GetCurrentLobbyMemberLimit();
             // When the lobby reaches its member limit only the host runs the countdown; clients
             // only show it and wait for LobbyCountdown ticks.
-            if (networkPLayerCount >= multiplayerMode) {
+            if (networkPlayerCount >= memberLimit) {
                 this._data.InvitePlayer.interactable = false;
                 this._data.WaitingLabel.gameObject.SetActive(false);
                 this._data.CountdownLabel.gameObject.SetActive(true);
@@ -515,9 +515,9 @@ namespace Network.Menus {
                 }
             }
             var widgetCount = this._data.Widgets.Length;
-            var otherPlayersCount = this._data.NetworkPlayers.Count;
+            var playerCount = this._data.NetworkPlayers.Count;
             for (var i = 0; i < this._data.NetworkPlayers.Count; i++) {
-                if (i < widgetCount && i < otherPlayersCount) {
+                if (i < widgetCount && i < playerCount) {
                     this.UpdateWidget(this._data.Widgets[i], this._data.NetworkPlayers[i], i);
                 }
             }
