@@ -195,9 +195,9 @@ namespace Network.Menus {
 				yield return oneSec;
 				_data.CountdownTimer--;
 				UpdateCountdown(_data.CountdownTimer);
-				var p = new QuaderiaData();
-				p.Set(RtDataIndex.Countdown, _data.CountdownTimer);
-				NetworkManager.SendData(OpCode.LobbyCountdown, p);
+				var data = new QuaderiaData();
+				data.Set(RtDataIndex.Countdown, _data.CountdownTimer);
+				NetworkManager.SendData(OpCode.LobbyCountdown, data);
 			}
 
 			StartGame();
@@ -546,11 +546,11 @@ namespace Network.Menus {
 		}
 
 		private void UpdateAvatarForPlayer(string id, AvatarType avatar) {
-			int a = (int)avatar;
+			int avatarIndex = (int)avatar;
 			// Avatars held by other players are locked; the player's previous avatar is freed
 			// below before the new one is stored.
-			if ((avatar != AvatarType.None) && IsAvatarIndexInRange(a) && (_data.Widgets[_data.MyWidgetIndex].Id != id)) {
-				_data.Avatars[a].interactable = false;
+			if ((avatar != AvatarType.None) && IsAvatarIndexInRange(avatarIndex) && (_data.Widgets[_data.MyWidgetIndex].Id != id)) {
+				_data.Avatars[avatarIndex].interactable = false;
 			}
 			
 			for (var i = 0; i < _data.NetworkPlayers.Count; i++) {
@@ -562,7 +562,7 @@ namespace Network.Menus {
 						}
 
 						_data.ChosenAvatars[player.Id] = avatar;
-						player.Avatar = a;
+						player.Avatar = avatarIndex;
 					}
 
 					UpdateWidget(_data.Widgets[i], player, i);
