@@ -87,7 +87,7 @@ namespace Network.Menus
             // Cleared so a cancel from an earlier attempt does not abort this lobby.
             Network.Photon.PhotonManager.CancelEnteringLobby = false;
             // Privacy index 0 maps to true, index 1 to false.
-            Network.Photon.PhotonManager.LobbyType = _data.CurrentPrivacy == HostOptions.Public;
+            Network.Photon.PhotonManager.IsPublicLobby = _data.CurrentPrivacy == HostOptions.Public;
             // Player count buttons start at two players: index 0 gives 2, index 2 gives 4.
             Network.Photon.PhotonManager.MaxPlayers = _data.CurrentPlayerCount + 2;
             _data.NetworkMenuData.Game.GameMode = (Types.GameMode)_data.CurrentGameMode;

@@ -36,7 +36,7 @@ namespace Network.Photon
         private GameManager _gameManager;
         public static bool ConnectedToMaster;
         public static bool CancelEnteringLobby;
-        public static bool LobbyType;
+        public static bool IsPublicLobby;
         public static string LobbyId;
 
         public static OnMasterConnected OnMasterConnectedCallback;
@@ -64,7 +64,7 @@ namespace Network.Photon
         public static void CreateLobby()
         {
             var roomOptions = new RoomOptions();
-            roomOptions.IsVisible = LobbyType;
+            roomOptions.IsVisible = IsPublicLobby;
             roomOptions.MaxPlayers = (byte) MaxPlayers;
 
             var host = PhotonNetwork.NickName;
