@@ -22,8 +22,7 @@ namespace Network
 
 		public bool CheckPacketWeek(QuaderiaData packet)
 		{
-			var weekOverlord = packet.Week;
-			if (_networkManager.LevelManager != null && _networkManager.LevelManager.WeekManager.WeekCount == weekOverlord) return true;
+			if (_networkManager.LevelManager != null && _networkManager.LevelManager.WeekManager.WeekCount == packet.Week) return true;
 			return false;
 		}
 
@@ -34,11 +33,11 @@ namespace Network
 		/// </summary>
 		public int CheckPacketPlayer(string packetSender, int week)
 		{
-			var packet = _networkManager.LevelManager;
+			var levelManager = _networkManager.LevelManager;
 
-			if (packet != null)
+			if (levelManager != null)
 			{
-				if (week < packet.WeekManager.WeekCount) return 2;
+				if (week < levelManager.WeekManager.WeekCount) return 2;
 
 				var currentPlayer = _networkManager.LevelManager.PlayerManager.CurrentPlayer;
 
@@ -83,18 +82,16 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							// Relax and Petting fall back to building type 7 when key 4 is
-							// missing, the others below to type 3.
-							var type1 = (BuildingType) packet.GetInt(4, 7);
-							HideCardsGoToBuildingAndAction(type1);
+							// Relax and Petting fall back to CheapHousing when the target
+							// building is missing, the others below to FastFood.
+							HideCardsGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BuyItem:
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(4, 3);
-							HideCardsGoToBuildingAndAction(type2);
+							HideCardsGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BankDeposit:
@@ -119,9 +116,9 @@ namespace Network
 							_networkManager.LevelManager.ActivityManager.HideCardsAndShowBoard();
 							MoveToBuilding(BuildingType.Bank);
 							OpenBuilding(BuildingType.Bank);
-							// Dummies run in queue order: move, open the bank, switch to tab 6,
-							// then the real packet.
-							_actionQueue.CreateAndAddSwapTabDummy(6, BuildingType.Bank, senderId);
+							// Dummies run in queue order: move, open the bank, switch to the
+							// Investments tab, then the real packet.
+							_actionQueue.CreateAndAddSwapTabDummy((int) BuildingType.Investments, BuildingType.Bank, senderId);
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;
@@ -132,8 +129,7 @@ namespace Network
 							return;
 						case OpCode.OpenBuilding:
 							_networkManager.LevelManager.ActivityManager.HideCardsAndShowBoard();
-							var type3 = (BuildingType) packet.GetInt(4, 3);
-							MoveToBuilding(type3);
+							MoveToBuilding((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;
@@ -154,16 +150,14 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							var type1 = (BuildingType) packet.GetInt(4, 7);
-							CloseBuildingGoToBuildingAndAction(type1);
+							CloseBuildingGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BuyItem:
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(4, 3);
-							CloseBuildingGoToBuildingAndAction(type2);
+							CloseBuildingGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.ShowNextCard:
@@ -191,7 +185,7 @@ namespace Network
 							CloseCurrentBuilding();
 							MoveToBuilding(BuildingType.Bank);
 							OpenBuilding(BuildingType.Bank);
-							_actionQueue.CreateAndAddSwapTabDummy(6, BuildingType.Bank, senderId);
+							_actionQueue.CreateAndAddSwapTabDummy((int) BuildingType.Investments, BuildingType.Bank, senderId);
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;
@@ -201,8 +195,7 @@ namespace Network
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.OpenBuilding:
-							var type3 = (BuildingType) packet.GetInt(4, 3);
-							CloseBuildingGoToBuildingAndAction(type3);
+							CloseBuildingGoToBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.RoundEnded:
@@ -223,16 +216,14 @@ namespace Network
 					{
 						case OpCode.Relax:
 						case OpCode.Petting:
-							var type1 = (BuildingType) packet.GetInt(4, 7);
-							GotoBuildingAndAction(type1);
+							GotoBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.CheapHousing));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.BuyItem:
 						case OpCode.PerformWork:
 						case OpCode.CloseBuilding:
 						case OpCode.RentApartment:
-							var type2 = (BuildingType) packet.GetInt(4, 3);
-							GotoBuildingAndAction(type2);
+							GotoBuildingAndAction((BuildingType) packet.GetInt(DataIndex.TargetBuilding, (int) BuildingType.FastFood));
 							_networkManager.FinishedAction();
 							return;
 						case OpCode.ShowNextCard:
@@ -259,7 +250,7 @@ namespace Network
 						case OpCode.BuyInvestment:
 							MoveToBuilding(BuildingType.Bank);
 							OpenBuilding(BuildingType.Bank);
-							_actionQueue.CreateAndAddSwapTabDummy(6, BuildingType.Bank, senderId);
+							_actionQueue.CreateAndAddSwapTabDummy((int) BuildingType.Investments, BuildingType.Bank, senderId);
 							_actionQueue.Add(packet);
 							_networkManager.FinishedAction();
 							return;

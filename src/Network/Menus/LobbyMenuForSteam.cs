@@ -67,7 +67,7 @@ namespace Network.Menus {
             this._data.LeaveLobby.onClick.AddListener(this.OnLeaveLobbyButtonClicked);
             this._data.ForceStart.onClick.AddListener(this.OnForceStartButtonClicked);
             // Created here, not in Show, so ResetMenu in Show assumes Start has already run.
-            this._data.ChosenAvatars = new Dictionary<string, AvatarType>(7);
+            this._data.ChosenAvatars = new Dictionary<string, AvatarType>(LobbyMenu.AvatarCount);
             // Incremental 180-degree loops give an endless spin while avatar data is still
             // loading.
             this._data.AvatarsLoadingImage.DORotate(new Vector3(0f, 0f, 180f), 1f, RotateMode.Fast)
@@ -131,7 +131,7 @@ namespace Network.Menus {
             host.HasHandshaked = true;
 
             // Only four slots exist; slots 1 to 3 stay hidden until players join.
-            for (var i = 1; i < 4; i++) {
+            for (var i = 1; i < LobbyMenu.MaxPlayers; i++) {
                 this._data.Widgets[i].gameObject.SetActive(false);
             }
             this._data.NetworkPlayers = new List<NetworkPlayer>();
@@ -173,7 +173,7 @@ namespace Network.Menus {
                 // Each tick is broadcast so clients show the same number; the pooled data is
                 // released only after sending.
                 var data = NetworkManager.Instance.DataPool.Get();
-                data.Set((int) RtDataIndex.Countdown, this._data.CountdownTimer);
+                data.Set(RtDataIndex.Countdown, this._data.CountdownTimer);
                 NetworkManager.SendData(OpCode.LobbyCountdown, data);
                 NetworkManager.Instance.DataPool.Release(data);
             }
@@ -181,8 +181,8 @@ namespace Network.Menus {
         }
 
         private void UpdateLobby() {
-            var networkPLayerCount = this._data.NetworkPlayers.Count;
-            for (var i = 0; i < networkPLayerCount; i++) {
+            var networkPlayerCount = this._data.NetworkPlayers.Count;
+            for (var i = 0; i < networkPlayerCount; i++) {
                 var widget = this._data.Widgets[i];
                 widget.gameObject.SetActive(true);
                 var networkPlayer = this._data.NetworkPlayers[i];
@@ -192,7 +192,7 @@ namespace Network.Menus {
                 this.UpdateWidget(widget, networkPlayer, i);
             }
             // Hides the unused slots; slot 0 is never hidden here, even with an empty list.
-            for (var i = networkPLayerCount; i < 4; i++) {
+            for (var i = networkPlayerCount; i < LobbyMenu.MaxPlayers; i++) {
                 if (i == 0) {
                     continue;
                 }
@@ -202,18 +202,18 @@ namespace Network.Menus {
             if (isHost) {
                 this.SetForceStartState();
             }
-            var multiplayerMode = SteamManager.Instance.HookupForSteam.GetCurrentLobbyMemberLimit();
+            var memberLimit = SteamManager.Instance.HookupForSteam.GetCurrentLobbyMemberLimit();
             // When the lobby reaches its member limit only the host runs the countdown; clients
             // only show it and wait for LobbyCountdown ticks.
-            if (networkPLayerCount >= multiplayerMode) {
+            if (networkPlayerCount >= memberLimit) {
                 this._data.InvitePlayer.interactable = false;
                 this._data.WaitingLabel.gameObject.SetActive(false);
                 this._data.CountdownLabel.gameObject.SetActive(true);
                 this._data.Countdown.gameObject.SetActive(true);
-                this._data.Countdown.text = 10.ToString();
-                this._data.CountdownShadow.text = 10.ToString();
+                this._data.Countdown.text = LobbyMenu.CountdownLength.ToString();
+                this._data.CountdownShadow.text = LobbyMenu.CountdownLength.ToString();
                 if (isHost && this._data.CountDownRoutine == null) {
-                    this._data.CountdownTimer = 10;
+                    this._data.CountdownTimer = LobbyMenu.CountdownLength;
                     this._data.CountDownRoutine = this.StartCoroutine(this.CountdownRoutine());
                 }
             }
@@ -240,7 +240,7 @@ namespace Network.Menus {
             this._data.MyWidgetIndex = -1;
             this._data.CurrentAvatar = -1;
             this._data.ChosenAvatars.Clear();
-            this._data.CountdownTimer = 10;
+            this._data.CountdownTimer = LobbyMenu.CountdownLength;
             this._data.LeaveLobby.interactable = true;
             this._data.InvitePlayer.interactable = true;
             foreach (var widget in this._data.Widgets) {
@@ -357,7 +357,7 @@ namespace Network.Menus {
             this._data.ChosenAvatars.Clear();
             this._data.MyWidgetIndex = -1;
             this._data.CurrentAvatar = -1;
-            this._data.CountdownTimer = 10;
+            this._data.CountdownTimer = LobbyMenu.CountdownLength;
             this._data.AvatarsLoadingImage.gameObject.SetActive(false);
             if (this._data.CountDownRoutine != null) {
                 this.StopCoroutine(this._data.CountDownRoutine);
@@ -515,9 +515,9 @@ namespace Network.Menus {
                 }
             }
             var widgetCount = this._data.Widgets.Length;
-            var otherPlayersCount = this._data.NetworkPlayers.Count;
+            var playerCount = this._data.NetworkPlayers.Count;
             for (var i = 0; i < this._data.NetworkPlayers.Count; i++) {
-                if (i < widgetCount && i < otherPlayersCount) {
+                if (i < widgetCount && i < playerCount) {
                     this.UpdateWidget(this._data.Widgets[i], this._data.NetworkPlayers[i], i);
                 }
             }

@@ -36,7 +36,7 @@ namespace Network.Photon
         private GameManager _gameManager;
         public static bool ConnectedToMaster;
         public static bool CancelEnteringLobby;
-        public static bool LobbyType;
+        public static bool IsPublicLobby;
         public static string LobbyId;
 
         public static OnMasterConnected OnMasterConnectedCallback;
@@ -64,7 +64,7 @@ namespace Network.Photon
         public static void CreateLobby()
         {
             var roomOptions = new RoomOptions();
-            roomOptions.IsVisible = LobbyType;
+            roomOptions.IsVisible = IsPublicLobby;
             roomOptions.MaxPlayers = (byte) MaxPlayers;
 
             var host = PhotonNetwork.NickName;
@@ -75,7 +75,7 @@ namespace Network.Photon
                 {"length", Game.GameManager.Difficulty},
                 {"branch", NetworkManager.Instance.Game.GameBranch},
                 {"host", host},
-                {"version", 11100},
+                {"version", NetworkManager.BuildVersion},
                 {"turn_limit", NetworkManager.Instance.Game.TimeLimit}
             };
 
@@ -134,15 +134,15 @@ namespace Network.Photon
 
         public static void HideMenuOnNetworkError()
         {
-            var myOBJ = GameObject.FindGameObjectWithTag("MenuController");
+            var menuController = GameObject.FindGameObjectWithTag("MenuController");
             PhotonNetwork.LeaveRoom();
-            if (myOBJ != null)
+            if (menuController != null)
             {
-                var MenuSystem = myOBJ.GetComponent<MenuController>();
-                if (MenuSystem != null)
+                var menuControllerScript = menuController.GetComponent<MenuController>();
+                if (menuControllerScript != null)
                 {
-                    MenuSystem.NetworkMenuData.DisplayStatusMenuForPhoton.Hide();
-                    MenuSystem.NetworkMenuData.HostJoinMenuForPhoton.Show();
+                    menuControllerScript.NetworkMenuData.DisplayStatusMenuForPhoton.Hide();
+                    menuControllerScript.NetworkMenuData.HostJoinMenuForPhoton.Show();
                 }
             }
             else
@@ -354,7 +354,7 @@ namespace Network.Photon
         {
             switch (returnCode)
             {
-                case -3:
+                case OperationNotAllowedInCurrentState:
                     MessageQueue.Instance.AddMessage("k_mp_operation_not_allowed_in_current_state");
                     break;
                 case InvalidOperationCode:
