@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Threading.Tasks;
 using DG.Tweening;
+using Network;
 using SendGrid;
 using SendGrid.Helpers.Mail;
 using TMPro;
@@ -100,7 +101,7 @@ namespace Menus
             const string to = "feedback@studio.example";
             const string toName = "Game Studio";
             
-            var text = InputField.text + " \n\nUtgafa: " + 11100;
+            var text = InputField.text + " \n\nUtgafa: " + NetworkManager.BuildVersion;
             var htmlContent = "";
             var email = MailHelper.CreateSingleEmail(from, new EmailAddress(to, toName), subject, text, htmlContent);
 
